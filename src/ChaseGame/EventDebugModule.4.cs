@@ -1,0 +1,19 @@
+using TMPro;
+using UnityEngine;
+
+namespace ChaseGame
+{
+  namespace DebugMenu
+	{
+    namespace Idol
+    {
+      /// <summary>
+      /// Empty debug module for this event; it holds no behaviour.
+      /// </summary>
+      public class EventDebugModule : MonoBehaviour
+      {
+
+      }
+    }
+  }
+}

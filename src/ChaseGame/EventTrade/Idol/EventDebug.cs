@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ChaseGame.EventTrade.Idol
+{
+	public class EventDebug : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public interface ITutorialObject : System.IDisposable
+{
+  /// <summary>
+  /// Receives only the common tutorial event.
+  /// </summary>
+  void SetEvent(ChaseGame.Tutorial.TutorialCommonEvent tutorialEvent);
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class NetworkingSyncPlayerCharacterController : MonoBehaviour
+{
+    // このスクリプトの外から注入されるパラメータであるユースケース
+    public IInputNetworkingSyncPlayerCharacter UseCase { get; set; }
+}

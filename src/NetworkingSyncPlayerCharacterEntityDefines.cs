@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
+using Win10Act.Log;
+
+public class NetworkingSyncPlayerCharacterEntityDefines
+{
+    public NetworkingSyncPlayerCharacterEntityDefines()
+        	{
+        	}
+}
