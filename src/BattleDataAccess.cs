@@ -12,7 +12,7 @@ using GameMasterDataAccessing;
 using GameMasterDataAccessing.Store.Battle;
 using GameMasterDataAccessing.Store.Escape;
 using MLAPI.Serialization.Pooled;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 using OBLAZAResourceManager;
 using GameMasterDataAccessing.Store.Result;
 using GameMasterDataAccessing.Store.RuleJudgements;

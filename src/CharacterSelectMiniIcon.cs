@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using UnityEngine;
 using UnityEngine.UI;
 

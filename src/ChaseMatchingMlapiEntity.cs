@@ -1,6 +1,6 @@
 using System;
 using static MatchingMlapiEntityDefines;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using UnityEngine;
 
 public class ChiamoHeavenWingsEffectArea : MonoBehaviour, ISkillEffectArea

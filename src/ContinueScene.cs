@@ -5,7 +5,7 @@ using static ChaseGame.Entry.EntrySceneData;
 using ChaseGame.System;
 using ChaseGame.Timer;
 using ChaseGame.UserData;
-using TestModeSkeleton.GameSettings;
+using static TestModeSkeleton.GameSettings;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using ChaseGame;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using System.Linq;
 
 /// <summary>

@@ -227,7 +227,7 @@ public class GachaDetail : MonoBehaviour
 		var kv = SystemDataManager.Instance.KakeraView;
 
 		// キャラクターマスタの項目でループ
-		var paramLst = ChaseGame.MasterDataManager.GetInstance().CharaData.param;
+		var paramLst = MasterDataManager.GetInstance().CharaData.param;
 		foreach (var param in paramLst)
 		{
 			if (param.isEnable && kv.IsRelease(param.charaID) && !param.isDefault && param.charaID != SystemDefine.USER_CHARACTER)

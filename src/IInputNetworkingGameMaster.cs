@@ -12,7 +12,7 @@ public interface IInputNetworkingGameMaster : IDisposable
     /// <summary>
     /// battleItems is optional and may be null.
     /// </summary>
-    void SetStage(ISyncStageObjects sso, List<UJKNET.OblazaXrpcModuleTypes.SystemGameConfigBattleItemData.Data> battleItems = null);
+    void SetStage(ISyncStageObjects sso, List<UJKNET.UjkXrpcModuleTypes.SystemGameConfigBattleItemData.Data> battleItems = null);
     void GameIsOver();
     void ServerCreateComPlayer(int entryNumber);
     void ChangeServerMode();

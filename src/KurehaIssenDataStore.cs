@@ -8,7 +8,7 @@ using MLAPI.Serialization;
 using MLAPI.Serialization.Pooled;
 
 using ChaseGame;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using ChaseGame.UserData;
 using Win10actLog;
 

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using Win10actLog;
 
 // クレハの一閃

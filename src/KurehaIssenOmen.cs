@@ -1,5 +1,5 @@
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 /// <summary>
 /// 向きと距離変化のみに対応したが、生成時に攻撃することを前提にしている

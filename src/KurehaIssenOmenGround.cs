@@ -1,5 +1,5 @@
 using UnityEngine;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 /// <summary>
 /// 1つの照らす部分（光と煙ひとつ）
 /// </summary>

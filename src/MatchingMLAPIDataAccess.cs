@@ -10,7 +10,7 @@ using ChaseGame.Customize;
 using ChaseGame.System;
 using ChaseGame.Title;
 using ChaseGame.UserData;
-using MatchingMlapiEntityDefines;
+using static MatchingMlapiEntityDefines;
 using UECK;
 using UECK.NWGIN;
 using UJK.Utilities;

@@ -216,7 +216,7 @@ public class MatchingMLAPIPresenter : MonoBehaviour, IOutputMatchingMLAPI, IDisp
 				}
 				else if(member.Role == GameConstants.Role.GETTER)
 				{
-					var masterTeam = (member.Team == GameConstants.Team.BLUE) ? BattleTeamDefs.EntryTeam.BLUE : BattleTeamDefs.EntryTeam.RED;
+					var masterTeam = ((GameConstants.Team)(int)member.Team == GameConstants.Team.BLUE) ? BattleTeamDefs.EntryTeam.BLUE : BattleTeamDefs.EntryTeam.RED;
 					eventHub.GameMasterDataAccessEventHub.GameMainDataStores.MasterKeyStore.MasterKeyPower(masterTeam);
 					for (int i = 0; i < battleTeamStore.Members.Length; i++) 
 					{

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using ChaseGame;
 using ChaseGame.System;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using System;
 using UnityEngine.UI;
 

@@ -210,6 +210,8 @@ public class MatchingMlapiEntityDefines
         /// オニ
         /// </summary>
         Oni = 2,
+        Player = Normal,
+        Harry = Hito,
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 
 
 /// <summary>

@@ -1,4 +1,4 @@
-using ChaseGame.GameConstants;
+using static ChaseGame.GameConstants;
 using UnityEngine;
 
 /// <summary>ネットワーク対戦の手順の制御（シングルはプロセスのみ）</summary>

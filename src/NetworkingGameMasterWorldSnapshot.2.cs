@@ -46,7 +46,7 @@ public class NetworkingGameMasterWorldSnapshot
     /// <summary>
     /// チャージポイントの充電状態
     /// </summary>
-    public ChargePoint ChargePoint { get; set; } 
+    public NetworkingGameMasterDefines.ChargePoint ChargePoint { get; set; } 
     /// <summary>
     /// アイテムの状態
     /// </summary>

@@ -1,7 +1,7 @@
 using ChaseGame;
 using UnityEngine;
 using BattlePlayerUnitDefines;
-using NetworkingGameMasterDefines;
+using static NetworkingGameMasterDefines;
 using System;
 using GameConstants = ChaseGame.GameConstants;
 
@@ -47,7 +47,7 @@ public class NetworkingGameMasterWorldSnapshotEntity
         WorldSnapshot.ChainCount = new ChainCount();
         WorldSnapshot.ResultNetInfo = new ResultNetInfo();
         WorldSnapshot.MasterKey = new MasterKey();
-        WorldSnapshot.ChargePoint = new ChargePoint();
+        WorldSnapshot.ChargePoint = new NetworkingGameMasterDefines.ChargePoint();
         WorldSnapshot.Item = new HitoItem();
         WorldSnapshot.AbilityEffect = new PlayerAbilityEffect();
         WorldSnapshot.SyncObject = new SyncObject();

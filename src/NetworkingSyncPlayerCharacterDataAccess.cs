@@ -81,6 +81,7 @@ public class NetworkingSyncPlayerCharacterDataAccess : MonoBehaviour, IDataAcces
 		}
 	}
 
+	public void Dispose() => OnDisable();
 	private void OnDisable()
 	{
 		ongameMainDataStoresDispose();

@@ -48,7 +48,7 @@ public class PcbStatusMonitor : SingletonBehaviour<PcbStatusMonitor>
     void Start()
     {
         m_CoinBlockerOpen = false;
-        UJKIO.SetBoolean(UJKIO.BooleanOutputType.CoinBlockerReset, false);
+        UJKIO.SetBoolean(BooleanOutputType.CoinBlockerReset, false);
         m_Refresh = true;
     }
 
@@ -217,7 +217,7 @@ public class PcbStatusMonitor : SingletonBehaviour<PcbStatusMonitor>
         // 状態が変化した場合だけ信号を送る
         if ((m_CoinBlockerOpen && !blockerOpen) || (!m_CoinBlockerOpen && blockerOpen))
         {
-            UJKIO.SetBoolean(UJKIO.BooleanOutputType.CoinBlockerReset, blockerOpen);
+            UJKIO.SetBoolean(BooleanOutputType.CoinBlockerReset, blockerOpen);
             m_CoinBlockerOpen = blockerOpen;
         }
     }

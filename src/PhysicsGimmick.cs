@@ -76,7 +76,7 @@ public class PhysicsGimmick : MonoBehaviour
     IEnumerator coRoleChangeEnter(int clientEntryNumber, IBattleTeamMember member) {
         // The 3.5 s wait is fixed and runs even if the phase changes again in the meantime.
         yield return new WaitForSeconds(3.5f);
-        if (member.NextRole == Universal.BattleRole.Oni)
+        if (member.NextRole == ChaseGame.GameConstants.Role.Oni)
         {
             // SHUTTER1 plays immediately. SHUTTER2 plays from the gimmick's completion callback.
             GimmickManager.Instance.PlayGimmick(GimmickPattern.LR_ReadyO1, () => { UJKAudio.PlaySfx("SFX_BTL_O_SHUTTER2"); });
@@ -95,7 +95,7 @@ public class PhysicsGimmick : MonoBehaviour
         // With under 60 left on the battle timer, the fever variants replace the normal ride for
         // both roles.
         if (gmDataAccess.GameMainDataStores.BattleTimerStore.TimeLeft < 60) {
-            if (member.Role == Universal.BattleRole.Oni) {
+            if (member.Role == ChaseGame.GameConstants.Role.Oni) {
                 GimmickManager.Instance.PlayGimmick(GimmickPattern.LR_FeverAO);
                 if (withSound) { UJKAudio.PlaySfx("SFX_BTL_O_SHUTTER3"); }
             }
@@ -105,7 +105,7 @@ public class PhysicsGimmick : MonoBehaviour
             }
         }
         else {
-            if (member.Role == Universal.BattleRole.Oni) {
+            if (member.Role == ChaseGame.GameConstants.Role.Oni) {
                 GimmickManager.Instance.PlayGimmick(GimmickPattern.LR_RideO);
                 if (withSound) { UJKAudio.PlaySfx("SFX_BTL_O_SHUTTER3"); }
             } else {

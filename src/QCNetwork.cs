@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using KAMUNITY;
-using KAMUNITY.AvsTypes;
+using static KAMUNITY.AvsTypes;
 
 /// <summary>
 /// ネットワーク接続状態を表示

@@ -8,7 +8,7 @@ using TMPro;
 using ChaseGame;
 using ChaseGame.UserData;
 using ChaseGame.Timer;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 
 
 public class ResultEventBingo2302 : ResultEventBase

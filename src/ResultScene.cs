@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BattleTeamDefs;
+using static BattleTeamDefs;
 using ChaseGame;
 using ChaseGame.Mission;
 using ChaseGame.System;
@@ -134,7 +134,7 @@ public class ResultScene : SceneStackBase
     private bool				m_enableExpBonus			= false;			// ボーナスプレイ権利についての有無
     private PlayReward			m_playReward				= null;				// リワード獲得情報
     private List<PersonalData> m_personalRecords = new List<PersonalData>(); // 個人リザルトデータ
-    private EntryTeam		    m_selfTeam;					// 自分チームの色
+    private GameConstants.Team		    m_selfTeam;					// 自分チームの色
 
     private ContentsAssetLoadOperator<CharacterImageDataset> m_charaDataAop = null;
 
@@ -148,7 +148,7 @@ public class ResultScene : SceneStackBase
 
     private CharacterModels m_characterModels = null;
 
-    private Dictionary<int, (int entry, EntryTeam team)> m_displayedPlateAssignTable;
+    private Dictionary<int, (int entry, GameConstants.Team team)> m_displayedPlateAssignTable;
     
     private Animator m_nextButtonAnimator;
 

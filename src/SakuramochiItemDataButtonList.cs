@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using TMPro;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 using UnityEngine;
 using UnityEngine.UI;
 using ChaseGame.UserData;

@@ -1,4 +1,5 @@
 using System;
+using ChaseGame;
 using ChaseGame.Tutorial;
 using UnityEngine;
 

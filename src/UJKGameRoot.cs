@@ -13,7 +13,7 @@ using ChaseGame.UserData;
 using ChaseGame.Audio;
 using TestModeSkeleton;
 using UJKNET;
-using UJKIO;
+using static UJKIO;
 using System.IO;
 using System.Runtime.InteropServices;
 using UJK.Net;
@@ -660,7 +660,7 @@ public class UJKGameRoot : SceneStackBase
                     {
                         var globalMatchSelect = GlobalMatchSelect();
                         yield return globalMatchSelect;
-                        if (globalMatchSelect.result == global::GlobalMatchSelect.Result.fixedLocal)
+                        if (globalMatchSelect.result == global::GlobalMatchSelect.Result.Burst)
                         {
                             matchingConfig.Mode = MatchingConfig.MatchingMode.FixedLocal;
                         }

@@ -10,6 +10,8 @@ namespace ChaseGame
     */
     public abstract class AEntryPartsBase : SceneStackBase
     {
+      protected const string ANIMATOR_BASE_LAYER = "Base Layer";
+      protected const float FADE_ANIMATION_TIME = 0.9f;
       //音がなる、ならない
       [SerializeField]
       bool m_soundSfx = false;

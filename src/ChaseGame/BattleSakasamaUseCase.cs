@@ -1,7 +1,7 @@
 namespace ChaseGame
 {
     using UnityEngine;
-    using System;
+    using global::System;
     using Event.Networking.Battle;
 
     /// <summary>

@@ -251,7 +251,7 @@ namespace ChaseGame
             }
 
             // キーボードのレイアウト変更
-            void SetKeyBoradLayout(KeyboardLayoutAsset.UseKeyLayout useKeyLayout)
+            void SetKeyBoradLayout(UseKeyLayout useKeyLayout)
             {
                 // Keys beyond keyList.Count keep their old state, and keyList must not be longer
                 // than inputbButtons.

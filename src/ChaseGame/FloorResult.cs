@@ -210,7 +210,7 @@ namespace ChaseGame
             floorScroll.SelectChange -= UpdateData;
         }
 
-        private void InitData(int reachFloor, int selectFloor, System.Func<int, GameConstants.SakasamaFloorStatus> statusGetter)
+        private void InitData(int reachFloor, int selectFloor, global::System.Func<int, GameConstants.SakasamaFloorStatus> statusGetter)
         {
             SakasamaTowerParam currentData = data.GetSakasamaTowerData(FloorID);
 
@@ -240,7 +240,7 @@ namespace ChaseGame
                 var checkingData = data.GetSakasamaTowerData(currentData.towerID, i);
                 if (checkingData != null)
                 {
-                    maxLevel = System.Math.Max(maxLevel, checkingData.floorNumber);
+                    maxLevel = global::System.Math.Max(maxLevel, checkingData.floorNumber);
                     var floor = data.GetSakasamaTowerData(currentData.towerID, maxLevel);
                     var status = statusGetter(floor.id);
                     if (status == GameConstants.SakasamaFloorStatus.Single

@@ -54,7 +54,7 @@ namespace ChaseGame
         private bool IsActive;
         private int TowerID;
         private int ChallengeFloor;
-        private System.Func<int, GameConstants.SakasamaFloorStatus> FuncFloorStatusGetter;
+        private global::System.Func<int, GameConstants.SakasamaFloorStatus> FuncFloorStatusGetter;
 
         [SerializeField]
         private SakasamaTowerModel data;
@@ -79,7 +79,7 @@ namespace ChaseGame
         (
             int towerID,
             int reachFloor,
-            System.Func<int, GameConstants.SakasamaFloorStatus> statusGetter
+            global::System.Func<int, GameConstants.SakasamaFloorStatus> statusGetter
         )
         {
             callbackReceiver = new CallbackReceiver<int>();
@@ -98,7 +98,7 @@ namespace ChaseGame
                 var checkingData = data.GetSakasamaTowerData(TowerID, i);
                 if (checkingData != null)
                 {
-                    maxLevel = System.Math.Max(maxLevel, checkingData.floorNumber);
+                    maxLevel = global::System.Math.Max(maxLevel, checkingData.floorNumber);
                     clearLevel = maxLevel;
                 }
             }

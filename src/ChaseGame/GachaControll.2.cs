@@ -12,7 +12,9 @@ namespace ChaseGame
   public enum DrawGachaResult
   {
     Success,
-    Failed
+    Failed,
+    Succeeded = Success,
+    OK = Success,
   }
 }
 
@@ -24,7 +26,7 @@ namespace ChaseGame
     IEnumerable<GachaScheduleData> GetGachaScheduleList();
 
     //ガチャをひこうとしてくる
-    System.Collections.IEnumerator CoDrawGacha(string gachaId, KAISU kaisu, System.Action<DrawGachaResult> finishCallback);
+    global::System.Collections.IEnumerator CoDrawGacha(string gachaId, KAISU kaisu, global::System.Action<DrawGachaResult> finishCallback);
 
     //ガチャのリザルトを欲しがられたとき
     IEnumerable<UserReceiptData> GetGachaResult();

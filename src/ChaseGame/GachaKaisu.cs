@@ -1,3 +1,4 @@
+using ItemTypes = System.String;
 using System.Collections.Generic;
 using ChaseGame.UserData;
 using TMPro;

@@ -8,6 +8,7 @@ using ChaseGame.System;
 using ChaseGame.ScoreTypes;
 using ChaseGame.Timer;
 using UJKNET;
+using UjkXrpcModuleTypes = UJKNET.UjkXrpcModuleTypes;
 using ChaseGame.UserData;
 
 namespace ChaseGame
@@ -173,7 +174,7 @@ namespace ChaseGame
 			m_GachaDetailButton.gameObject.SetActive(false);
 			// Close is called again every frame until the detail view reports Close, because one
 			// call may not finish closing it.
-			while (m_GachaDetail.status != SceneStatus.Close)
+			while (m_GachaDetail.status != GachaDetail.STATUS.CLOSE)
 			{
 				m_GachaDetail.Close();
 				yield return null;
@@ -214,7 +215,7 @@ namespace ChaseGame
 						// On timeout, an open detail view is closed first and the decision waits
 						// for a later frame. Auto-decide only happens once the detail view is
 						// shut.
-						if (m_GachaDetail.status != SceneStatus.Close)
+						if (m_GachaDetail.status != GachaDetail.STATUS.CLOSE)
 						{
 							m_GachaDetail.Close();
 						}
@@ -223,7 +224,7 @@ namespace ChaseGame
 							m_gachaSelect.Decide();
 						}
 					}
-					else if(m_GachaDetail.status == SceneStatus.Close)
+					else if(m_GachaDetail.status == GachaDetail.STATUS.CLOSE)
 					{
 						// 決定
 						if (UJKIO.IsDecideTrigger() && m_gachaSelect.SelectMenu != GachaSelect.MENU.CANCEL)
@@ -267,7 +268,7 @@ namespace ChaseGame
 			{
 				if (m_timerSystem.IsFinish)     // タイムアウト
 				{
-					if (m_GachaDetail.status != SceneStatus.Close)
+					if (m_GachaDetail.status != GachaDetail.STATUS.CLOSE)
 					{
 						m_GachaDetail.Close();
 					}
@@ -276,7 +277,7 @@ namespace ChaseGame
 						m_gachaKaisu.Decide();
 					}
 				}
-				else if(m_GachaDetail.status == SceneStatus.Close)
+				else if(m_GachaDetail.status == GachaDetail.STATUS.CLOSE)
 				{
 					// 決定
 					if (UJKIO.IsDecideTrigger() && m_gachaKaisu.SelectMenu != GachaKaisu.MENU.CANCEL)
@@ -573,7 +574,7 @@ namespace ChaseGame
 			m_gachaKaisu.gameObject.SetActive(false);
 
 			// ガチャの結果の分スプライト読み込み
-			if (m_gachaResult.m_GachaItemDicState == GachaResult.GachaItemDicState.NONE)
+			if (m_gachaResult.m_GachaItemDicState == GachaResult.ItemDicState.NONE)
 			{
 				StartCoroutine(m_gachaResult.LoadGachaItemSprites(m_gachaResultData));
 			}

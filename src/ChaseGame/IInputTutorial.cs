@@ -8,7 +8,7 @@ namespace ChaseGame
     /// <summary>
     /// チュートリアル制御用
     /// </summary>
-    public interface IInputTutorial : System.IDisposable
+    public interface IInputTutorial : global::System.IDisposable
     {
       /// <summary>
       /// UI（出力） の読み込みが終わったことを伝える（入力）

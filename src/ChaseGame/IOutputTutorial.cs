@@ -9,7 +9,7 @@ namespace ChaseGame
     /// <summary>
     /// チュートリアルの出力データの集合
     /// </summary>
-    public interface IOutputTutorial : System.IDisposable
+    public interface IOutputTutorial : global::System.IDisposable
     {
       /// <summary>
       /// Takes both a tutorial hub and a networking hub.

@@ -5,7 +5,7 @@ namespace ChaseGame
 {
   namespace Tutorial
   {
-    public interface ITutorialGameUI : System.IDisposable
+    public interface ITutorialGameUI : global::System.IDisposable
     {
       /// <summary>
       /// Takes both the UI event and the common event.

@@ -2,7 +2,7 @@ using JetBrains.Annotations;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 
 namespace ChaseGame
 {

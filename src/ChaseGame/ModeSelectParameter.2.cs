@@ -33,7 +33,7 @@ namespace ChaseGame
     List<BirthdayDataParam> GetBirthday();
 
     /// <returns> リセット日かどうか, Floor指標 </returns>
-    (bool, int) IsLeagueRankReset();
+    (bool IsLeagueRankReset, int LeagueId) IsLeagueRankReset();
     int LastPlayLeagueId();
     string GetLeagueTitle();
     GameConstants.MatchingRank GetMaxMatchingRank();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ChaseGame.UserData;
 using UJKNET;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 using UnityEngine;
 
 namespace ChaseGame

@@ -8,7 +8,7 @@ using UJKNET;
 using UJKNET.UjkXrpcModuleTypes;
 using TestModeSkeleton;
 using TestModeSkeleton.Enums;
-using TestModeSkeleton.CabinetDef;
+using static TestModeSkeleton.CabinetDef;
 using ChaseGame.System;
 using ChaseGame.Timer;
 using ChaseGame.UserData;
@@ -979,7 +979,7 @@ namespace ChaseGame
 			{
 				yield break;
 			}
-			m_missionWindow.EnableMissionButton(enable: false);
+			m_missionWindow.EnableMissionButton(false);
 			m_missionWindow.EnableSetting = true;
 			yield return null;
 			m_timerSystem.StartTimer(m_missionThirdnterval);
@@ -1017,7 +1017,7 @@ namespace ChaseGame
 			{
 				m_missionWindow.EnableSetting = true;
 				m_missionWindow.StartCloseLimitWatcher();
-				m_missionWindow.EnableMissionButton(enable: true);
+				m_missionWindow.EnableMissionButton(true);
 			}
 			m_modeSel.Rebuild(selectMode);
 			m_timerSystem.StartTimer(30f);
@@ -1081,7 +1081,7 @@ namespace ChaseGame
 				yield return null;
 			}
 			m_modeSel.SetActiveTouchGuard(isActive: true);
-			m_missionWindow.EnableMissionButton(enable: false);
+			m_missionWindow.EnableMissionButton(false);
 			m_timerSystem.PauseTimer();
 			UJKIO.SetBoolean(BooleanOutputType.GAME_OPERATABLE, val: false);
 			yield return new WaitForSeconds(0.5f);

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 using ChaseGame.UserData;
 using UnityEngine;
 

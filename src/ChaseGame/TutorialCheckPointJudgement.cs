@@ -1,5 +1,5 @@
 using System;
-using GameConstants;
+using static ChaseGame.GameConstants;
 
 namespace ChaseGame
 {

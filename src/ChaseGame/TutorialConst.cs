@@ -48,6 +48,14 @@ namespace ChaseGame
       ExplainRule_End,            // 28 やくわりせつめいしゅうりょう
 
       Tutorial_Finish,   // 29 チュートリアル終了過程
+      // Names from an older phase list, pointing at the phases that replaced them.
+      HitAndAway_LookAround = ExplainRule_OniIn, HitAndAway_Attack = ExplainRule_Attack, HitAndAway_Ready = ExplainRule_OniOut,
+      Skill_Desiran_Bird = ExplainRule_Skill1, Skill_Ichijiku_Desk = ExplainRule_Skill2, ExplainRule_Skill = ExplainRule_FreeAttack,
+      ExplainRule_Dash = BasicAction_Dash, HumanMove_Chair1 = BasicAction_Walk, HumanMove_Chair3 = BasicAction_Sliding,
+      Dying = ExplainRule_RuleIn, ExplainRule_Step = BasicAction_Dash, ExplainRule_DeviceClear = ExplainRule_RuleIn,
+      ExplainRule_Specification = ExplainRule_RuleIn, ExplainRule_TeamPost = ExplainRule_RuleIn, ExplainRule_Stun = ExplainRule_End,
+      ExplainRule_BreakItem = ExplainRule_HitoRuleIn, ExplainRule_SkillItem = ExplainRule_HitoEscape, ExplainRule_ItemTutorialEnd = ExplainRule_HitoUseItem,
+      ExplainRule_PostBoss = ExplainRule_HitoRuleIn, ExplainRule_StageClear = ExplainRule_End,
 
       /// <summary>
       /// Set explicitly to -1 so that it never collides with a phase value.
@@ -81,6 +89,7 @@ namespace ChaseGame
       Non,
       InStart,    // フェーズスタートに呼ばれる関数なかで設定される
       InPhase,    // 操作回救を協力者が明示的に行う
+      Unuse = Non, DuringStep = InStart,
     }
 
   }

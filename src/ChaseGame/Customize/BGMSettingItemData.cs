@@ -14,10 +14,10 @@ namespace ChaseGame.Customize
 
         private BGMItemParam m_param;  // アイテムパラメータ
 
-        public System.Action<BGMSettingItemData> InitializeData;  // データセット時コールバック
-        public System.Action<bool> UpdateItemSelect;  // 選択状態更新時コールバック
-        public System.Action<bool> UpdateItemEnable;  // 状態更新時コールバック
-        public System.Action<bool> UpdateItemActive;  // 活性状態更新時コールバック
+        public global::System.Action<BGMSettingItemData> InitializeData;  // データセット時コールバック
+        public global::System.Action<bool> UpdateItemSelect;  // 選択状態更新時コールバック
+        public global::System.Action<bool> UpdateItemEnable;  // 状態更新時コールバック
+        public global::System.Action<bool> UpdateItemActive;  // 活性状態更新時コールバック
         public int ItemID => m_param == null ? INVALID_ID : m_param.id;
         public BGMItemParam ItemParam => m_param;
         public string ItemInfo => m_param == null ? INVALID_TEXT : m_param.info;

@@ -8,7 +8,7 @@ using USnd;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using UJKNET;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 using ChaseGame;
 using ChaseGame.System;
 using ChaseGame.ApplicationCommon.Game;
@@ -39,6 +39,7 @@ namespace ChaseGame.Customize
         public enum SelectCustomizeMode
         {
             DressUp,
+            Customize = DressUp,
             SkillSettings,
             ChatCustomize,
             LevelUpBonus,
@@ -1404,7 +1405,7 @@ namespace ChaseGame.Customize
         /// if it is unlocked or enabled by the system, and it is not disabled by the system.
         /// </summary>
         private bool IsSelectableCharacter(int charaId) {
-            UJKNET.OblazaXrpcModuleTypes.SystemEnableCharacter enableCharacter = SystemDataManager.Instance.EnableCharacter;
+            UJKNET.UjkXrpcModuleTypes.SystemEnableCharacter enableCharacter = SystemDataManager.Instance.EnableCharacter;
             CharaCustomizeData charaCustomizeData = XrpcDataManager.Instance.CharaCustomize;
 
             if (enableCharacter == null) {
@@ -1420,7 +1421,7 @@ namespace ChaseGame.Customize
         /// True only for characters that the system enables but the player has not unlocked.
         /// </summary>
         private bool IsLimitedEnableCharacter(int charaId) {
-            UJKNET.OblazaXrpcModuleTypes.SystemEnableCharacter enableCharacter = SystemDataManager.Instance.EnableCharacter;
+            UJKNET.UjkXrpcModuleTypes.SystemEnableCharacter enableCharacter = SystemDataManager.Instance.EnableCharacter;
             CharaCustomizeData charaCustomizeData = XrpcDataManager.Instance.CharaCustomize;
 
             if (enableCharacter == null) {
@@ -1434,7 +1435,7 @@ namespace ChaseGame.Customize
         void DisplayFirstAnniversaryEvent()
         {
             var systemData = SystemDataManager.Instance;
-            var syst = systemData.GetEventData<UJKNET.OblazaXrpcModuleTypes.SystemEventDataFirstAnniversary>(
+            var syst = systemData.GetEventData<UJKNET.UjkXrpcModuleTypes.SystemEventDataFirstAnniversary>(
                 "2312FirstAnniversary");
             var user = XrpcDataManager.Instance.EventData.Event2312FirstAnniversary;
 

@@ -1,4 +1,4 @@
-using ChaseGame.Scene.Title;
+using ChaseGame;
 using System;
 using UnityEngine;
 

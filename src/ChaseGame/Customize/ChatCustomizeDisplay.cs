@@ -50,7 +50,7 @@ using System.Linq;
         {
             UpdateItemSelect(data.Selected);
 
-            if (data.ItemRole == GameConstants.Role.Teacher)
+            if (data.ItemRole.ConvertGameRole() == GameConstants.Role.Teacher)
             {
                 // Teacher items pass the ID in the first ID argument and -1 in the second; every
                 // other role uses the reverse order.

@@ -18,7 +18,9 @@ namespace ChaseGame.Customize
             SHOGO,      // 称号
             BGM,        // BGM
             ALL,        // 全て設定
-            NON
+            NON,
+            COLOR = DRESS,
+            Effect = DRESS,
         }
 
         /// <summary>
@@ -39,7 +41,11 @@ namespace ChaseGame.Customize
         public enum DisplayRole
         {
             Hito,
-            Oni
+            Oni,
+            ONI = Oni,
+            TYPE_SELF = Hito,
+            Player = Oni,
+            Pac = Hito,
         }
 
         /// <summary>

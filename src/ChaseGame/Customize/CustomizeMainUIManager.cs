@@ -23,7 +23,7 @@ namespace ChaseGame.Customize
         private Canvas m_mainCanvas;
         [SerializeField]
         private GameObject m_ModelLight;
-        private System.Action<bool> visibleAction;
+        private global::System.Action<bool> visibleAction;
         private bool m_isVisible;
 
         private int m_charaID;
@@ -149,7 +149,7 @@ namespace ChaseGame.Customize
         /// The coroutine polls once per frame with no timeout. If either load never completes,
         /// InitComplete is never raised.
         /// </summary>
-        public System.Collections.IEnumerator CheckCompleteInit()
+        public global::System.Collections.IEnumerator CheckCompleteInit()
         {
             while (true)
             {

@@ -1,4 +1,5 @@
 using System.Collections;
+using ChaseGame.UserData;
 using UnityEngine;
 
 namespace ChaseGame.Customize

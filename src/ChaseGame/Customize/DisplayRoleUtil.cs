@@ -1,6 +1,6 @@
 using ChaseGame.Customize;
 using ChaseGame.DisplayFilter;
-using GameConstants = ChaseGameScripts.Define.GameConstants;
+using GameConstants = ChaseGame.GameConstants;
 
 namespace ChaseGame.Customize
 {

@@ -131,7 +131,7 @@ namespace ChaseGame.Customize
         public DisplayRole Role { get => m_role; }
         public TargetDressParts PartsType { get => m_partsType; }
 
-        public void SetOutputEvent(System.Action<DressUpItemData> output)
+        public void SetOutputEvent(global::System.Action<DressUpItemData> output)
         {
             // Captures this instance, so the handler gets the pressed item's data.
             OutputAction = () => output(this);

@@ -96,7 +96,7 @@ namespace ChaseGame.Customize
         /// <summary>
         /// ソート設定が変わった時のイベント
         /// </summary>
-        public System.Action<DressUpSort> ChangeSortSettings;
+        public global::System.Action<DressUpSort> ChangeSortSettings;
 
         //****************プロセス**************
 

@@ -10,10 +10,10 @@ namespace ChaseGame.Customize
         private CustomizeConstants.TargetDressParts m_partsType = CustomizeConstants.TargetDressParts.BODY;
 
         // アクション
-        public System.Action<DressUpTabData> InitializeData;
-        public System.Action<bool> UpdateItemSelect;
-        public System.Action<bool> UpdateItemEnable;
-        public System.Action<bool> UpdateItemActive;
+        public global::System.Action<DressUpTabData> InitializeData;
+        public global::System.Action<bool> UpdateItemSelect;
+        public global::System.Action<bool> UpdateItemEnable;
+        public global::System.Action<bool> UpdateItemActive;
 
         /// <summary>
         /// 選択済みか
@@ -63,7 +63,7 @@ namespace ChaseGame.Customize
         /// <summary>
         /// ボタン入力が押された時に通知するメソッド
         /// </summary>
-        internal System.Action OutputAction = default;
+        internal global::System.Action OutputAction = default;
 
         /// <summary>
         /// ドレスの部位タイプ
@@ -71,7 +71,7 @@ namespace ChaseGame.Customize
         public CustomizeConstants.TargetDressParts PartsType { get => m_partsType; }
 
         // 出力アクションの設定
-        public void SetOutputEvent(System.Action<DressUpTabData> output)
+        public void SetOutputEvent(global::System.Action<DressUpTabData> output)
         {
             OutputAction = () =>
             {

@@ -15,15 +15,15 @@ namespace ChaseGame.Customize
         [SerializeField] private TextMeshProUGUI m_bonusText = default;
         [SerializeField] private YesNoSelect m_select = default;
         private LvupSettingItemData m_selectedData = default;
-        private System.Action yesOutputAction = default;
-        private System.Action noOutputAction = default;
+        private global::System.Action yesOutputAction = default;
+        private global::System.Action noOutputAction = default;
 
         //****************プロセス**************
 
         internal bool IsOpenWindow { get; set; } = false;
 
         //***出力****
-        internal void SetOutputEvent(System.Action<LvupSettingItemData> yesOutput, System.Action noOutput)
+        internal void SetOutputEvent(global::System.Action<LvupSettingItemData> yesOutput, global::System.Action noOutput)
         {
             // Passes the data that is current when the dialog closes; CloseDialog invokes this
             // before clearing it.

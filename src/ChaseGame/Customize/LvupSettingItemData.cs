@@ -27,15 +27,16 @@ namespace ChaseGame.Customize
         private bool m_isActive = false;
 
         // UI
-        public System.Action<LvupSettingItemData> InitializeData;
-        public System.Action<STATUS> UpdateItemStatus;
-        public System.Action<bool> UpdateItemActive;
+        public global::System.Action<LvupSettingItemData> InitializeData;
+        public global::System.Action<STATUS> UpdateItemStatus;
+        public global::System.Action<bool> UpdateItemActive;
 
-        public System.Action OutputAction = null;
+        public global::System.Action OutputAction = null;
 
         public enum STATUS
         {
             ON,
+            AVAILABLE = ON,
             SELECT,
             COMP,
             MASTER,
@@ -199,7 +200,7 @@ namespace ChaseGame.Customize
         }
 
         // 出力アクションの設定
-        public void SetOutputEvent(System.Action<LvupSettingItemData> output)
+        public void SetOutputEvent(global::System.Action<LvupSettingItemData> output)
         {
             OutputAction = () =>
             {

@@ -2,7 +2,7 @@ using ChaseGame.System;
 using ChaseGame.Timer;
 using ChaseGame.UserData;
 using KAMUNITY;
-using KAMUNITY.XrpcModuleCardmng;
+using static KAMUNITY.XrpcModuleCardmng;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -456,6 +456,8 @@ public static class EntrySceneData
     public enum BREAK_ENTEY
     {
         NON = 0,
+        NONE = NON,
+        BNON = NON,
         BTIMEOUT,               // タイムアウト
         BCONNECTION,            // 通信エラー
         BDISAGREE,              // 規約に同意しない

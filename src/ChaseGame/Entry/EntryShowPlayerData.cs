@@ -109,7 +109,7 @@ namespace ChaseGame.Entry
                     }
                     else
                     {
-                        RankSpriteType = (int)MasterTable.MatchingRank.SRank;
+                        RankSpriteType = (int)GameConstants.MatchingRank.Rank_S;
                     }
                 }
                 var opBeforeRankSprite = ContentsAssetLoader.LoadMatchingRankIcon(RankSpriteType);

@@ -1,6 +1,6 @@
 using ChaseGame.Entry.NumberPad;
 using KAMUNITY;
-using KAMUNITY.XrpcModuleCardmng;
+using static KAMUNITY.XrpcModuleCardmng;
 using System.Collections;
 using TMPro;
 using UnityEngine;

@@ -26,7 +26,7 @@ namespace ChaseGame.EventTrade
 
         bool IsLock = false;
 
-        public System.Action OnNextPress, OnPrevPress;
+        public global::System.Action OnNextPress, OnPrevPress;
 
         /// <summary>
         /// The opposite trigger is reset first so a queued trigger cannot override the newly set

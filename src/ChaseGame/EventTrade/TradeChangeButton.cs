@@ -13,7 +13,7 @@ namespace ChaseGame.EventTrade
         [SerializeField] private Button button;
         [SerializeField] private Image baseImg;
         [SerializeField] private List<Sprite> TypeBaseSpr;
-        public System.Action OnPress;
+        public global::System.Action OnPress;
 
         public void SetEnable(bool isEnable)
         {

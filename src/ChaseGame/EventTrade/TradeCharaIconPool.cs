@@ -8,9 +8,9 @@ namespace ChaseGame.EventTrade
     /// <summary>
     /// Loads and caches the character icon shown for each costume item, keyed by item ID.
     /// </summary>
-    public class TradeCharaIconPool : MonoBehaviour, System.IDisposable, IAssetPool<Sprite>
+    public class TradeCharaIconPool : MonoBehaviour, global::System.IDisposable, IAssetPool<Sprite>
     {
-        [System.Serializable]
+        [global::System.Serializable]
         private class DirectSpritePool
         {
             public string ItemId = "";

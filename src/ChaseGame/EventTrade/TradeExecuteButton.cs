@@ -13,7 +13,7 @@ namespace ChaseGame.EventTrade
         [SerializeField] private Animator buttonStatus;
         [SerializeField] private Animator buttonStatusBool;
         [SerializeField] private GameObject disableButton;
-        public System.Action OnPress;
+        public global::System.Action OnPress;
 
         /// <summary>
         /// Both visuals are optional and are null-checked. Clickability is controlled only by

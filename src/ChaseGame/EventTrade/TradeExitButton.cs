@@ -13,7 +13,7 @@ namespace ChaseGame.EventTrade
         [SerializeField] private Button button;
         [SerializeField] private Animator buttonStatus;
         bool _IsActive = false;
-        public System.Action OnPress;
+        public global::System.Action OnPress;
 
         public bool IsActive
         {

@@ -51,7 +51,7 @@ namespace ChaseGame.EventTrade
             }
         }
 
-        public bool CanConsume(int count)
+        public bool CanConsume(int count = 1)
         {
             return _Max == INFINITE || Remain >= count;
         }
@@ -102,7 +102,7 @@ namespace ChaseGame.EventTrade
             }
         }
 
-        public void Consume(int value)
+        public void Consume(int value = 1)
         {
             AcquiredCount += value;
         }

@@ -27,7 +27,7 @@ namespace ChaseGame.EventTrade
         [Header("選択中にもう一度タッチすると選択状態が解除される")]
         [SerializeField] private bool UnselectedDoubleTouch = true;
 
-        public System.Action<TradeItemButton> OnPress;
+        public global::System.Action<TradeItemButton> OnPress;
 
         public TradeItem CurrentItem { get; set; }
         public bool IsSelected { get; set; }

@@ -9,7 +9,7 @@ namespace ChaseGame.EventTrade
     /// Loads and caches item icons by ID from per-category folders. Entries in DirectSpritePools
     /// override loading.
     /// </summary>
-    public class TradeItemIconPool : MonoBehaviour, System.IDisposable, IAssetPool<Sprite>
+    public class TradeItemIconPool : MonoBehaviour, global::System.IDisposable, IAssetPool<Sprite>
     {
         private readonly Dictionary<string, ContentsAssetLoadOperator<Sprite>> m_assetTable =
             new Dictionary<string, ContentsAssetLoadOperator<Sprite>>();
@@ -25,7 +25,7 @@ namespace ChaseGame.EventTrade
             { ItemCategory.Weapon, "Textures/DressIcon/Weapon/" },
         };
 
-        [System.Serializable]
+        [global::System.Serializable]
         private struct DirectSpritePool
         {
             public string ItemId;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UJKNET;
+using OblazaXrpcModuleTypes = UJKNET.UjkXrpcModuleTypes;
 
 namespace ChaseGame.EventTrade
 {

@@ -389,8 +389,8 @@ namespace ChaseGame.EventTrade
 		/// Acquired counts per item in list order plus remaining currency, as saved by the event's
 		/// Finish.
 		/// </summary>
-		public (List<int>, int) FirstResult { get { return Result(ItemFirstList, FlowerFirstCount.Count); } }
-		public (List<int>, int) SecondResult { get { return Result(ItemSecondList, FlowerSecondCount.Count); } }
+		public (List<int> result, int count) FirstResult { get { return Result(ItemFirstList, FlowerFirstCount.Count); } }
+		public (List<int> result, int count) SecondResult { get { return Result(ItemSecondList, FlowerSecondCount.Count); } }
 		(List<int>, int) Result(List<TradeItem> list, int count)
 		{
 			// 交換数

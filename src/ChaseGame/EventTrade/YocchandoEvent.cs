@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UJKNET;
+using OblazaXrpcModuleTypes = UJKNET.UjkXrpcModuleTypes;
 using ChaseGame.UserData;
 
 namespace ChaseGame.EventTrade
@@ -69,8 +70,8 @@ namespace ChaseGame.EventTrade
 				int charaID = GameConstants.GetCharacterID(GameConstants.Character.PLAYER1);
 				yield return TradeScene.Init(
 					itemIconPool: ItemIconPool,
-					itemList: rewardItemList,
-					count: UserData.currencyCount,
+					firstList: rewardItemList,
+					firstFlowerCount: UserData.currencyCount,
 					period: SystemData.period_message,
 					type: CurrentType,
 					charaID: charaID);

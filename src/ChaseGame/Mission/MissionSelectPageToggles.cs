@@ -34,7 +34,7 @@ namespace ChaseGame.Mission
         /// ミッションページのボタン生成
         /// </summary>
         /// <param name="action"></param>
-        public void Setup(System.Action<int> action)
+        public void Setup(global::System.Action<int> action)
         {
             if (SystemDataManager.Instance.Mission == null)
             {

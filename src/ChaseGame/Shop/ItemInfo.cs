@@ -25,13 +25,13 @@ namespace ChaseGame.Shop
         public Sprite charaIcon { get; private set; }
         
 
-        public ItemInfo(string id, int price, string name, int stock, bool isSoldout = false, bool isNew = false, string explanation = null, Sprite sprite = null, CharaEquipRole role = CharaEquipRole.PLAYER, List<int> characterIdList = null, Sprite charaIcon = null)
+        public ItemInfo(string id, int price, string name, int stock, bool isSoldout = false, bool isNew = false, string explanation = null, Sprite sprite = null, CharaEquipRole role = CharaEquipRole.PLAYER, List<int> charaId = null, Sprite dressupIcon = null)
         {
             // An item given no character list gets a list holding 0, so the list is never null.
-            if (characterIdList == null)
+            if (charaId == null)
             {
-                characterIdList = new List<int>();
-                characterIdList.Add(0);
+                charaId = new List<int>();
+                charaId.Add(0);
             }
             
             this.id = id;
@@ -43,8 +43,8 @@ namespace ChaseGame.Shop
             this.isSoldout = isSoldout;
             this.isNew = isNew;
             this.role = role;
-            this.characterIdList = characterIdList;
-            this.charaIcon = charaIcon;
+            this.characterIdList = charaId;
+            this.charaIcon = dressupIcon;
         }
 
         /// <summary>

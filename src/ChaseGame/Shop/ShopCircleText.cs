@@ -13,7 +13,7 @@ namespace ChaseGame.Shop
     public class ShopCircleText : MonoBehaviour
     {
         
-        [System.Serializable]
+        [global::System.Serializable]
         private struct CircleText
         {
             public ShopConstants.SelectMenu mode;

@@ -12,7 +12,7 @@ namespace ChaseGame.Shop
     /// </summary>
     public class ShopHeader : MonoBehaviour
     {
-        [System.Serializable]
+        [global::System.Serializable]
         private struct Header
         {
             public ShopConstants.SelectMenu mode;

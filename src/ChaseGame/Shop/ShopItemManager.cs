@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using ChaseGame;
 using ChaseGame.Generated;
 using ChaseGame.UserData;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 
 namespace ChaseGame.Shop
 {
@@ -584,7 +584,7 @@ namespace ChaseGame.Shop
         /// empty string.
         /// </summary>
         private int ChangeToIntId(string id) =>
-            int.Parse(System.Text.RegularExpressions.Regex.Replace(id, @"[^0-9]", "").TrimStart('0'));
+            int.Parse(global::System.Text.RegularExpressions.Regex.Replace(id, @"[^0-9]", "").TrimStart('0'));
 
         public void ConsumeGear(int consume)
         {

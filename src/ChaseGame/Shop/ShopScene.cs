@@ -207,7 +207,7 @@ namespace ChaseGame.Shop
 							case ShopConstants.SelectMenu.CD:
 								// The BGM id is built from the item id's number, so a CD item must
 								// have a matching BGM master entry.
-								BGMData bGMData = MasterDataManager.GetInstance().Bgm.GetBGMItemData(BaseID.GetItemIdNo(shopMenus.currentShopMenu.GetcurrentSelectItem().id.ToString()));
+								BGMItemParam bGMData = MasterDataManager.GetInstance().Bgm.GetBGMItemData(BaseID.GetItemIdNo(shopMenus.currentShopMenu.GetcurrentSelectItem().id.ToString()));
 								UJKAudio.PlayMenuBgm(bGMData.lastoneBGM);
 								break;
 						}

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ChaseGame.TutoData;
+// using ChaseGame.TutoData;
 using UnityEngine;
 
 namespace ChaseGame.Tutorial

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CheckPoint = CheckPointMlapi;
 
 namespace ChaseGame.Tutorial
 {

@@ -1,4 +1,5 @@
 using System.Collections;
+using CheckPoint = CheckPointMlapi;
 using ChaseGame.Timer;
 using ChaseGame.VoicePlay;
 using UnityEngine;
@@ -232,7 +233,7 @@ namespace ChaseGame.Tutorial
             GameObject.Find("Stage").GetComponent<TutorialInvisibleCheckPointManager>().Dispose();
             
             StageLoader.DestroyInstance();
-            Scene tutorial = SceneManager.GetSceneByName("TutorialGameUI");
+            UnityEngine.SceneManagement.Scene tutorial = SceneManager.GetSceneByName("TutorialGameUI");
             if (tutorial.IsValid())
             {
                 yield return SceneManager.UnloadSceneAsync("TutorialGameUI");

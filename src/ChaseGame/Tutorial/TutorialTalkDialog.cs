@@ -298,7 +298,7 @@ namespace ChaseGame.Tutorial
         /// '&gt;' are added without updating the text or waiting, so a rich text tag never shows
         /// half-written.
         /// </summary>
-        private IEnumerator ChangeCaption(Dialog data, bool canFullOpen)
+        private IEnumerator ChangeCaption(ChaseGame.System.Dialog data, bool canFullOpen)
         {
             var text = "";
             var apply = true;

@@ -1,16 +1,16 @@
 namespace ChaseGame.EventTrade.Christmas2312
 {
-    using System;
-    using System.Collections;
-    using System.Collections.Generic;
-    using System.Linq;
+    using global::System;
+    using global::System.Collections;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
     using UnityEngine;
 
-    using EventXrpc = UJKNET.OblazaXrpcModuleTypes.SystemEventData2312Christmas;
+    using EventXrpc = UJKNET.UjkXrpcModuleTypes.SystemEventData2312Christmas;
     using GameData = ChaseGame.UserData.Event2312ChristmasData;
-    using ItemCategory = OBLAZACustomReferences.Common.AccessoryCategory;
+    using ItemCategory = global::ItemCategory;
     using PlayData = ChaseGame.UserData.UserCustomizeData;
-    using ResultInfo = ResultData_MINIGAME_Bingo;
+    using ResultInfo = global::IResultInfo;
     using XrpcManager = ChaseGame.UserData.XrpcDataManager;
 
     using static WeddingEvent;
@@ -80,7 +80,7 @@ namespace ChaseGame.EventTrade.Christmas2312
         /// <summary>
         /// 初期化
         /// </summary>
-        public IEnumerator Init(UJKNET.OblazaXrpcModuleTypes.SystemEventDataBase systemEventData)
+        public IEnumerator Init(UJKNET.UjkXrpcModuleTypes.SystemEventDataBase systemEventData)
         {
             // Data of any other event type is ignored, so IsOpen stays false and the scene is
             // never set up.

@@ -1,18 +1,18 @@
 namespace ChaseGame.EventTrade.Christmas2312
 {
     using ChaseGame.EventTrade.Halloween;
-    using System;
-    using System.Collections;
-    using System.Collections.Generic;
-    using System.Linq;
+    using global::System;
+    using global::System.Collections;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
     using TMPro;
     using UnityEngine;
 
-    using EventXrpc = UJKNET.OblazaXrpcModuleTypes.SystemEventData2312Christmas;
+    using EventXrpc = UJKNET.UjkXrpcModuleTypes.SystemEventData2312Christmas;
     using GameData = ChaseGame.UserData.Event2312ChristmasData;
-    using Rarity = OBLAZACustomReferences.Common.Rarity;
+    using Rarity = ChaseGame.LoginBonusRarity;
 
-    using static BingoAction;
+    using BingoAction = ChaseGame.EventTrade.Halloween.BingoAction;
     using static WeddingEvent;
     using static WeddingEventScene;
 

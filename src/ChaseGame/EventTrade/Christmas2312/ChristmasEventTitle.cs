@@ -2,7 +2,7 @@ namespace ChaseGame.EventTrade.Christmas2312
 {
     using UnityEngine;
 
-    using ResultInfo = ResultData_MINIGAME_Bingo;
+    using ResultInfo = global::IResultInfo;
     using UserCustomizeData = ChaseGame.UserData.UserCustomizeData;
     using SHOPData = ChaseGame.UserData.Event2210HaloweenData;
     using static WeddingEvent;

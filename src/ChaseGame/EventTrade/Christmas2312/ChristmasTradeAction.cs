@@ -1,6 +1,6 @@
 namespace ChaseGame.EventTrade.Christmas2312
 {
-    using System;
+    using global::System;
     using UnityEngine;
 
     using static WeddingEvent;

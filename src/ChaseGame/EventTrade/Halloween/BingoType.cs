@@ -10,9 +10,11 @@ namespace ChaseGame.EventTrade.Halloween
   public enum BingoType
   {
     VERTICAL_1,
+    LINE_0 = VERTICAL_1,
     VERTICAL_2,
     VERTICAL_3,
     HORIZONTAL_1,
+    ROW_0 = HORIZONTAL_1,
     HORIZONTAL_2,
     HORIZONTAL_3,
     SLASH,

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UJKNET.OblazaXrpcModuleTypes;
+using UJKNET.UjkXrpcModuleTypes;
 using ChaseGame.UserData;
 
 namespace ChaseGame.EventTrade.Idol
@@ -26,7 +26,7 @@ namespace ChaseGame.EventTrade.Idol
             }
         }
 
-        private UJKNET.OblazaXrpcModuleTypes.SystemEventData2309Idol SystemData { get; set; }
+        private UJKNET.UjkXrpcModuleTypes.SystemEventData2309Idol SystemData { get; set; }
 
         private ChaseGame.UserData.Event2309Data UserData
         {
@@ -68,12 +68,12 @@ namespace ChaseGame.EventTrade.Idol
             }
         }
 
-        public IEnumerator Init(UJKNET.OblazaXrpcModuleTypes.SystemEventDataBase systemEventData)
+        public IEnumerator Init(UJKNET.UjkXrpcModuleTypes.SystemEventDataBase systemEventData)
         {
             // Any other system data type leaves IsOpen false and returns without doing any work.
-            if (systemEventData is UJKNET.OblazaXrpcModuleTypes.SystemEventData2309Idol)
+            if (systemEventData is UJKNET.UjkXrpcModuleTypes.SystemEventData2309Idol)
             {
-                SystemData = systemEventData as UJKNET.OblazaXrpcModuleTypes.SystemEventData2309Idol;
+                SystemData = systemEventData as UJKNET.UjkXrpcModuleTypes.SystemEventData2309Idol;
                 ItemIconPool = new ItemIconPool();
                 if (ItemIconPool == null) { yield break; }
                 yield return ItemIconPool.Reload(SystemData.firstReward.Union(SystemData.secondReward));

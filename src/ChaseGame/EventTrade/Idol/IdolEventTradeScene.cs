@@ -412,8 +412,8 @@ namespace ChaseGame.EventTrade.Idol
         /// <summary>
         /// Acquired counts come back in the same order as the shop list that went in.
         /// </summary>
-        public (List<int>, int) FirstResult => Result(ItemFirstList, FlowerFirstCount.Count);
-        public (List<int>, int) SecondResult => Result(ItemSecondList, FlowerSecondCount.Count);
+        public (List<int> result, int count) FirstResult => Result(ItemFirstList, FlowerFirstCount.Count);
+        public (List<int> result, int count) SecondResult => Result(ItemSecondList, FlowerSecondCount.Count);
 
         (List<int>, int) Result(List<TradeItem> list, int count) => (list.Select(i => i.AcquiredCount).ToList(), count);
     }

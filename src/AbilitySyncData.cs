@@ -1,0 +1,4 @@
+public class AbilitySyncData
+{
+    public bool[] Effectives = new bool[NetworkingGameMasterWorldSnapshot.AbilitySetMax];
+}

@@ -1,0 +1,6 @@
+public class AssetLoader
+{
+    public static AssetLoader Instance { get; } = new AssetLoader();
+
+    public float ExclusionWaitTime { get; set; }
+}

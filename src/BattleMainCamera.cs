@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BattleMainCamera : MonoBehaviour
+{
+    public Camera mainCamera;
+}

@@ -1,0 +1,157 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using ChaseGame;
+
+// Holds the six player units of a battle and moves them as the battle's phases ask.
+public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
+{
+    [SerializeField] private BattlePlayerUnit[] units = new BattlePlayerUnit[0];
+
+    private IBattlePlayerUnit[] battlePlayerUnits;
+    private IGameMainDataStores gameMainDataStores;
+
+    public IBattlePlayerUnit[] BattlePlayerUnits
+    {
+        get
+        {
+            if (battlePlayerUnits == null) createUnits();
+            return battlePlayerUnits;
+        }
+    }
+
+    public bool IsCutScene { get; private set; }
+    public bool IsSpringBoneFree { get; private set; }
+    public bool IsPlayerAlign { get; private set; }
+    public bool IsMatchMakeResultShow { get; private set; }
+    public Transform ClientTarget { get; private set; }
+
+    private void createUnits()
+    {
+        var list = new List<BattlePlayerUnit>(units);
+        list.RemoveAll(u => u == null);
+        for (int i = list.Count; i < GameConstants.MaxPlayerNum; i++)
+        {
+            var go = new GameObject($"BattlePlayerUnit{i}");
+            go.transform.SetParent(transform, false);
+            list.Add(go.AddComponent<BattlePlayerUnit>());
+        }
+        battlePlayerUnits = new IBattlePlayerUnit[list.Count];
+        for (int i = 0; i < list.Count; i++)
+        {
+            list[i].Init(i);
+            battlePlayerUnits[i] = list[i];
+        }
+    }
+
+    public IBattlePlayerUnit BattlePlayerUnit(int entryNumber) => BattlePlayerUnits[entryNumber];
+
+    public IBattlePlayerUnit ClientBattlePlayerUnit()
+    {
+        int en = gameMainDataStores?.BattleTeamStore?.ClientPlayerEntryNumber ?? -1;
+        return en >= 0 && en < BattlePlayerUnits.Length ? BattlePlayerUnits[en] : null;
+    }
+
+    public IEnumerator CoGameMainDataStoreSetup(IGameMainDataStores iGMDS)
+    {
+        gameMainDataStores = iGMDS;
+        foreach (var unit in BattlePlayerUnits)
+        {
+            unit.GameMainDataStores = iGMDS;
+            yield return null;
+        }
+    }
+
+    public void OnFixedUpdate(bool isServer)
+    {
+        foreach (var unit in BattlePlayerUnits)
+        {
+            unit.Player?.UpdateArrow(Time.fixedDeltaTime);
+            if (isServer && unit.RunDistance != null && unit.Rigidbody != null) unit.RunDistance.Add(unit.Rigidbody.position, false);
+        }
+    }
+
+    public void CutScene(bool enabled) => IsCutScene = enabled;
+    public void SpringBoneFrees(bool enabled) => IsSpringBoneFree = enabled;
+    public void PlayerAlign(bool enabled) => IsPlayerAlign = enabled;
+    public void MatchMakeResultShow(bool show) => IsMatchMakeResultShow = show;
+
+    public void CreateName(IBattlePlayerForUIDataStore battlePlayerForUIDataStore)
+    {
+        battlePlayerForUIDataStore.SetUiId(this);
+    }
+
+    // Chasers start at the chaser points and runners at the runner points, in entry order.
+    public void WarpToStartPoint()
+    {
+        var stage = gameMainDataStores?.SyncStageObjects;
+        if (stage == null) return;
+        int chaser = 0, getter = 0;
+        foreach (var unit in BattlePlayerUnits)
+        {
+            var list = unit.TeamMember.Role == GameConstants.Role.Oni ? stage.ChaserRespawnTransformList : stage.GetterRespawnTransformList;
+            int index = unit.TeamMember.Role == GameConstants.Role.Oni ? chaser++ : getter++;
+            if (list != null && list.Count > 0) warp(unit, list[index % list.Count]);
+        }
+    }
+
+    public bool CheckWarpStartPoint()
+    {
+        var stage = gameMainDataStores?.SyncStageObjects;
+        if (stage == null) return true;
+        foreach (var unit in BattlePlayerUnits)
+        {
+            var list = unit.TeamMember.Role == GameConstants.Role.Oni ? stage.ChaserRespawnTransformList : stage.GetterRespawnTransformList;
+            if (list == null || list.Count == 0) continue;
+            bool near = false;
+            foreach (var t in list) near |= (t.position - unit.Rigidbody.position).sqrMagnitude < 1f;
+            if (!near) return false;
+        }
+        return true;
+    }
+
+    public void WarpToMatchMakePosition(int entryNumber, Transform target) => warp(BattlePlayerUnits[entryNumber], target);
+
+    private static void warp(IBattlePlayerUnit unit, Transform target)
+    {
+        if (target == null || unit.Rigidbody == null) return;
+        unit.Rigidbody.position = target.position;
+        unit.Rigidbody.rotation = target.rotation;
+        unit.Rigidbody.transform.position = target.position;
+        unit.Rigidbody.transform.rotation = target.rotation;
+        unit.RunDistance?.Add(target.position, true);
+    }
+
+    public void SetClientTarget() => ClientTarget = ClientBattlePlayerUnit()?.GameObject.transform;
+
+    public void OnRoleChangeAnimation()
+    {
+        foreach (var unit in BattlePlayerUnits) unit.Player?.ResetState();
+    }
+
+    public void ServerChangeTeamRole(BattleTeamStore bts)
+    {
+        foreach (var unit in BattlePlayerUnits)
+        {
+            var role = bts.Member(unit.EntryNumber).Role;
+            unit.ChangeModelType(role == GameConstants.Role.Oni ? BattlePlayerUnitDefines.ModelType.Oni : BattlePlayerUnitDefines.ModelType.Hito);
+        }
+    }
+
+    public void ServerChangeLobbyRole(int entryNumber, GameConstants.Role role)
+    {
+        BattlePlayerUnits[entryNumber].ChangeModelType(role == GameConstants.Role.Oni ? BattlePlayerUnitDefines.ModelType.Oni : BattlePlayerUnitDefines.ModelType.Hito);
+    }
+
+    public void Dispose()
+    {
+        foreach (var unit in BattlePlayerUnits)
+        {
+            unit.Player?.Dispose();
+            unit.Player = null;
+            unit.NamePlate?.Dispose();
+            unit.NamePlate = null;
+        }
+        gameMainDataStores = null;
+    }
+}

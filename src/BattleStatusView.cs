@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BattleStatusView : MonoBehaviour
+{
+    public IResultPlayerInfo ResultInfo { get; set; }
+}

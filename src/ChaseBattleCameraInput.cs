@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ChaseBattleCameraInput : IChaseBattleCameraInput
+{
+    public float GetHorizontal() => Input.GetAxis("CameraHorizontal");
+    public float GetVertical() => Input.GetAxis("CameraVertical");
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ChaseGame
+{
+    [Serializable]
+    public class AdditionalGachaItemDataParam
+    {
+        public string baseID;
+        public string additionalItemBaseID;
+    }
+}

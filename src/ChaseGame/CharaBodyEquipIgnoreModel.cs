@@ -1,0 +1,6 @@
+namespace ChaseGame
+{
+    public class CharaBodyEquipIgnoreModel
+    {
+    }
+}

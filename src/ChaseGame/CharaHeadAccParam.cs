@@ -1,0 +1,15 @@
+using System;
+
+namespace ChaseGame
+{
+    [Serializable]
+    public class CharaHeadAccParam
+    {
+        public string id;
+        public int seriesId;
+        public string name;
+        public string phonetic;
+        public string prefabHint;
+        public bool enable;
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace ChaseGame
+{
+    [Serializable]
+    public class CharaOthersParam
+    {
+        public string id;
+        public int seriesId;
+        public string name;
+        public string phonetic;
+        public string prefabHint;
+        public bool enable;
+        public SpecialEffect effect;
+        public string effectParam;
+    }
+}

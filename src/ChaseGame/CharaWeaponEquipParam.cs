@@ -1,0 +1,9 @@
+using System;
+
+namespace ChaseGame
+{
+    [Serializable]
+    public class CharaWeaponEquipParam : CharaEquipParam
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ChaseGame
+{
+    public enum ShogoVisualType
+    {
+        DEFAULT,
+        MenuTitle,
+        Full,
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace ChaseGame.UserData
+{
+    public class Event2307Data : EventSaveData
+    {
+        public int firstIceCount, secondIceCount;
+        public float firstItemProgress, secondItemProgress;
+    }
+}

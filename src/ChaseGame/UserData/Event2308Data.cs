@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace ChaseGame.UserData
+{
+    public class Event2308Data : EventSaveData
+    {
+        public List<int> firstAcquiredItems = new List<int>(), secondAcquiredItems = new List<int>();
+        public int firstCurrencyCount, secondCurrencyCount;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ChaseGame.UserData
+{
+    public class Event2309TALBETOR2023Data : Event2307QMAData
+    {
+
+    }
+}

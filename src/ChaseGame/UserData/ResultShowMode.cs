@@ -1,0 +1,8 @@
+namespace ChaseGame.UserData
+{
+    public enum ResultShowMode
+    {
+        SIMPLE,
+        DETAIL,
+    }
+}

@@ -1,0 +1,13 @@
+namespace ChaseGame.UserData
+{
+    public enum XrpcMethodErrorType
+    {
+        None = 0,
+        NON_ERROR = None,
+        Template = None,
+        Unknown = None,
+        Http404,
+        Connection,
+        Conflict,
+    }
+}

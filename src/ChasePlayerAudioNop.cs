@@ -1,0 +1,4 @@
+public class ChasePlayerAudioNop : IChasePlayerAudio
+{
+    public int PlayVoice(string voiceId) => -1;
+}

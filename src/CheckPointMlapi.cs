@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+public class CheckPointMlapi : MonoBehaviour, ICheckPoint
+{
+    public int SetId { set => CheckPointID = value; }
+    public int CheckPointID { get; private set; } = -1;
+    public bool Checked { get; private set; }
+    public int CheckerEntryNumber { get; private set; } = -1;
+    public Action<ICheckPoint> OnChangeCheckPoint { get; set; }
+
+    // Changes are reported once per real change, so applying the same snapshot twice is silent.
+    public void SetChecked(bool check, int entryNumber)
+    {
+        if (Checked == check && CheckerEntryNumber == entryNumber) return;
+        Checked = check;
+        CheckerEntryNumber = check ? entryNumber : -1;
+        OnChangeCheckPoint?.Invoke(this);
+    }
+}

@@ -1,0 +1,5 @@
+public class ClientUserCommandPacket
+{
+    public int CommandSequenceNumber = -1;
+    public ClientUserCommandData CommandData = new ClientUserCommandData();
+}

@@ -1,0 +1,6 @@
+using System;
+
+public static class DateTimeUtil
+{
+    public static DateTimeOffset GetDateTime() => SystemDataManager.Instance.TargetTimeUtc;
+}

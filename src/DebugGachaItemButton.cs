@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+
+public class DebugGachaItemButton : MonoBehaviour
+{
+    Action<string> m_OnPush;
+
+    public string BaseId { get; private set; }
+    public string Label { get; private set; }
+
+    public void Init(string baseId, string label, Action<string> onPush)
+    {
+        BaseId = baseId;
+        Label = label;
+        m_OnPush = onPush;
+    }
+
+    public void OnPush() => m_OnPush?.Invoke(BaseId);
+}

@@ -1,0 +1,4 @@
+public class EntityUserCommandTable
+{
+    public ClientUserCommandPacket CommandPacket = new ClientUserCommandPacket();
+}

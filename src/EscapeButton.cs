@@ -1,0 +1,17 @@
+using System;
+using UnityEngine;
+
+// The escape gate: once enabled, a runner touching it escapes.
+public class EscapeButton : MonoBehaviour, IEscapeButton
+{
+    public bool IsEnable { get; private set; }
+    public Transform Transform => transform;
+    public Action<IEscapeButton, Collider> OnTriggerEnteredPlayer { get; set; }
+
+    public void SetEnable(bool enable) => IsEnable = enable;
+
+    void OnTriggerEnter(Collider other)
+    {
+        if (IsEnable) OnTriggerEnteredPlayer?.Invoke(this, other);
+    }
+}

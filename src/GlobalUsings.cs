@@ -1,0 +1,3 @@
+global using OBLAZAAudio = UJKAudio;
+global using OBLAZACircleMatch = UJKCircleMatch;
+global using OBLAZAPlaySession = UJKPlaySession;

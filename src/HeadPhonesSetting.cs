@@ -1,0 +1,49 @@
+using System;
+using UnityEngine;
+
+public class HeadPhonesSetting : MonoBehaviour
+{
+    [SerializeField] CameraSpeedSetting m_CameraSpeedSetting;
+    [SerializeField] SkillChangeSetting m_SkillChangeSetting;
+    int m_Volume = 1;
+    bool m_Connected;
+
+    public bool EnableSetting { get; set; }
+    public event Action HeadphoneOn;
+    public event Action HeadphoneOff;
+    public event Action<int> ChangeVolume;
+
+    public int volume
+    {
+        get => m_Volume;
+        set
+        {
+            if (m_Volume == value)
+            {
+                return;
+            }
+            m_Volume = value;
+            if (EnableSetting)
+            {
+                ChangeVolume?.Invoke(value);
+            }
+        }
+    }
+
+    public bool isConnected
+    {
+        get => m_Connected;
+        set
+        {
+            if (m_Connected == value)
+            {
+                return;
+            }
+            m_Connected = value;
+            if (EnableSetting)
+            {
+                (value ? HeadphoneOn : HeadphoneOff)?.Invoke();
+            }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+public interface IAssetRelease
+{
+    void Release();
+}

@@ -1,0 +1,4 @@
+public interface IAssistKillJudgement
+{
+    void OnServerFixiedUpdate();
+}

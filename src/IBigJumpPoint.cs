@@ -1,0 +1,4 @@
+public interface IBigJumpPoint
+{
+    bool MlapiCanUse();
+}

@@ -1,0 +1,6 @@
+public interface IBigJumpPointStore
+{
+    IBigJumpPoint[] BigJumpPoints { get; }
+    void OnServerFixedUpdate();
+    void ClientApply(int index, bool canUse);
+}

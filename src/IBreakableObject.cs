@@ -1,0 +1,5 @@
+public interface IBreakableObject
+{
+    int LifePoint { get; }
+    void Damage(int damagePoint);
+}

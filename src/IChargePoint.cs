@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using ChaseGame;
+
+public interface IChargePoint
+{
+    int SetId { set; }
+    int Id { get; }
+    float Speed { get; }
+    Transform Transform { get; }
+    Action<int, Collider> OnStay { get; set; }
+    bool IsCharging { get; }
+}

@@ -1,0 +1,6 @@
+public interface IChargePointStore
+{
+    IChargePoint[] ChargePoints { get; }
+    void ServerCollectWorldSnapshot(bool[] chargings);
+    void ClientApplyWorldSnapshot(bool[] chargings);
+}

@@ -1,0 +1,5 @@
+public interface IChaseBattleCameraInput
+{
+    float GetHorizontal();
+    float GetVertical();
+}

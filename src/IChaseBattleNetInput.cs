@@ -1,0 +1,4 @@
+public interface IChaseBattleNetInput : IChaseBattleInput
+{
+    void netInputUpdate(NetworkingPlayerInput pInput, GameMainPhaseDefine.Phase phase);
+}

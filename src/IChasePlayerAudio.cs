@@ -1,0 +1,4 @@
+public interface IChasePlayerAudio
+{
+    int PlayVoice(string voiceId);
+}

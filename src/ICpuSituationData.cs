@@ -1,0 +1,11 @@
+public interface ICpuSituationData
+{
+    enum PlayerSightState
+    {
+        None,
+        Found,
+        Lost,
+    }
+
+    PlayerSightState GetSightState(int entryNumber);
+}

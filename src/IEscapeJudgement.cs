@@ -1,0 +1,4 @@
+public interface IEscapeJudgement
+{
+    void DebugEnter();
+}

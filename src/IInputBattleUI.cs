@@ -1,0 +1,7 @@
+using ChaseGame;
+
+public interface IInputBattleUI
+{
+    void ChatButtonPressed(int index);
+    void SkillChangeButtonPressed(GameConstants.Skill skill);
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IItemBox
+{
+    int BoxId { get; set; }
+    Transform Transform { get; }
+}

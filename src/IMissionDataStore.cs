@@ -1,0 +1,4 @@
+public interface IMissionDataStore
+{
+    void JudgeSwitchSkill();
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using ChaseGame;
+
+public interface IPineBombDataStore
+{
+    void Init(IGameMainDataStores iGMDS);
+}

@@ -1,0 +1,4 @@
+public interface IPlayerKeyPowerRuleJudgement
+{
+    void TryCancel(int entryNumber);
+}

@@ -1,0 +1,7 @@
+using ChaseGame;
+
+public interface IPlayerSkillUseCase
+{
+    SkillDataParam UniqueSkill { get; }
+    SkillDataParam CommonSkill { get; }
+}

@@ -1,0 +1,4 @@
+public interface IPlayerSurviveTimeStore
+{
+    void OnServerFixedUpdate();
+}

@@ -1,0 +1,5 @@
+public interface IRespawnJudgement
+{
+    void Entry(int killerEntryNumber, int targetEntryNumber);
+    void Reset();
+}

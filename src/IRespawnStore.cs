@@ -1,0 +1,6 @@
+using System;
+
+public interface IRespawnStore
+{
+    Action<int> ServerOnRespawn { get; set; }
+}

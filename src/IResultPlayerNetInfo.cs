@@ -1,0 +1,5 @@
+public interface IResultPlayerNetInfo
+{
+    int KillGetterCount { get; }
+    int DownCount { get; }
+}

@@ -1,0 +1,4 @@
+public interface ISpeedrateNonMultiplayUpJudgement
+{
+    float Value(int entryNumber);
+}

@@ -1,0 +1,5 @@
+public interface IStageBoundData
+{
+    float X { get; }
+    float Z { get; }
+}

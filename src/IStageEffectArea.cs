@@ -1,0 +1,4 @@
+public interface IStageEffectArea
+{
+    int Id { get; set; }
+}

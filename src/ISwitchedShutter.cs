@@ -1,0 +1,13 @@
+public interface ISwitchedShutter
+{
+    enum NetState
+    {
+        Open,
+        Closing,
+        Closed,
+        Opening,
+        Broken,
+    }
+
+    int Id { get; set; }
+}

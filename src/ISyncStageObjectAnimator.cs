@@ -1,0 +1,4 @@
+public interface ISyncStageObjectAnimator
+{
+    int Id { get; set; }
+}

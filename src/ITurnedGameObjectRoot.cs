@@ -1,0 +1,4 @@
+public interface ITurnedGameObjectRoot
+{
+    void ChangeTurn(int turn);
+}

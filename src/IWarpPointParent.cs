@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IWarpPointParent
+{
+    int Id { get; set; }
+    Transform[] GetWarpPointMlapis();
+}

@@ -1,0 +1,4 @@
+public static class KeyConfig
+{
+    public const string HorizontalRightKeyAxisName = "HorizontalRight";
+}

@@ -1,0 +1,6 @@
+namespace MasterTable
+{
+    public class SkillItem
+    {
+    }
+}

@@ -1,0 +1,61 @@
+using UnityEngine;
+
+public class NetworkingModulesDataAccess : MonoBehaviour, IDataAccessNetworkingModules
+{
+    public enum Mode { None, Single, Host, Server, Client }
+
+    public const int MaxEntry = 6;
+
+    [SerializeField] private float approvalSeconds = 60f;
+    private readonly bool[] connected = new bool[MaxEntry];
+    private readonly bool[] entried = new bool[MaxEntry];
+    private float approvalStartTime;
+
+    public Mode CurrentMode { get; private set; } = Mode.None;
+    public int MyEntryNumber { get; private set; } = -1;
+
+    public bool IsHost => CurrentMode == Mode.Host;
+    public bool IsServer => CurrentMode == Mode.Server;
+    public bool IsClient => CurrentMode == Mode.Client;
+    public bool IsSingle => CurrentMode == Mode.Single;
+
+    public int ConnectCount
+    {
+        get
+        {
+            int count = 0;
+            foreach (var c in connected) if (c) count++;
+            return count;
+        }
+    }
+
+    public bool IsEntry(int entryNumber) => 0 <= entryNumber && entryNumber < MaxEntry && entried[entryNumber];
+    public bool IsConnectClient(int entryNumber) => 0 <= entryNumber && entryNumber < MaxEntry && connected[entryNumber];
+
+    public void SetMode(Mode mode, int myEntryNumber)
+    {
+        CurrentMode = mode;
+        MyEntryNumber = myEntryNumber;
+        approvalStartTime = Time.time;
+    }
+
+    public void Connect(int entryNumber)
+    {
+        connected[entryNumber] = true;
+        entried[entryNumber] = true;
+    }
+
+    public void DisconnectClient(int entryNumber)
+    {
+        if (0 <= entryNumber && entryNumber < MaxEntry) connected[entryNumber] = false;
+    }
+
+    public void DisconnectFromServer()
+    {
+        if (MyEntryNumber >= 0) connected[MyEntryNumber] = false;
+        MyEntryNumber = -1;
+        CurrentMode = Mode.None;
+    }
+
+    public int ApprovalRemainSec() => Mathf.CeilToInt(approvalSeconds - (Time.time - approvalStartTime));
+}

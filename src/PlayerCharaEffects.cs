@@ -1,0 +1,10 @@
+public static class PlayerCharaEffects
+{
+    public enum ArrowDisplayType
+    {
+        OBJECTIVE,
+        ENEMY,
+        Enemy = ENEMY,
+        FLOAT,
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+public class RespawnStore : IRespawnStore
+{
+    public Action<int> ServerOnRespawn { get; set; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RoleChangeUI : MonoBehaviour
+{
+    public bool isMovieFinish = true;
+}

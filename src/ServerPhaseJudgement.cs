@@ -1,0 +1,34 @@
+// Decides how the battle ends when the clock runs out: a tie goes to overtime, a tie after overtime to sudden death.
+public class ServerPhaseJudgement : IGameMainPhaseJudge
+{
+    private readonly IGameMainDataStores stores;
+    private bool suddenDeath;
+
+    public bool IsOverTime { get; private set; }
+    public bool IsOverBattle { get; private set; }
+
+    public ServerPhaseJudgement(IGameMainDataStores iGMDS)
+    {
+        stores = iGMDS;
+        stores.BattleTimerStore.OnServerChangeTimeLeft += onTimeLeft;
+    }
+
+    private void onTimeLeft(int time)
+    {
+        if (time > 0 || IsOverBattle) return;
+        var phase = stores.PhaseStore as PhaseStore;
+        if (!stores.RuleJudgements.WinLoseTeamJudgement.IsDraw || suddenDeath) phase?.ReadyBattleIsOver();
+        else if (!IsOverTime) phase?.ReadyOverTime();
+        else phase?.ReadySuddenDeath();
+    }
+
+    public void IntoOverTime() => IsOverTime = true;
+    public void IntoSuddenDeath() => suddenDeath = true;
+    public void SetBattleIsOver(bool isOver) => IsOverBattle = isOver;
+
+    public void BattleIsOvered()
+    {
+        IsOverBattle = true;
+        (stores.ResultInfoStore as ResultInfoStore)?.PreFixResult();
+    }
+}

@@ -1,0 +1,4 @@
+public class SkillDataStorePineBomb
+{
+    public bool IsFriendlyFireMode { get; set; }
+}

@@ -1,0 +1,6 @@
+using System;
+
+public class SkillDataStoreTsubakiInvide
+{
+    public Action<int, bool> OnChangeDisplayOmenState { get; set; }
+}

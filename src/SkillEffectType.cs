@@ -1,0 +1,6 @@
+public enum SkillEffectType
+{
+    None,
+    AddDamege,
+    Confusion,
+}

@@ -1,0 +1,5 @@
+public enum SpecialEffect
+{
+    None,
+    ShortHair,
+}

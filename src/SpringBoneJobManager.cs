@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpringBoneJobManager : MonoBehaviour
+{
+    public bool parallelMode;
+    public bool waitjob;
+}

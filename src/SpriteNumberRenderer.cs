@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SpriteNumberRenderer : MonoBehaviour
+{
+    public int Number { get; set; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StageEffectArea : MonoBehaviour, IStageEffectArea
+{
+    public int Id { get; set; }
+}

@@ -1,0 +1,10 @@
+public enum StageObjectType
+{
+    None,
+    Road,
+    Floor,
+    Building,
+    StaticCollider,
+    ReverseSide,
+    HIT_ALWAYS,
+}

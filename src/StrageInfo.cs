@@ -1,0 +1,6 @@
+public struct StrageInfo
+{
+    public ulong total;
+    public ulong free;
+    public ulong user_free;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SyncStageObjectAnimator : MonoBehaviour, ISyncStageObjectAnimator
+{
+    public int Id { get; set; }
+}

@@ -1,0 +1,11 @@
+namespace UJKNET
+{
+    public class GachaType
+    {
+        public enum KAISU
+        {
+            SINGLE,
+            NDRAWS,
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace UJKNET
+{
+    public static class UjkXrpcModule
+    {
+        public static string GetLocationId() => GameServer.XrpcServer.LocationId;
+    }
+}

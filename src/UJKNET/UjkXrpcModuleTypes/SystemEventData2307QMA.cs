@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace UJKNET.UjkXrpcModuleTypes
+{
+    public class SystemEventData2307QMA : SystemEventDataBase
+    {
+        public List<string> reward = new List<string>();
+        public List<int> needCount = new List<int>();
+    }
+}

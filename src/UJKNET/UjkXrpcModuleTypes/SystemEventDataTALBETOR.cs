@@ -1,0 +1,7 @@
+namespace UJKNET.UjkXrpcModuleTypes
+{
+    public class SystemEventDataTALBETOR : SystemEventDataBase
+    {
+        public string KACID;
+    }
+}

@@ -1,0 +1,4 @@
+// Named by a using in EventADVSkipAnimationManager.cs; nothing in it is used.
+namespace UJKNET.UxrpcMasterTypes
+{
+}

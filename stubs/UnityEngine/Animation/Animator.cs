@@ -1,0 +1,156 @@
+// Stand-in for the Unity engine (UnityEngine animation): Animator with kept parameters and named states that finish after a fixed time.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+
+    public class AnimatorControllerParameter
+    {
+        public string name { get; set; }
+        public int nameHash => Animator.StringToHash(name);
+        public AnimatorControllerParameterType type { get; set; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        string state;
+        internal string name { get => state ?? ""; set => state = value; }
+        public float normalizedTime { get; internal set; }
+        public float length => Animator.StateLength;
+        public int shortNameHash => Animator.HashOf(name, "");
+        public int fullPathHash => Animator.HashOf(name, "Base Layer.");
+        public bool IsName(string n) => n == name || n == "Base Layer." + name || Animator.Bare(name) && Animator.Names(n, name);
+    }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+    }
+
+    public class Animator : Behaviour
+    {
+        // Stand-in length of every state (and of every blank clip), in seconds of stand-in time.
+        public const float StateLength = 0.5f;
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+        static readonly List<string> recent = new List<string>();
+        readonly Dictionary<string, (AnimatorControllerParameterType type, float value)> values = new Dictionary<string, (AnimatorControllerParameterType, float)>();
+        readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        readonly List<string> layers = new List<string> { "Base Layer" };
+        string state = "in";
+        // The default state starts when first looked at, so a copy made by Instantiate starts afresh.
+        float startTime = float.NaN;
+        float Elapsed => Time.time - (float.IsNaN(startTime) ? startTime = Time.time : startTime);
+
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (char c in name ?? "")
+            {
+                crc ^= c;
+                for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
+            }
+            int h = (int)~crc;
+            names[h] = name;
+            recent.Remove(name);
+            recent.Add(name);
+            return h;
+        }
+        // A state entered by a bare trigger ("in", "out"...) has no known prefix: it answers to any name "<prefix>_<state>"
+        // or "<prefix>_<state>_<variant>", and its hash is that of the last such name the caller hashed to compare with.
+        internal static bool Bare(string state) => state.Length > 0 && state.IndexOf('_') < 0;
+        internal static bool Names(string n, string state) => n.EndsWith("_" + state) || n.Contains("_" + state + "_");
+        internal static int HashOf(string state, string path)
+        {
+            if (Bare(state))
+                for (int i = recent.Count - 1; i >= 0; i--)
+                    if (recent[i].StartsWith(path) && Names(recent[i], state) && (path.Length > 0 || !recent[i].StartsWith("Base Layer.")))
+                        return StringToHash(recent[i]);
+            return StringToHash(path + state);
+        }
+        static string NameOf(int hash) => names.TryGetValue(hash, out var n) ? n : hash.ToString();
+
+        void Set(string name, AnimatorControllerParameterType type, float value) { values[name] = (type, value); }
+        float Get(string name) => values.TryGetValue(name, out var v) ? v.value : 0f;
+        public void SetBool(string name, bool value) => Set(name, AnimatorControllerParameterType.Bool, value ? 1f : 0f);
+        public void SetBool(int id, bool value) => SetBool(NameOf(id), value);
+        public bool GetBool(string name) => Get(name) != 0f;
+        public bool GetBool(int id) => GetBool(NameOf(id));
+        public void SetInteger(string name, int value) => Set(name, AnimatorControllerParameterType.Int, value);
+        public void SetInteger(int id, int value) => SetInteger(NameOf(id), value);
+        public int GetInteger(string name) => (int)Get(name);
+        public int GetInteger(int id) => GetInteger(NameOf(id));
+        public void SetFloat(string name, float value) => Set(name, AnimatorControllerParameterType.Float, value);
+        public void SetFloat(int id, float value) => SetFloat(NameOf(id), value);
+        public void ResetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 0f);
+        public void ResetTrigger(int id) => ResetTrigger(NameOf(id));
+        public void SetTrigger(int id) => SetTrigger(NameOf(id));
+        // With no controller graph, a trigger moves to the state "<prefix of the current state>_<trigger>" and is consumed.
+        public void SetTrigger(string name)
+        {
+            Set(name, AnimatorControllerParameterType.Trigger, 0f);
+            Advance();
+            int i = state.LastIndexOf('_');
+            Enter(i > 0 ? state.Substring(0, i + 1) + name : name, 0f);
+        }
+        public AnimatorControllerParameter[] parameters
+        {
+            get
+            {
+                var list = new List<AnimatorControllerParameter>();
+                foreach (var kv in values) list.Add(new AnimatorControllerParameter { name = kv.Key, type = kv.Value.type });
+                return list.ToArray();
+            }
+        }
+
+        void Enter(string name, float normalizedTime)
+        {
+            if (name.StartsWith("Base Layer.")) name = name.Substring("Base Layer.".Length);
+            state = name;
+            startTime = Time.time - normalizedTime * StateLength;
+        }
+        // The game's state naming: "<prefix>_in" goes on to "<prefix>_loop", "<prefix>_out" to "<prefix>_idle",
+        // one state length after it finished (normalizedTime 2), so waits for both its end and the next state are met.
+        void Advance()
+        {
+            int i = state.LastIndexOf('_');
+            string suffix = state.Substring(i + 1), next = suffix == "in" ? "loop" : suffix == "out" ? "idle" : null;
+            if (next != null && Elapsed >= 2 * StateLength)
+            {
+                startTime += 2 * StateLength;
+                state = state.Substring(0, i + 1) + next;
+            }
+        }
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            if (normalizedTime == float.NegativeInfinity) { if (stateName == state) return; normalizedTime = 0f; }
+            Enter(stateName, normalizedTime);
+        }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(NameOf(stateNameHash), layer, normalizedTime);
+        public void Update(float deltaTime) { startTime = Time.time - Elapsed - deltaTime; Advance(); }
+        public bool IsInTransition(int layerIndex) => false;
+        public int GetLayerIndex(string layerName)
+        {
+            if (!layers.Contains(layerName)) layers.Add(layerName);
+            return layers.IndexOf(layerName);
+        }
+        public void SetLayerWeight(int layerIndex, float weight) { layerWeights[layerIndex] = weight; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            Advance();
+            return new AnimatorStateInfo { name = state, normalizedTime = Elapsed / StateLength };
+        }
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = new AnimationClip { name = state } } };
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; } = Animator.StateLength;
+        public float frameRate { get; set; } = 60f;
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+}
