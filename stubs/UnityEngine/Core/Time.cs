@@ -30,6 +30,7 @@ namespace UnityEngine
             frameDelta = fixedAccum = time = unscaledTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
+            fixedDeltaTime = 0.02f;
         }
     }
 }

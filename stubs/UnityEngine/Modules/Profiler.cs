@@ -11,7 +11,7 @@ namespace UnityEngine.Profiling
         public static long GetMonoHeapSizeLong() => GC.GetGCMemoryInfo().HeapSizeBytes;
         public static long GetMonoUsedSizeLong() => GC.GetTotalMemory(false);
         public static long GetTotalAllocatedMemoryLong() => Process.GetCurrentProcess().WorkingSet64;
-        public static long GetTotalReservedMemoryLong() => Process.GetCurrentProcess().VirtualMemorySize64;
+        public static long GetTotalReservedMemoryLong() => Process.GetCurrentProcess().PrivateMemorySize64;
         public static long GetTotalUnusedReservedMemoryLong() => Math.Max(0, GetTotalReservedMemoryLong() - GetTotalAllocatedMemoryLong());
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine rendering): cameras, textures and sprites, all blank.
+// Stand-in for the Unity engine (UnityEngine rendering, UnityEngine.Rendering, audio listener): cameras, textures, sprites and volumes, nothing drawn.
 using System.Linq;
 
 namespace UnityEngine
@@ -52,8 +52,7 @@ namespace UnityEngine
         // The stand-in cabinet has no camera attached.
         public static WebCamDevice[] devices { get; set; } = new WebCamDevice[0];
         public WebCamTexture() { }
-        public WebCamTexture(string deviceName) { this.deviceName = deviceName; }
-        public string deviceName { get; set; }
+        public WebCamTexture(string deviceName) { }
         public void Play() { }
         public void Stop() { }
     }

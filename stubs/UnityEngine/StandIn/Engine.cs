@@ -58,10 +58,18 @@ namespace UnityEngine.StandIn
             gameObjects.Clear(); behaviours.Clear(); scriptables.Clear(); coroutines.Clear();
             operations.Clear(); pendingDestroy.Clear();
             SceneManager.ResetScenes();
+            reported.Clear();
             Time.ResetClock();
         }
 
-        internal static void Report(Exception ex) => Console.Error.WriteLine(ex.GetType().FullName + ": " + ex.Message + "\n" + ex.StackTrace);
+        // Like the engine console's collapse: an exception thrown again at the same place is printed once.
+        static readonly HashSet<string> reported = new HashSet<string>();
+
+        internal static void Report(Exception ex)
+        {
+            if (reported.Add(ex.GetType().FullName + ex.Message + ex.StackTrace?.Split('\n')[0]))
+                Console.Error.WriteLine(ex.GetType().FullName + ": " + ex.Message + "\n" + ex.StackTrace);
+        }
 
         internal static void DestroyNow(Object o)
         {
