@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ChaseGame.UserData;
+using KAMUNITY;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -67,5 +68,50 @@ public class StartTests
         play.SetLastLoginDate(now.AddDays(-3));
         UJKGameRoot.LoginDayCountUpdate();
         Assert.Equal((count + 2, 1), (play.LoginCount, play.ContinueLoginCount));
+    }
+
+    // The attract loop starts a play only while e-amusement is up: a card touched while it is closed is ignored.
+    [Fact]
+    public void CardTouchStartsEntryOnlyWhileNetworkIsUp()
+    {
+        new GameObject("UJKGameRoot").AddComponent<UJKGameRoot>();
+        Engine.Run(60 * 5);
+        try
+        {
+            AvsEa3.Status = AvsTypes.EA3_STATUS.CLOSE;
+            Engine.Run(10);
+            IOBehaviour.Main.TouchCard("E004010000000001");
+            Engine.Run(60 * 3);
+            Assert.DoesNotContain("EntryRoot", LoadedScenes());
+        }
+        finally { AvsEa3.Status = AvsTypes.EA3_STATUS.EA3_STATUS_CONNECTED_NETWORK; }
+        Engine.Run(10);
+        IOBehaviour.Main.TouchCard("E004010000000001");
+        Engine.Run(60 * 3);
+        Assert.Contains("EntryRoot", LoadedScenes());
+        Assert.DoesNotContain("DemoRoot", LoadedScenes());
+    }
+
+    // During a play a closing e-amusement service reserves a game over; in the demo it does not.
+    [Fact]
+    public void EaCloseReservesGameOverOnlyInGame()
+    {
+        GameOverReserve.Clear();
+        var monitor = new GameObject("pcb").AddComponent<PcbStatusMonitor>();
+        monitor.SetMode(PcbStatusMonitor.Mode.Demo);
+        try
+        {
+            Engine.Run(2);
+            AvsEa3.Status = AvsTypes.EA3_STATUS.CLOSE;
+            Engine.Run(2);
+            Assert.False(GameOverReserve.isReserved);
+            AvsEa3.Status = AvsTypes.EA3_STATUS.EA3_STATUS_CONNECTED_NETWORK;
+            monitor.SetMode(PcbStatusMonitor.Mode.Game);
+            Engine.Run(2);
+            AvsEa3.Status = AvsTypes.EA3_STATUS.CLOSE;
+            Engine.Run(2);
+            Assert.Equal(GameOverReserve.Reason.EaClose, GameOverReserve.reason);
+        }
+        finally { AvsEa3.Status = AvsTypes.EA3_STATUS.EA3_STATUS_CONNECTED_NETWORK; GameOverReserve.Clear(); }
     }
 }
