@@ -3,13 +3,7 @@ using System;
 namespace ChaseGame
 {
     [Serializable]
-    public class CharaHeadAccParam
+    public class CharaHeadAccParam : CharaAccessoryParam
     {
-        public string id;
-        public int seriesId;
-        public string name;
-        public string phonetic;
-        public string prefabHint;
-        public bool enable;
     }
 }

@@ -3,14 +3,8 @@ using System;
 namespace ChaseGame
 {
     [Serializable]
-    public class CharaOthersParam
+    public class CharaOthersParam : CharaAccessoryParam
     {
-        public string id;
-        public int seriesId;
-        public string name;
-        public string phonetic;
-        public string prefabHint;
-        public bool enable;
         public SpecialEffect effect;
         public string effectParam;
     }
