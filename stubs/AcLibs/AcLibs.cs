@@ -28,7 +28,8 @@ public struct AcErrorCode
     public override string ToString() => code + "-" + subCode;
 }
 
-// The error the cabinet shows; the stand-in keeps the last one and logs it.
+// The error the cabinet shows: as the maker's frame does, the first one puts the cabinet in its error state,
+// its code is printed once and no game script is stepped after it (the frame loop goes on showing nothing).
 public static class AcError
 {
     public static AcErrorProgramCode? Program { get; private set; }
@@ -36,10 +37,14 @@ public static class AcError
 
     public static void Set(AcErrorProgramCode program, AcErrorCode code)
     {
+        if (Program != null) return;
         Program = program;
         Code = code;
         Debug.LogError($"AcError {program} {code}");
+        UnityEngine.StandIn.Engine.Halted = true;
     }
+
+    internal static void Clear() { Program = null; Code = default; }
 }
 
 public static class AcFrameGame

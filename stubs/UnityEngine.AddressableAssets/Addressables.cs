@@ -21,7 +21,7 @@ namespace UnityEngine.AddressableAssets
 
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false)
         {
-            var go = new GameObject(KeyName(key));
+            var go = new GameObject(KeyName(key)) { blank = true };
             if (parent != null) go.transform.SetParent(parent, instantiateInWorldSpace);
             return Done(go);
         }

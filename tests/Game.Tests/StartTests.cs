@@ -70,9 +70,10 @@ public class StartTests
         Assert.Equal((count + 2, 1), (play.LoginCount, play.ContinueLoginCount));
     }
 
-    // The attract loop starts a play only while e-amusement is up: a card touched while it is closed is ignored.
+    // The attract loop ends on a card only while e-amusement is up, and then in the licence (security key) error:
+    // the cabinet stops there and EntryRoot is never loaded.
     [Fact]
-    public void CardTouchStartsEntryOnlyWhileNetworkIsUp()
+    public void CardTouchEndsInLicenceErrorOnlyWhileNetworkIsUp()
     {
         new GameObject("UJKGameRoot").AddComponent<UJKGameRoot>();
         Engine.Run(60 * 5);
@@ -82,14 +83,16 @@ public class StartTests
             Engine.Run(10);
             IOBehaviour.Main.TouchCard("E004010000000001");
             Engine.Run(60 * 3);
-            Assert.DoesNotContain("EntryRoot", LoadedScenes());
+            Assert.Null(AcError.Program);
+            Assert.Contains("DemoRoot", LoadedScenes());
         }
         finally { AvsEa3.Status = AvsTypes.EA3_STATUS.EA3_STATUS_CONNECTED_NETWORK; }
         Engine.Run(10);
         IOBehaviour.Main.TouchCard("E004010000000001");
-        Engine.Run(60 * 3);
-        Assert.Contains("EntryRoot", LoadedScenes());
-        Assert.DoesNotContain("DemoRoot", LoadedScenes());
+        Engine.Run(60 * 10);
+        Assert.Equal(AcErrorProgramCode.GameRuntime2, AcError.Program);
+        Assert.True(Engine.Halted);
+        Assert.DoesNotContain("EntryRoot", LoadedScenes());
     }
 
     // During a play a closing e-amusement service reserves a game over; in the demo it does not.

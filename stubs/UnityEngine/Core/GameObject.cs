@@ -12,6 +12,8 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal Transform tr;
         internal SceneData sceneData;
+        // Made by the engine for scene or prefab content that is not written (a filled field, a child it answered, a blank asset, a clone of one).
+        internal bool blank;
         bool activeSelfFlag = true;
         string tagName = "Untagged";
 
@@ -89,7 +91,15 @@ namespace UnityEngine
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c));
+        public Component GetComponent(Type type)
+        {
+            var found = components.FirstOrDefault(c => type.IsInstanceOfType(c));
+            if (found != null || !blank || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return found;
+            var c = AttachNew(type);
+            SceneManager.Fill(c, 1);
+            if (activeInHierarchy && c is MonoBehaviour mb) Lifecycle.Activate(mb);
+            return c;
+        }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();

@@ -74,6 +74,7 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name, src.transform is RectTransform, false);
             go.SetActiveRaw(src.activeSelf);
+            go.blank = src.blank;
             go.tag = src.tag;
             go.layer = src.layer;
             map[src] = go;

@@ -20,10 +20,10 @@ namespace UnityEngine
         internal static Object Blank(Type t, string name)
         {
             if (t.IsAbstract) return null;
-            if (t == typeof(GameObject)) return new GameObject(name, false, false);
+            if (t == typeof(GameObject)) return new GameObject(name, false, false) { blank = true };
             if (typeof(Component).IsAssignableFrom(t))
             {
-                var c = new GameObject(name, typeof(RectTransform).IsAssignableFrom(t), false).AttachNew(t);
+                var c = new GameObject(name, typeof(RectTransform).IsAssignableFrom(t), false) { blank = true }.AttachNew(t);
                 SceneManager.Fill(c, 0);
                 return c;
             }

@@ -29,7 +29,17 @@ namespace UnityEngine
 
         public Transform parent { get => parentT; set => SetParent(value); }
         internal Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public Transform GetChild(int index) => children[index];
+        public Transform GetChild(int index)
+        {
+            while (go.blank && index >= children.Count) BlankChild("Child" + children.Count);
+            return children[index];
+        }
+        Transform BlankChild(string n)
+        {
+            var g = new GameObject(n, this is RectTransform, false) { blank = true };
+            g.tr.AttachTo(this);
+            return g.tr;
+        }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -73,8 +83,10 @@ namespace UnityEngine
             foreach (var part in n.Split('/'))
             {
                 if (part.Length == 0) continue;
-                t = t.children.Find(c => c.name == part);
-                if (t == null) return null;
+                var next = t.children.Find(c => c.name == part);
+                if (next == null && t.go.blank) next = t.BlankChild(part);
+                if (next == null) return null;
+                t = next;
             }
             return t;
         }

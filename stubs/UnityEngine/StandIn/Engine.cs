@@ -17,11 +17,15 @@ namespace UnityEngine.StandIn
 
         public static event Action AfterUpdate;
 
+        // Set when the cabinet enters its error state (AcError): the clock runs on, no script is stepped.
+        public static bool Halted { get; internal set; }
+
         public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
 
         public static void Step()
         {
             Time.Advance();
+            if (Halted) return;
             foreach (var op in operations.ToArray())
             {
                 bool done = true;
@@ -60,6 +64,8 @@ namespace UnityEngine.StandIn
             SceneManager.ResetScenes();
             reported.Clear();
             Time.ResetClock();
+            Halted = false;
+            AcError.Clear();
         }
 
         // Like the engine console's collapse: an exception thrown again at the same place is printed once.
