@@ -29,7 +29,7 @@ namespace ChaseGame
         BGM = 1 << 2,
         ETC = 1 << 3,
         Idol = 1 << 4,
-        TOW = 1 << 5,
+        TOW = Hito,
         UNJYO = 1 << 6,
     }
 

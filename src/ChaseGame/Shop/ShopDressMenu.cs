@@ -233,7 +233,7 @@ namespace ChaseGame.Shop
                 clothLineup[index].id,
                 clothLineup[index].price,
                 clothLineup[index].name,
-                itemLineup[index].stock,
+                clothLineup[index].stock,
                 true,
                 clothLineup[index].isNew,
                 clothLineup[index].explanation,

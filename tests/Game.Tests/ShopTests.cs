@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ChaseGame;
+using ChaseGame.Shop;
+using ChaseGame.UserData;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+// Scene content that a scene file would hold: serialized lists of rows, filled in as the editor would.
+static class SceneFile
+{
+    static FieldInfo Field(Type t, string name)
+    {
+        for (; t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f;
+        }
+        throw new MissingFieldException(name);
+    }
+
+    // Adds a row to a serialized list; a struct row is given as field name/value pairs.
+    public static void Add(object owner, string list, params (string field, object value)[] row)
+    {
+        var f = Field(owner.GetType(), list);
+        var l = (System.Collections.IList)f.GetValue(owner);
+        var et = f.FieldType.GetGenericArguments()[0];
+        if (row.Length == 1 && row[0].field == null) { l.Add(row[0].value); return; }
+        var o = Activator.CreateInstance(et);
+        foreach (var (name, value) in row) Field(et, name).SetValue(o, value);
+        l.Add(o);
+    }
+
+    // A blank child of a blank object, carrying a blank T (the engine's scene content).
+    public static T Child<T>(Component under, string path) where T : Component => under.transform.Find(path).gameObject.GetComponent<T>();
+
+    static int s_serial;
+
+    // A prefab instance placed under a blank object: a blank T whose own parts are filled.
+    public static Component Part(Component under, string name, Type type)
+    {
+        var c = (Component)typeof(Resources).GetMethod("Load").MakeGenericMethod(type).Invoke(null, new object[] { "SceneFile/" + name + ++s_serial });
+        c.gameObject.name = name;
+        c.transform.SetParent(under.transform);
+        return c;
+    }
+}
+
+public class ShopTests
+{
+    public ShopTests() => Engine.Reset();
+
+    static readonly ShopConstants.SelectMenu[] Menus = { ShopConstants.SelectMenu.DRESS, ShopConstants.SelectMenu.SUBSKILL, ShopConstants.SelectMenu.ABILITY,
+        ShopConstants.SelectMenu.EMOTE, ShopConstants.SelectMenu.SHOGO, ShopConstants.SelectMenu.CD };
+    static readonly Type[] MenuTypes = { typeof(ShopDressMenu), typeof(ShopSkillMenu), typeof(ShopAbilityMenu), typeof(ShopEmoteMenu), typeof(ShopShogoMenu), typeof(ShopCdMenu) };
+
+    List<string> exits = new List<string>();
+    ShopScene shop;
+    ShopItemManager items;
+    UserPossessionData Possession => XrpcDataManager.Instance.PossessionData;
+
+    // A card player's data as the entry leaves it (new data, tokens granted), the server's system data, then the scene "Shop"
+    // under a scene stack root, with the menus, slots, tabs and headers its scene file holds.
+    void Open(int tokens, Action<UserPossessionData> before = null)
+    {
+        XrpcServer.Reset();
+        SystemDataManager.Instance.GetSystemData(null);
+        XrpcDataManager.Instance.SetNewData();
+        XrpcDataManager.Instance.Add("GEAR00000001", tokens);
+        before?.Invoke(Possession);
+        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Shop") Build(scene.GetRootGameObjects()[0].GetComponent<ShopScene>()); };
+        var root = new GameObject("root").AddComponent<SceneStackBase>();
+        root.StartCoroutine(root.co_scene_stack("Shop", null, ud => exits.Add("exit"), () => exits.Add("unloaded")));
+        Engine.Run(2);
+        items = UnityEngine.Object.FindObjectOfType<ShopItemManager>();
+        Engine.Run(60 * 2);
+    }
+
+    void Build(ShopScene scene)
+    {
+        shop = scene;
+        var menus = SceneFile.Child<ShopMenus>(shop, "shopMenus");
+        var header = SceneFile.Child<ShopHeader>(shop, "shopHeader");
+        for (int m = 0; m < Menus.Length; m++)
+        {
+            var menu = this.menu[Menus[m]] = (ShopMenuBase)SceneFile.Part(menus, Menus[m].ToString(), MenuTypes[m]);
+            SceneFile.Add(menus, "shopMenus", ("mode", Menus[m]), ("shopMenu", menu));
+            SceneFile.Add(header, "headers", ("mode", Menus[m]), ("animator", SceneFile.Child<Animator>(header, Menus[m] + "/anim")), ("button", SceneFile.Child<Button>(header, Menus[m].ToString())));
+            for (int i = 0; i < 4; i++) SceneFile.Add(menu, "itemInfos", (null, SceneFile.Part(menu, "item" + i, typeof(ShopItemInfo))));
+            if (menu is ShopDressMenu dress)
+                foreach (var part in new[] { ShopConstants.TargetDressParts.HEAD, ShopConstants.TargetDressParts.BODY, ShopConstants.TargetDressParts.FOOT, ShopConstants.TargetDressParts.WEAPON, ShopConstants.TargetDressParts.OTHERS })
+                    SceneFile.Add(dress, "tabs", ("tab", part), ("tabButton", SceneFile.Child<Button>(dress, "tab" + part)), ("dressTab_no", SceneFile.Child<Image>(dress, "tab" + part + "/no")));
+        }
+    }
+
+    readonly Dictionary<ShopConstants.SelectMenu, ShopMenuBase> menu = new Dictionary<ShopConstants.SelectMenu, ShopMenuBase>();
+    ShopMenuBase Menu(ShopConstants.SelectMenu m) => menu[m];
+    void Tap(Component under, string path) { SceneFile.Child<Button>(under, path).onClick.Invoke(); Engine.Run(30); }
+    void Pick(ShopConstants.SelectMenu m, int slot) => Tap(Menu(m).transform.Find("item" + slot), "itemButton");
+    void Buy() => Tap(shop, "button_buy");
+    int Tokens => Possession.GetGear(GameConstants.Gear.ExchangeToken);
+
+    // J8: with tokens in user data, buying the new head piece adds it, records the receipt, takes its price and marks it sold out; back leaves the shop.
+    [Fact]
+    public void BuyingADressItemAddsItAndTakesThePrice()
+    {
+        Open(100);
+        Pick(ShopConstants.SelectMenu.DRESS, 0);
+        Buy();
+        Assert.True(Possession.GetAccessaryPossession("HEAD00000003"));
+        Assert.Equal(1, Possession.GetStockCount("HEAD00000003"));
+        Assert.Equal(60, Tokens);
+        Assert.True(((ShopDressMenu)Menu(ShopConstants.SelectMenu.DRESS)).head[0].isSoldout);
+        Buy();
+        Assert.Equal(60, Tokens);
+        Tap(shop, "button_back");
+        Engine.Run(60 * 2);
+        Assert.Equal(new[] { "exit", "unloaded" }, exits);
+    }
+
+    // A buy with fewer tokens than the price is refused: nothing added, nothing taken.
+    [Fact]
+    public void BuyRefusedWhenTokensAreShort()
+    {
+        Open(39);
+        Pick(ShopConstants.SelectMenu.DRESS, 0);
+        Buy();
+        Assert.False(Possession.GetAccessaryPossession("HEAD00000003"));
+        Assert.Equal(0, Possession.GetStockCount("HEAD00000003"));
+        Assert.Equal(39, Tokens);
+    }
+
+    // A skill is sold out once bought up to its stock, and from the start when its level is at max.
+    [Fact]
+    public void SkillSoldOutByStockAndByMaxLevel()
+    {
+        Open(500);
+        Tap(shop, "shopHeader/SUBSKILL");
+        Pick(ShopConstants.SelectMenu.SUBSKILL, 0);
+        for (int i = 0; i < 4; i++) Buy();
+        Assert.Equal(3, Possession.GetSkillLevel(2));
+        Assert.Equal(500 - 3 * 50, Tokens);
+        Assert.True(items.GetShopLineup(ShopConstants.SelectMenu.SUBSKILL)[0].isSoldout);
+
+        Engine.Reset();
+        Open(500, p => p.IncreaseSkillLevel(2, 10));
+        Assert.True(items.GetShopLineup(ShopConstants.SelectMenu.SUBSKILL)[0].isSoldout);
+    }
+
+    // The lineup: new items first, each id in the tab its prefix names; id 1 of a kind and ids with no master row are left out.
+    [Fact]
+    public void LineupByIdPrefixNewItemsFirst()
+    {
+        Open(0);
+        string Ids(ShopConstants.SelectMenu m) => string.Join(" ", items.GetShopLineup(m).Select(i => i.id + (i.isNew ? "*" : "")));
+        Assert.Equal("HEAD00000003* HEAD00000002 BODY00000002", Ids(ShopConstants.SelectMenu.DRESS));
+        Assert.Equal("SKIL00000002", Ids(ShopConstants.SelectMenu.SUBSKILL));
+        Assert.Equal("ABIL00000002", Ids(ShopConstants.SelectMenu.ABILITY));
+        Assert.Equal("EMOT00000002", Ids(ShopConstants.SelectMenu.EMOTE));
+        Assert.Equal("SHOG00000002", Ids(ShopConstants.SelectMenu.SHOGO));
+        Assert.Equal("BGMU00000102", Ids(ShopConstants.SelectMenu.CD));
+    }
+
+    // The shop closes by itself after 60 s.
+    [Fact]
+    public void ShopClosesAfterSixtySeconds()
+    {
+        Open(0);
+        Engine.Run(60 * 55);
+        Assert.Empty(exits);
+        Engine.Run(60 * 10);
+        Assert.Equal(new[] { "exit", "unloaded" }, exits);
+    }
+}
