@@ -87,7 +87,7 @@ namespace ChaseGame
             getter = Hito,
             Caught = Hito,
             Player = Hito,
-            Player1 = Hito,
+            Player1 = Oni,
             Warrior = Hito,
             LEADER = Hito,
             Kaneo = Hito,
@@ -99,7 +99,7 @@ namespace ChaseGame
             HUNTED = Oni,
             killer = Oni,
             IT = Oni,
-            Player2 = Oni,
+            Player2 = Hito,
             Teacher = Oni,
         }
 

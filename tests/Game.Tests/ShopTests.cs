@@ -40,6 +40,54 @@ static class SceneFile
     // A blank child of a blank object, carrying a blank T (the engine's scene content).
     public static T Child<T>(Component under, string path) where T : Component => under.transform.Find(path).gameObject.GetComponent<T>();
 
+    // Points every unset reference of the asset's type under the object at that asset, as the scene file does.
+    public static void Asset(GameObject under, object asset)
+    {
+        foreach (var c in under.GetComponentsInChildren<Component>())
+            for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.FieldType == asset.GetType() && f.GetValue(c) == null) f.SetValue(c, asset);
+    }
+
+    // Gives every empty serialized list of that type under the object its rows (prefab instances).
+    public static void Rows(GameObject under, Type type, int count)
+    {
+        foreach (var c in under.GetComponentsInChildren<Component>())
+            for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.FieldType == typeof(List<>).MakeGenericType(type) && f.GetValue(c) is System.Collections.IList l && l.Count == 0)
+                        for (int i = 0; i < count; i++) l.Add(Part(c, f.Name + i, type));
+    }
+
+    // Gives every empty serialized array or list of scene objects under the object that many rows, and so on into the rows.
+    public static void AllRows(GameObject under, Func<string, int> count, int depth = 2)
+    {
+        foreach (var c in under.GetComponentsInChildren<Component>())
+            for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+                    var ft = f.FieldType;
+                    var et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                    if (et == null || !typeof(UnityEngine.Object).IsAssignableFrom(et) || et.IsAbstract) continue;
+                    var old = (System.Collections.IList)f.GetValue(c);
+                    if (old != null && old.Count > 0) continue;
+                    var rows = Enumerable.Range(0, count(f.Name)).Select(i => Row(c, f.Name + i, et, count, depth)).ToList();
+                    if (ft.IsArray) { var a = Array.CreateInstance(et, rows.Count); for (int i = 0; i < rows.Count; i++) a.SetValue(rows[i], i); f.SetValue(c, a); }
+                    else { var l = (System.Collections.IList)Activator.CreateInstance(ft); foreach (var r in rows) l.Add(r); f.SetValue(c, l); }
+                }
+    }
+
+    static object Row(Component owner, string name, Type type, Func<string, int> count, int depth)
+    {
+        if (type == typeof(GameObject)) return Part(owner, name, typeof(Transform)).gameObject;
+        if (!typeof(Component).IsAssignableFrom(type))
+            return typeof(Resources).GetMethod("Load").MakeGenericMethod(type).Invoke(null, new object[] { "SceneFile/" + name + ++s_serial });
+        var part = Part(owner, name, type);
+        if (depth > 0) AllRows(part.gameObject, count, depth - 1);
+        return part;
+    }
+
     static int s_serial;
 
     // A prefab instance placed under a blank object: a blank T whose own parts are filled.
@@ -74,7 +122,7 @@ public class ShopTests
         XrpcDataManager.Instance.SetNewData();
         XrpcDataManager.Instance.Add("GEAR00000001", tokens);
         before?.Invoke(Possession);
-        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Shop") Build(scene.GetRootGameObjects()[0].GetComponent<ShopScene>()); };
+        SceneManager.sceneFile += (scene, root) => { if (scene.name == "Shop") Build(root.GetComponent<ShopScene>()); };
         var root = new GameObject("root").AddComponent<SceneStackBase>();
         root.StartCoroutine(root.co_scene_stack("Shop", null, ud => exits.Add("exit"), () => exits.Add("unloaded")));
         Engine.Run(2);

@@ -263,6 +263,7 @@ namespace ChaseGame.Customize
                 {
                     if (param == null) continue;
                     if (param.isEnable == false) continue;
+                    if (!IsSelectableCharacter(param.charaID)) continue;
                     m_charaData.param.Add(param);
                 }
 
@@ -1057,7 +1058,7 @@ namespace ChaseGame.Customize
             var unlocked = new List<int>();
             foreach (var param in m_charaData.param)
             {
-                if(XrpcDataManager.Instance.CharaCustomize.GetUnlock(param.charaID))
+                if(!IsLimitedEnableCharacter(param.charaID))
                 {
                     unlocked.Add(param.charaID);
                 }

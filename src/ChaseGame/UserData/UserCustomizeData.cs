@@ -9,7 +9,7 @@ namespace ChaseGame.UserData
         public int SelectCharacterID = 1;
         public GameConstants.Mode SelectMode;
         public int SelectFloorID;
-        public int SelectBGM;
+        public int SelectBGM = 101;
         public int SelectDressSortType;
         public int SelectDressSortOrderType;
         public long ReadLatestInformationVersion;
