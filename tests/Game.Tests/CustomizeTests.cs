@@ -16,7 +16,7 @@ public class CustomizeTests
     public CustomizeTests() => Engine.Reset();
 
     // How many rows the scene files give a list, where it is not the usual eight.
-    static readonly Dictionary<string, int> Rows = new Dictionary<string, int> { ["m_abilities"] = 3, ["m_abilityInfoText"] = 3, ["customizeDataList"] = 2 };
+    static readonly Dictionary<string, int> Rows = new Dictionary<string, int> { ["m_abilities"] = 3, ["m_abilityInfoText"] = 3, ["customizeDataList"] = 2, ["categoryList"] = 5 };
 
     List<string> exits = new List<string>();
 
@@ -25,6 +25,7 @@ public class CustomizeTests
         XrpcServer.Reset();
         SystemDataManager.Instance.GetSystemData(null);
         XrpcDataManager.Instance.SetNewData();
+        XrpcDataManager.Instance.Add("HEAD00000005", 1);
         SceneManager.sceneFile += (scene, r) =>
         {
             var master = MasterDataManager.GetInstance();
@@ -56,6 +57,13 @@ public class CustomizeTests
         Clip(cs, "m_charaInfoAnimeEvent");
         cs.OnPressCustomizeButton();
         Engine.Run(60 * 5);
+        var dress = UnityEngine.Object.FindObjectOfType<CustomizeSubUIDressUp>();
+        var item = dress.transform.Find("itemDataList0").GetComponent<DressUpItemData>();
+        Console.WriteLine($"DBG item {item.ItemID} {item.IsEnable} {item.Selected}");
+        var button = (DressUpItemButton)SceneFile.Part(item, "button", typeof(DressUpItemButton), ("m_data", item));
+        SceneFile.Child<Button>(button, "m_button").onClick.Invoke();
+        Engine.Run(30);
+        Console.WriteLine($"DBG head {XrpcDataManager.Instance.CharaCustomize.GetCharaData(2).HitoHeadAccessaryId}");
         for (int i = 0; i < SceneManager.sceneCount; i++) Console.WriteLine("DBG scene " + SceneManager.GetSceneAt(i).name);
         Engine.Run(60 * 70);
         Console.WriteLine("DBG " + string.Join(",", exits));

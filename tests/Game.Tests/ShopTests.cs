@@ -91,13 +91,17 @@ static class SceneFile
     static int s_serial;
 
     // A prefab instance placed under a blank object: a blank T whose own parts are filled.
-    public static Component Part(Component under, string name, Type type)
+    public static Component Part(Component under, string name, Type type, params (string field, object value)[] set)
     {
         var c = (Component)typeof(Resources).GetMethod("Load").MakeGenericMethod(type).Invoke(null, new object[] { "SceneFile/" + name + ++s_serial });
         c.gameObject.name = name;
+        foreach (var (f, v) in set) Field(type, f).SetValue(c, v);
         c.transform.SetParent(under.transform);
         return c;
     }
+
+    // Sets a serialized value.
+    public static void Set(object owner, string field, object value) => Field(owner.GetType(), field).SetValue(owner, value);
 }
 
 public class ShopTests
@@ -161,8 +165,8 @@ public class ShopTests
         Open(100);
         Pick(ShopConstants.SelectMenu.DRESS, 0);
         Buy();
-        Assert.True(Possession.GetAccessaryPossession("HEAD00000003"));
-        Assert.Equal(1, Possession.GetStockCount("HEAD00000003"));
+        Assert.True(Possession.GetAccessaryPossession("HEAD00000006"));
+        Assert.Equal(1, Possession.GetStockCount("HEAD00000006"));
         Assert.Equal(60, Tokens);
         Assert.True(((ShopDressMenu)Menu(ShopConstants.SelectMenu.DRESS)).head[0].isSoldout);
         Buy();
@@ -179,8 +183,8 @@ public class ShopTests
         Open(39);
         Pick(ShopConstants.SelectMenu.DRESS, 0);
         Buy();
-        Assert.False(Possession.GetAccessaryPossession("HEAD00000003"));
-        Assert.Equal(0, Possession.GetStockCount("HEAD00000003"));
+        Assert.False(Possession.GetAccessaryPossession("HEAD00000006"));
+        Assert.Equal(0, Possession.GetStockCount("HEAD00000006"));
         Assert.Equal(39, Tokens);
     }
 
@@ -207,7 +211,7 @@ public class ShopTests
     {
         Open(0);
         string Ids(ShopConstants.SelectMenu m) => string.Join(" ", items.GetShopLineup(m).Select(i => i.id + (i.isNew ? "*" : "")));
-        Assert.Equal("HEAD00000003* HEAD00000002 BODY00000002", Ids(ShopConstants.SelectMenu.DRESS));
+        Assert.Equal("HEAD00000006* HEAD00000005 BODY00000005", Ids(ShopConstants.SelectMenu.DRESS));
         Assert.Equal("SKIL00000002", Ids(ShopConstants.SelectMenu.SUBSKILL));
         Assert.Equal("ABIL00000002", Ids(ShopConstants.SelectMenu.ABILITY));
         Assert.Equal("EMOT00000002", Ids(ShopConstants.SelectMenu.EMOTE));

@@ -14,8 +14,9 @@ namespace ChaseGame.Customize
 
         private void OnEnable()
         {
-            // The lookup result is discarded; calling this has no effect beyond the search.
-            GameObject.Find("CustomizeEventHub")?.GetComponent<CustomizeEventHub>();
+            var eventHub = GameObject.Find("CustomizeEventHub")?.GetComponent<CustomizeEventHub>();
+            if (eventHub == null) return;
+            foreach (var button in ItemButtons) button.SetEvent(eventHub.UiUpdateEvent);
         }
     }
 }

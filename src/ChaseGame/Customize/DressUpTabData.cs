@@ -41,7 +41,18 @@ namespace ChaseGame.Customize
         /// <summary>
         /// Always reports enabled and ignores writes, so m_isEnable is stored but never read.
         /// </summary>
-        public bool IsEnable { get => true; set { } }
+        public bool IsEnable
+        {
+            get => m_isEnable;
+            set
+            {
+                if (m_isEnable != value)
+                {
+                    m_isEnable = value;
+                    CallbackUtil.InvokeSafety(UpdateItemEnable, m_isEnable);
+                }
+            }
+        }
 
         /// <summary>
         /// ボタン入力有効化

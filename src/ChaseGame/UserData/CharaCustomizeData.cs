@@ -9,7 +9,7 @@ namespace ChaseGame.UserData
 
         static MasterDataManager Master => MasterDataManager.GetInstance();
 
-        // A character's record is made on first use from the master row: default skill and abilities, the first title, level 1.
+        // A character's record is made on first use from the master row: default skill, abilities and dress, the first title, level 1.
         public UserCustomizeCharaData GetCharaData(int charaId)
         {
             if (!Characters.TryGetValue(charaId, out var data))
@@ -20,6 +20,11 @@ namespace ChaseGame.UserData
                 {
                     data.skillID = param.skillIDs.Length > 1 ? param.skillIDs[1] : 0;
                     for (int i = 0; i < data.abilityID.Length && i < param.abilityIDs.Length; i++) data.abilityID[i] = param.abilityIDs[i];
+                    data.HitoHeadAccessaryId = param.defaultHitoHeadAccID; data.HitoBodyAccessaryId = param.defaultHitoBodyAccID;
+                    data.HitoFootAccessaryId = param.defaultHitoFootAccID; data.HitoOthersAccessaryId = param.defaultHitoOthersAccID;
+                    data.OniHeadAccessaryId = param.defaultOniHeadAccID; data.OniBodyAccessaryId = param.defaultOniBodyAccID;
+                    data.OniFootAccessaryId = param.defaultOniFootAccID; data.OniOthersAccessaryId = param.defaultOniOthersAccID;
+                    data.weaponAccessaryId = param.defaultOniWeaponAccID;
                 }
             }
             return data;
