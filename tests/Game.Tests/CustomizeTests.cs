@@ -20,12 +20,12 @@ public class CustomizeTests
 
     List<string> exits = new List<string>();
 
-    void Open()
+    void Open(Action<XrpcDataManager> before = null)
     {
         XrpcServer.Reset();
         SystemDataManager.Instance.GetSystemData(null);
         XrpcDataManager.Instance.SetNewData();
-        XrpcDataManager.Instance.Add("HEAD00000005", 1);
+        before?.Invoke(XrpcDataManager.Instance);
         SceneManager.sceneFile += (scene, r) =>
         {
             var master = MasterDataManager.GetInstance();
@@ -46,26 +46,61 @@ public class CustomizeTests
         Engine.Run(30);
     }
 
-    [Fact]
-    public void Probe()
+    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+    static XrpcDataManager Data => XrpcDataManager.Instance;
+
+    // The screen's own button over a data slot, as the scene file pairs them; a tap on it.
+    readonly Dictionary<Component, Component> buttons = new Dictionary<Component, Component>();
+    void Tap(Component data, Type buttonType)
     {
-        Open();
-        var cs = UnityEngine.Object.FindObjectOfType<CharacterSelect>();
-        cs.OnPressRight();
-        Engine.Run(60 * 2);
-        Console.WriteLine("DBG chara " + XrpcDataManager.Instance.UserCustomize.SelectCharacterID);
-        Clip(cs, "m_charaInfoAnimeEvent");
-        cs.OnPressCustomizeButton();
-        Engine.Run(60 * 5);
-        var dress = UnityEngine.Object.FindObjectOfType<CustomizeSubUIDressUp>();
-        var item = dress.transform.Find("itemDataList0").GetComponent<DressUpItemData>();
-        Console.WriteLine($"DBG item {item.ItemID} {item.IsEnable} {item.Selected}");
-        var button = (DressUpItemButton)SceneFile.Part(item, "button", typeof(DressUpItemButton), ("m_data", item));
+        if (!buttons.TryGetValue(data, out var button)) button = buttons[data] = SceneFile.Part(data, "button", buttonType, ("m_data", data));
         SceneFile.Child<Button>(button, "m_button").onClick.Invoke();
         Engine.Run(30);
-        Console.WriteLine($"DBG head {XrpcDataManager.Instance.CharaCustomize.GetCharaData(2).HitoHeadAccessaryId}");
-        for (int i = 0; i < SceneManager.sceneCount; i++) Console.WriteLine("DBG scene " + SceneManager.GetSceneAt(i).name);
-        Engine.Run(60 * 70);
-        Console.WriteLine("DBG " + string.Join(",", exits));
+    }
+    static Component Slot(Component ui, string list, int i, Type type) => ui.transform.Find(list + i).gameObject.GetComponent(type);
+    static void Mode(CustomizeConstants.SettingMode mode) { Find<CustomizeEventHub>().UiUpdateEvent.ChangeSettingMode(mode); Engine.Run(30); }
+
+    // From character select (scroll one right, then the dress-up button) into customize main.
+    CharacterSelect ToCustomize(Action<XrpcDataManager> before = null)
+    {
+        Open(before);
+        var select = Find<CharacterSelect>();
+        select.OnPressRight();
+        Engine.Run(60 * 2);
+        Clip(select, "m_charaInfoAnimeEvent");
+        select.OnPressCustomizeButton();
+        Engine.Run(60 * 3);
+        return select;
+    }
+
+    // J9: a character chosen in character select, then a dress part, a skill and a skill level-up (paid with bonus points) in customize main,
+    // each written to the user data; the exit returns to character select, whose decide ends the scene with NON.
+    [Fact]
+    public void SelectedCharacterDressSkillAndLevelUpLandInUserData()
+    {
+        ToCustomize(d => { d.Add("HEAD00000005", 1); d.Add("SKIL00000002", 1); d.CharaCustomize.AddLevelBonus(2, 3); });
+        Assert.Equal(2, Data.UserCustomize.SelectCharacterID);
+
+        Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
+        Assert.Equal("HEAD00000005", Data.CharaCustomize.GetCharaData(2).HitoHeadAccessaryId);
+
+        Mode(CustomizeConstants.SettingMode.SKILL);
+        Tap(Slot(Find<CustomizeSubUISkill>(), "itemDataList", 0, typeof(SkillSettingItemData)), typeof(SkillSettingItemButton));
+        Assert.Equal(2, Data.CharaCustomize.GetSkillID(2));
+
+        Mode(CustomizeConstants.SettingMode.LEVELUP);
+        var lvup = Find<CustomizeSubUILvup>();
+        Tap(Slot(lvup, "skillDataList", 1, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
+        SceneFile.Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
+        Engine.Run(30);
+        int unique = MasterDataManager.GetInstance().CharaData.GetCharaData(2).skillIDs[0];
+        Assert.Equal(2, Data.PossessionData.GetSkillLevel(unique));
+        Assert.Equal(1, Data.CharaCustomize.GetLevelBonus(2));
+
+        Find<CustomizeEventHub>().UiUpdateEvent.MatchingCustomizeExit();
+        Engine.Run(60 * 3);
+        Find<CharacterSelect>().OnPressEnterButton();
+        Engine.Run(60 * 3);
+        Assert.Equal(new[] { "exit NON", "unloaded" }, exits);
     }
 }
