@@ -103,4 +103,86 @@ public class CustomizeTests
         Engine.Run(60 * 3);
         Assert.Equal(new[] { "exit NON", "unloaded" }, exits);
     }
+
+    // Equip rules: a part goes on only in a role its master row allows and on a character the row lists.
+    [Fact]
+    public void DressPartsFollowTheirRowsRoleAndCharacters()
+    {
+        ToCustomize(d => { d.Add("HEAD00000001", 1); d.Add("HEAD00000006", 1); });
+        var update = Find<CustomizeEventHub>().UserDataUpdateEventHub.UpdateAccessary;
+        var chara = Data.CharaCustomize.GetCharaData(2);
+        update(2, CustomizeConstants.DisplayRole.Hito, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000006");
+        Assert.Equal("HEAD00000002", chara.HitoHeadAccessaryId);
+        update(2, CustomizeConstants.DisplayRole.Oni, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000006");
+        Assert.Equal("HEAD00000006", chara.OniHeadAccessaryId);
+        update(2, CustomizeConstants.DisplayRole.Hito, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000001");
+        Assert.Equal("HEAD00000002", chara.HitoHeadAccessaryId);
+        update(2, CustomizeConstants.DisplayRole.Oni, CustomizeConstants.TargetDressParts.HEAD, "");
+        Assert.Equal("HEAD00000002", chara.OniHeadAccessaryId);
+    }
+
+    // The dress list shows owned parts the character can wear in the role, newest first; the sort buttons switch to name order and
+    // reverse it, and the choice is kept in the user data.
+    [Fact]
+    public void DressListSortedByRecordOrNameAndKept()
+    {
+        ToCustomize(d => { d.PossessionData.SetAccessaryPossession("HEAD00000005", 100); d.PossessionData.SetAccessaryPossession("HEAD00000004", 200); d.Add("HEAD00000006", 1); });
+        var dress = Find<CustomizeSubUIDressUp>();
+        string Shown() => string.Join(" ", Enumerable.Range(0, 3).Select(i => (DressUpItemData)Slot(dress, "itemDataList", i, typeof(DressUpItemData))).Where(d => d.IsEnable).Select(d => d.ItemID));
+        Assert.Equal("HEAD00000004 HEAD00000005", Shown());
+        SceneFile.Child<Button>(dress, "sortUI/SortTypeButton").onClick.Invoke();
+        Assert.Equal("HEAD00000005 HEAD00000004", Shown());
+        SceneFile.Child<Button>(dress, "sortUI/SortOrderButton").onClick.Invoke();
+        Assert.Equal("HEAD00000004 HEAD00000005", Shown());
+        Assert.Equal(((int)DressUpSort.SortType.NAME, (int)DressUpSort.SortOrderType.UP), (Data.UserCustomize.SelectDressSortType, Data.UserCustomize.SelectDressSortOrderType));
+    }
+
+    // A level-up that costs more bonus points than the character holds opens no dialog and changes nothing.
+    [Fact]
+    public void LevelUpRefusedWhenBonusIsShort()
+    {
+        ToCustomize(d => d.CharaCustomize.AddLevelBonus(2, 1));
+        Mode(CustomizeConstants.SettingMode.LEVELUP);
+        var lvup = Find<CustomizeSubUILvup>();
+        Tap(Slot(lvup, "skillDataList", 1, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
+        SceneFile.Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
+        Engine.Run(30);
+        int unique = MasterDataManager.GetInstance().CharaData.GetCharaData(2).skillIDs[0];
+        Assert.Equal(0, Data.PossessionData.GetSkillLevel(unique));
+        Assert.Equal(1, Data.CharaCustomize.GetLevelBonus(2));
+        Find<CustomizeEventHub>().UserDataUpdateEventHub.UpdateSkillLvup(2, unique, 2, 2);
+        Assert.Equal((0, 1), (Data.PossessionData.GetSkillLevel(unique), Data.CharaCustomize.GetLevelBonus(2)));
+    }
+
+    // A character that is neither unlocked nor released by the server is not in the list: scrolling passes from the last selectable
+    // character back to the first. Once unlocked it can be chosen.
+    [Fact]
+    public void LockedCharacterNotSelectable()
+    {
+        var file = System.IO.Path.GetTempFileName();
+        var path = XrpcServer.SystemDataPath;
+        var sys = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(path));
+        sys["enableCharacter"]["enable_chara_list"] = new Newtonsoft.Json.Linq.JArray(1, 2);
+        System.IO.File.WriteAllText(file, sys.ToString());
+        try
+        {
+            XrpcServer.SystemDataPath = file;
+            foreach (var unlocked in new[] { false, true })
+            {
+                Engine.Reset();
+                Open(d => d.CharaCustomize.UnlockChara(3, unlocked));
+                var select = Find<CharacterSelect>();
+                var seen = new List<int>();
+                for (int i = 0; i < 3; i++)
+                {
+                    select.OnPressRight();
+                    Engine.Run(60 * 2);
+                    Clip(select, "m_charaInfoAnimeEvent");
+                    seen.Add(Data.UserCustomize.SelectCharacterID);
+                }
+                Assert.Equal(unlocked ? new[] { 2, 3, 1 } : new[] { 2, 1, 2 }, seen);
+            }
+        }
+        finally { XrpcServer.SystemDataPath = path; XrpcServer.Reset(); System.IO.File.Delete(file); }
+    }
 }

@@ -63,7 +63,7 @@ namespace ChaseGame.Customize
             yield return EasingAsync(trans, endPos, duration, mode);
 
             // Removing the entry here can also drop the state of a newer ease on the same
-            // Transform.
+            // Transform, which then stops where it is.
             m_runningState.Remove(trans);
         }
 
@@ -86,7 +86,7 @@ namespace ChaseGame.Customize
 
             while (currentTime < duration)
             {
-                if (m_runningState[trans] == STATE.RUNNING)
+                if (m_runningState.TryGetValue(trans, out var state) && state == STATE.RUNNING)
                 {
                     switch (mode)
                     {
@@ -181,7 +181,7 @@ namespace ChaseGame.Customize
 
             while (currentFrame < duration)
             {
-                if (m_runningState[trans] == STATE.RUNNING)
+                if (m_runningState.TryGetValue(trans, out var state) && state == STATE.RUNNING)
                 {
                     Vector3 currentParam = Vector3.zero;
 
