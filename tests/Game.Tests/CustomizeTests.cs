@@ -16,7 +16,11 @@ public class CustomizeTests
     public CustomizeTests() => Engine.Reset();
 
     // How many rows the scene files give a list, where it is not the usual eight.
-    static readonly Dictionary<string, int> Rows = new Dictionary<string, int> { ["m_abilities"] = 3, ["m_abilityInfoText"] = 3, ["customizeDataList"] = 2, ["categoryList"] = 5 };
+    static readonly Dictionary<string, int> Rows = new Dictionary<string, int>
+    {
+        ["CharaSelectProfile.m_abilities"] = 3, ["CharaSelectProfile.m_abilityInfoText"] = 3, ["CustomizeSubUIAbility.customizeDataList"] = 2,
+        ["CustomizeSubUIDressUp.categoryList"] = 5,
+    };
 
     List<string> exits = new List<string>();
 
@@ -96,6 +100,8 @@ public class CustomizeTests
         int unique = MasterDataManager.GetInstance().CharaData.GetCharaData(2).skillIDs[0];
         Assert.Equal(2, Data.PossessionData.GetSkillLevel(unique));
         Assert.Equal(1, Data.CharaCustomize.GetLevelBonus(2));
+
+        Assert.Equal((1, 1, 1), (Data.MissionData.GetMissionCount(1, 3), Data.MissionData.GetMissionCount(1, 2), Data.MissionData.GetMissionCount(2, 2)));
 
         Find<CustomizeEventHub>().UiUpdateEvent.MatchingCustomizeExit();
         Engine.Run(60 * 3);
@@ -184,5 +190,41 @@ public class CustomizeTests
             }
         }
         finally { XrpcServer.SystemDataPath = path; XrpcServer.Reset(); System.IO.File.Delete(file); }
+    }
+
+    // The other tabs: an ability into slot 3, two chat slots swapped, a title (counted for its mission) and a BGM; the new marks of the
+    // shown items are released when the screen closes.
+    [Fact]
+    public void AbilityChatTitleAndBgmLandInUserData()
+    {
+        ToCustomize(d => { d.Add("ABIL00000006", 1); foreach (var c in new[] { 1, 2, 3, 4 }) d.Add("CHAT0000000" + c, 1); d.Add("SHOG00000002", 1); d.Add("BGMU00000102", 1); });
+
+        Mode(CustomizeConstants.SettingMode.ABILITY);
+        var ability = Find<CustomizeSubUIAbility>();
+        Tap(Slot(ability, "customizeDataList", 1, typeof(AbilitySettingData)), typeof(AbilitySettingButton));
+        Tap(Slot(ability, "itemDataList", 0, typeof(AbilitySettingData)), typeof(AbilitySettingButton));
+        Assert.Equal((4, 6), (Data.CharaCustomize.GetAbilityID(2, 2), Data.CharaCustomize.GetAbilityID(2, 3)));
+
+        Mode(CustomizeConstants.SettingMode.CHAT);
+        var chat = Find<CustomizeSubUIChat>();
+        Tap(Slot(chat, "customizeDataList", 4, typeof(ChatCustomizeData)), typeof(ChatCustomizeButton));
+        Tap(Slot(chat, "itemDataList", 1, typeof(ChatCustomizeData)), typeof(ChatCustomizeButton));
+        Assert.Equal((GameConstants.ChatCategory)1, Data.CharaCustomize.GetChatCategory(2, GameConstants.Role.Hito, 4));
+        Assert.Equal(GameConstants.ChatCategory.Invalid, Data.CharaCustomize.GetChatCategory(2, GameConstants.Role.Hito, 1));
+
+        Mode(CustomizeConstants.SettingMode.SHOGO);
+        Tap(Slot(Find<CustomizeSubUIShogo>(), "itemDataList", 0, typeof(ShogoSettingItemData)), typeof(ShogoSettingItemButton));
+        Assert.Equal(2, Data.CharaCustomize.GetShogoID(2));
+        Assert.Equal(1, Data.MissionData.GetMissionCount(2, 1));
+
+        Mode(CustomizeConstants.SettingMode.BGM);
+        Tap(Slot(Find<CustomizeSubUIBGM>(), "itemDataList", 0, typeof(BGMSettingItemData)), typeof(BGMSettingItemButton));
+        Assert.Equal(102, Data.UserCustomize.SelectBGM);
+
+        Assert.True(Data.PossessionData.IsAbilityNew(6));
+        Find<CustomizeEventHub>().UiUpdateEvent.MatchingCustomizeExit();
+        Engine.Run(60 * 3);
+        Assert.False(Data.PossessionData.IsAbilityNew(6));
+        Assert.False(Data.PossessionData.IsShogoNew(2));
     }
 }

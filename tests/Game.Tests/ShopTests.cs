@@ -72,7 +72,7 @@ static class SceneFile
                     if (et == null || !typeof(UnityEngine.Object).IsAssignableFrom(et) || et.IsAbstract) continue;
                     var old = (System.Collections.IList)f.GetValue(c);
                     if (old != null && old.Count > 0) continue;
-                    var rows = Enumerable.Range(0, count(f.Name)).Select(i => Row(c, f.Name + i, et, count, depth)).ToList();
+                    var rows = Enumerable.Range(0, count(t.Name + "." + f.Name)).Select(i => Row(c, f.Name + i, et, count, depth)).ToList();
                     if (ft.IsArray) { var a = Array.CreateInstance(et, rows.Count); for (int i = 0; i < rows.Count; i++) a.SetValue(rows[i], i); f.SetValue(c, a); }
                     else { var l = (System.Collections.IList)Activator.CreateInstance(ft); foreach (var r in rows) l.Add(r); f.SetValue(c, l); }
                 }
