@@ -125,6 +125,13 @@ public class CustomizeTests
         Assert.Equal("HEAD00000002", chara.HitoHeadAccessaryId);
         update(2, CustomizeConstants.DisplayRole.Oni, CustomizeConstants.TargetDressParts.HEAD, "");
         Assert.Equal("HEAD00000002", chara.OniHeadAccessaryId);
+
+        // After the hito/oni switch the list holds the oni's parts, and a tap dresses the oni.
+        Find<CustomizeEventHub>().UiUpdateEvent.ChangeRole();
+        Engine.Run(30);
+        Assert.Equal(CustomizeConstants.DisplayRole.Oni, CustomizeSceneData.CharaRole);
+        Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
+        Assert.Equal(("HEAD00000006", "HEAD00000002"), (chara.OniHeadAccessaryId, chara.HitoHeadAccessaryId));
     }
 
     // The dress list shows owned parts the character can wear in the role, newest first; the sort buttons switch to name order and

@@ -229,4 +229,19 @@ public class ShopTests
         Engine.Run(60 * 10);
         Assert.Equal(new[] { "exit", "unloaded" }, exits);
     }
+
+    // Try-on: the oni-only head shows no preview on the hito model; after the hito/oni switch it is worn by the oni model.
+    [Fact]
+    public void OniItemTriedOnTheOniModel()
+    {
+        Open(0);
+        var noPreview = SceneFile.Child<Animator>(shop, "noPreviewAnimator");
+        Pick(ShopConstants.SelectMenu.DRESS, 0);
+        Assert.True(noPreview.GetCurrentAnimatorStateInfo(0).IsName("in"));
+        Tap(shop, "HitoOniChangeButton");
+        Engine.Run(30);
+        Pick(ShopConstants.SelectMenu.DRESS, 0);
+        Assert.True(noPreview.GetCurrentAnimatorStateInfo(0).IsName("out"));
+        Assert.Equal(CharaEquipRole.ONI, SceneFile.Child<Shop3dCharacter>(shop, "shop3DCharacter").m_characterRole);
+    }
 }

@@ -260,6 +260,7 @@ namespace ChaseGame.Customize
 
             // 保存。
             CustomizeSceneData.CharaRole = role;
+            m_currentRole = role;
 
             // OnVisible runs on every role switch. It resets the facing to front and reapplies the
             // Idle or Select motion.
