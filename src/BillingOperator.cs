@@ -35,6 +35,10 @@ public class BillingOperator : CustomYieldInstruction
             if (result == null)
             {
                 result = TryPay();
+                if (result?.result == BillingResult.Result.Success)
+                {
+                    UJKPlaySession.Instance.lastPayment = result.billingType;
+                }
             }
             return result == null;
         }

@@ -20,6 +20,8 @@ public class UJKPlaySession
     public int continueCount { get; private set; }
     public int consumeCreditCount { get; private set; }
     public int consumePaseliPrice { get; private set; }
+    // How the last consume was paid (BillingOperator); the start or continue event after it books it.
+    public BillingType lastPayment { get; set; }
 
     public static void Startup(CardUid cardUid)
     {
@@ -84,13 +86,26 @@ public class UJKPlaySession
 
     public void GameStartEvent()
     {
-        consumeCreditCount += GetNeedCredits(UJKConsumeType.Charge);
+        Book(UJKConsumeType.Charge);
     }
 
     public void GameContinueEvent()
     {
         continueCount++;
-        consumeCreditCount += GetNeedCredits(UJKConsumeType.Game);
+        Book(UJKConsumeType.Game);
+    }
+
+    void Book(UJKConsumeType type)
+    {
+        if (lastPayment == BillingType.Paseli)
+        {
+            consumePaseliPrice += GetPaseliPrice(type);
+        }
+        else if (lastPayment == BillingType.Credit)
+        {
+            consumeCreditCount += GetNeedCredits(type);
+        }
+        lastPayment = BillingType.None;
     }
 
     public void GamePlayStartEvent(bool paid)

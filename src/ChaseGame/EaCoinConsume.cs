@@ -32,6 +32,8 @@ namespace ChaseGame
       if (m_operator.result.result == BillingResult.Result.Success)
       {
                 UJKPlaySession.Instance.GameStartEvent();
+                // Paid: a running out of the entry timer no longer breaks the entry.
+                EntrySceneData.TimerSystem.ResetTimer();
         // Tells the session whether the payment was of type witharcade.
         UJKPlaySession.Instance.GamePlayStartEvent(m_operator.result.billingType == BillingType.witharcade );
       }

@@ -185,9 +185,9 @@ Debug.Log(string.Format("Card Scan : success"));
         //(2021/12/28) ユーザーデータ処理のため処理を切り分ける
         yield return XrpcDataManager.Instance.CoCheckIn();
 
-        // Only Unknown counts as success here; any other error type is shown as play on another
+        // Only None counts as success here; any other error type is shown as play on another
         // cabinet.
-        if (XrpcDataManager.Instance.ErrorType == XrpcMethodErrorType.Unknown)
+        if (XrpcDataManager.Instance.ErrorType == XrpcMethodErrorType.None)
         {
           m_bannerText.text = c_correctText;
 

@@ -63,6 +63,20 @@ namespace KAMUNITY
             }
         }
 
+        // The PIN check of a registered card: 0 when the pass is the card's, StatusWrongPass when not.
+        public static class XrpcMethodAuthpass
+        {
+            public const int StatusWrongPass = 116;
+            public class Response { }
+
+            public static void Request(string url, CardUid.CardType type, string uid, string pass, bool retry, XrpcCallback<Response> cb, object cb_param)
+            {
+                var xrpc = new Xrpc();
+                if (!xrpc.Offline() && !XrpcServer.CheckPin(uid, pass)) xrpc.Status.status_code = StatusWrongPass;
+                cb?.Invoke(xrpc, new Response(), cb_param);
+            }
+        }
+
         public static class XrpcMethodBindmodel
         {
             public class Response { }

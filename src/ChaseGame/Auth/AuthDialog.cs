@@ -14,9 +14,11 @@ namespace ChaseGame.Auth
         }
 
         public const int PinLength = 4;
+        public const int MissCountMax = 3;
 
         readonly StringBuilder m_Input = new StringBuilder();
         TimerSystem m_TimerSystem;
+        int m_MissCount;
 
         public Status DialogStatus { get; private set; } = Status.Processing;
         public string CardPass { get; private set; }
@@ -30,11 +32,26 @@ namespace ChaseGame.Auth
                 return;
             }
             m_Input.Append(digit);
-            if (m_Input.Length >= PinLength)
+            if (m_Input.Length < PinLength)
             {
-                CardPass = m_Input.ToString();
-                DialogStatus = Status.Finish;
+                return;
             }
+            // The card's PIN is checked on the server: a wrong one clears the input, and the third ends the check.
+            var pass = m_Input.ToString();
+            m_Input.Clear();
+            var card = UJKPlaySession.Instance.cardUid;
+            KAMUNITY.XrpcModuleCardmng.XrpcMethodAuthpass.Request("", card.type, card.uid, pass, false, (xrpc, res, cb_param) =>
+            {
+                if (!xrpc.Status.HasError())
+                {
+                    CardPass = pass;
+                    DialogStatus = Status.Finish;
+                }
+                else if (++m_MissCount >= MissCountMax)
+                {
+                    DialogStatus = Status.Break;
+                }
+            }, null);
         }
 
         public void Cancel()

@@ -215,7 +215,7 @@ namespace ChaseGame.Entry
 
             string cumpPIN = string.Empty;
 
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < 10; i++)
             {
                 cumpPIN = string.Empty;
                 for (int j = 0; j < 4; j++)
@@ -251,6 +251,7 @@ namespace ChaseGame.Entry
                                // On success the ref and data IDs are stored both in the scene data
                                // and in the play session.
                                EntrySceneData.ReadCardInfo.Set(true, res.refid, res.dataid);
+                               EntrySceneData.CardPass = m_numberPad.GetInputString();
                                //WebBIllingのリトライ用
                                UJKPlaySession.Instance.SetEntryResult(EntrySceneData.UserCode, false, true, res.refid, res.dataid, false);
                                Debug.Log("Get Ref ID Status : success");

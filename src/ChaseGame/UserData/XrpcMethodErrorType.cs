@@ -5,9 +5,9 @@ namespace ChaseGame.UserData
         None = 0,
         NON_ERROR = None,
         Template = None,
-        Unknown = None,
         Http404,
         Connection,
         Conflict,
+        Unknown,
     }
 }

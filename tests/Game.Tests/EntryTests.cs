@@ -1,0 +1,179 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ChaseGame.Auth;
+using ChaseGame.Entry;
+using ChaseGame.UserData;
+using GameServer;
+using KAMUNITY;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+// The entry behind the licence check: EntryRoot loaded under a scene-stack root, as UJKGameRoot loads it after the attract loop
+// (with the TapEffect sub-scene it adds first), stepped by the frame loop, with inputs on the cabinet I/O stand-in and touches on
+// the screens' own buttons and pads.
+public class EntryTests
+{
+    const string Card = "E004010000000001";
+
+    readonly SceneStackBase root;
+    object result;
+    bool ended;
+
+    public EntryTests()
+    {
+        Engine.Reset();
+        XrpcServer.Reset();
+        UJKPlaySession.Unload();
+        XrpcDataManager.Instance.SetNewData();
+        AvsEa3Coin.SetBalance(0);
+        root = new GameObject("UJKGameRoot").AddComponent<SceneStackBase>();
+        root.StartCoroutine(root.co_scene_stack("TapEffect"));
+        Engine.Run(2);
+    }
+
+    void StartEntry()
+    {
+        result = null;
+        ended = false;
+        root.StartCoroutine(root.co_scene_stack("EntryRoot", null, ud => result = ud.sceneReturn, () => ended = true));
+    }
+
+    static string Top()
+    {
+        var s = SceneManager.GetSceneAt(SceneManager.sceneCount - 1);
+        return s.name;
+    }
+
+    // Steps until the scene is on top and has had half a second to start; false when the entry ends first.
+    bool RunTo(string scene, float seconds = 60)
+    {
+        for (int f = 0; f < seconds * 60 && !ended; f++)
+        {
+            Engine.Step();
+            if (Top() == scene)
+            {
+                Engine.Run(30);
+                return true;
+            }
+        }
+        return false;
+    }
+
+    void RunToEnd(float seconds = 120)
+    {
+        for (int f = 0; f < seconds * 60 && !ended; f++) Engine.Step();
+        Assert.True(ended);
+    }
+
+    void Run(IEnumerator co)
+    {
+        bool done = false;
+        root.StartCoroutine(Then(co, () => done = true));
+        while (!done) Engine.Step();
+    }
+
+    static IEnumerator Then(IEnumerator co, System.Action end) { yield return co; end(); }
+
+    static void Press(BooleanInputType b)
+    {
+        IOBehaviour.Main.SetInput(b, true);
+        Engine.Step();
+        IOBehaviour.Main.SetInput(b, false);
+        Engine.Step();
+    }
+
+    static T Field<T>(object o, string name) =>
+        (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+    static void PadInput(string pin)
+    {
+        var pad = Object.FindObjectOfType<ChaseGame.Entry.NumberPad.NumberPad>();
+        foreach (var d in pin) pad.PressPlate(System.Array.IndexOf(pad.Pattern, d - '0'));
+        Engine.Run(10);
+    }
+
+    // Keys of the hiragana layout, touched by their letters; "゛" is the voicing key.
+    static void NameKeys(string keys)
+    {
+        var nameSet = Object.FindObjectOfType<EntryNameSet>();
+        var layout = Field<KeyboardLayoutAsset[]>(nameSet, "layouts")[0].keyList;
+        var buttons = Field<Button[]>(nameSet, "inputbButtons");
+        foreach (var k in keys) buttons[layout.FindIndex(x => x.parameter == k.ToString())].onClick.Invoke();
+    }
+
+    static string NameTitle() => Field<TextMeshProUGUI>(Object.FindObjectOfType<EntryNameSet>(), "title_sub_text").text;
+
+    static void NameDecide()
+    {
+        Field<Button>(Object.FindObjectOfType<EntryNameSet>(), "KetteiButton").onClick.Invoke();
+        Engine.Run(5);
+    }
+
+    // A new card from the reader through terms, PIN, registration, guide and name up to the payment step.
+    string NewPlayerToPayment(string name)
+    {
+        StartEntry();
+        Assert.True(RunTo("EntryCardScan"));
+        IOBehaviour.Main.TouchCard(Card);
+        Assert.True(RunTo("EntryTOS"));
+        Press(BooleanInputType.Decision);
+        Assert.True(RunTo("EntrySignUpSetPIN"));
+        PadInput("1234");
+        PadInput("1234");
+        Assert.True(RunTo("EntrySignUpGuide"));
+        var shown = Field<TextMeshProUGUI>(Object.FindObjectOfType<EntrySignUpGuide>(), "m_cardNumberText").text;
+        Press(BooleanInputType.Decision);
+        Assert.True(RunTo("EntryNameSet"));
+        NameKeys(name);
+        NameDecide();
+        Assert.True(RunTo("EaCoinConsume"));
+        return shown;
+    }
+
+    // J3: a new card registers with its PIN, shows its card number, takes a name and reaches the payment step, which refuses
+    // while nothing is paid: the entry ends with BCONSUME and returns false.
+    [Fact]
+    public void NewCardRegistersAndPaymentStepRefusesUnpaid()
+    {
+        var shown = NewPlayerToPayment("かた゛");
+        Assert.Matches("^[0-9A-Z]{4} [0-9A-Z]{4} [0-9A-Z]{4} [0-9A-Z]{4}$", shown);
+        Assert.True(XrpcServer.CheckPin(Card, "1234"));
+        Assert.Equal("1234", EntrySceneData.CardPass);
+        Assert.Equal("かだ", XrpcDataManager.Instance.UserCustomize.Name);
+        Assert.True(XrpcDataManager.Instance.UserPlay.IsAcceptTOS(2));
+        RunToEnd();
+        Assert.Equal(false, result);
+        Assert.Equal(EntrySceneData.BREAK_ENTEY.BCONSUME, EntrySceneData.BreakEntry);
+        Assert.Equal(0, UJKPlaySession.Instance.playCount);
+    }
+
+    // J5: the test's own coins pay the payment step: the entry returns true, the play count goes up by one, the credits are
+    // booked once as credits; then the caution notice returns true.
+    [Fact]
+    public void CoinsPayTheEntryThenCautionShows()
+    {
+        NewPlayerToPayment("はる");
+        int plays = XrpcDataManager.Instance.UserPlay.PlayCount;
+        int need = UJKPlaySession.GetNeedCredits(UJKConsumeType.Charge);
+        CreditManager.Instance.InsertCoin(need * CreditManager.GetTransInfoFromTestModeValue().coin2credit);
+        RunToEnd();
+        Assert.Equal(true, result);
+        Assert.Equal(plays + 1, XrpcDataManager.Instance.UserPlay.PlayCount);
+        Assert.Equal(1, UJKPlaySession.Instance.playCount);
+        Assert.Equal((need, 0), (UJKPlaySession.Instance.consumeCreditCount, UJKPlaySession.Instance.consumePaseliPrice));
+        Assert.Equal(0UL, CreditManager.Instance.GetSlot(CreditManager.SlotIndex.Slot0).coin);
+
+        object caution = null;
+        root.StartCoroutine(root.co_scene_stack("EntryCaution", null, ud => caution = ud.sceneReturn));
+        Engine.Run(60);
+        Assert.Contains("EntryCaution", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
+        Engine.Run(60 * 10);
+        Assert.Equal(true, caution);
+    }
+}
