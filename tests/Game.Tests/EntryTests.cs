@@ -176,4 +176,45 @@ public class EntryTests
         Engine.Run(60 * 10);
         Assert.Equal(true, caution);
     }
+
+    // The first play: a new card paid with coins, its data saved and checked out at the end as UJKGameRoot does.
+    void FirstPlay(string name)
+    {
+        NewPlayerToPayment(name);
+        CreditManager.Instance.InsertCoin(UJKPlaySession.GetNeedCredits(UJKConsumeType.Charge) * CreditManager.GetTransInfoFromTestModeValue().coin2credit);
+        RunToEnd();
+        Assert.Equal(true, result);
+        Run(XrpcDataManager.Instance.CoSaveAll(false));
+        Run(XrpcDataManager.Instance.CoCheckOut());
+        Run(XrpcDataManager.DestroyAsync());
+        UJKPlaySession.Unload();
+    }
+
+    // J4: the same card again passes the PIN check, loads the name the first play saved, shows the profile (a hide-name toggle is
+    // written to the user data) and pays from the test's PASELI balance, booked once as PASELI.
+    [Fact]
+    public void ReturningCardLoadsSavedDataAndPaysWithPaseli()
+    {
+        FirstPlay("はる");
+        Assert.Equal("", XrpcDataManager.Instance.UserCustomize.Name);
+        AvsEa3Coin.SetBalance(1000);
+        StartEntry();
+        Assert.True(RunTo("EntryCardScan"));
+        IOBehaviour.Main.TouchCard(Card);
+        Assert.True(RunTo("EntryPINCheck"));
+        foreach (var d in "1234") AuthDialogCreator.AuthDialogComponent.InputDigit(d - '0');
+        Assert.True(RunTo("EntryShowPlayerData"));
+        Assert.Equal("はる", XrpcDataManager.Instance.UserCustomize.Name);
+        Assert.Equal(1, XrpcDataManager.Instance.UserPlay.PlayCount);
+        Field<Toggle>(Object.FindObjectOfType<EntryShowPlayerData>(), "m_DisplayName").isOn = true;
+        Assert.True(XrpcDataManager.Instance.UserCustomize.GetHideNameBattleMyself());
+        Press(BooleanInputType.Decision);
+        Assert.True(RunTo("EaCoinCheckIn"));
+        RunToEnd();
+        Assert.Equal(true, result);
+        int price = UJKPlaySession.Instance.GetPaseliPrice(UJKConsumeType.Charge);
+        Assert.Equal((0, price), (UJKPlaySession.Instance.consumeCreditCount, UJKPlaySession.Instance.consumePaseliPrice));
+        Assert.Equal(1000 - price, AvsEa3Coin.Balance);
+        Assert.Equal(2, XrpcDataManager.Instance.UserPlay.PlayCount);
+    }
 }
