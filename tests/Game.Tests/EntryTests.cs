@@ -217,4 +217,122 @@ public class EntryTests
         Assert.Equal(1000 - price, AvsEa3Coin.Balance);
         Assert.Equal(2, XrpcDataManager.Instance.UserPlay.PlayCount);
     }
+
+    void NewCardTo(string scene)
+    {
+        StartEntry();
+        Assert.True(RunTo("EntryCardScan"));
+        IOBehaviour.Main.TouchCard(Card);
+        Assert.True(RunTo("EntryTOS"));
+        Press(BooleanInputType.Decision);
+        if (scene == "EntryNameSet")
+        {
+            Assert.True(RunTo("EntrySignUpSetPIN"));
+            PadInput("1234");
+            PadInput("1234");
+            Assert.True(RunTo("EntrySignUpGuide"));
+            Press(BooleanInputType.Decision);
+        }
+        Assert.True(RunTo(scene));
+    }
+
+    // A new PIN of one repeated digit (9999 as well as 0000) is refused, and so is a confirmation that differs; the third
+    // refusal ends the entry with BINCORRECTPIN, and the card is not registered.
+    [Fact]
+    public void NewPinRefusesRepeatedDigitsAndMismatchAtMostThreeTimes()
+    {
+        NewCardTo("EntrySignUpSetPIN");
+        string Text() => Field<TextMeshProUGUI>(Object.FindObjectOfType<EntrySignUpSetPIN>(), "m_text").text;
+        PadInput("9999");
+        Assert.Contains("登録できません", Text());
+        Engine.Run(150);
+        PadInput("1234");
+        PadInput("5678");
+        Assert.Contains("異なる暗証番号", Text());
+        Engine.Run(150);
+        PadInput("0000");
+        Assert.Contains("失敗", Text());
+        RunToEnd();
+        Assert.Equal(false, result);
+        Assert.Equal(EntrySceneData.BREAK_ENTEY.BINCORRECTPIN, EntrySceneData.BreakEntry);
+        Assert.Equal(XrpcServer.StatusNotRegistered, XrpcServer.Inquire(Card, out _));
+    }
+
+    // A returning card's PIN is checked on the server: two wrong PINs are refused and the check goes on, the third ends the
+    // entry with BAUTH.
+    [Fact]
+    public void ReturningCardWrongPinEndsEntryOnTheThird()
+    {
+        XrpcServer.Register(Card, "1234");
+        StartEntry();
+        Assert.True(RunTo("EntryCardScan"));
+        IOBehaviour.Main.TouchCard(Card);
+        Assert.True(RunTo("EntryPINCheck"));
+        var dialog = AuthDialogCreator.AuthDialogComponent;
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Equal(AuthDialog.Status.Processing, dialog.DialogStatus);
+            foreach (var d in "4321") dialog.InputDigit(d - '0');
+        }
+        Assert.Equal(AuthDialog.Status.Break, dialog.DialogStatus);
+        RunToEnd();
+        Assert.Equal(false, result);
+        Assert.Equal(EntrySceneData.BREAK_ENTEY.BAUTH, EntrySceneData.BreakEntry);
+    }
+
+    // The name keyboard: the voicing keys turn は into ば and ぱ, a ninth letter replaces the eighth; an empty name and a name
+    // holding a banned word are refused and leave the name unset; the next valid name is taken.
+    [Fact]
+    public void NameInputRefusesEmptyAndBannedNames()
+    {
+        NewCardTo("EntryNameSet");
+        var nameSet = Object.FindObjectOfType<EntryNameSet>();
+        string Typed() => Field<string>(nameSet, "playerName");
+        NameDecide();
+        Assert.Contains("入力</color>されていません", NameTitle());
+        NameKeys("は゛");
+        Assert.Equal("ば", Typed());
+        var layout = Field<KeyboardLayoutAsset[]>(nameSet, "layouts")[0].keyList;
+        Field<Button[]>(nameSet, "inputbButtons")[layout.FindIndex(k => k.keyType == KeyType.HalfDakuon)].onClick.Invoke();
+        Assert.Equal("ぱ", Typed());
+        Field<Button>(nameSet, "DeleteButton").onClick.Invoke();
+        NameKeys("あは゛か");
+        NameDecide();
+        Assert.Contains("使用できない単語", NameTitle());
+        Assert.Equal("", XrpcDataManager.Instance.UserCustomize.Name);
+        Assert.Equal("EntryNameSet", Top());
+        Field<Button>(nameSet, "DeleteButton").onClick.Invoke();
+        Field<Button>(nameSet, "DeleteButton").onClick.Invoke();
+        NameKeys("いうえおかきくけ");
+        Assert.Equal("あいうえおかきけ", Typed());
+        NameDecide();
+        Assert.Equal("あいうえおかきけ", XrpcDataManager.Instance.UserCustomize.Name);
+    }
+
+    // Server refusals end the entry with false: a card checked in on another cabinet, and a save made by a newer version of
+    // the game, which also shows the error dialog.
+    [Fact]
+    public void ServerRefusalsReturnFalse()
+    {
+        var card = XrpcServer.Register(Card, "1234");
+        XrpcServer.CheckIn(card.refid, "OTHER0001");
+        StartEntry();
+        Assert.True(RunTo("EntryCardScan"));
+        IOBehaviour.Main.TouchCard(Card);
+        RunToEnd();
+        Assert.Equal(false, result);
+        Assert.Equal(EntrySceneData.BREAK_ENTEY.BCONNECTION, EntrySceneData.BreakEntry);
+
+        XrpcServer.CheckOut(card.refid, "OTHER0001");
+        XrpcServer.Save(card.refid, "{\"version\":" + (XrpcDataManager.DataVersion + 1) + "}", null);
+        UJKPlaySession.Unload();
+        StartEntry();
+        Assert.True(RunTo("EntryCardScan"));
+        IOBehaviour.Main.TouchCard(Card);
+        Assert.True(RunTo("EntryPINCheck"));
+        foreach (var d in "1234") AuthDialogCreator.AuthDialogComponent.InputDigit(d - '0');
+        RunToEnd();
+        Assert.Equal(false, result);
+        Assert.Equal(EntrySceneData.BREAK_ENTEY.BOLD_VERSION, EntrySceneData.BreakEntry);
+    }
 }
