@@ -1,5 +1,6 @@
 public static class DebugIO
 {
-    public static bool TurboSkip => CommandLineArgument.IsExists("-turbo-skip", true);
+    // Turbo skip passes the entry's payment step, so no start or setting turns it on.
+    public static bool TurboSkip => false;
     public static bool LoadLocalCustomize => CommandLineArgument.IsExists("-local-customize", true);
 }

@@ -1,29 +1,57 @@
 using System.Collections;
+using ChaseGame.Timer;
+using TMPro;
 using UnityEngine;
 
+// A shown message: open until its timer runs out, the decide input or Close; closing removes it and gives the timer display back.
 public class DialogOperator : IEnumerator
 {
-    readonly float m_EndTime;
+    readonly TextMeshProUGUI m_Text;
+    readonly TimerSystem m_Timer;
+    readonly TimerObject m_TimerObject;
+    readonly TimerSystem m_PrevTimer;
 
-    public DialogOperator(string message, float displayTime)
+    public DialogOperator(TextMeshProUGUI text, TimerSystem timer, TimerObject timerObject)
     {
-        this.message = message;
-        m_EndTime = Time.time + displayTime;
+        m_Text = text;
+        m_Timer = timer;
+        m_TimerObject = timerObject;
+        message = text.text;
+        if (timerObject != null)
+        {
+            m_PrevTimer = timerObject.GetTimerSystem();
+            timerObject.SetTimerSystem(timer);
+        }
         Debug.Log($"dialog: {message}");
     }
 
     public string message { get; }
     public bool isClosed { get; private set; }
 
-    public void Close() => isClosed = true;
+    public void Close()
+    {
+        if (isClosed)
+        {
+            return;
+        }
+        isClosed = true;
+        if (m_TimerObject != null)
+        {
+            m_TimerObject.SetTimerSystem(m_PrevTimer);
+        }
+        if (m_Text)
+        {
+            Object.Destroy(m_Text.gameObject);
+        }
+    }
 
     object IEnumerator.Current => null;
 
     bool IEnumerator.MoveNext()
     {
-        if (!isClosed && (Time.time >= m_EndTime || UJKIO.IsDecideTrigger()))
+        if (!isClosed && (!m_Timer || m_Timer.IsFinish || UJKIO.IsDecideTrigger()))
         {
-            isClosed = true;
+            Close();
         }
         return !isClosed;
     }

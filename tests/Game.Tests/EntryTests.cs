@@ -331,7 +331,11 @@ public class EntryTests
         IOBehaviour.Main.TouchCard(Card);
         Assert.True(RunTo("EntryPINCheck"));
         foreach (var d in "1234") AuthDialogCreator.AuthDialogComponent.InputDigit(d - '0');
+        bool Shown() => Object.FindObjectsOfType<TextMeshProUGUI>().Any(t => t.text.StartsWith("新しいバージョン"));
+        for (int f = 0; f < 60 * 10 && !Shown(); f++) Engine.Step();
+        Assert.True(Shown());
         RunToEnd();
+        Assert.False(Shown());
         Assert.Equal(false, result);
         Assert.Equal(EntrySceneData.BREAK_ENTEY.BOLD_VERSION, EntrySceneData.BreakEntry);
     }
