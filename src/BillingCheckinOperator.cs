@@ -1,7 +1,7 @@
 using KAMUNITY;
 using UnityEngine;
 
-// PASELI check-in for the entered card: on success the play session's PASELI session opens.
+// PASELI check-in for the entered card with its PIN: on success the play session's PASELI session opens.
 public class BillingCheckinOperator : CustomYieldInstruction
 {
     readonly BillingDialog m_Dialog;
@@ -9,11 +9,17 @@ public class BillingCheckinOperator : CustomYieldInstruction
     public AvsTypes.EA3_EACOIN_STATUS result { get; }
     public bool isChekinSuccess { get; }
 
-    public BillingCheckinOperator(BillingDialog dialog)
+    public BillingCheckinOperator(BillingDialog dialog, string cardPass)
     {
         m_Dialog = dialog;
         result = AvsEa3Coin.Ea3EacoinGetStatus();
-        isChekinSuccess = result == AvsTypes.EA3_EACOIN_STATUS.EACOIN_ACTIVE && UJKPlaySession.Instance.IsPaseliEnable();
+        var card = UJKPlaySession.Instance.cardUid;
+        bool passOk = false;
+        if (card != null)
+        {
+            XrpcModuleCardmng.XrpcMethodAuthpass.Request("", card.type, card.uid, cardPass, false, (xrpc, res, cb_param) => passOk = !xrpc.Status.HasError(), null);
+        }
+        isChekinSuccess = result == AvsTypes.EA3_EACOIN_STATUS.EACOIN_ACTIVE && UJKPlaySession.Instance.IsPaseliEnable() && passOk;
         if (isChekinSuccess)
         {
             UJKPlaySession.Instance.NoticeEntryEnd();

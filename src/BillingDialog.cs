@@ -24,7 +24,7 @@ public class BillingDialog : MonoBehaviour
 
     public static BillingCheckinOperator CreateCheckin(RectTransform parent, string cardPass, TimerObject timerObject)
     {
-        return new BillingCheckinOperator(Create(parent));
+        return new BillingCheckinOperator(Create(parent), cardPass);
     }
 
     // Tells the player that the game ends after this play, so nothing can be bought; closes after a while.

@@ -281,7 +281,7 @@ public class EntryTests
     }
 
     // The name keyboard: the voicing keys turn は into ば and ぱ, a ninth letter replaces the eighth; an empty name and a name
-    // holding a banned word are refused and leave the name unset; the next valid name is taken.
+    // holding a word of the screen's banned-word list are refused and leave the name unset; the next valid name is taken.
     [Fact]
     public void NameInputRefusesEmptyAndBannedNames()
     {
@@ -296,7 +296,7 @@ public class EntryTests
         Field<Button[]>(nameSet, "inputbButtons")[layout.FindIndex(k => k.keyType == KeyType.HalfDakuon)].onClick.Invoke();
         Assert.Equal("ぱ", Typed());
         Field<Button>(nameSet, "DeleteButton").onClick.Invoke();
-        NameKeys("あは゛か");
+        NameKeys("あくそ");
         NameDecide();
         Assert.Contains("使用できない単語", NameTitle());
         Assert.Equal("", XrpcDataManager.Instance.UserCustomize.Name);
