@@ -339,4 +339,41 @@ public class EntryTests
         Assert.Equal(false, result);
         Assert.Equal(EntrySceneData.BREAK_ENTEY.BOLD_VERSION, EntrySceneData.BreakEntry);
     }
+
+    // A returning card that is no longer bound shows the terms again after the PIN check and is bound again on the server; its
+    // saved data stays (the profile shows the saved name).
+    [Fact]
+    public void UnboundCardAcceptsTermsAgainAndIsBound()
+    {
+        FirstPlay("はる");
+        XrpcServer.Inquire(Card, out var record);
+        record.binded = false;
+        StartEntry();
+        Assert.True(RunTo("EntryCardScan"));
+        IOBehaviour.Main.TouchCard(Card);
+        Assert.True(RunTo("EntryPINCheck"));
+        foreach (var d in "1234") AuthDialogCreator.AuthDialogComponent.InputDigit(d - '0');
+        Assert.True(RunTo("EntryTOS"));
+        Assert.False(record.binded);
+        Press(BooleanInputType.Decision);
+        Assert.True(RunTo("EntryShowPlayerData"));
+        Assert.True(record.binded);
+        Assert.Equal("はる", XrpcDataManager.Instance.UserCustomize.Name);
+    }
+
+    // A guest (decide at the card scan, no card) skips the card steps and pays with the test's coins: true, no card entry.
+    [Fact]
+    public void GuestPaysWithCoinsWithoutCard()
+    {
+        StartEntry();
+        Assert.True(RunTo("EntryCardScan"));
+        Press(BooleanInputType.Decision);
+        Assert.True(RunTo("EaCoinConsume"));
+        CreditManager.Instance.InsertCoin(UJKPlaySession.GetNeedCredits(UJKConsumeType.Charge) * CreditManager.GetTransInfoFromTestModeValue().coin2credit);
+        RunToEnd();
+        Assert.Equal(true, result);
+        Assert.True(EntrySceneData.IsGuestPlayer);
+        Assert.False(UJKPlaySession.Instance.isCardEntry);
+        Assert.Equal(UJKPlaySession.GetNeedCredits(UJKConsumeType.Charge), UJKPlaySession.Instance.consumeCreditCount);
+    }
 }
