@@ -33,7 +33,10 @@ namespace ChaseGame
       {
                 UJKPlaySession.Instance.GameStartEvent();
                 // Paid: a running out of the entry timer no longer breaks the entry.
-                EntrySceneData.TimerSystem.ResetTimer();
+                if (EntrySceneData.TimerSystem != null)
+                {
+                    EntrySceneData.TimerSystem.ResetTimer();
+                }
         // Tells the session whether the payment was of type witharcade.
         UJKPlaySession.Instance.GamePlayStartEvent(m_operator.result.billingType == BillingType.witharcade );
       }
