@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ChaseGame.Auth;
@@ -44,11 +43,7 @@ public class EntryTests
         root.StartCoroutine(root.co_scene_stack("EntryRoot", null, ud => result = ud.sceneReturn, () => ended = true));
     }
 
-    static string Top()
-    {
-        var s = SceneManager.GetSceneAt(SceneManager.sceneCount - 1);
-        return s.name;
-    }
+    static string Top() => SceneManager.GetSceneAt(SceneManager.sceneCount - 1).name;
 
     // Steps until the scene is on top and has had half a second to start; false when the entry ends first.
     bool RunTo(string scene, float seconds = 60)
