@@ -158,9 +158,7 @@ public class GameOver : SceneStackBase
     {
         WipeManager.Instance.WipeIn(WipeType.NORMAL, WipeManager.ScreenFlag.EVENT);
         WipeManager.Instance.WipeIn(WipeType.BLACK, WipeManager.ScreenFlag.MAP_EFFECT);
-        // The wait is on the UI screen flag, while the wipes above start on the EVENT and
-        // MAP_EFFECT flags.
-        yield return WipeManager.Instance.CoWaitForWipeEnd(WipeManager.ScreenFlag.UI);
+        yield return WipeManager.Instance.CoWaitForWipeEnd(WipeManager.ScreenFlag.EVENT | WipeManager.ScreenFlag.MAP_EFFECT);
         Exit();
     }
     private void OnToggleLicense()
