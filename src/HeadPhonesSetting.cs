@@ -30,6 +30,13 @@ public class HeadPhonesSetting : MonoBehaviour
         }
     }
 
+    // The cabinet's headphone jack (the input the operator test reads) and its headphone amplifier.
+    void Update()
+    {
+        isConnected = UJKIO.GetBoolean(BooleanInputType.AnalogThreeTriger3);
+        UJKIO.SetInt(IntOutputType.HeadPhoneVolume, m_Volume);
+    }
+
     public bool isConnected
     {
         get => m_Connected;
