@@ -62,7 +62,7 @@ namespace ChaseGame
 			{
 				switch (BaseID.GetCategory(text))
 				{
-				case ItemCategory.CHARA1:
+				case ItemCategory.CharacterKakera:
 				{
 					int itemIdNo = BaseID.GetItemIdNo(text);
 					if (!instance.CharaCustomize.GetUnlock(itemIdNo))
@@ -71,7 +71,7 @@ namespace ChaseGame
 					}
 					break;
 				}
-				case ItemCategory.ASSIST_CHARA:
+				case ItemCategory.Skill:
 				{
 					int itemIdNo2 = BaseID.GetItemIdNo(text);
 					if (!instance.PossessionData.IsSkillLevelMax(itemIdNo2))

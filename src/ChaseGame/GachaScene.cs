@@ -78,7 +78,7 @@ namespace ChaseGame
 		/// </summary>
 		void OnDestroy()
 		{
-			m_GachaDetailButton.onClick.AddListener(OnKakeraShosai);
+			m_GachaDetailButton.onClick.RemoveListener(OnKakeraShosai);
 			RemoveCreditCallback();
 			base.OnDestroy();
 		}

@@ -38,6 +38,7 @@ public class ContinueTests
     internal static void EnterWithCard(string uid)
     {
         UJKPlaySession.Startup(new CardUid(CardUid.CardType.FeliCa, uid));
+        RunToEnd(ChaseGame.Entry.EntryRoot.CoGetServerSystemData());
         XrpcModuleCardmng.XrpcMethodInquire.Request("", CardUid.CardType.FeliCa, uid, false, (x, res, p) =>
         {
             if (x.Status.HasError()) XrpcModuleCardmng.XrpcMethdoGetrefid.Request("", CardUid.CardType.FeliCa, uid, false, "1234", null, null);
@@ -55,13 +56,13 @@ public class ContinueTests
     }
 
     // Loads a scene under a scene-stack root as UJKGameRoot does; returns a getter of what it handed back.
-    static System.Func<(bool exited, object value)> Load(string scene)
+    internal static System.Func<(bool exited, object value)> Load(string scene, object arg = null)
     {
         var root = new GameObject("root").AddComponent<SceneStackBase>();
         root.gameObject.AddComponent<PcbStatusMonitor>();
         bool exited = false;
         object value = null;
-        root.StartCoroutine(root.co_scene_stack(scene, null, ud => { exited = true; value = ud.sceneReturn; }));
+        root.StartCoroutine(root.co_scene_stack(scene, arg, ud => { exited = true; value = ud.sceneReturn; }));
         Engine.Step();
         GiveDigitSprites(root.GetChildScene(0));
         return () => (exited, value);

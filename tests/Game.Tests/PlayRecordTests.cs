@@ -21,7 +21,7 @@ public class PlayRecordTests
 
     // The root's steps after a play are its own coroutines; the root stays inactive (its attract loop
     // ends in the licence error) and holds what the play's scenes handed it.
-    static UJKGameRoot RootAfterPlay(Dictionary<string, object> sceneArguments)
+    internal static UJKGameRoot RootAfterPlay(Dictionary<string, object> sceneArguments)
     {
         var go = new GameObject("UJKGameRoot");
         go.SetActive(false);
@@ -30,13 +30,13 @@ public class PlayRecordTests
         return root;
     }
 
-    static IEnumerator Step(UJKGameRoot root, string name, params object[] args)
+    internal static IEnumerator Step(UJKGameRoot root, string name, params object[] args)
     {
         return (IEnumerator)typeof(UJKGameRoot).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(root, args);
     }
 
     // What the battle (ResultInfo) and the result scene hand the root after one local play.
-    static Dictionary<string, object> OnePlay(int contributePoint)
+    internal static Dictionary<string, object> OnePlay(int contributePoint)
     {
         var info = new ResultInfo { ListIndexClientPlayer = 0, WinTeam = GameConstants.Team.A, MatchingId = "M1", HumCount = 1, TimeRemain = 12.5f };
         info.Players.Add(new ResultPlayerInfo { Team = GameConstants.Team.A, KillGetterCount = 3, MatchingPower = 1200 });
