@@ -1,9 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Collections;
 using ChaseGame;
 using ChaseGame.UserData;
 using GameServer;
 using Newtonsoft.Json.Linq;
+using UJKNET;
+using UJKNET.UjkXrpcModuleTypes;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -74,5 +78,73 @@ public class GachaTests
         Assert.Equal((1, "GACHA0001"), ((int)log["gachaSelect"], (string)log["gachaId"]));
         var pending = PendingGhids(refId);
         Assert.Empty(paidDraw.Intersect(pending));
+    }
+
+    // A draw whose receipts the test gives, handed to the scene as its control of the draw (its own
+    // seam); the schedules, the bonus check and the payment stay the game's.
+    class GivenDraw : IGachaControll
+    {
+        readonly UserReceiptData[] m_Receipts;
+
+        public GivenDraw(params (string type, string baseid)[] receipts)
+        {
+            m_Receipts = receipts.Select((r, i) => new UserReceiptData { gachatype = r.type, baseid = r.baseid, ghid = "GIVEN" + i, gachaid = "GACHA0001", quantity = 1 }).ToArray();
+        }
+
+        public IEnumerable<GachaScheduleData> GetGachaScheduleList() => new GachaControll().GetGachaScheduleList();
+        public IEnumerator CoDrawGacha(string gachaId, GachaType.KAISU kaisu, System.Action<DrawGachaResult> finishCallback) { finishCallback(DrawGachaResult.OK); yield break; }
+        public IEnumerable<UserReceiptData> GetGachaResult() => m_Receipts;
+        public BillingResult.Result ConvertConsumeResult(BillingResult.Result result) => result;
+        public bool IsOmakeGettable(GachaScheduleData data) => new GachaControll().IsOmakeGettable(data);
+    }
+
+    static (bool exited, object value) PaidDraw(GivenDraw draw, System.Action whileShowing = null)
+    {
+        CreditManager.Instance.InsertCoin(1);
+        return DrawOnce(draw, whileShowing);
+    }
+
+    // A bonus fragment that brings the count to exactly the need unlocks the character and shows it;
+    // one past the need shows no unlock again.
+    [Fact]
+    public void FragmentUnlocksTheCharacterOnTheExactCount()
+    {
+        ContinueTests.EnterWithCard("E004010000000302");
+        var chara = XrpcDataManager.Instance.CharaCustomize;
+        XrpcDataManager.Instance.Add("FRAG00000002", 9);
+        Assert.False(chara.GetUnlock(2));
+        int shown = 0;
+        System.Action watch = () => { var g = Object.FindObjectOfType<GetCharacter>(); if (g && g.CharaID != 0) shown = g.CharaID; };
+
+        Assert.True(PaidDraw(new GivenDraw(("1", "HEAD00000002"), ("OMAKE", "FRAG00000002")), watch).exited);
+        Assert.Equal((10, true, 2), (chara.GetCharaFragment(2), chara.GetUnlock(2), shown));
+
+        shown = 0;
+        Assert.True(PaidDraw(new GivenDraw(("1", "BODY00000002"), ("OMAKE", "FRAG00000002")), watch).exited);
+        Assert.Equal((11, 0), (chara.GetCharaFragment(2), shown));
+    }
+
+    // A bonus skill already owned rises one level and shows the level-up dialog (closed by a touch);
+    // a duplicate comes as an exchanged row whose exchange receipt is granted instead.
+    [Fact]
+    public void OwnedSkillLevelsUpAndDuplicatesAreExchanged()
+    {
+        ContinueTests.EnterWithCard("E004010000000303");
+        var owned = XrpcDataManager.Instance.PossessionData;
+        XrpcDataManager.Instance.Add("SKIL00000003", 1);
+        XrpcDataManager.Instance.Add("HEAD00000002", 1);
+        (int, int) levels = default;
+        System.Action touchDialog = () =>
+        {
+            var d = Object.FindObjectOfType<SkillAbilityLevelupDialog>();
+            if (d && d.IsAppeared) { levels = (d.beforeValue, d.afterValue); d.OnPointerDown(); }
+        };
+        int tokens = owned.GetGear(GameConstants.Gear.ExchangeToken);
+
+        var draw = new GivenDraw(("EXCHANGED", "HEAD00000002"), ("EXCHANGE", "GEAR00000001"), ("OMAKE", "SKIL00000003"));
+        Assert.True(PaidDraw(draw, touchDialog).exited);
+        Assert.Equal((1, 2), levels);
+        Assert.Equal(2, owned.GetSkillLevel(3));
+        Assert.Equal(tokens + 1, owned.GetGear(GameConstants.Gear.ExchangeToken));
     }
 }
