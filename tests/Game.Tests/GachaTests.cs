@@ -147,4 +147,22 @@ public class GachaTests
         Assert.Equal(2, owned.GetSkillLevel(3));
         Assert.Equal(tokens + 1, owned.GetGear(GameConstants.Gear.ExchangeToken));
     }
+
+    // The fragment list of the gacha's detail view: one row per enabled, released, non-default
+    // character, with the fragments held and needed.
+    [Fact]
+    public void DetailListsFragmentCharacters()
+    {
+        ContinueTests.EnterWithCard("E004010000000304");
+        XrpcDataManager.Instance.Add("FRAG00000003", 4);
+        ContinueTests.Load("Gacha");
+        Engine.Run(10);
+        var detail = Object.FindObjectOfType<GachaDetail>();
+        detail.SetupKakeraList();
+        Engine.Step();
+        var rows = Object.FindObjectsOfType<GachaKakeraPanel>().Where(p => p.gameObject.activeSelf)
+            .Select(p => string.Join("/", new[] { "chara_name", "point_get", "point_base" }.Select(n => p.transform.Find(n).GetComponent<TMPro.TextMeshProUGUI>().text)))
+            .OrderBy(t => t);
+        Assert.Equal(new[] { "ソウマのかけら/４/１０", "ミズキのかけら/０/１０" }, rows);
+    }
 }
