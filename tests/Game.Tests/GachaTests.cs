@@ -28,16 +28,16 @@ public class GachaTests
 
     // Slot GACHA1 and a single draw chosen with the cabinet buttons, then the scene's own waits and
     // presentation; a control of the draw may be handed in as the scene argument.
-    static (bool exited, object value) DrawOnce(object control = null, System.Action whileShowing = null)
+    static (bool exited, object value) DrawOnce(object control = null, System.Action whileShowing = null, BooleanInputType count = BooleanInputType.UpButtonLeft)
     {
         var gacha = ContinueTests.Load("Gacha", control);
         Engine.Run(60 * 2);
         ContinueTests.Press(BooleanInputType.UpButtonLeft);
         ContinueTests.Press(BooleanInputType.Decision);
         Engine.Run(90);
-        ContinueTests.Press(BooleanInputType.UpButtonLeft);
+        ContinueTests.Press(count);
         ContinueTests.Press(BooleanInputType.Decision);
-        for (int i = 0; i < 60 * 60 && !gacha().exited; i++)
+        for (int i = 0; i < 60 * 90 && !gacha().exited; i++)
         {
             Engine.Step();
             whileShowing?.Invoke();
@@ -96,6 +96,13 @@ public class GachaTests
         public IEnumerable<UserReceiptData> GetGachaResult() => m_Receipts;
         public BillingResult.Result ConvertConsumeResult(BillingResult.Result result) => result;
         public bool IsOmakeGettable(GachaScheduleData data) => new GachaControll().IsOmakeGettable(data);
+    }
+
+    // The player touches the level-up dialog once it is shown.
+    static void TouchLevelUpDialog()
+    {
+        var d = Object.FindObjectOfType<SkillAbilityLevelupDialog>();
+        if (d && d.IsAppeared) d.OnPointerDown();
     }
 
     static (bool exited, object value) PaidDraw(GivenDraw draw, System.Action whileShowing = null)
@@ -164,5 +171,21 @@ public class GachaTests
             .Select(p => string.Join("/", new[] { "chara_name", "point_get", "point_base" }.Select(n => p.transform.Find(n).GetComponent<TMPro.TextMeshProUGUI>().text)))
             .OrderBy(t => t);
         Assert.Equal(new[] { "ソウマのかけら/４/１０", "ミズキのかけら/０/１０" }, rows);
+    }
+
+    // Five draws paid with PASELI (a balance the test sets): five rows and their bonuses granted, the
+    // price taken from the balance, and the five-draw consume type returned.
+    [Fact]
+    public void FiveDrawsPaidWithPaseli()
+    {
+        ContinueTests.EnterWithCard("E004010000000305");
+        KAMUNITY.AvsEa3Coin.SetBalance(1000);
+        var ret = DrawOnce(null, TouchLevelUpDialog, BooleanInputType.DownButtonLeft);
+        Assert.True(ret.exited);
+        Assert.Equal(UJKConsumeType.GACHA10, ((Dictionary<object, object>)ret.value)["consumeType"]);
+        Assert.Equal(1000 - UJKPlaySession.Instance.GetPaseliPrice(UJKConsumeType.GACHA10), KAMUNITY.AvsEa3Coin.Balance);
+        Assert.Equal(10, XrpcDataManager.Instance.GachaDataList.Count());
+        var p = XrpcDataManager.Instance.PossessionData;
+        Assert.Equal(5, XrpcDataManager.Instance.CharaCustomize.GetCharaFragment(2) + p.GetSkillLevel(3));
     }
 }
