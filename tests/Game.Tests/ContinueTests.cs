@@ -14,6 +14,7 @@ public class ContinueTests
         Engine.Reset();
         XrpcServer.Reset();
         GameOverReserve.Clear();
+        KAMUNITY.AvsEa3Coin.SetBalance(0);
     }
 
     // Runs a coroutine of the game on a fresh object until it ends.

@@ -18,6 +18,7 @@ public class GachaTests
         Engine.Reset();
         XrpcServer.Reset();
         GameOverReserve.Clear();
+        KAMUNITY.AvsEa3Coin.SetBalance(0);
     }
 
     static readonly string[] DressItems = { "HEAD00000002", "BODY00000002", "SHOE00000002", "HEAD00000003" };
@@ -179,13 +180,18 @@ public class GachaTests
     public void FiveDrawsPaidWithPaseli()
     {
         ContinueTests.EnterWithCard("E004010000000305");
-        KAMUNITY.AvsEa3Coin.SetBalance(1000);
-        var ret = DrawOnce(null, TouchLevelUpDialog, BooleanInputType.DownButtonLeft);
-        Assert.True(ret.exited);
-        Assert.Equal(UJKConsumeType.GACHA10, ((Dictionary<object, object>)ret.value)["consumeType"]);
-        Assert.Equal(1000 - UJKPlaySession.Instance.GetPaseliPrice(UJKConsumeType.GACHA10), KAMUNITY.AvsEa3Coin.Balance);
-        Assert.Equal(10, XrpcDataManager.Instance.GachaDataList.Count());
-        var p = XrpcDataManager.Instance.PossessionData;
-        Assert.Equal(5, XrpcDataManager.Instance.CharaCustomize.GetCharaFragment(2) + p.GetSkillLevel(3));
+        int price = UJKPlaySession.Instance.GetPaseliPrice(UJKConsumeType.GACHA10);
+        KAMUNITY.AvsEa3Coin.SetBalance(price);
+        try
+        {
+            var ret = DrawOnce(null, TouchLevelUpDialog, BooleanInputType.DownButtonLeft);
+            Assert.True(ret.exited);
+            Assert.Equal(UJKConsumeType.GACHA10, ((Dictionary<object, object>)ret.value)["consumeType"]);
+            Assert.Equal(0, KAMUNITY.AvsEa3Coin.Balance);
+            Assert.Equal(10, XrpcDataManager.Instance.GachaDataList.Count());
+            var p = XrpcDataManager.Instance.PossessionData;
+            Assert.Equal(5, XrpcDataManager.Instance.CharaCustomize.GetCharaFragment(2) + p.GetSkillLevel(3));
+        }
+        finally { KAMUNITY.AvsEa3Coin.SetBalance(0); }
     }
 }

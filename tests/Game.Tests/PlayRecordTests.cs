@@ -17,6 +17,7 @@ public class PlayRecordTests
         Engine.Reset();
         XrpcServer.Reset();
         GameOverReserve.Clear();
+        KAMUNITY.AvsEa3Coin.SetBalance(0);
     }
 
     // The root's steps after a play are its own coroutines; the root stays inactive (its attract loop
