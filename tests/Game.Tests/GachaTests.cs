@@ -29,11 +29,11 @@ public class GachaTests
 
     // Slot GACHA1 and a single draw chosen with the cabinet buttons, then the scene's own waits and
     // presentation; a control of the draw may be handed in as the scene argument.
-    static (bool exited, object value) DrawOnce(object control = null, System.Action whileShowing = null, BooleanInputType count = BooleanInputType.UpButtonLeft)
+    static (bool exited, object value) DrawOnce(object control = null, System.Action whileShowing = null, BooleanInputType slot = BooleanInputType.UpButtonLeft, BooleanInputType count = BooleanInputType.UpButtonLeft)
     {
         var gacha = ContinueTests.Load("Gacha", control);
         Engine.Run(60 * 2);
-        ContinueTests.Press(BooleanInputType.UpButtonLeft);
+        ContinueTests.Press(slot);
         ContinueTests.Press(BooleanInputType.Decision);
         Engine.Run(90);
         ContinueTests.Press(count);
@@ -174,8 +174,8 @@ public class GachaTests
         Assert.Equal(new[] { "ソウマのかけら/４/１０", "ミズキのかけら/０/１０" }, rows);
     }
 
-    // Five draws paid with PASELI (a balance the test sets): five rows and their bonuses granted, the
-    // price taken from the balance, and the five-draw consume type returned.
+    // Five draws from the second slot paid with PASELI (a balance the test sets): the slot's rows and
+    // bonuses granted, the price taken from the balance, and the five-draw consume type returned.
     [Fact]
     public void FiveDrawsPaidWithPaseli()
     {
@@ -184,13 +184,14 @@ public class GachaTests
         KAMUNITY.AvsEa3Coin.SetBalance(price);
         try
         {
-            var ret = DrawOnce(null, TouchLevelUpDialog, BooleanInputType.DownButtonLeft);
+            var ret = DrawOnce(null, TouchLevelUpDialog, BooleanInputType.DownButtonLeft, BooleanInputType.DownButtonLeft);
             Assert.True(ret.exited);
-            Assert.Equal(UJKConsumeType.GACHA10, ((Dictionary<object, object>)ret.value)["consumeType"]);
+            var value = (Dictionary<object, object>)ret.value;
+            Assert.Equal(("GACHA0002", UJKConsumeType.GACHA10), (value["gachaID"], value["consumeType"]));
             Assert.Equal(0, KAMUNITY.AvsEa3Coin.Balance);
             Assert.Equal(10, XrpcDataManager.Instance.GachaDataList.Count());
             var p = XrpcDataManager.Instance.PossessionData;
-            Assert.Equal(5, XrpcDataManager.Instance.CharaCustomize.GetCharaFragment(2) + p.GetSkillLevel(3));
+            Assert.Equal((true, 5), (p.GetAccessaryPossession("OTHR00000002"), p.GetAbilityLevel(2)));
         }
         finally { KAMUNITY.AvsEa3Coin.SetBalance(0); }
     }
