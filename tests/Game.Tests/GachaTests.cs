@@ -86,6 +86,7 @@ public class GachaTests
     class GivenDraw : IGachaControll
     {
         readonly UserReceiptData[] m_Receipts;
+        public DrawGachaResult Result = DrawGachaResult.OK;
 
         public GivenDraw(params (string type, string baseid)[] receipts)
         {
@@ -93,7 +94,7 @@ public class GachaTests
         }
 
         public IEnumerable<GachaScheduleData> GetGachaScheduleList() => new GachaControll().GetGachaScheduleList();
-        public IEnumerator CoDrawGacha(string gachaId, GachaType.KAISU kaisu, System.Action<DrawGachaResult> finishCallback) { finishCallback(DrawGachaResult.OK); yield break; }
+        public IEnumerator CoDrawGacha(string gachaId, GachaType.KAISU kaisu, System.Action<DrawGachaResult> finishCallback) { finishCallback(Result); yield break; }
         public IEnumerable<UserReceiptData> GetGachaResult() => m_Receipts;
         public BillingResult.Result ConvertConsumeResult(BillingResult.Result result) => result;
         public bool IsOmakeGettable(GachaScheduleData data) => new GachaControll().IsOmakeGettable(data);
@@ -194,5 +195,28 @@ public class GachaTests
             Assert.Equal((true, 5), (p.GetAccessaryPossession("OTHR00000002"), p.GetAbilityLevel(2)));
         }
         finally { KAMUNITY.AvsEa3Coin.SetBalance(0); }
+    }
+
+    // A draw the server fails ends with the busy-line message and takes no payment; with a game over
+    // reserved the scene only tells so and returns nothing.
+    [Fact]
+    public void NoPaymentOnServerErrorOrReservedGameOver()
+    {
+        ContinueTests.EnterWithCard("E004010000000306");
+        CreditManager.Instance.InsertCoin(1);
+        var failed = DrawOnce(new GivenDraw(("1", "HEAD00000002")) { Result = DrawGachaResult.Failed });
+        Assert.True(failed.exited);
+        Assert.False(((Dictionary<object, object>)failed.value).ContainsKey("consumeType"));
+        Assert.Equal((1ul, 0), (CreditManager.Instance.GetSlot(CreditManager.SlotIndex.Slot0).coin, OwnedDress()));
+
+        GameOverReserve.Reserve(GameOverReserve.Reason.ShopClose);
+        try
+        {
+            var reserved = ContinueTests.Load("Gacha");
+            Engine.Run(60 * 10);
+            Assert.Equal((true, null), reserved());
+            Assert.Equal(1ul, CreditManager.Instance.GetSlot(CreditManager.SlotIndex.Slot0).coin);
+        }
+        finally { GameOverReserve.Clear(); }
     }
 }
