@@ -122,4 +122,23 @@ public class ContinueTests
         Assert.True(gameOver().exited);
         Assert.DoesNotContain("GameOver", Scenes());
     }
+
+    // A reload that fails (the card checked in elsewhere meanwhile) shows the error dialog and ends the
+    // play without charging the continue.
+    [Fact]
+    public void FailedReloadEndsWithoutCharging()
+    {
+        EnterWithCard("E004010000000102");
+        string refId = UJKPlaySession.Instance.refId;
+        XrpcServer.CheckOut(refId, UJKNET.UjkXrpcModule.GetLocationId());
+        Assert.True(XrpcServer.CheckIn(refId, "ELSEWHERE"));
+        CreditManager.Instance.InsertCoin(1);
+
+        var cont = Load("Continue");
+        Engine.Run(60 * 3);
+        Press(BooleanInputType.Decision);
+        Engine.Run(60 * 15);
+        Assert.Equal((true, (object)false), cont());
+        Assert.Equal((1ul, 0), (CreditManager.Instance.GetSlot(CreditManager.SlotIndex.Slot0).coin, UJKPlaySession.Instance.continueCount));
+    }
 }
