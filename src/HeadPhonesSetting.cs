@@ -6,6 +6,7 @@ public class HeadPhonesSetting : MonoBehaviour
     [SerializeField] CameraSpeedSetting m_CameraSpeedSetting;
     [SerializeField] SkillChangeSetting m_SkillChangeSetting;
     int m_Volume = 1;
+    int m_OutputVolume = -1;
     bool m_Connected;
 
     public bool EnableSetting { get; set; }
@@ -30,11 +31,16 @@ public class HeadPhonesSetting : MonoBehaviour
         }
     }
 
-    // The cabinet's headphone jack (the input the operator test reads) and its headphone amplifier.
+    // The cabinet's headphone jack (the input the operator test reads) and its headphone amplifier,
+    // set when the volume changes.
     void Update()
     {
         isConnected = UJKIO.GetBoolean(BooleanInputType.AnalogThreeTriger3);
-        UJKIO.SetInt(IntOutputType.HeadPhoneVolume, m_Volume);
+        if (m_OutputVolume != m_Volume)
+        {
+            m_OutputVolume = m_Volume;
+            UJKIO.SetInt(IntOutputType.HeadPhoneVolume, m_Volume);
+        }
     }
 
     public bool isConnected
