@@ -59,7 +59,7 @@ public class PlayRecordTests
     }
 
     // J23: after a play with a card the root saves the player's data to the server, sends the play and
-    // income logs and the IO counts; the next entry with the same card loads the saved data back.
+    // income logs, the IO counts and the memory status; the next entry with the same card loads the saved data back.
     [Fact]
     public void PlayIsSavedByCardAndLogged()
     {
@@ -81,6 +81,7 @@ public class PlayRecordTests
         ContinueTests.RunToEnd(Step(root, "CoSendIncomeLog"));
         ContinueTests.RunToEnd(Step(root, "CoSendIOCount", ioCount));
         ContinueTests.RunToEnd(Step(root, "CoReleaseGameResource"));
+        ContinueTests.RunToEnd(Step(root, "CoSendMemoryStatus", "game end"));
 
         var play = JObject.Parse(XrpcServer.Logs.Single(l => l.kind == "playlog").json);
         Assert.Equal(refId, (string)play["refId"]);
@@ -89,6 +90,7 @@ public class PlayRecordTests
         var income = JObject.Parse(XrpcServer.Logs.Single(l => l.kind == "income").json);
         Assert.Equal((refId, 1, 100), ((string)income["refId"], (int)income["credit"], (int)income["icPoint"]));
         Assert.Equal(1, (int)JObject.Parse(XrpcServer.Logs.Single(l => l.kind == "iocount").json)["JoyStickButtonOp"]);
+        Assert.Equal("game end", (string)JObject.Parse(XrpcServer.Logs.Last(l => l.kind == "memory").json)["timing"]);
 
         ContinueTests.EnterWithCard(card);
         Assert.Equal(refId, UJKPlaySession.Instance.refId);
