@@ -68,7 +68,8 @@ public class PlayRecordTests
         string refId = UJKPlaySession.Instance.refId;
         var ioCount = new GameObject("io").AddComponent<UJKIOCount>();
         CreditManager.Instance.InsertCoin(1);
-        Assert.True(CreditManager.Instance.Consume(1));
+        var billing = new BillingOperator(new GameObject("billing").AddComponent<BillingDialog>(), UJKConsumeType.Charge, null);
+        Assert.False(billing.keepWaiting);
         UJKPlaySession.Instance.GameStartEvent();
 
         XrpcDataManager.Instance.UserPlay.AddContributePointHistory(77);
