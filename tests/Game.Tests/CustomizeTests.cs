@@ -27,8 +27,7 @@ public class CustomizeTests
     void Open(Action<XrpcDataManager> before = null)
     {
         XrpcServer.Reset();
-        SystemDataManager.Instance.GetSystemData(null);
-        XrpcDataManager.Instance.SetNewData();
+        ContinueTests.EnterWithCard("E004010000000901");
         before?.Invoke(XrpcDataManager.Instance);
         SceneManager.sceneFile += (scene, r) =>
         {
@@ -108,6 +107,9 @@ public class CustomizeTests
         Find<CharacterSelect>().OnPressEnterButton();
         Engine.Run(60 * 3);
         Assert.Equal(new[] { "exit NON", "unloaded" }, exits);
+        ContinueTests.RunToEnd(Data.CoSaveAll(false));
+        var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<XrpcDataManager.SaveData>(XrpcServer.Load(UJKPlaySession.Instance.refId));
+        Assert.Equal((2, "HEAD00000005", 2), (saved.UserCustomize.SelectCharacterID, saved.CharaCustomize.GetCharaData(2).HitoHeadAccessaryId, saved.CharaCustomize.GetCharaData(2).skillID));
     }
 
     // Equip rules: a part goes on only in a role its master row allows and on a character the row lists.

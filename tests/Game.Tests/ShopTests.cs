@@ -122,8 +122,7 @@ public class ShopTests
     void Open(int tokens, Action<UserPossessionData> before = null)
     {
         XrpcServer.Reset();
-        SystemDataManager.Instance.GetSystemData(null);
-        XrpcDataManager.Instance.SetNewData();
+        ContinueTests.EnterWithCard("E004010000000801");
         XrpcDataManager.Instance.Add("GEAR00000001", tokens);
         before?.Invoke(Possession);
         SceneManager.sceneFile += (scene, root) => { if (scene.name == "Shop") Build(root.GetComponent<ShopScene>()); };
