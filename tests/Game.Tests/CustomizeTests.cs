@@ -64,13 +64,14 @@ public class CustomizeTests
     static void Mode(CustomizeConstants.SettingMode mode) { Find<CustomizeEventHub>().UiUpdateEvent.ChangeSettingMode(mode); Engine.Run(30); }
 
     // From character select (scroll one right, then the dress-up button) into customize main.
-    CharacterSelect ToCustomize(Action<XrpcDataManager> before = null)
+    CharacterSelect ToCustomize(Action<XrpcDataManager> before = null, bool oni = false)
     {
         Open(before);
         var select = Find<CharacterSelect>();
         select.OnPressRight();
         Engine.Run(60 * 2);
         Clip(select, "m_charaInfoAnimeEvent");
+        if (oni) { select.OnPressChangeButton(); Engine.Run(60); }
         select.OnPressCustomizeButton();
         Engine.Run(60 * 3);
         return select;
@@ -112,28 +113,29 @@ public class CustomizeTests
         Assert.Equal((2, "HEAD00000005", 2), (saved.UserCustomize.SelectCharacterID, saved.CharaCustomize.GetCharaData(2).HitoHeadAccessaryId, saved.CharaCustomize.GetCharaData(2).skillID));
     }
 
-    // Equip rules: a part goes on only in a role its master row allows and on a character the row lists.
+    // Equip rules: a part goes on only in a role its master row allows and on a character the row lists. The oni look chosen in
+    // character select opens customize on the oni; the hito/oni switch there turns the list and the taps to the hito.
     [Fact]
     public void DressPartsFollowTheirRowsRoleAndCharacters()
     {
-        ToCustomize(d => { d.Add("HEAD00000001", 1); d.Add("HEAD00000006", 1); });
-        var update = Find<CustomizeEventHub>().UserDataUpdateEventHub.UpdateAccessary;
+        ToCustomize(d => { d.Add("HEAD00000001", 1); d.Add("HEAD00000005", 1); d.Add("HEAD00000006", 1); }, oni: true);
+        Assert.Equal(CustomizeConstants.DisplayRole.Oni, CustomizeSceneData.CharaRole);
         var chara = Data.CharaCustomize.GetCharaData(2);
+        Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
+        Assert.Equal(("HEAD00000006", "HEAD00000002"), (chara.OniHeadAccessaryId, chara.HitoHeadAccessaryId));
+
+        var update = Find<CustomizeEventHub>().UserDataUpdateEventHub.UpdateAccessary;
         update(2, CustomizeConstants.DisplayRole.Hito, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000006");
-        Assert.Equal("HEAD00000002", chara.HitoHeadAccessaryId);
-        update(2, CustomizeConstants.DisplayRole.Oni, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000006");
-        Assert.Equal("HEAD00000006", chara.OniHeadAccessaryId);
         update(2, CustomizeConstants.DisplayRole.Hito, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000001");
         Assert.Equal("HEAD00000002", chara.HitoHeadAccessaryId);
         update(2, CustomizeConstants.DisplayRole.Oni, CustomizeConstants.TargetDressParts.HEAD, "");
         Assert.Equal("HEAD00000002", chara.OniHeadAccessaryId);
 
-        // After the hito/oni switch the list holds the oni's parts, and a tap dresses the oni.
         Find<CustomizeEventHub>().UiUpdateEvent.ChangeRole();
         Engine.Run(30);
-        Assert.Equal(CustomizeConstants.DisplayRole.Oni, CustomizeSceneData.CharaRole);
+        Assert.Equal(CustomizeConstants.DisplayRole.Hito, CustomizeSceneData.CharaRole);
         Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
-        Assert.Equal(("HEAD00000006", "HEAD00000002"), (chara.OniHeadAccessaryId, chara.HitoHeadAccessaryId));
+        Assert.Equal(("HEAD00000002", "HEAD00000005"), (chara.OniHeadAccessaryId, chara.HitoHeadAccessaryId));
     }
 
     // The dress list shows owned parts the character can wear in the role, newest first; the sort buttons switch to name order and
