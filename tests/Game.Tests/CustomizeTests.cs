@@ -34,6 +34,7 @@ public class CustomizeTests
             var master = MasterDataManager.GetInstance();
             SceneFile.AllRows(r, f => Rows.TryGetValue(f, out var n) ? n : 8);
             foreach (var table in typeof(MasterDataManager).GetFields()) SceneFile.Asset(r, table.GetValue(master));
+            foreach (var dress in r.GetComponentsInChildren<CustomizeSubUIDressUp>()) SceneFile.Set(dress, "oniOnlyCategory", new[] { CustomizeConstants.TargetDressParts.WEAPON });
         };
         var root = new GameObject("root").AddComponent<SceneStackBase>();
         root.StartCoroutine(root.co_scene_stack("CustomizeSelectRoot", null, ud => exits.Add("exit " + ud.sceneReturn), () => exits.Add("unloaded")));
@@ -123,6 +124,8 @@ public class CustomizeTests
         var chara = Data.CharaCustomize.GetCharaData(2);
         Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
         Assert.Equal(("HEAD00000006", "HEAD00000002"), (chara.OniHeadAccessaryId, chara.HitoHeadAccessaryId));
+        var weaponTab = (DressUpTabData)Slot(Find<CustomizeSubUIDressUp>(), "categoryList", 3, typeof(DressUpTabData));
+        Assert.True(weaponTab.IsEnable);
 
         var update = Find<CustomizeEventHub>().UserDataUpdateEventHub.UpdateAccessary;
         update(2, CustomizeConstants.DisplayRole.Hito, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000006");
@@ -136,6 +139,7 @@ public class CustomizeTests
         Assert.Equal(CustomizeConstants.DisplayRole.Hito, CustomizeSceneData.CharaRole);
         Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
         Assert.Equal(("HEAD00000002", "HEAD00000005"), (chara.OniHeadAccessaryId, chara.HitoHeadAccessaryId));
+        Assert.False(weaponTab.IsEnable);
     }
 
     // The dress list shows owned parts the character can wear in the role, newest first; the sort buttons switch to name order and
