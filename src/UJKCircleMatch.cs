@@ -28,28 +28,27 @@ public class UJKCircleMatch : MonoBehaviour
         public MatchData data;
     }
 
+    // Others who may join one player's circle: three cabinets play together at most.
     public const int MaxMatchCount = 2;
-    public const float MatchingTime = 10f;
 
-    string m_Group;
+    string m_Circle;
     string m_Code;
-    float m_EndTime;
 
+    // The player's own entry; match_code is the circle's code, the same for every member, so it serves as the group's nonce.
     public MatchData MyData { get; private set; }
+    // The other members of the circle, kept as they were when the circle closed.
     public List<Match> MatchList { get; } = new List<Match>();
     public int MatchCount => MatchList.Count;
 
     public static UJKCircleMatch AddComponent(GameObject go) => go.AddComponent<UJKCircleMatch>();
 
-    void Join(string group, MatchData data)
+    void Join(string key, MatchData data)
     {
-        EndMatching();
         Clear();
-        m_Group = group;
-        m_Code = XrpcServer.CircleJoin(group, JsonConvert.SerializeObject(data));
-        data.match_code = Guid.Parse(m_Code);
+        (m_Circle, m_Code) = XrpcServer.CircleJoin(key, JsonConvert.SerializeObject(data), MaxMatchCount + 1);
+        data.match_code = Guid.Parse(m_Circle);
         MyData = data;
-        m_EndTime = Time.time + MatchingTime;
+        Refresh();
     }
 
     public void StartMatching(ClientMatchType type, GameConstants.MatchingRank rank, int power, int towerId, int floorNumber)
@@ -62,40 +61,52 @@ public class UJKCircleMatch : MonoBehaviour
         Join($"{ClientMatchType.Sakasama}_{towerId}", new MatchData { tower_id = towerId, floor_number = floorNumber });
     }
 
-    public bool IsMatchingFinish() => m_Group == null || MatchCount >= MaxMatchCount || Time.time >= m_EndTime;
+    // Matching is over once the circle is closed, by this player or another member.
+    public bool IsMatchingFinish() => m_Circle == null || XrpcServer.CircleIsClosed(m_Circle);
 
+    // Closes the circle: nobody joins any more, and the members stay as they are.
     public void EndMatching()
     {
-        if (m_Group != null)
+        if (m_Circle != null && !XrpcServer.CircleIsClosed(m_Circle))
         {
-            XrpcServer.CircleLeave(m_Group, m_Code);
-            m_Group = null;
+            Refresh();
+            XrpcServer.CircleClose(m_Circle);
         }
     }
 
+    // Leaves the circle.
     public void Clear()
     {
+        if (m_Code != null)
+        {
+            XrpcServer.CircleLeave(m_Code);
+        }
+        m_Circle = m_Code = null;
         MatchList.Clear();
         MyData = null;
     }
 
-    void Update()
+    void Refresh()
     {
-        if (m_Group == null)
-        {
-            return;
-        }
         MatchList.Clear();
-        foreach (var member in XrpcServer.CircleMembers(m_Group).Where(m => m.code != m_Code).Take(MaxMatchCount))
+        foreach (var member in XrpcServer.CircleMembers(m_Circle).Where(m => m.code != m_Code).Take(MaxMatchCount))
         {
             var data = JsonConvert.DeserializeObject<MatchData>(member.data);
-            data.match_code = Guid.Parse(member.code);
+            data.match_code = MyData.match_code;
             MatchList.Add(new Match { data = data });
+        }
+    }
+
+    void Update()
+    {
+        if (m_Circle != null && !XrpcServer.CircleIsClosed(m_Circle))
+        {
+            Refresh();
         }
     }
 
     void OnDestroy()
     {
-        EndMatching();
+        Clear();
     }
 }

@@ -670,6 +670,8 @@ public class UJKGameRoot : SceneStackBase
                 case MatchingConfig.MatchingMode.Sakasama:
                     var sakasamaMatchSelect = SakasamaMatchSelect(SakasamaFloorSelectID);
                     yield return sakasamaMatchSelect;
+                    // Co-op may have lowered the floor; the scene saved the one to play.
+                    m_SceneArguments["sakasama_floor_id"] = XrpcDataManager.Instance.UserCustomize.SelectFloorID;
                     break;
 
                 case MatchingConfig.MatchingMode.Practice:

@@ -18,6 +18,7 @@ namespace GameServer
 
     public class CircleMember
     {
+        public string circle;
         public string code;
         public string data;
     }
@@ -36,12 +37,13 @@ namespace GameServer
         static readonly Dictionary<string, string> checkedIn = new Dictionary<string, string>();
         static readonly Dictionary<string, (DateTime day, int count)> loginBonus = new Dictionary<string, (DateTime day, int count)>();
         static readonly Dictionary<string, List<CircleMember>> circles = new Dictionary<string, List<CircleMember>>();
+        static readonly HashSet<string> closedCircles = new HashSet<string>();
         static JObject systemData;
         static int serial;
 
         public static void Reset()
         {
-            cards.Clear(); userData.Clear(); Logs.Clear(); receipts.Clear(); loginBonus.Clear(); checkedIn.Clear(); circles.Clear(); systemData = null;
+            cards.Clear(); userData.Clear(); Logs.Clear(); receipts.Clear(); loginBonus.Clear(); checkedIn.Clear(); circles.Clear(); closedCircles.Clear(); systemData = null;
         }
 
         public static DateTimeOffset Now => DateTimeOffset.UtcNow;
@@ -188,23 +190,29 @@ namespace GameServer
         // Telemetry (test-mode values, play and income logs, IO counts, memory status) is kept in arrival order.
         public static void Log(string kind, string json) => Logs.Add((kind, json));
 
-        // Circle matching: callers of this process that join the same group see each other.
-        public static string CircleJoin(string group, string data)
+        // Circle matching: callers of this process that join under the same key meet in one open circle, up to its
+        // capacity; the circle's code is shared by its members. A closed circle takes no one new and keeps its members.
+        public static (string circle, string member) CircleJoin(string key, string data, int capacity)
         {
-            if (!circles.TryGetValue(group, out var list)) list = circles[group] = new List<CircleMember>();
-            var member = new CircleMember { code = Guid.NewGuid().ToString(), data = data };
+            if (!circles.TryGetValue(key, out var list)) list = circles[key] = new List<CircleMember>();
+            var open = list.Where(m => !closedCircles.Contains(m.circle)).GroupBy(m => m.circle).FirstOrDefault(g => g.Count() < capacity);
+            var member = new CircleMember { circle = open?.Key ?? Guid.NewGuid().ToString(), code = Guid.NewGuid().ToString(), data = data };
             list.Add(member);
-            return member.code;
+            return (member.circle, member.code);
         }
 
-        public static List<CircleMember> CircleMembers(string group)
+        public static List<CircleMember> CircleMembers(string circle)
         {
-            return circles.TryGetValue(group, out var list) ? list.ToList() : new List<CircleMember>();
+            return circles.Values.SelectMany(l => l).Where(m => m.circle == circle).ToList();
         }
 
-        public static void CircleLeave(string group, string code)
+        public static void CircleClose(string circle) => closedCircles.Add(circle);
+
+        public static bool CircleIsClosed(string circle) => closedCircles.Contains(circle);
+
+        public static void CircleLeave(string member)
         {
-            if (circles.TryGetValue(group, out var list)) list.RemoveAll(m => m.code == code);
+            foreach (var list in circles.Values) list.RemoveAll(m => m.code == member);
         }
     }
 }
