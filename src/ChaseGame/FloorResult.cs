@@ -55,7 +55,7 @@ namespace ChaseGame
         private int ChallengeFloor;
 
         [SerializeField]
-        private SakasamaTowerModel data;
+        private SakasamaTowerModel data = MasterDataManager.GetInstance().SakasamaTowerData;
 
         private void Awake()
         {

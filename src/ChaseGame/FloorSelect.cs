@@ -57,7 +57,7 @@ namespace ChaseGame
         private global::System.Func<int, GameConstants.SakasamaFloorStatus> FuncFloorStatusGetter;
 
         [SerializeField]
-        private SakasamaTowerModel data;
+        private SakasamaTowerModel data = MasterDataManager.GetInstance().SakasamaTowerData;
 
         private void Awake()
         {
@@ -99,12 +99,15 @@ namespace ChaseGame
                 if (checkingData != null)
                 {
                     maxLevel = global::System.Math.Max(maxLevel, checkingData.floorNumber);
-                    clearLevel = maxLevel;
+                    var status = FuncFloorStatusGetter(checkingData.id);
+                    if (status == GameConstants.SakasamaFloorStatus.Single
+                        || status == GameConstants.SakasamaFloorStatus.Multi
+                        || status == GameConstants.SakasamaFloorStatus.SingleMulti)
+                    {
+                        clearLevel = maxLevel;
+                    }
                 }
             }
-            // This replaces the value worked out above: the selection starts on the highest floor
-            // in the tower, which also counts as cleared.
-            ChallengeFloor = clearLevel;
 
             var currentData = data.GetSakasamaTowerData(TowerID, ChallengeFloor);
             TextMeshProUtility.SetTextAdjust(towerName, currentData.towerName, towerNameSize);

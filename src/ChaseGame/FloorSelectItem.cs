@@ -27,7 +27,7 @@ namespace ChaseGame
         private Color noneTextColor;
 
         [SerializeField]
-        private SakasamaTowerModel data;
+        private SakasamaTowerModel data = MasterDataManager.GetInstance().SakasamaTowerData;
 
         void OnDestroy()
         {

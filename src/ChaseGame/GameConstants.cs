@@ -220,7 +220,7 @@ namespace ChaseGame
         {
             Notfound,
             OPEN,
-            CANCHALLENGE,
+            CANCHALLENGE = OPEN,
             Single,
             Multi,
             SingleMulti,

@@ -16,7 +16,7 @@ namespace ChaseGame
         private Dictionary<int, ContentsAssetLoadOperator<Sprite>> towerAssetLoader;
         private Dictionary<int, ContentsAssetLoadOperator<Sprite>> wakuAssetLoader;
 
-        [SerializeField] private SakasamaTowerModel data;
+        [SerializeField] private SakasamaTowerModel data = MasterDataManager.GetInstance().SakasamaTowerData;
 
         internal override IEnumerator Init()
         {
@@ -88,10 +88,8 @@ namespace ChaseGame
                 towerAssetLoader.Add(i, ContentsAssetLoader.LoadTowerImage(i));
             }
 
-            // Continues once any one load has finished, not all, so sprites still loading come
-            // back null from the getters.
             yield return new WaitUntil(
-                () => towerAssetLoader.Any(value => value.Value.callback.isFinish));
+                () => towerAssetLoader.All(value => value.Value.callback.isFinish));
 
             // Frame ids run from 1 up to the largest enum value, so the enum values are taken as
             // 1-based and gap-free.
@@ -103,7 +101,7 @@ namespace ChaseGame
             }
 
             yield return new WaitUntil(
-                () => wakuAssetLoader.Any(value => value.Value.callback.isFinish));
+                () => wakuAssetLoader.All(value => value.Value.callback.isFinish));
             
             IsLoadComplete = true;
         }

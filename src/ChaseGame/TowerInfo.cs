@@ -124,8 +124,8 @@ namespace ChaseGame
                 return;
 
             // 塔の画像を更新
-            for (int i = 1; i < TowerImageObj.Count; i++)
-                TowerImageObj[i]?.SetActive(i == towerID);
+            for (int i = 0; i < TowerImageObj.Count; i++)
+                TowerImageObj[i]?.SetActive(i + 1 == towerID);
 
             // 枠の画像を更新
             WakuImage.sprite = WakuImageSprite[towerRuleType];

@@ -20,7 +20,7 @@ namespace ChaseGame
 
         [SerializeField] private TowerImageLoader towerImageLoader;
 
-        [SerializeField] private SakasamaTowerModel data;
+        [SerializeField] private SakasamaTowerModel data = MasterDataManager.GetInstance().SakasamaTowerData;
 
         [SerializeField] private Image NextArrowImage;
 

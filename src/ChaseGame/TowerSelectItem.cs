@@ -25,7 +25,7 @@ namespace ChaseGame
 
         [SerializeField] private Image disableShield;
 
-        [SerializeField] private SakasamaTowerModel data;
+        [SerializeField] private SakasamaTowerModel data = MasterDataManager.GetInstance().SakasamaTowerData;
 
         private TowerImageLoader imageLoader;
 
@@ -47,8 +47,8 @@ namespace ChaseGame
 
         public override void UpdateData()
         {
-            // Number must fall inside the sorted id array.
-            var towerId = towerIdList[Number - 1];
+            // A slot past the sorted id array (the carousel has more slots than towers) shows no tower.
+            var towerId = Number >= 1 && Number <= towerIdList.Length ? towerIdList[Number - 1] : 0;
             var id = data.GetSakasamaTowerData(towerId, 1);
             // No floor 1 data: shown but greyed out and not selectable.
             if (id == null)

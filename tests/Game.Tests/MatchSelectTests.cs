@@ -1,9 +1,15 @@
 using System.Collections.Generic;
+using System;
 using System.Linq;
+using System.Reflection;
 using ChaseGame;
 using ChaseGame.UserData;
+using ChaseGame.SimpleScroll;
 using GameServer;
+using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -127,5 +133,71 @@ public class MatchSelectTests
         Assert.Equal(new object[] { SakasamaMatchSelect.Result.SakasamaCoop }, ret);
         Assert.Equal(101, XrpcDataManager.Instance.UserCustomize.SelectFloorID);
         Assert.Equal((1, other.MyData.match_code.ToString("N")), (config.MatchCount, config.MatchNonce));
+    }
+
+    static object Field(object o, string name)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f) return f.GetValue(o);
+        throw new MissingFieldException(name);
+    }
+
+    static void Wire(object o, string name, object value)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f) { f.SetValue(o, value); return; }
+        throw new MissingFieldException(name);
+    }
+
+    // The scene file's content the blank scene lacks: a scroll of five item slots, the middle one selected.
+    static SimpleScroll Scroll<TItem>(Component frame, string field, bool loop) where TItem : SimpleScrollItem
+    {
+        var scroll = Object.Instantiate(Resources.Load<SimpleScroll>(field), frame.transform);
+        var items = Enumerable.Range(0, 5).Select(i => (SimpleScrollItem)Object.Instantiate(Resources.Load<TItem>(field + "Item"), scroll.transform)).ToList();
+        Wire(scroll, "ScrollItems", items);
+        Wire(scroll, "SelectItem", items[2]);
+        Wire(scroll, "isLoop", loop);
+        Wire(frame, field, scroll);
+        return scroll;
+    }
+
+    static void BuildTowerSelectContent()
+    {
+        var select = Object.FindObjectOfType<SakasamaTowerSelect>();
+        var loader = Field(select, "imageLoader");
+        var towers = (TowerSelect)Field(select, "towerFrame");
+        var floors = (FloorSelect)Field(select, "floorFrame");
+        Scroll<TowerSelectItem>(towers, "towerScroll", true);
+        Scroll<FloorSelectItem>(floors, "floorScroll", false);
+        foreach (var frame in new Component[] { towers, floors })
+        {
+            Wire(frame, "towerImageLoader", loader);
+            foreach (var f in frame.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.GetValue(frame) == null && typeof(Component).IsAssignableFrom(f.FieldType)))
+                f.SetValue(frame, Object.Instantiate((Object)typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(f.FieldType).Invoke(null, new object[] { f.Name }), frame.transform));
+        }
+        Wire(floors, "infoObjes", Enumerable.Range(0, 7).Select(i => new GameObject("info")).ToArray());
+        Wire(floors, "infoTexts", Enumerable.Range(0, 7).Select(i => new GameObject("info").AddComponent<TextMeshProUGUI>()).ToArray());
+    }
+
+    // J10 tower select: towers by name, the floors of the chosen one; the floor id is returned and saved.
+    // A new player may challenge floor B1 only: moving down to B2 is refused.
+    [Fact]
+    public void TowerSelectReturnsTheChosenFloorAndLocksFloorsNotOpen()
+    {
+        NewPlayer(GameConstants.MatchingRank.RANK_0003);
+        XrpcDataManager.Instance.UserPlay.SetSakasamaFloorStatus(101, GameConstants.SakasamaFloorStatus.Single);
+        SceneManager.sceneLoaded += (scene, mode) => BuildTowerSelectContent();
+        var ret = Load("SakasamaSelect");
+        Engine.Run(60 * 2);
+        Press(BooleanInputType.Decision);
+        Engine.Run(70);
+        IOBehaviour.Main.SetInput(Vector2InputType.Menu, new Vector2(0, -1));
+        Engine.Run(30);
+        IOBehaviour.Main.SetInput(Vector2InputType.Menu, Vector2.zero);
+        Engine.Run(10);
+        Press(BooleanInputType.Decision);
+        Engine.Run(60 * 3);
+        Assert.Equal(new object[] { 102 }, ret);
+        Assert.Equal(102, XrpcDataManager.Instance.UserCustomize.SelectFloorID);
     }
 }
