@@ -174,12 +174,11 @@ public class DebugMenuData : MonoBehaviour
         {
             data.level = maxLevel;
         }
-        // Experience is set to one below the threshold of the next level; at max level it wraps to
-        // row 1.
+        // Experience is set to one below the threshold of the next level; at max level, of the last row.
         var exp = data.level + 1;
         if (exp > maxLevel)
         {
-            exp = 1;
+            exp = maxLevel;
         }
         data.experiencePoint = masterData.EXPTable.GetExperiencePoint(exp) - 1;
         UpdateCharaLevel();
