@@ -1,8 +1,11 @@
 using System.Linq;
+using System.Reflection;
 using ChaseGame;
 using ChaseGame.UserData;
 using GameServer;
+using KAMUNITY;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -50,5 +53,50 @@ public class DebugQcTests
         for (int i = 0; i < 15; i++) Click(menu, "m_BtnMatchingRankUp");
         Assert.Equal(GameConstants.MatchingRank.RANK_0014, play.MatchingRank);
         Assert.Equal("RANK_0014", menu.transform.Find("m_TextMatchingRank").GetComponent<Text>().text);
+    }
+
+    static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
+
+    // J24: the quick check shows a button held on the cabinet and the card on the reader, its counter button
+    // pulses the coin counter output, which the counter panel reads back, and the network panel follows the
+    // e-amusement status.
+    [Fact]
+    public void QuickCheckShowsDeviceInputsAndPulsesTheCoinCounter()
+    {
+        // The network panel's three ping lines are scene content.
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            var network = Object.FindObjectOfType<QCNetwork>();
+            typeof(QCNetwork).GetField("m_PingStatus", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(network,
+                Enumerable.Range(0, 3).Select(i => Object.Instantiate(Resources.Load<Text>("ping"), network.transform)).ToArray());
+        };
+        var qc = Load("QC");
+        var roots = SceneManager.GetSceneByName("QC").GetRootGameObjects().ToDictionary(r => r.name);
+        var io = IOBehaviour.Main;
+        io.SetInput(BooleanInputType.SkillButton, true);
+        io.TouchCard("E004010000000777");
+        Engine.Step();
+        Assert.Equal("<color=red>ON</color>", Shown(qc, "m_IvSkillButton/m_TextValue"));
+        Assert.Equal("OFF", Shown(qc, "m_IvJumpButton/m_TextValue"));
+        Assert.Equal("E004010000000777", Shown(qc, "m_IvCardReaderUID/m_TextValue"));
+        io.SetInput(BooleanInputType.SkillButton, false);
+        Engine.Step();
+        Assert.Equal("OFF", Shown(qc, "m_IvSkillButton/m_TextValue"));
+
+        int counted = io.GetInt(IntOutputType.CoinCounter);
+        qc.GetComponent<QC>().OnCoinCounterAdd();
+        Engine.Step();
+        Assert.Equal(counted + 1, io.GetInt(IntOutputType.CoinCounter));
+        Assert.Equal((counted + 1).ToString("#,0"), Shown(roots["QCCoinCounter"], "counterText"));
+
+        Assert.Equal("CONNECTED", Shown(roots["QCNetwork"], "m_Status/m_TextValue"));
+        try
+        {
+            AvsEa3.Status = AvsTypes.EA3_STATUS.NONE;
+            Engine.Step();
+            Assert.Equal("NOT CONNECTED", Shown(roots["QCNetwork"], "m_Status/m_TextValue"));
+        }
+        finally { AvsEa3.Status = AvsTypes.EA3_STATUS.EA3_STATUS_CONNECTED_NETWORK; }
+        Assert.Equal("NG", Shown(roots["QCUsbKey"], "m_TextLicense"));
     }
 }
