@@ -43,6 +43,10 @@ public class ResultInfoStore : IResultInfoStore
         resultInfo.RoleChangeCount = RoleChangeCount;
         resultInfo.TimeRemain = stores.BattleTimerStore.TimeLeft;
         resultInfo.ListIndexClientPlayer = Math.Max(0, stores.BattleTeamStore.ClientPlayerEntryNumber);
+        // A tower floor's result: its rules as the battle left them, co-op when the circle brought others.
+        if (stores.SakasamaDataStore.IsSakasamaMode)
+            resultInfo.SakasamaResult = new ResultSakasamaTower(ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SelectFloorID,
+                System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, SakasamaDataStore.SlotCount), stores.SakasamaDataStore.GetRuleStatus), UnityEngine.Object.FindObjectOfType<MatchingConfig>()?.MatchCount > 0);
         OnFixResultInfo?.Invoke(resultInfo);
     }
 

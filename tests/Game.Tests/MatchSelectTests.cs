@@ -200,4 +200,49 @@ public class MatchSelectTests
         Assert.Equal(new object[] { 102 }, ret);
         Assert.Equal(102, XrpcDataManager.Instance.UserCustomize.SelectFloorID);
     }
+
+    // The tower result screen's floor panel, with the content its prefab would hold.
+    static FloorResult FloorResultPanel()
+    {
+        var prefab = Resources.Load<FloorResult>("floorResult");
+        Scroll<FloorSelectItem>(prefab, "floorScroll", false);
+        Wire(prefab, "infoObjes", Enumerable.Range(0, 7).Select(i => Object.Instantiate(Resources.Load<GameObject>("info"), prefab.transform)).ToArray());
+        Wire(prefab, "infoTexts", Enumerable.Range(0, 7).Select(i => Object.Instantiate(Resources.Load<TextMeshProUGUI>("infoText"), prefab.transform)).ToArray());
+        Wire(prefab, "infoFailedMarkAnim", Enumerable.Range(0, 7).Select(i => Object.Instantiate(Resources.Load<Animator>("failedMark"), prefab.transform)).ToArray());
+        return Object.Instantiate(prefab);
+    }
+
+    static void PlayFloorResult(FloorResult panel, IResultSakasamaTower result, bool isWin)
+    {
+        result.JudgeResult(isWin);
+        panel.StartCoroutine(panel.StartFloorResult(result));
+        Engine.Run(90);
+        panel.ApplyResult(result);
+    }
+
+    // J10 floor result: a won floor with its rules kept is cleared, saved with the solo mark and as the last
+    // challenge, and its reward granted once; a co-op clear adds the co-op mark; a failed rule fails the floor.
+    [Fact]
+    public void FloorResultSavesClearMarksAndGrantsTheReward()
+    {
+        NewPlayer(GameConstants.MatchingRank.RANK_0003);
+        var play = XrpcDataManager.Instance.UserPlay;
+        var panel = FloorResultPanel();
+        panel.StartCoroutine(panel.Init());
+        Engine.Run(5);
+        // The seven rule slots as the battle's store leaves them.
+        var kept = new[] { ISakasamaDataStore.RULE_STATUS.WORKING, ISakasamaDataStore.RULE_STATUS.RESULTED }.Concat(Enumerable.Repeat(ISakasamaDataStore.RULE_STATUS.INVALID, 5)).ToArray();
+        PlayFloorResult(panel, new ResultSakasamaTower(103, kept, false), true);
+        Assert.Equal((GameConstants.SakasamaFloorStatus.Single, 103), (play.GetSakasamaFloorStatus(103), play.GetSakasamaLastChallenge()));
+        Assert.True(XrpcDataManager.Instance.Check("SHOG00000002"));
+        Assert.Equal(3, play.GetSakasamaReachFloorNumber(1));
+
+        PlayFloorResult(panel, new ResultSakasamaTower(103, kept, true), true);
+        Assert.Equal(GameConstants.SakasamaFloorStatus.SingleMulti, play.GetSakasamaFloorStatus(103));
+
+        var failed = new ResultSakasamaTower(102, kept.Skip(1).Prepend(ISakasamaDataStore.RULE_STATUS.FAILED), false);
+        PlayFloorResult(panel, failed, true);
+        Assert.Equal(IResultSakasamaTower.RESULT.FAIL, failed.Result);
+        Assert.Equal((GameConstants.SakasamaFloorStatus.CANCHALLENGE, 102), (play.GetSakasamaFloorStatus(102), play.GetSakasamaLastChallenge()));
+    }
 }
