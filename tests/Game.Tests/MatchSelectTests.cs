@@ -94,9 +94,9 @@ public class MatchSelectTests
     }
 
     // The circle closes as soon as two others have joined, and a cabinet coming after that meets a new circle;
-    // boost with nobody joining falls back to normal matching.
+    // boost with nobody joining, or no choice in 20 s, is normal matching.
     [Fact]
-    public void CircleClosesAtTwoJoinersAndBoostAloneIsNormal()
+    public void CircleClosesAtTwoJoinersAndBoostAloneOrUndecidedIsNormal()
     {
         NewPlayer(GameConstants.MatchingRank.RANK_0009);
         var config = new GameObject("UJKGameRoot").AddComponent<MatchingConfig>();
@@ -116,6 +116,10 @@ public class MatchSelectTests
         Press(BooleanInputType.Decision);
         Engine.Run(60 * 33);
         Assert.Equal(new object[] { GlobalMatchSelect.Result.Normal }, alone);
+
+        var undecided = Load("GlobalMatchSelect");
+        Engine.Run(60 * 23);
+        Assert.Equal(new object[] { GlobalMatchSelect.Result.Normal }, undecided);
     }
 
     // J10 tower co-op: yes on floor B3 joins the tower's circle; a joiner on B1 drops the group to B1, which is
