@@ -167,6 +167,9 @@ public class MatchSelectTests
 
     static void BuildTowerSelectContent()
     {
+        var manager = Object.FindObjectOfType<SakasamaTowerSelectSceneManager>();
+        Wire(manager, "towerSelectTime", 20f);
+        Wire(manager, "floorSelectTime", 20f);
         var select = Object.FindObjectOfType<SakasamaTowerSelect>();
         var loader = Field(select, "imageLoader");
         var towers = (TowerSelect)Field(select, "towerFrame");
@@ -183,8 +186,9 @@ public class MatchSelectTests
         Wire(floors, "infoTexts", Enumerable.Range(0, 7).Select(i => new GameObject("info").AddComponent<TextMeshProUGUI>()).ToArray());
     }
 
-    // J10 tower select: towers by name, the floors of the chosen one; the floor id is returned and saved.
-    // A new player may challenge floor B1 only: moving down to B2 is refused.
+    // J10 tower select: the last tower tried, then the floors of the chosen one; the floor id is returned and
+    // saved. With B1 cleared, B2 is open and moving down to B3 is refused; left of the last tower (by name)
+    // is the other one. Without input the timers pick the highlighted tower and floor.
     [Fact]
     public void TowerSelectReturnsTheChosenFloorAndLocksFloorsNotOpen()
     {
@@ -203,6 +207,14 @@ public class MatchSelectTests
         Engine.Run(60 * 3);
         Assert.Equal(new object[] { 102 }, ret);
         Assert.Equal(102, XrpcDataManager.Instance.UserCustomize.SelectFloorID);
+
+        var other = Load("SakasamaSelect");
+        Engine.Run(60 * 2);
+        IOBehaviour.Main.SetInput(Vector2InputType.Menu, new Vector2(-1, 0));
+        Engine.Step();
+        IOBehaviour.Main.SetInput(Vector2InputType.Menu, Vector2.zero);
+        Engine.Run(60 * 45);
+        Assert.Equal(new object[] { 201 }, other);
     }
 
     // The tower result screen's floor panel, with the content its prefab would hold.
