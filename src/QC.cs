@@ -271,8 +271,8 @@ public class QC : MonoBehaviour {
         m_SpecialButtonLed = isAllOn;
         m_Io.SetBoolean(BooleanOutputType.SpecialButtonLed, m_SpecialButtonLed);
 
-        // The camera LED flag is only stored here. No output is sent for it.
         m_CameraLed = isAllOn;
+        m_Io.SetBoolean(BooleanOutputType.CameraLed, m_CameraLed);
     }
 
     /// <summary>テスト用ボタン：ALLレインボー発光</summary>
@@ -286,6 +286,7 @@ public class QC : MonoBehaviour {
         m_Io.SetBoolean(BooleanOutputType.SpecialButtonLed, m_SpecialButtonLed);
 
         m_CameraLed = true;
+        m_Io.SetBoolean(BooleanOutputType.CameraLed, m_CameraLed);
     }
 
     /// <summary>テスト用ボタン：タイトルロゴLED点灯パターンを切り替え()</summary>
@@ -317,6 +318,7 @@ public class QC : MonoBehaviour {
     public void OnCameraLED()
     {
         m_CameraLed = !m_CameraLed;
+        m_Io.SetBoolean(BooleanOutputType.CameraLed, m_CameraLed);
     }
 
     /// <summary>LED点灯パターンを変更</summary>

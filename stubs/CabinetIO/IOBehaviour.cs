@@ -17,7 +17,7 @@ public enum BooleanOutputType
     Application, Occupation, Screen, Decide, ENABLE_DECIDE_INPUT, GAME_OPERATABLE, STAFF_MESS, SakasamaSelect, IsReplay,
     BT00_LAMP, LAMP_25, SkillButtonLamp, CoinLamp, CoinBlocker, CoinBlocker1, CoinBlockerReset, CardReader2, SpecialButtonLed,
     Led_TitleLogo, SHOP_SHOPSPECIALBTN, HIDE_SHOP_URL, ResultEventCanExit, GameIconBtnNewLabel, GACHA_AWAKINING_CHARACTER,
-    EVPOPUP, EaShowOpen, MissionFinished, ARENA_EXTRA,
+    EVPOPUP, EaShowOpen, MissionFinished, ARENA_EXTRA, CameraLed,
 }
 
 public enum IntInputType

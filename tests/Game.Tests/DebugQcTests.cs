@@ -58,8 +58,8 @@ public class DebugQcTests
     static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
 
     // J24: the quick check shows a button held on the cabinet and the card on the reader, its counter button
-    // pulses the coin counter output, which the counter panel reads back, and the network panel follows the
-    // e-amusement status.
+    // pulses the coin counter output, which the counter panel reads back, its camera LED button lights the LED,
+    // and the network panel follows the e-amusement status; the USB key check reads NG (no key here).
     [Fact]
     public void QuickCheckShowsDeviceInputsAndPulsesTheCoinCounter()
     {
@@ -88,6 +88,8 @@ public class DebugQcTests
         Engine.Step();
         Assert.Equal(counted + 1, io.GetInt(IntOutputType.CoinCounter));
         Assert.Equal((counted + 1).ToString("#,0"), Shown(roots["QCCoinCounter"], "counterText"));
+        qc.GetComponent<QC>().OnCameraLED();
+        Assert.True(io.GetBoolean(BooleanOutputType.CameraLed));
 
         Assert.Equal("CONNECTED", Shown(roots["QCNetwork"], "m_Status/m_TextValue"));
         try
