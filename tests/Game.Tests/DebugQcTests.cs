@@ -5,11 +5,11 @@ using ChaseGame.UserData;
 using GameServer;
 using KAMUNITY;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class DebugQcTests
 {

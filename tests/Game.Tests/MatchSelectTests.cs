@@ -1,17 +1,17 @@
-using System.Collections.Generic;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ChaseGame;
-using ChaseGame.UserData;
 using ChaseGame.SimpleScroll;
+using ChaseGame.UserData;
 using GameServer;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Object = UnityEngine.Object;
 using UnityEngine.StandIn;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class MatchSelectTests
 {
