@@ -1,0 +1,104 @@
+using System.Linq;
+using System.Reflection;
+using ChaseGame;
+using ChaseGame.UserData;
+using GameServer;
+using KAMUNITY;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class DebugQcTests
+{
+    public DebugQcTests() => Engine.Reset();
+
+    // Loads a scene with the stand-in loader and answers its root object.
+    static GameObject Load(string scene)
+    {
+        SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
+        Engine.Run(3);
+        return SceneManager.GetSceneByName(scene).GetRootGameObjects()[0];
+    }
+
+    static void Click(GameObject root, string button)
+    {
+        root.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        Engine.Step();
+    }
+
+    // J25: the data menu steps the matching rank by one within RANK_0001..RANK_0014 and the rank exp by ten,
+    // not below 1 and, under RANK_0013, not above 99.
+    [Fact]
+    public void DebugMenuDataEditsRankAndExpWithinTheirLimits()
+    {
+        XrpcServer.Reset();
+        SystemDataManager.Instance.GetSystemData(null);
+        XrpcDataManager.Instance.SetNewData();
+        var play = XrpcDataManager.Instance.UserPlay;
+        play.SetMatchingRank(GameConstants.MatchingRank.RANK_0013, 95);
+        var menu = Load("DebugMenuData");
+        Click(menu, "m_BtnMatchingRankExpUp");
+        Assert.Equal(105, play.MatchExp);
+        Click(menu, "m_BtnMatchingRankDown");
+        Assert.Equal((GameConstants.MatchingRank.RANK_0012, 99), (play.MatchingRank, play.MatchExp));
+        Click(menu, "m_BtnMatchingRankExpUp");
+        Assert.Equal(99, play.MatchExp);
+        for (int i = 0; i < 12; i++) Click(menu, "m_BtnMatchingRankExpDown");
+        Assert.Equal(1, play.MatchExp);
+        for (int i = 0; i < 13; i++) Click(menu, "m_BtnMatchingRankDown");
+        Assert.Equal(GameConstants.MatchingRank.RANK_0001, play.MatchingRank);
+        for (int i = 0; i < 15; i++) Click(menu, "m_BtnMatchingRankUp");
+        Assert.Equal(GameConstants.MatchingRank.RANK_0014, play.MatchingRank);
+        Assert.Equal("RANK_0014", menu.transform.Find("m_TextMatchingRank").GetComponent<Text>().text);
+    }
+
+    static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
+
+    // J24: the quick check shows a button held on the cabinet and the card on the reader, its counter button
+    // pulses the coin counter output, which the counter panel reads back, its camera LED button lights the LED,
+    // and the network panel follows the e-amusement status; the USB key check reads NG (no key here).
+    [Fact]
+    public void QuickCheckShowsDeviceInputsAndPulsesTheCoinCounter()
+    {
+        // The network panel's three ping lines are scene content.
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            var network = Object.FindObjectOfType<QCNetwork>();
+            typeof(QCNetwork).GetField("m_PingStatus", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(network,
+                Enumerable.Range(0, 3).Select(i => Object.Instantiate(Resources.Load<Text>("ping"), network.transform)).ToArray());
+        };
+        var qc = Load("QC");
+        var roots = SceneManager.GetSceneByName("QC").GetRootGameObjects().ToDictionary(r => r.name);
+        var io = IOBehaviour.Main;
+        io.SetInput(BooleanInputType.SkillButton, true);
+        io.TouchCard("E004010000000777");
+        Engine.Step();
+        Assert.Equal("<color=red>ON</color>", Shown(qc, "m_IvSkillButton/m_TextValue"));
+        Assert.Equal("OFF", Shown(qc, "m_IvJumpButton/m_TextValue"));
+        Assert.Equal("E004010000000777", Shown(qc, "m_IvCardReaderUID/m_TextValue"));
+        io.SetInput(BooleanInputType.SkillButton, false);
+        Engine.Step();
+        Assert.Equal("OFF", Shown(qc, "m_IvSkillButton/m_TextValue"));
+
+        int counted = io.GetInt(IntOutputType.CoinCounter);
+        qc.GetComponent<QC>().OnCoinCounterAdd();
+        Engine.Step();
+        Assert.Equal(counted + 1, io.GetInt(IntOutputType.CoinCounter));
+        Assert.Equal((counted + 1).ToString("#,0"), Shown(roots["QCCoinCounter"], "counterText"));
+        qc.GetComponent<QC>().OnCameraLED();
+        Assert.True(io.GetBoolean(BooleanOutputType.CameraLed));
+
+        Assert.Equal("CONNECTED", Shown(roots["QCNetwork"], "m_Status/m_TextValue"));
+        try
+        {
+            AvsEa3.Status = AvsTypes.EA3_STATUS.NONE;
+            Engine.Step();
+            Assert.Equal("NOT CONNECTED", Shown(roots["QCNetwork"], "m_Status/m_TextValue"));
+        }
+        finally { AvsEa3.Status = AvsTypes.EA3_STATUS.EA3_STATUS_CONNECTED_NETWORK; }
+        Assert.Equal("NG", Shown(roots["QCUsbKey"], "m_TextLicense"));
+    }
+}
