@@ -32,6 +32,7 @@ public class CustomizeTests
         SceneManager.sceneFile += (scene, r) =>
         {
             var master = MasterDataManager.GetInstance();
+            SceneFile.Deep(r);
             SceneFile.AllRows(r, f => Rows.TryGetValue(f, out var n) ? n : 8);
             foreach (var table in typeof(MasterDataManager).GetFields()) SceneFile.Asset(r, table.GetValue(master));
             foreach (var dress in r.GetComponentsInChildren<CustomizeSubUIDressUp>()) SceneFile.Set(dress, "oniOnlyCategory", new[] { CustomizeConstants.TargetDressParts.WEAPON });

@@ -88,6 +88,19 @@ static class SceneFile
         return part;
     }
 
+    // Gives every unset serialized scene object under the object (deeper than the engine fills) a blank one.
+    public static void Deep(GameObject under)
+    {
+        foreach (var c in under.GetComponentsInChildren<Component>())
+            for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(c) != null) continue;
+                    if (f.FieldType == typeof(GameObject)) f.SetValue(c, Part(c, f.Name, typeof(Transform)).gameObject);
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(c, Part(c, f.Name, f.FieldType));
+                }
+    }
+
     static int s_serial;
 
     // A prefab instance placed under a blank object: a blank T whose own parts are filled.
