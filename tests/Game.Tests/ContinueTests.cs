@@ -65,16 +65,7 @@ public class ContinueTests
         object value = null;
         root.StartCoroutine(root.co_scene_stack(scene, arg, ud => { exited = true; value = ud.sceneReturn; }));
         Engine.Step();
-        GiveDigitSprites(root.GetChildScene(0));
         return () => (exited, value);
-    }
-
-    // The scene file's digit art: serialized sprite lists that the stand-in scene loader leaves empty get ten blank sprites.
-    internal static void GiveDigitSprites(Component c)
-    {
-        foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
-            if (f.GetValue(c) is System.Collections.Generic.List<Sprite> list && list.Count == 0)
-                for (int i = 0; i < 10; i++) list.Add(Resources.Load<Sprite>("digit" + i));
     }
 
     internal static System.Collections.Generic.IEnumerable<string> Scenes()

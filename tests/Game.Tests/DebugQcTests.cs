@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using ChaseGame;
 using ChaseGame.UserData;
 using GameServer;
@@ -9,7 +8,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class DebugQcTests
 {
@@ -63,13 +61,6 @@ public class DebugQcTests
     [Fact]
     public void QuickCheckShowsDeviceInputsAndPulsesTheCoinCounter()
     {
-        // The network panel's three ping lines are scene content.
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            var network = Object.FindObjectOfType<QCNetwork>();
-            typeof(QCNetwork).GetField("m_PingStatus", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(network,
-                Enumerable.Range(0, 3).Select(i => Object.Instantiate(Resources.Load<Text>("ping"), network.transform)).ToArray());
-        };
         var qc = Load("QC");
         var roots = SceneManager.GetSceneByName("QC").GetRootGameObjects().ToDictionary(r => r.name);
         var io = IOBehaviour.Main;

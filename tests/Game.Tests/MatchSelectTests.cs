@@ -1,12 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using ChaseGame;
-using ChaseGame.SimpleScroll;
 using ChaseGame.UserData;
 using GameServer;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -139,53 +135,6 @@ public class MatchSelectTests
         Assert.Equal((1, other.MyData.match_code.ToString("N")), (config.MatchCount, config.MatchNonce));
     }
 
-    static object Field(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f) return f.GetValue(o);
-        throw new MissingFieldException(name);
-    }
-
-    static void Wire(object o, string name, object value)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f) { f.SetValue(o, value); return; }
-        throw new MissingFieldException(name);
-    }
-
-    // The scene file's content the blank scene lacks: a scroll of five item slots, the middle one selected.
-    static SimpleScroll Scroll<TItem>(Component frame, string field, bool loop) where TItem : SimpleScrollItem
-    {
-        var scroll = Object.Instantiate(Resources.Load<SimpleScroll>(field), frame.transform);
-        var items = Enumerable.Range(0, 5).Select(i => (SimpleScrollItem)Object.Instantiate(Resources.Load<TItem>(field + "Item"), scroll.transform)).ToList();
-        Wire(scroll, "ScrollItems", items);
-        Wire(scroll, "SelectItem", items[2]);
-        Wire(scroll, "isLoop", loop);
-        Wire(frame, field, scroll);
-        return scroll;
-    }
-
-    static void BuildTowerSelectContent()
-    {
-        var manager = Object.FindObjectOfType<SakasamaTowerSelectSceneManager>();
-        Wire(manager, "towerSelectTime", 20f);
-        Wire(manager, "floorSelectTime", 20f);
-        var select = Object.FindObjectOfType<SakasamaTowerSelect>();
-        var loader = Field(select, "imageLoader");
-        var towers = (TowerSelect)Field(select, "towerFrame");
-        var floors = (FloorSelect)Field(select, "floorFrame");
-        Scroll<TowerSelectItem>(towers, "towerScroll", true);
-        Scroll<FloorSelectItem>(floors, "floorScroll", false);
-        foreach (var frame in new Component[] { towers, floors })
-        {
-            Wire(frame, "towerImageLoader", loader);
-            foreach (var f in frame.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.GetValue(frame) == null && typeof(Component).IsAssignableFrom(f.FieldType)))
-                f.SetValue(frame, Object.Instantiate((Object)typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(f.FieldType).Invoke(null, new object[] { f.Name }), frame.transform));
-        }
-        Wire(floors, "infoObjes", Enumerable.Range(0, 7).Select(i => new GameObject("info")).ToArray());
-        Wire(floors, "infoTexts", Enumerable.Range(0, 7).Select(i => new GameObject("info").AddComponent<TextMeshProUGUI>()).ToArray());
-    }
-
     // J10 tower select: the last tower tried, then the floors of the chosen one; the floor id is returned and
     // saved. With B1 cleared, B2 is open and moving down to B3 is refused; left of the last tower (by name)
     // is the other one. Without input the timers pick the highlighted tower and floor.
@@ -194,7 +143,6 @@ public class MatchSelectTests
     {
         NewPlayer(GameConstants.MatchingRank.RANK_0003);
         XrpcDataManager.Instance.UserPlay.SetSakasamaFloorStatus(101, GameConstants.SakasamaFloorStatus.Single);
-        SceneManager.sceneLoaded += (scene, mode) => BuildTowerSelectContent();
         var ret = Load("SakasamaSelect");
         Engine.Run(60 * 2);
         Press(BooleanInputType.Decision);
@@ -217,15 +165,14 @@ public class MatchSelectTests
         Assert.Equal(new object[] { 201 }, other);
     }
 
-    // The tower result screen's floor panel, with the content its prefab would hold.
+    // The tower result screen's floor panel, as the result scene holds it. The screen's own steps are the result
+    // job's, so its root is kept from starting and the panel is driven here as its tower step drives it.
     static FloorResult FloorResultPanel()
     {
-        var prefab = Resources.Load<FloorResult>("floorResult");
-        Scroll<FloorSelectItem>(prefab, "floorScroll", false);
-        Wire(prefab, "infoObjes", Enumerable.Range(0, 7).Select(i => Object.Instantiate(Resources.Load<GameObject>("info"), prefab.transform)).ToArray());
-        Wire(prefab, "infoTexts", Enumerable.Range(0, 7).Select(i => Object.Instantiate(Resources.Load<TextMeshProUGUI>("infoText"), prefab.transform)).ToArray());
-        Wire(prefab, "infoFailedMarkAnim", Enumerable.Range(0, 7).Select(i => Object.Instantiate(Resources.Load<Animator>("failedMark"), prefab.transform)).ToArray());
-        return Object.Instantiate(prefab);
+        SceneManager.sceneLoaded += (scene, mode) => scene.GetRootGameObjects()[0].GetComponent<ResultScene>().enabled = false;
+        SceneManager.LoadSceneAsync("Result", LoadSceneMode.Additive);
+        Engine.Step();
+        return Object.FindObjectOfType<FloorResult>();
     }
 
     static void PlayFloorResult(FloorResult panel, IResultSakasamaTower result, bool isWin)
