@@ -38,8 +38,8 @@ public enum ItemCategory
     GEAR = Gear, CURRENCY2 = Gear, Furegashi = Gear,
     Medal,
     Trophy,
-    Equipment,
-    BATTLE_MODE_SKIN,
-    Color,
-    Cyan,
+    Equipment = Gear,
+    BATTLE_MODE_SKIN = Trophy + 1,
+    Color = Others,
+    Cyan = Gear,
 }

@@ -179,9 +179,10 @@ namespace ChaseGame
         {
             var requestMode = mode;
             // 渡されたモードが利用不可であれば初期メニューを設定する
-            if (!m_optionItems.FirstOrDefault(e => e.Mode == requestMode).IsEnable)
+            if (!(m_optionItems.FirstOrDefault(e => e.Mode == requestMode)?.IsEnable ?? false))
             {
-                // Battle is used as the fallback without checking whether Battle itself is
+                // A mode with no element of its own (Local) or a disabled one falls back to Battle,
+                // without checking whether Battle itself is
                 // enabled.
                 requestMode = GameConstants.Mode.Battle;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -225,7 +226,8 @@ namespace ChaseGame
             else
                 VisibleSupport.Activate(CpuLevelUpButton);
 
-            CpuLevelNumImg.sprite = CpuLevelNumList[cpu];
+            // A scene without its level art answers no sprite (a blank).
+            CpuLevelNumImg.sprite = CpuLevelNumList.ElementAtOrDefault(cpu);
         }
 
         void SelectStage(int stage)

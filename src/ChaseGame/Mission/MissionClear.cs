@@ -25,7 +25,7 @@ namespace ChaseGame.Mission
         [SerializeField]
         private TextMeshProUGUI m_missionNum = null;
         [SerializeField]
-        private MissionModel m_missionModel = null;
+        private MissionModel m_missionModel = MasterDataManager.GetInstance().Mission;
         [SerializeField]
         private AnimationEventManager m_aEManager = null;
         #endregion インスペクター

@@ -30,7 +30,7 @@ namespace ChaseGame.Mission
         [SerializeField]
         private MissionInfo m_missionInfo = null;
         [SerializeField]
-        private MissionModel m_missionModel = null;
+        private MissionModel m_missionModel = MasterDataManager.GetInstance().Mission;
         #endregion インスペクター
 
         #region メンバー変数

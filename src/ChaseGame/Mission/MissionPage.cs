@@ -27,9 +27,9 @@ namespace ChaseGame.Mission
         [SerializeField]
         private Image m_completeImg = null;
         [SerializeField]
-        private MissionModel m_missionModel = null;
+        private MissionModel m_missionModel = MasterDataManager.GetInstance().Mission;
         [SerializeField]
-        private MissionRewardModel m_missionReawrdModel = null;
+        private MissionRewardModel m_missionReawrdModel = MasterDataManager.GetInstance().MissionReward;
         [Header("ミッション報酬の獲得処理をするなら必要")]
         [SerializeField]
         private ItemAcquisitionPopup m_getItemPopup = null;
@@ -106,14 +106,14 @@ namespace ChaseGame.Mission
             count = 0;
             foreach (MissionParam param in m_missionModel.GetMissionList(titleId))
             {
-                m_missionLists[count].UpdateUI(param);
-                count++;
-
                 //配置数以上は何もせず終了
                 if (count >= m_missionLists.Count)
                 {
                     break;
                 }
+
+                m_missionLists[count].UpdateUI(param);
+                count++;
             }
 
             //表示の変更

@@ -11,7 +11,7 @@ namespace ChaseGame.Mission
     {
         #region インスペクター
         [SerializeField]
-        private MissionRewardModel m_MissionReawrdModel = null;
+        private MissionRewardModel m_MissionReawrdModel = MasterDataManager.GetInstance().MissionReward;
         [SerializeField]
         private Image m_dressupImg = null;
         [SerializeField]

@@ -16,9 +16,9 @@ namespace ChaseGame.Mission
         [SerializeField]
         private GameObject m_pageToggleObj = null;
         [SerializeField]
-        private MissionRewardModel m_missionRewardModel = null;
+        private MissionRewardModel m_missionRewardModel = MasterDataManager.GetInstance().MissionReward;
         [SerializeField]
-        private MissionModel m_missionModel = null;
+        private MissionModel m_missionModel = MasterDataManager.GetInstance().Mission;
         #endregion インスペクター
 
         #region メンバー変数

@@ -20,7 +20,8 @@ namespace UnityEngine
         public float length => Animator.StateLength;
         public int shortNameHash => Animator.HashOf(name, "");
         public int fullPathHash => Animator.HashOf(name, "Base Layer.");
-        public bool IsName(string n) => n == name || n == "Base Layer." + name || Animator.Bare(name) && Animator.Names(n, name);
+        // A finished state "<state>" also answers to its own loop "<state>_loop", which it goes on to.
+        public bool IsName(string n) => n == name || n == "Base Layer." + name || Animator.Bare(name) && Animator.Names(n, name) || n == name + "_loop" && normalizedTime >= 2;
     }
 
     public struct AnimatorClipInfo

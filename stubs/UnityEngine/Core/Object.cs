@@ -122,7 +122,8 @@ namespace UnityEngine
                 return nl;
             }
             if (!t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(object).Assembly) return skip;
-            var copy = RuntimeHelpers.GetUninitializedObject(t);
+            // Made as the serializer makes it: by its parameterless constructor where there is one, so fields it does not copy keep their initial values.
+            var copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
             CopyFields(v, copy, map);
             return copy;
         }

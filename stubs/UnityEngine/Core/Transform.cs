@@ -36,7 +36,7 @@ namespace UnityEngine
         }
         Transform BlankChild(string n)
         {
-            var g = new GameObject(n, this is RectTransform, false) { blank = true };
+            var g = new GameObject(n, true, false) { blank = true };
             g.tr.AttachTo(this);
             return g.tr;
         }

@@ -1,0 +1,108 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ChaseGame;
+using ChaseGame.UserData;
+using GameServer;
+using TestModeSkeleton;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static TestModeSkeleton.CabinetDef;
+
+public class ModeSelectTests
+{
+    public ModeSelectTests() => Engine.Reset();
+
+    static void Run(IEnumerator e) { while (e.MoveNext()) if (e.Current is IEnumerator inner) Run(inner); }
+
+    // The state the entry leaves: system data from the server, a registered card checked in, new data saved and loaded,
+    // and the practice settings object UJKGameRoot adds before mode select.
+    static void CardPlayer(string card = "E004010000000007")
+    {
+        XrpcServer.Reset();
+        CabinetManager.Game.unSaveData.PrivateMatch = GameOptionsDef.PrivateMatch.OFF;
+        SystemDataManager.Instance.GetSystemData(null);
+        MasterDataManager.LoadMasterData();
+        var rec = XrpcServer.Register(card, "1357");
+        UJKPlaySession.Instance.SetEntryResult(new CardUid(CardUid.CardType.FeliCa, card), true, true, rec.refid, rec.dataid, false);
+        Run(XrpcDataManager.Instance.CoCheckIn());
+        XrpcDataManager.Instance.SetNewData();
+        Run(XrpcDataManager.Instance.CoSaveAll(true));
+        Run(XrpcDataManager.Instance.CoLoadAll("", null));
+        UJKGameRoot.AddPracticeSettings();
+    }
+
+    static FieldInfo FieldOf(Type t, string name) => t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) ?? FieldOf(t.BaseType, name);
+    static object Field(object o, string name) => FieldOf(o.GetType(), name).GetValue(o);
+    static void SetField(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+    // Scene content the blank scene cannot know: the seven day slots of the login bonus sheet, and the event prefabs
+    // in EVENTINDEX order (the QMA and TALBETOR stamp cards carry their event scripts).
+    static void SceneContent(ModeSelectScene scene)
+    {
+        ((EventManager)Field(scene, "EventManager")).m_EventObjects = Enumerable.Range(0, 12).Select(i =>
+            i == 4 ? Resources.Load<ChaseGame.EventQMAVerUp.QMAVerUpEvent>("Event/QMAVerUp").gameObject
+            : i == 7 ? Resources.Load<TALBETOR2023Event>("Event/TALBETOR2023").gameObject
+            : Resources.Load<GameObject>("Event/" + i)).ToList();
+        var sheet = (LoginBonusSheetView)Field(scene, "m_loginBonusSheet");
+        SetField(sheet, "m_rewardViews", Enumerable.Range(1, 7).Select(i => Resources.Load<LoginBonusRewardView>("LoginBonus/day" + i)).ToList());
+    }
+
+    static void Press(BooleanInputType type)
+    {
+        IOBehaviour.Main.SetInput(type, true);
+        Engine.Step();
+        IOBehaviour.Main.SetInput(type, false);
+    }
+
+    // Loads "ModeSelect" under a scene stack root as UJKGameRoot.SelectMode does, then steps it, pressing decide
+    // every half second, until it hands back its option.
+    static ModeSelectOption? RunModeSelect(ModeSelectParameter param, Action<ModeSelectScene> atModeSelect = null, int seconds = 200)
+    {
+        var root = new GameObject("root").AddComponent<SceneStackBase>();
+        object ret = null; bool done = false;
+        root.StartCoroutine(root.co_scene_stack("ModeSelect", param, ud => ret = ud.sceneReturn, () => done = true));
+        ModeSelectScene scene = null;
+        for (int i = 0; i < 60 * seconds && !done; i++)
+        {
+            if (!scene && (scene = UnityEngine.Object.FindObjectOfType<ModeSelectScene>())) SceneContent(scene);
+            var modeSel = scene ? (ModeSel)Field(scene, "m_modeSel") : null;
+            if (atModeSelect != null && modeSel && !modeSel.IsDecided && IOBehaviour.Main.GetBoolean(BooleanOutputType.GAME_OPERATABLE) && modeSel.SelectMenu >= 0)
+            {
+                var act = atModeSelect; atModeSelect = null; act(scene);
+            }
+            // The open and close clips of the stamp card scenes end in their CallOpen / CallClose events.
+            foreach (var e in UnityEngine.Object.FindObjectsOfType<ChaseGame.EventQMAVerUp.EventScene>()) { e.CallOpen(); e.CallClose(); }
+            foreach (var e in UnityEngine.Object.FindObjectsOfType<TALBETOR2023EventScene>()) { e.CallOpen(); e.CallClose(); }
+            // The mission window's open and close clips end in the Open / Close signals.
+            foreach (var w in UnityEngine.Object.FindObjectsOfType<ChaseGame.Mission.MissionWindowBase>())
+            {
+                var state = ((Animator)Field(w, "m_windowAnim")).GetCurrentAnimatorStateInfo(0);
+                var signals = (AnimationEventManager)Field(w, "m_AEManager");
+                if (w.IsMoving() && state.IsName("loop")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Open);
+                if (w.IsMoving() && state.IsName("idle")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Close);
+            }
+            if (i % 30 == 29) Press(BooleanInputType.Decision); else Engine.Step();
+        }
+        return done ? (ModeSelectOption?)ret : null;
+    }
+
+    // J6: on a first visit the news, login bonus and presents are given, then decide picks the mode under the cursor
+    // (practice for a new rank-1 player), its settings are saved, and the option is handed back.
+    [Fact]
+    public void J6_FirstVisitGrantsBonusesAndReturnsTheChosenMode()
+    {
+        CardPlayer();
+        int gear = XrpcDataManager.Instance.PossessionData.GetGear(GameConstants.Gear.ExchangeToken);
+        var result = RunModeSelect(new ModeSelectParameter(null, 0, false));
+        Assert.Equal(ModeSelectOption.Practice, result);
+        var data = XrpcDataManager.Instance;
+        Assert.Equal(SystemDataManager.Instance.Informations.Max(i => i.start_date), data.UserCustomize.ReadLatestInformationVersion);
+        Assert.Equal(gear + 10 + 50, data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken));
+        Assert.Empty(data.LoginBonusReceipts);
+        Assert.Empty(data.PresentReceipts);
+    }
+}
