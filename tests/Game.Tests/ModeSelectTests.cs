@@ -58,9 +58,9 @@ public class ModeSelectTests
         IOBehaviour.Main.SetInput(type, false);
     }
 
-    // Loads "ModeSelect" under a scene stack root as UJKGameRoot.SelectMode does, then steps it, pressing decide
-    // every half second, until it hands back its option.
-    static ModeSelectOption? RunModeSelect(ModeSelectParameter param, Action<ModeSelectScene> atModeSelect = null, int seconds = 200)
+    // Loads "ModeSelect" under a scene stack root as UJKGameRoot.SelectMode does, then steps it until it hands back its
+    // option, pressing decide every half second (when decide is set) and calling the script every frame.
+    static ModeSelectOption? RunModeSelect(ModeSelectParameter param, Action<ModeSelectScene> script = null, bool decide = true, int seconds = 200)
     {
         var root = new GameObject("root").AddComponent<SceneStackBase>();
         object ret = null; bool done = false;
@@ -69,11 +69,7 @@ public class ModeSelectTests
         for (int i = 0; i < 60 * seconds && !done; i++)
         {
             if (!scene && (scene = UnityEngine.Object.FindObjectOfType<ModeSelectScene>())) SceneContent(scene);
-            var modeSel = scene ? (ModeSel)Field(scene, "m_modeSel") : null;
-            if (atModeSelect != null && modeSel && !modeSel.IsDecided && IOBehaviour.Main.GetBoolean(BooleanOutputType.GAME_OPERATABLE) && modeSel.SelectMenu >= 0)
-            {
-                var act = atModeSelect; atModeSelect = null; act(scene);
-            }
+            if (scene && script != null) script(scene);
             // The open and close clips of the stamp card scenes end in their CallOpen / CallClose events.
             foreach (var e in UnityEngine.Object.FindObjectsOfType<ChaseGame.EventQMAVerUp.EventScene>()) { e.CallOpen(); e.CallClose(); }
             foreach (var e in UnityEngine.Object.FindObjectsOfType<TALBETOR2023EventScene>()) { e.CallOpen(); e.CallClose(); }
@@ -85,9 +81,19 @@ public class ModeSelectTests
                 if (w.IsMoving() && state.IsName("loop")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Open);
                 if (w.IsMoving() && state.IsName("idle")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Close);
             }
-            if (i % 30 == 29) Press(BooleanInputType.Decision); else Engine.Step();
+            if (decide && i % 30 == 29) Press(BooleanInputType.Decision); else Engine.Step();
         }
         return done ? (ModeSelectOption?)ret : null;
+    }
+
+    static bool Operatable => IOBehaviour.Main.GetBoolean(BooleanOutputType.GAME_OPERATABLE);
+
+    // Decides the mode under the cursor, then on the battle type prompt takes the left (local) side.
+    static void LocalOnBattlePrompt(ModeSelectScene s)
+    {
+        if (!Operatable) return;
+        if (!((ModeSel)Field(s, "m_modeSel")).IsDecided) Press(BooleanInputType.Decision);
+        else if (!((ModeSelBattleSelect)Field(s, "m_battleSel")).IsDecided) { Press(BooleanInputType.MENU_LEFT); Press(BooleanInputType.Decision); }
     }
 
     // J6: on a first visit the news, login bonus and presents are given, then decide picks the mode under the cursor
@@ -104,5 +110,44 @@ public class ModeSelectTests
         Assert.Equal(gear + 10 + 50, data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken));
         Assert.Empty(data.LoginBonusReceipts);
         Assert.Empty(data.PresentReceipts);
+        var practice = data.UserCustomize.SelectPracticeModeParameter;
+        Assert.Contains(practice.Item2, SystemDataManager.Instance.GameConfigPractice.stage);
+        var settings = UnityEngine.Object.FindObjectOfType<PracticeSettings>();
+        Assert.Equal((practice.Item1, practice.Item2, practice.Item3), (settings.CPULv, settings.StageID, settings.StartRole));
+    }
+
+    // J6: later visits start on the battle mode; decide then the left side of the battle prompt gives a local match.
+    // Private match turns local off: the prompt is skipped and the same input gives the nationwide match.
+    [Fact]
+    public void J6_BattleGivesLocalOrNationwideAndPrivateMatchTurnsOffLocal()
+    {
+        CardPlayer();
+        var later = new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false);
+        Assert.Equal(ModeSelectOption.Local, RunModeSelect(later, LocalOnBattlePrompt, decide: false));
+        Assert.True(ModeSelectScene.isLocalMatch);
+        Engine.Reset();
+        CabinetManager.Game.unSaveData.PrivateMatch = GameOptionsDef.PrivateMatch.ON;
+        try
+        {
+            UJKGameRoot.AddPracticeSettings();
+            Assert.Equal(ModeSelectOption.Zenkoku, RunModeSelect(later, LocalOnBattlePrompt, decide: false));
+            Assert.False(ModeSelectScene.isLocalMatch);
+        }
+        finally { CabinetManager.Game.unSaveData.PrivateMatch = GameOptionsDef.PrivateMatch.OFF; }
+    }
+
+    // The cursor starts on the last selected mode unless that mode is off: shop once a session. With no input the 30 s
+    // timer decides the mode under the cursor.
+    [Fact]
+    public void CursorStartsOnLastModeUnlessOffAndTimerDecides()
+    {
+        CardPlayer();
+        XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Shop);
+        float start = Time.time;
+        Assert.Equal(ModeSelectOption.Shop, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false), decide: false));
+        Assert.InRange(Time.time - start, 30f, 40f);
+        Engine.Reset();
+        UJKGameRoot.AddPracticeSettings();
+        Assert.Equal(ModeSelectOption.Zenkoku, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Shop }, 1, false)));
     }
 }
