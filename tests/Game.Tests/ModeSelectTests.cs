@@ -47,6 +47,10 @@ public class ModeSelectTests
             i == 4 ? Resources.Load<ChaseGame.EventQMAVerUp.QMAVerUpEvent>("Event/QMAVerUp").gameObject
             : i == 7 ? Resources.Load<TALBETOR2023Event>("Event/TALBETOR2023").gameObject
             : Resources.Load<GameObject>("Event/" + i)).ToList();
+        var page = Field(Field(scene, "m_missionWindow"), "m_missionPage");
+        var rows = Enumerable.Range(1, 3).Select(i => Resources.Load<ChaseGame.Mission.MissionList>("Mission/row" + i)).ToList();
+        rows.ForEach(r => r.transform.SetParent(((Component)page).transform));
+        SetField(page, "m_missionLists", rows);
         var sheet = (LoginBonusSheetView)Field(scene, "m_loginBonusSheet");
         SetField(sheet, "m_rewardViews", Enumerable.Range(1, 7).Select(i => Resources.Load<LoginBonusRewardView>("LoginBonus/day" + i)).ToList());
     }
@@ -149,5 +153,48 @@ public class ModeSelectTests
         Engine.Reset();
         UJKGameRoot.AddPracticeSettings();
         Assert.Equal(ModeSelectOption.Zenkoku, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Shop }, 1, false)));
+    }
+
+    // What the mode select's mission window shows: the page toggles (by title id) and each row's "count／target".
+    static (int[] pages, string[] rows) MissionWindowShows()
+    {
+        (int[], string[]) shown = (null, null);
+        RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false), s =>
+        {
+            if (shown.Item1 != null || !Operatable) return;
+            var page = Field(Field(s, "m_missionWindow"), "m_missionPage");
+            var toggles = (Dictionary<int, UnityEngine.UI.Toggle>)Field(Field(page, "m_selectToggles"), "m_pageTogglesDic");
+            var rows = (List<ChaseGame.Mission.MissionList>)Field(page, "m_missionLists");
+            shown = (toggles.Keys.ToArray(), rows.Select(r => ((TMPro.TMP_Text)Field(r, "m_missionNum")).text).ToArray());
+        });
+        return shown;
+    }
+
+    // J7: progress is counted by mission type up to each target; a page shows once its prerequisite pages are all
+    // clear; the save marks a cleared page rewarded, so it counts no more and leaves the window.
+    [Fact]
+    public void J7_MissionProgressPagesAndRewardedOnce()
+    {
+        CardPlayer();
+        var missions = XrpcDataManager.Instance.MissionData;
+        missions.AddMissionTypeCount(MissionParam.MISSION_TYPE.SOLO_PLAY, 5);
+        missions.AddMissionTypeCount(MissionParam.MISSION_TYPE.SKILL_SET_NUM, 2);
+        var (pages, rows) = MissionWindowShows();
+        Assert.Equal(new[] { 1 }, pages);
+        Assert.Equal(new[] { "３／３回", "２／５回", "０／１回" }, rows);
+        missions.AddMissionTypeCount(MissionParam.MISSION_TYPE.SKILL_SET_NUM, 3);
+        missions.AddMissionTypeCount(MissionParam.MISSION_TYPE.COORDINATE_TAKE);
+        Assert.True(missions.IsAllClear(1));
+        Assert.False(missions.GetAllCleared(1));
+        Engine.Reset();
+        UJKGameRoot.AddPracticeSettings();
+        Assert.Equal(new[] { 1, 2 }, MissionWindowShows().pages);
+        Run(XrpcDataManager.Instance.CoSaveAll(false));
+        Run(XrpcDataManager.Instance.CoLoadAll("", null));
+        Assert.True(XrpcDataManager.Instance.MissionData.GetAllCleared(1));
+        Assert.False(XrpcDataManager.Instance.MissionData.GetAllCleared(2));
+        Engine.Reset();
+        UJKGameRoot.AddPracticeSettings();
+        Assert.Equal(new[] { 2 }, MissionWindowShows().pages);
     }
 }

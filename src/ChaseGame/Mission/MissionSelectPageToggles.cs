@@ -135,7 +135,7 @@ namespace ChaseGame.Mission
         private bool IsAllOkConditions(int titleId)
         {
             //前提となるタイトルが無ければ条件なし
-            if (m_missionRewardModel.param[titleId - 1].clearedTitle.Count == 0)
+            if (m_missionRewardModel.GetMissionRewardParam(titleId).clearedTitle.Count == 0)
             {
                 return true;
             }
@@ -152,7 +152,7 @@ namespace ChaseGame.Mission
         /// <returns>True:ミッションクリア済み</returns>
         private bool IsCleared(int titleId)
         {
-            foreach (int clearId in m_missionRewardModel.param[titleId - 1].clearedTitle)
+            foreach (int clearId in m_missionRewardModel.GetMissionRewardParam(titleId).clearedTitle)
             {
                 // Every required title must be fully cleared; an empty list passes.
                 if (!XrpcDataManager.Instance.MissionData.IsAllClear(clearId))
