@@ -197,4 +197,30 @@ public class ModeSelectTests
         UJKGameRoot.AddPracticeSettings();
         Assert.Equal(new[] { 2 }, MissionWindowShows().pages);
     }
+
+    // J20: each first visit stamps both cards once; a stamp that reaches a border grants that border's reward, and the
+    // stamp count, visit count and progress are saved in the event data. A full QMA card is not shown again.
+    [Fact]
+    public void J20_StampCardsStampOncePerVisitAndRewardAtBorders()
+    {
+        CardPlayer();
+        var data = XrpcDataManager.Instance;
+        var qma = data.EventData.Event2307QMA;
+        var talbetor = data.EventData.Event2309TALBETOR;
+        qma.stampCount = 4;       // left by four earlier visits
+        talbetor.stampCount = 4;
+        int gear = data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken);
+        Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
+        Assert.Equal((5, 1, 1f, true), (qma.stampCount, qma.count, qma.progress, qma.dirty));
+        Assert.True(data.PossessionData.GetShogoPossession(2));
+        Assert.Equal((5, 1, 0.5f, true), (talbetor.stampCount, talbetor.count, talbetor.progress, talbetor.dirty));
+        Assert.Equal(gear + 10 + 50 + 1, data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken));
+
+        Engine.Reset();
+        UJKGameRoot.AddPracticeSettings();
+        Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
+        Assert.Equal((5, 1), (qma.stampCount, qma.count));
+        Assert.Equal((6, 2), (talbetor.stampCount, talbetor.count));
+        Assert.False(data.PossessionData.GetShogoPossession(3));
+    }
 }
