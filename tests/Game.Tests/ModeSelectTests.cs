@@ -223,4 +223,48 @@ public class ModeSelectTests
         Assert.Equal((6, 2), (talbetor.stampCount, talbetor.count));
         Assert.False(data.PossessionData.GetShogoPossession(3));
     }
+
+    // League reset at the first visit of a new season: rank 4 and below kept with their exp; 5 to 4, 6-7 to 5,
+    // 8 to 7, above 8 to 8, each with exp 50; the player's season becomes the running one.
+    [Fact]
+    public void LeagueResetFollowsTheRankTable()
+    {
+        var table = new[] { (4, 4, 30), (5, 4, 50), (7, 5, 50), (8, 7, 50), (12, 8, 50) };
+        foreach (var (before, after, exp) in table)
+        {
+            Engine.Reset();
+            CardPlayer();
+            var data = XrpcDataManager.Instance;
+            data.UserPlay.IncrementPlayCount();
+            data.UserPlay.IncrementPlayCount();
+            data.UserPlay.SetMatchingRank((GameConstants.MatchingRank)before, 30);
+            data.LeagueData.SeasonId = 0;   // last played in the season before
+            Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
+            Assert.Equal(((GameConstants.MatchingRank)after, exp), (data.UserPlay.MatchingRank, data.UserPlay.MatchExp));
+            Assert.Equal(SystemDataManager.Instance.League.season_id, data.LeagueData.SeasonId);
+        }
+    }
+
+    // News shows on a first visit only while a piece is newer than the read version, and is then marked read.
+    [Fact]
+    public void NewsShownUntilReadVersionReachesTheLatest()
+    {
+        CardPlayer();
+        var customize = XrpcDataManager.Instance.UserCustomize;
+        var dates = SystemDataManager.Instance.Informations.Select(i => i.start_date).OrderBy(d => d).ToList();
+        bool NewsShown()
+        {
+            bool shown = false;
+            Engine.Reset();
+            UJKGameRoot.AddPracticeSettings();
+            RunModeSelect(new ModeSelectParameter(null, 0, false), s => shown |= ((Animator)Field(Field(s, "m_informationPopup"), "m_animator")).GetCurrentAnimatorClipInfo(0)[0].clip.name.StartsWith("mode_information"));
+            return shown;
+        }
+        Assert.True(NewsShown());
+        Assert.Equal(dates.Last(), customize.ReadLatestInformationVersion);
+        Assert.False(NewsShown());
+        customize.ReadLatestInformationVersion = dates.First();
+        Assert.True(NewsShown());
+        Assert.Equal(dates.Last(), customize.ReadLatestInformationVersion);
+    }
 }
