@@ -115,7 +115,7 @@ namespace ChaseGame
 
 			switch (category)
 			{
-				case ItemCategory.Character:
+				case ItemCategory.Body:
 					{
 						var param = MasterDataManager.GetInstance().CharaBody.FindById(itemId);
 						return param != null && param.enable;

@@ -267,4 +267,15 @@ public class ModeSelectTests
         Assert.True(NewsShown());
         Assert.Equal(dates.Last(), customize.ReadLatestInformationVersion);
     }
+
+    // A birthday is shown on a first visit while one of its rewards is not owned, and every reward is granted.
+    [Fact]
+    public void BirthdayRewardsGrantedWhileNotOwned()
+    {
+        CardPlayer();
+        var reward = SystemDataManager.Instance.Birthday[0].reward[0];
+        Assert.False(XrpcDataManager.Instance.Check(reward));
+        Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
+        Assert.True(XrpcDataManager.Instance.Check(reward));
+    }
 }
