@@ -288,4 +288,25 @@ public class ModeSelectTests
         Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
         Assert.True(XrpcDataManager.Instance.Check(reward));
     }
+
+    // On a first play the tutorial prompt comes before the modes; taking it hands back Tutorial with no mode select.
+    [Fact]
+    public void FirstPlayTutorialPromptTakenReturnsTutorial()
+    {
+        CardPlayer();
+        Assert.True(XrpcDataManager.Instance.UserPlay.IsFirstPlay);
+        bool modeSelectShown = false;
+        var result = RunModeSelect(new ModeSelectParameter(null, 0, false), s =>
+        {
+            var prompt = (ModeSelTutorialSel)Field(s, "m_tutorialSel");
+            modeSelectShown |= ((ModeSel)Field(s, "m_modeSel")).IsDecided;
+            if (Operatable && prompt.SelectMenu == ModeSelTutorialSel.Option.NoSelect && !prompt.IsDecided)
+            {
+                Press(BooleanInputType.MENU_LEFT);
+                Press(BooleanInputType.Decision);
+            }
+        });
+        Assert.Equal(ModeSelectOption.Tutorial, result);
+        Assert.False(modeSelectShown);
+    }
 }
