@@ -199,6 +199,8 @@ public class ModeSelectTests
         Engine.Reset();
         UJKGameRoot.AddPracticeSettings();
         Assert.Equal(new[] { 1, 2 }, MissionWindowShows().pages);
+        Assert.True(ResultGrantsMissionReward());
+        Assert.True(XrpcDataManager.Instance.PossessionData.GetShogoPossession(2));
         Run(XrpcDataManager.Instance.CoSaveAll(false));
         Run(XrpcDataManager.Instance.CoLoadAll("", null));
         Assert.True(XrpcDataManager.Instance.MissionData.GetAllCleared(1));
@@ -206,6 +208,40 @@ public class ModeSelectTests
         Engine.Reset();
         UJKGameRoot.AddPracticeSettings();
         Assert.Equal(new[] { 2 }, MissionWindowShows().pages);
+        Assert.False(ResultGrantsMissionReward());
+    }
+
+    // The result screen's mission step (ResultScene.MissionResult) on the result's own blank scene content, its
+    // window showing its page as in the scene; true when it shows a mission reward.
+    static bool ResultGrantsMissionReward()
+    {
+        Engine.Reset();
+        var host = new GameObject("host").AddComponent<SceneStackBase>();
+        var result = Resources.Load<ResultScene>("Result/missions");
+        var window = (ChaseGame.Mission.MissionWindowBase)Field(result, "m_missionWindow");
+        var page = (Component)Field(result, "m_missionPage");
+        SetField(window, "m_missionPage", page);
+        window.transform.SetParent(host.transform);
+        page.transform.SetParent(host.transform);
+        IOBehaviour.Main.SetBoolean(BooleanOutputType.MissionFinished, false);
+        bool done = false;
+        IEnumerator Steps()
+        {
+            yield return window.SetupWindow();
+            yield return typeof(ResultScene).GetMethod("MissionResult", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(result, null);
+            done = true;
+        }
+        host.StartCoroutine(Steps());
+        for (int i = 0; i < 60 * 30 && !done; i++)
+        {
+            var state = ((Animator)Field(window, "m_windowAnim")).GetCurrentAnimatorStateInfo(0);
+            var signals = (AnimationEventManager)Field(window, "m_AEManager");
+            if (window.IsMoving() && state.IsName("loop")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Open);
+            if (window.IsMoving() && state.IsName("idle")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Close);
+            Engine.Step();
+        }
+        Assert.True(done);
+        return IOBehaviour.Main.GetBoolean(BooleanOutputType.MissionFinished);
     }
 
     // J20: each first visit stamps both cards once; a stamp that reaches a border grants that border's reward, and the
