@@ -39,6 +39,8 @@ public class ModeSelectTests
     static object Field(object o, string name) => FieldOf(o.GetType(), name).GetValue(o);
     static void SetField(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
+    static List<LoginBonusRewardView> loginBonusDays;
+
     // Scene content the blank scene cannot know: the seven day slots of the login bonus sheet, and the event prefabs
     // in EVENTINDEX order (the QMA and TALBETOR stamp cards carry their event scripts).
     static void SceneContent(ModeSelectScene scene)
@@ -52,7 +54,7 @@ public class ModeSelectTests
         rows.ForEach(r => r.transform.SetParent(((Component)page).transform));
         SetField(page, "m_missionLists", rows);
         var sheet = (LoginBonusSheetView)Field(scene, "m_loginBonusSheet");
-        SetField(sheet, "m_rewardViews", Enumerable.Range(1, 7).Select(i => Resources.Load<LoginBonusRewardView>("LoginBonus/day" + i)).ToList());
+        SetField(sheet, "m_rewardViews", loginBonusDays = Enumerable.Range(1, 7).Select(i => Resources.Load<LoginBonusRewardView>("LoginBonus/day" + i)).ToList());
     }
 
     static void Press(BooleanInputType type)
@@ -113,6 +115,9 @@ public class ModeSelectTests
         Assert.Equal(SystemDataManager.Instance.Informations.Max(i => i.start_date), data.UserCustomize.ReadLatestInformationVersion);
         Assert.Equal(gear + 10 + 50, data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken));
         Assert.Empty(data.LoginBonusReceipts);
+        // The receipt of the sheet's first content stamps the first day and points at the next.
+        string State(int day) => ((Animator)Field(loginBonusDays[day], "m_markAnimator")).GetCurrentAnimatorClipInfo(0)[0].clip.name;
+        Assert.Equal(("masu_gettoday_loop", "masu_next"), (State(0), State(1)));
         Assert.Empty(data.PresentReceipts);
         var practice = data.UserCustomize.SelectPracticeModeParameter;
         Assert.Contains(practice.Item2, SystemDataManager.Instance.GameConfigPractice.stage);
