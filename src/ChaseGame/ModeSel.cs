@@ -182,8 +182,7 @@ namespace ChaseGame
             if (!(m_optionItems.FirstOrDefault(e => e.Mode == requestMode)?.IsEnable ?? false))
             {
                 // A mode with no element of its own (Local) or a disabled one falls back to Battle,
-                // without checking whether Battle itself is
-                // enabled.
+                // without checking whether Battle itself is enabled.
                 requestMode = GameConstants.Mode.Battle;
             }
 

@@ -34,6 +34,7 @@ namespace UnityEngine
             while (go.blank && index >= children.Count) BlankChild("Child" + children.Count);
             return children[index];
         }
+        // Answered as a RectTransform, which serves both a UI lookup and a plain one.
         Transform BlankChild(string n)
         {
             var g = new GameObject(n, true, false) { blank = true };
