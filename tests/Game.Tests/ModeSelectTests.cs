@@ -118,7 +118,8 @@ public class ModeSelectTests
         // The receipt of the sheet's first content stamps the first day and points at the next.
         string State(int day) => ((Animator)Field(loginBonusDays[day], "m_markAnimator")).GetCurrentAnimatorClipInfo(0)[0].clip.name;
         Assert.Equal(("masu_gettoday_loop", "masu_next"), (State(0), State(1)));
-        Assert.Empty(data.PresentReceipts);
+        // The league trophy present is left for the league reset.
+        Assert.Equal(new[] { ItemCategory.LEAGUE_TITLE }, data.PresentReceipts.Select(r => BaseID.GetCategory(r.baseid)));
         var practice = data.UserCustomize.SelectPracticeModeParameter;
         Assert.Contains(practice.Item2, SystemDataManager.Instance.GameConfigPractice.stage);
         var settings = UnityEngine.Object.FindObjectOfType<PracticeSettings>();
@@ -276,7 +277,8 @@ public class ModeSelectTests
     }
 
     // League reset at the first visit of a new season: rank 4 and below kept with their exp; 5 to 4, 6-7 to 5,
-    // 8 to 7, above 8 to 8, each with exp 50; the player's season becomes the running one.
+    // 8 to 7, above 8 to 8, each with exp 50; the player's season becomes the running one and the league trophy
+    // present is granted.
     [Fact]
     public void LeagueResetFollowsTheRankTable()
     {
@@ -293,6 +295,8 @@ public class ModeSelectTests
             Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
             Assert.Equal(((GameConstants.MatchingRank)after, exp), (data.UserPlay.MatchingRank, data.UserPlay.MatchExp));
             Assert.Equal(SystemDataManager.Instance.League.season_id, data.LeagueData.SeasonId);
+            Assert.True(data.Check("TRPH00000001"));
+            Assert.Empty(data.PresentReceipts);
         }
     }
 
