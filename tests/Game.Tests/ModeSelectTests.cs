@@ -126,8 +126,9 @@ public class ModeSelectTests
         Assert.Equal((practice.Item1, practice.Item2, practice.Item3), (settings.CPULv, settings.StageID, settings.StartRole));
     }
 
-    // J6: later visits start on the battle mode; decide then the left side of the battle prompt gives a local match.
-    // Private match turns local off: the prompt is skipped and the same input gives the nationwide match.
+    // J6: later visits start on the battle mode (also after a local match); decide then the left side of the battle
+    // prompt gives a local match. Private match turns local off: the prompt is skipped and the same input gives the
+    // nationwide match.
     [Fact]
     public void J6_BattleGivesLocalOrNationwideAndPrivateMatchTurnsOffLocal()
     {
@@ -135,6 +136,7 @@ public class ModeSelectTests
         var later = new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false);
         Assert.Equal(ModeSelectOption.Local, RunModeSelect(later, LocalOnBattlePrompt, decide: false));
         Assert.True(ModeSelectScene.isLocalMatch);
+        XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Local);   // as UJKGameRoot keeps it
         Engine.Reset();
         CabinetManager.Game.unSaveData.PrivateMatch = GameOptionsDef.PrivateMatch.ON;
         try
