@@ -337,6 +337,7 @@ public class ModeSelectTests
     }
 
     // On a first play the tutorial prompt comes before the modes; taking it hands back Tutorial with no mode select.
+    // Tutorial is once a session.
     [Fact]
     public void FirstPlayTutorialPromptTakenReturnsTutorial()
     {
@@ -355,5 +356,12 @@ public class ModeSelectTests
         });
         Assert.Equal(ModeSelectOption.Tutorial, result);
         Assert.False(modeSelectShown);
+        // Back from the tutorial (UJKGameRoot passes it in the history): its title is given, and it is off for the
+        // session, so the cursor left on it moves to battle.
+        XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Tutorial);
+        Engine.Reset();
+        UJKGameRoot.AddPracticeSettings();
+        Assert.Equal(ModeSelectOption.Zenkoku, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Tutorial }, 1, false)));
+        Assert.True(XrpcDataManager.Instance.PossessionData.GetShogoPossession(5));
     }
 }
