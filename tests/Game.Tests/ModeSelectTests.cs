@@ -57,6 +57,15 @@ public class ModeSelectTests
         SetField(sheet, "m_rewardViews", loginBonusDays = Enumerable.Range(1, 7).Select(i => Resources.Load<LoginBonusRewardView>("LoginBonus/day" + i)).ToList());
     }
 
+    // The mission window's open and close clips end in the Open / Close signals.
+    static void WindowClipEvents(ChaseGame.Mission.MissionWindowBase w)
+    {
+        var state = ((Animator)Field(w, "m_windowAnim")).GetCurrentAnimatorStateInfo(0);
+        var signals = (AnimationEventManager)Field(w, "m_AEManager");
+        if (w.IsMoving() && state.IsName("loop")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Open);
+        if (w.IsMoving() && state.IsName("idle")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Close);
+    }
+
     static void Press(BooleanInputType type)
     {
         IOBehaviour.Main.SetInput(type, true);
@@ -79,14 +88,7 @@ public class ModeSelectTests
             // The open and close clips of the stamp card scenes end in their CallOpen / CallClose events.
             foreach (var e in UnityEngine.Object.FindObjectsOfType<ChaseGame.EventQMAVerUp.EventScene>()) { e.CallOpen(); e.CallClose(); }
             foreach (var e in UnityEngine.Object.FindObjectsOfType<TALBETOR2023EventScene>()) { e.CallOpen(); e.CallClose(); }
-            // The mission window's open and close clips end in the Open / Close signals.
-            foreach (var w in UnityEngine.Object.FindObjectsOfType<ChaseGame.Mission.MissionWindowBase>())
-            {
-                var state = ((Animator)Field(w, "m_windowAnim")).GetCurrentAnimatorStateInfo(0);
-                var signals = (AnimationEventManager)Field(w, "m_AEManager");
-                if (w.IsMoving() && state.IsName("loop")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Open);
-                if (w.IsMoving() && state.IsName("idle")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Close);
-            }
+            foreach (var w in UnityEngine.Object.FindObjectsOfType<ChaseGame.Mission.MissionWindowBase>()) WindowClipEvents(w);
             if (decide && i % 30 == 29) Press(BooleanInputType.Decision); else Engine.Step();
         }
         return done ? (ModeSelectOption?)ret : null;
@@ -242,10 +244,7 @@ public class ModeSelectTests
         host.StartCoroutine(Steps());
         for (int i = 0; i < 60 * 30 && !done; i++)
         {
-            var state = ((Animator)Field(window, "m_windowAnim")).GetCurrentAnimatorStateInfo(0);
-            var signals = (AnimationEventManager)Field(window, "m_AEManager");
-            if (window.IsMoving() && state.IsName("loop")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Open);
-            if (window.IsMoving() && state.IsName("idle")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Close);
+            WindowClipEvents(window);
             Engine.Step();
         }
         Assert.True(done);
