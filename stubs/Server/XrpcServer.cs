@@ -44,7 +44,9 @@ namespace GameServer
             cards.Clear(); userData.Clear(); Logs.Clear(); receipts.Clear(); loginBonus.Clear(); checkedIn.Clear(); circles.Clear(); systemData = null;
         }
 
-        public static DateTimeOffset Now => DateTimeOffset.UtcNow;
+        // The server's clock; only a test's own call moves it (Skew), to reach the next day of a daily cycle.
+        public static TimeSpan Skew;
+        public static DateTimeOffset Now => DateTimeOffset.UtcNow + Skew;
 
         // Card management: 0 and the record when known, 110 when the card has no registration yet.
         public static int Inquire(string cardKey, out CardRecord record)

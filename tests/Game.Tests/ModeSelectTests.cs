@@ -363,4 +363,31 @@ public class ModeSelectTests
         Assert.Equal(ModeSelectOption.Zenkoku, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Tutorial }, 1, false)));
         Assert.True(XrpcDataManager.Instance.PossessionData.GetShogoPossession(5));
     }
+
+    // Login bonus pairing: the day's receipt stamps the slot of its content; a fragment of a character already owned is
+    // swapped for a title item, so the fragments stay as they were.
+    [Fact]
+    public void LoginBonusFragmentOfOwnedCharacterBecomesTitle()
+    {
+        CardPlayer();
+        var data = XrpcDataManager.Instance;
+        Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));   // day 1
+        data.CharaCustomize.UnlockChara(2, true);
+        Run(data.CoSaveAll(false));
+        try
+        {
+            XrpcServer.Skew = TimeSpan.FromDays(1);
+            Run(data.CoLoadAll("", null));
+            int fragments = data.CharaCustomize.GetCharaFragment(2), titles = data.PossessionData.GetGear(GameConstants.Gear.TITLE);
+            Assert.Equal("FRAG00000002", data.LoginBonusReceipts.Single().baseid);   // day 2
+            Engine.Reset();
+            UJKGameRoot.AddPracticeSettings();
+            Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
+            Assert.Equal((fragments, titles + 1), (data.CharaCustomize.GetCharaFragment(2), data.PossessionData.GetGear(GameConstants.Gear.TITLE)));
+        }
+        finally { XrpcServer.Skew = TimeSpan.Zero; }
+        Assert.Empty(data.LoginBonusReceipts);
+        string State(int day) => ((Animator)Field(loginBonusDays[day], "m_markAnimator")).GetCurrentAnimatorClipInfo(0)[0].clip.name;
+        Assert.Equal(("masu_gettoday_loop", "masu_next"), (State(1), State(2)));
+    }
 }
