@@ -24,6 +24,7 @@ static class Program
             inputEnded = true;
         }) { IsBackground = true }.Start();
 
+        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = MasterTableOf;
         new GameObject("UJKGameRoot").AddComponent<UJKGameRoot>();
         bool realTime = !Console.IsInputRedirected && frames < 0;
         int wait = 0;
@@ -57,4 +58,8 @@ static class Program
         }
         return 0;
     }
+
+    // A scene's field of a master table type refers to the master data the game loads.
+    public static object MasterTableOf(Type type) =>
+        typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == type)?.GetValue(MasterDataManager.GetInstance());
 }

@@ -43,6 +43,18 @@ public class ResultInfoStore : IResultInfoStore
         resultInfo.RoleChangeCount = RoleChangeCount;
         resultInfo.TimeRemain = stores.BattleTimerStore.TimeLeft;
         resultInfo.ListIndexClientPlayer = Math.Max(0, stores.BattleTeamStore.ClientPlayerEntryNumber);
+        // Each team's role at the end of the battle, and the match as it was made.
+        resultInfo.Roles.Clear();
+        foreach (var t in new[] { BattleTeamDefs.EntryTeam.TeamA, BattleTeamDefs.EntryTeam.TeamB })
+            resultInfo.Roles.Add(Array.Find(stores.BattleTeamStore.Members, m => m.Team == t)?.Role ?? default);
+        if (stores.MatchingStore is MatchingStore match)
+        {
+            resultInfo.MatchingId = match.MatchId.ToString();
+            resultInfo.StageId = match.StageId;
+            resultInfo.HumCount = match.HumanCount;
+            resultInfo.aFirstRole = match.FirstRoleA;
+            resultInfo.bFirstRole = match.FirstRoleB;
+        }
         OnFixResultInfo?.Invoke(resultInfo);
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -193,17 +194,16 @@ namespace ChaseGame
                 target = SystemDataManager.Instance.GameConfig.matchExpTable[index];
             }
 
-            // Reverse works in place on the shared config list, so each call flips its order; the
-            // Find below depends on how many times this has run.
-            target.values.Reverse();
+            // The table lists its thresholds from low to high; a reversed copy puts the highest first.
+            var values = Enumerable.Reverse(target.values).ToList();
 
             // Picks the first entry whose dev threshold is at or below the computed deviation; if
             // none matches, the last entry is used.
-            var data = target.values.Find(n=>n.dev <= dev);
+            var data = values.Find(n=>n.dev <= dev);
 
             if(data == null)
             {
-                data = target.values[target.values.Count-1];
+                data = values[values.Count-1];
             }
 
             int abilitySum = 0;

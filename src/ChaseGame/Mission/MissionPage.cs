@@ -106,14 +106,14 @@ namespace ChaseGame.Mission
             count = 0;
             foreach (MissionParam param in m_missionModel.GetMissionList(titleId))
             {
-                m_missionLists[count].UpdateUI(param);
-                count++;
-
                 //配置数以上は何もせず終了
                 if (count >= m_missionLists.Count)
                 {
                     break;
                 }
+
+                m_missionLists[count].UpdateUI(param);
+                count++;
             }
 
             //表示の変更
