@@ -18,12 +18,12 @@ public class ResultEventManager : MonoBehaviour
             if (eventFramework == null)
             {
                 Debug.LogWarning("ResultEventFramework:Not set Event");
-                break;
+                continue;
             }
 
             if (!eventFramework.IsAvailableEvent())
             {
-                break;
+                continue;
             }
 
             yield return eventFramework.Init(playerInfo, isMvp);

@@ -200,15 +200,21 @@ namespace ChaseGame.EventKakigori
                 yield return Reward.Init(IconPool, RewardList[index]);
                 yield return Reward.Play(10);
 
-                // Leftover ice is stamped onto the next card; its norma result is ignored, so a
-                // second threshold crossed by the remainder shows no reward animation.
+                // Leftover ice is stamped onto the next card; a threshold it reaches grants that
+                // card's reward too.
                 if (remain > 0)
                 {
                     var image = BaseID.GetCategory(RewardList[Currency.TargetNormaIndex]) == ItemCategory.Gear ? null : IconPool.Rent(RewardList[Currency.TargetNormaIndex]);
                     Stamp.Setup(image, Currency);
                     yield return Stamp.StartEffect(remain);
-                    EventListener.GetMakeReward(remain);
+                    index = Currency.TargetNormaIndex;
+                    (norma, Currency) = EventListener.GetMakeReward(remain);
                     UpdateVisible();
+                    if (norma)
+                    {
+                        yield return Reward.Init(IconPool, RewardList[index]);
+                        yield return Reward.Play(10);
+                    }
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace ChaseGame.EventTrade
             {
                 // On unpause, the button is enabled only when an item is selected and the currency
                 // can pay for it.
-                TradeExecuteButton.SetEnable(SelectedItem == null ? false : Count.CanConsume(SelectedItem) && Count.CanConsume(SelectedItem));
+                TradeExecuteButton.SetEnable(SelectedItem == null ? false : Count.CanConsume(SelectedItem) && SelectedItem.CanConsume(1));
             }
         }
 
@@ -100,7 +100,7 @@ namespace ChaseGame.EventTrade
                 SelectedItem = item;
             }
             // 配置しているボタンを有効化して、選ばれているアイテムの交換可能性を比較
-            TradeExecuteButton.SetEnable(SelectedItem == null ? false : Count.CanConsume(SelectedItem) && Count.CanConsume(SelectedItem));
+            TradeExecuteButton.SetEnable(SelectedItem == null ? false : Count.CanConsume(SelectedItem) && SelectedItem.CanConsume(1));
         }
 
         internal void PressTradeExecuteButton()
@@ -115,7 +115,7 @@ namespace ChaseGame.EventTrade
             // 左中央右配置と背景色
             BaseAnim.SetTrigger(((int)Type + 1).ToString());
             // 決定ボタン設定
-            TradeExecuteButton.SetEnable(SelectedItem == null ? false : Count.CanConsume(SelectedItem) && Count.CanConsume(SelectedItem));
+            TradeExecuteButton.SetEnable(SelectedItem == null ? false : Count.CanConsume(SelectedItem) && SelectedItem.CanConsume(1));
         }
 
     }

@@ -406,9 +406,8 @@ namespace ChaseGame.EventTrade.Christmas2312
         /// </summary>
         private void TimeUpTrade()
         {
-            // On time-up the currently selected item is traded. If nothing is selected, null is
-            // passed to Trade.
-            Trade(TradeAction.SelectedItem);
+            // On time-up the currently selected item is traded; with nothing selected the shop just closes.
+            if (TradeAction.SelectedItem != null) Trade(TradeAction.SelectedItem); else TimeUp();
         }
 
         /// <summary>

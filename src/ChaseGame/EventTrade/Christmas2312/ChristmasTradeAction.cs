@@ -83,7 +83,7 @@ namespace ChaseGame.EventTrade.Christmas2312
             }
             else
             {
-                TradeExecuteButton.SetEnable(SelectedItem != null && Count.CanConsume(SelectedItem) && Count.CanConsume(SelectedItem));
+                TradeExecuteButton.SetEnable(SelectedItem != null && Count.CanConsume(SelectedItem) && SelectedItem.CanConsume(1));
             }
         }
         /// <summary>
@@ -121,7 +121,7 @@ namespace ChaseGame.EventTrade.Christmas2312
             }
             // The button state is refreshed even when the same item is selected again, so a change
             // in currency is picked up without changing the selection.
-            TradeExecuteButton.SetEnable(SelectedItem != null && Count.CanConsume(SelectedItem) && Count.CanConsume(SelectedItem));
+            TradeExecuteButton.SetEnable(SelectedItem != null && Count.CanConsume(SelectedItem) && SelectedItem.CanConsume(1));
         }
         /// <summary>
         /// 取引実行押下

@@ -342,9 +342,10 @@ namespace ChaseGame.EventTrade.Halloween
         }
 
         /// <summary>
-        /// Uses whatever item is selected when time runs out, which can be the one picked at Setup.
+        /// Uses whatever item is selected when time runs out, which can be the one picked at Setup;
+        /// with nothing selected the shop just closes.
         /// </summary>
-        private void TimeUpTrade() => Trade(TradeAction.SelectedItem);
+        private void TimeUpTrade() { if (TradeAction.SelectedItem != null) Trade(TradeAction.SelectedItem); else TimeUp(); }
 
         /// <summary>
         /// Locks the UI while the model preview and selection change, then unlocks it.

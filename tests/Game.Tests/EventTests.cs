@@ -1,0 +1,142 @@
+using System;
+using System.Collections;
+using System.Linq;
+using ChaseGame;
+using ChaseGame.EventKakigori;
+using ChaseGame.EventTrade;
+using ChaseGame.EventTrade.Halloween;
+using ChaseGame.UserData;
+using UJKNET.UjkXrpcModuleTypes;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class EventTests
+{
+    public EventTests()
+    {
+        Engine.Reset();
+        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = t =>
+            typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
+    }
+
+    // The result's event manager as the scene holds it: one event prefab per kind, in the manager's order.
+    static readonly Type[] Prefabs =
+    {
+        typeof(TsubakiEvent), typeof(TreasureEvent), typeof(WeddingEvent), typeof(KakigoriEvent), typeof(ChaseGame.EventQMAVerUp.QMAVerUpEvent),
+        typeof(MatsuriEvent), typeof(ChaseGame.EventTrade.Idol.IdolEvent), typeof(TALBETOR2023Event), typeof(ChaseGame.EventTrade.Halloween.HalloweenEvent),
+        typeof(YocchandoEvent), typeof(ChaseGame.EventTrade.Christmas2312.ChristmasEvent), typeof(Transform),
+    };
+
+    // A prefab's list or array of parts (its inspector holds n of them): n blank children under the prefab, each with its part.
+    internal static void Hold(Component prefab, string field, int n)
+    {
+        var f = prefab.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+        var t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+        var parts = Enumerable.Range(0, n).Select(i => prefab.transform.Find($"{field}/{i}").gameObject).Select(g => t == typeof(GameObject) ? (object)g : g.GetComponent(t)).ToList();
+        var list = f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(t, n) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+        for (int i = 0; i < n; i++) if (f.FieldType.IsArray) list[i] = parts[i]; else list.Add(parts[i]);
+        f.SetValue(prefab, list);
+    }
+
+    static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects.Select(g => g.GetComponent<T>()).First(c => c != null);
+
+    static EventManager MakeManager()
+    {
+        var manager = UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager"));
+        manager.m_EventObjects.Clear();
+        foreach (var t in Prefabs) manager.m_EventObjects.Add(((Component)typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(t).Invoke(null, new object[] { "Event/" + t.Name })).gameObject);
+        return manager;
+    }
+
+    // Runs one result event through the manager, with the given input each frame, until it ends.
+    static int RunEvent<T>(string id, IResultInfo info, Action<EventManager> prefabs = null, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
+    {
+        var data = SystemDataManager.Instance.GetEventData<T>(id);
+        Assert.NotNull(data);
+        var manager = MakeManager();
+        prefabs?.Invoke(manager);
+        bool done = false;
+        manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
+        int f = 0;
+        for (; f < maxFrames && !done; f++) { input?.Invoke(f); Engine.Step(); }
+        Console.WriteLine($"{id}: {f} frames");
+        Assert.True(done);
+        return f;
+    }
+
+    static IEnumerator Run(IEnumerator co, Action end) { yield return co; end(); }
+
+    static void Decide() => IOBehaviour.Main.SetInput(BooleanInputType.Decision, true);
+
+    // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
+    [Fact]
+    public void BingoLineCheck()
+    {
+        var bingo = Resources.Load<ChaseGame.EventTrade.Halloween.BingoAction>("Event/Bingo");
+        System.Collections.Generic.List<int> Card(int number, params int[] cells)
+        {
+            bingo.Setup(number, new System.Collections.Generic.List<int>());
+            var layout = (System.Collections.Generic.List<int>)typeof(ChaseGame.EventTrade.Halloween.BingoAction).GetField("NumberList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(bingo);
+            bingo.Setup(number, cells.Select(c => layout[c]).ToList());
+            return layout;
+        }
+        var first = Card(1234);
+        Assert.Equal(Enumerable.Range(1, 9), first.OrderBy(n => n));
+        Assert.Equal(first, Card(1234));
+        Assert.NotEqual(first, Card(4321));
+        Card(1234, 0, 1, 2);
+        Assert.Equal(new[] { BingoType.HORIZONTAL_1 }, bingo.CheckBingo(3));
+        Card(1234, 2, 5, 8, 7);
+        Assert.Equal(new[] { BingoType.VERTICAL_3 }, bingo.CheckBingo(3));
+        Card(1234, 0, 4, 8);
+        Assert.Equal(new[] { BingoType.BACKSLASH }, bingo.CheckBingo(3));
+        Card(1234, 2, 4, 6, 3, 5);
+        Assert.Equal(new[] { BingoType.HORIZONTAL_2, BingoType.SLASH }, bingo.CheckBingo(3));
+        Card(1234, 0, 1, 3, 5, 7, 8);
+        Assert.Empty(bingo.CheckBingo(3));
+        Card(1234, 0, 1, 2, 3, 4, 5, 6, 7, 8);
+        Assert.Equal(8, bingo.CheckBingo(3).Count);
+    }
+
+    // A trade needs the price in currency and the item still in stock (unlimited stock never runs out).
+    [Fact]
+    public void TradePriceAndStock()
+    {
+        var action = Resources.Load<TradeAction>("Event/TradeAction");
+        var disabled = action.transform.Find("TradeExecuteButton").GetComponent<TradeExecuteButton>();
+        bool Enabled(int currency, TradeItem item)
+        {
+            action.Setup(null, new TradeCurrency(currency), WeddingEvent.TradeType.FIRST);
+            action.SelectItem(null);
+            action.SelectItem(item);
+            var shown = (GameObject)typeof(TradeExecuteButton).GetField("disableButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(disabled);
+            return !shown.activeSelf;
+        }
+        Assert.True(Enabled(18, new TradeItem("HEAD00000002", 18, 0, 1)));
+        Assert.False(Enabled(17, new TradeItem("HEAD00000002", 18, 0, 1)));
+        Assert.False(Enabled(36, new TradeItem("HEAD00000002", 18, 1, 1)));
+        Assert.True(Enabled(36, new TradeItem("GEAR00000001", 18, 7, TradeItem.INFINITE)));
+        var item = new TradeItem("SKIL00000002", 18, 2, 3);
+        item.Consume(1);
+        Assert.True(item.IsSoldOut);
+        Assert.False(Enabled(100, item));
+    }
+
+    // Kakigori: the target is the first threshold above the total, counted from the previous one; past the last,
+    // targets repeat every last gap, and what is left over counts toward the next target.
+    [Fact]
+    public void KakigoriThresholdsAndCarryOver()
+    {
+        var norma = new NormaCurrency(3, new System.Collections.Generic.List<int> { 5, 10, 20 });
+        Assert.Equal((0, 5, 3, 2), (norma.TargetNormaIndex, norma.TargetBorder, norma.TargetCount, norma.NeedCount));
+        Assert.False(norma.CheckNorma(1));
+        Assert.True(norma.CheckNorma(2));
+        norma.Add(5);   // 2 reach the first threshold, 3 carry over to the next card
+        Assert.Equal((1, 5, 3, 2), (norma.TargetNormaIndex, norma.TargetBorder, norma.TargetCount, norma.NeedCount));
+        norma.Add(12);
+        Assert.Equal((2, 10, 0, 10), (norma.TargetNormaIndex, norma.TargetBorder, norma.TargetCount, norma.NeedCount));
+        norma.Add(14);
+        Assert.Equal((2, 10, 4, 6), (norma.TargetNormaIndex, norma.TargetBorder, norma.TargetCount, norma.NeedCount));
+    }
+}
