@@ -28,15 +28,49 @@ public class EventTests
         typeof(YocchandoEvent), typeof(ChaseGame.EventTrade.Christmas2312.ChristmasEvent), typeof(Transform),
     };
 
-    // A prefab's list or array of parts (its inspector holds n of them): n blank children under the prefab, each with its part.
-    internal static void Hold(Component prefab, string field, int n)
+    const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
+    // A value a prefab's inspector sets (a trigger name, an index).
+    internal static T Set<T>(T part, string field, object value) where T : Component
     {
-        var f = prefab.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+        for (var t = part.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly) is { } f) { f.SetValue(part, value); return part; }
+        throw new ArgumentException(field);
+    }
+
+    // A prefab's list or array of parts (its inspector holds n of them): n blank children under the prefab, each with its part
+    // (of the given kinds, else of the element type).
+    internal static System.Collections.Generic.List<Component> Hold(Component prefab, string field, int n, params Type[] kinds)
+    {
+        var f = prefab.GetType().GetField(field, Fields);
         var t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-        var parts = Enumerable.Range(0, n).Select(i => prefab.transform.Find($"{field}/{i}").gameObject).Select(g => t == typeof(GameObject) ? (object)g : g.GetComponent(t)).ToList();
+        var parts = Enumerable.Range(0, n).Select(i => prefab.transform.Find($"{field}/{i}").gameObject).Select((g, i) => t == typeof(GameObject) ? (object)g : g.GetComponent(i < kinds.Length ? kinds[i] : t)).ToList();
         var list = f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(t, n) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
         for (int i = 0; i < n; i++) if (f.FieldType.IsArray) list[i] = parts[i]; else list.Add(parts[i]);
         f.SetValue(prefab, list);
+        return parts.OfType<Component>().ToList();
+    }
+
+    // The shutters' clips: a close or open state that has played calls its animation event.
+    static void ShutterClips()
+    {
+        foreach (var s in UnityEngine.Object.FindObjectsOfType<EventShutter>())
+        {
+            var anim = (Animator)typeof(EventShutter).GetField("anim", Fields).GetValue(s);
+            var state = anim.GetCurrentAnimatorStateInfo(0);
+            if (state.normalizedTime < 1f) continue;
+            if (state.IsName("close") && !s.IsClosed) s.AnimationCallClosed();
+            if (state.IsName("open") && !s.IsOpened) s.AnimationCallOpend();
+        }
+    }
+
+    static void Shutters(Component eventMain)
+    {
+        foreach (var s in eventMain.GetType().GetFields(Fields).Where(f => typeof(EventShutter).IsAssignableFrom(f.FieldType)).Select(f => (EventShutter)f.GetValue(eventMain)))
+        {
+            Set(s, "animCloseTrigger", "close");
+            Set(s, "animOpenTrigger", "open");
+        }
     }
 
     static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects.Select(g => g.GetComponent<T>()).First(c => c != null);
@@ -59,7 +93,7 @@ public class EventTests
         bool done = false;
         manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
         int f = 0;
-        for (; f < maxFrames && !done; f++) { input?.Invoke(f); Engine.Step(); }
+        for (; f < maxFrames && !done; f++) { input?.Invoke(f); ShutterClips(); Engine.Step(); }
         Console.WriteLine($"{id}: {f} frames");
         Assert.True(done);
         return f;
@@ -68,6 +102,28 @@ public class EventTests
     static IEnumerator Run(IEnumerator co, Action end) { yield return co; end(); }
 
     static void Decide() => IOBehaviour.Main.SetInput(BooleanInputType.Decision, true);
+
+    // Tsubaki run: each play runs one unit; the leg that ends grants its checkpoint reward, and the distance is saved.
+    [Fact]
+    public void TsubakiRunGrantsLegRewardAndSavesDistance()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;   // saved by two plays before
+        RunEvent<SystemEventData2304Tsubaki>("2304Tsubaki", info, m =>
+        {
+            var tsubaki = Prefab<TsubakiEvent>(m);
+            Shutters(tsubaki);
+            var legs = Hold(tsubaki, "RunStartScenes", 3, typeof(TsubakiEventRun1Scene), typeof(TsubakiEventRunScene), typeof(TsubakiEventRunScene));
+            Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
+            foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } f) Set((Component)f.GetValue(leg), "next", null);
+            Set(legs[2], "StartCheckPointRewardIndex", 2); Set(legs[2], "EndCheckPointRewardIndex", 2);
+        });
+        var data = XrpcDataManager.Instance.EventData.Event2304;
+        Assert.Equal(3, data.runDistance);
+        Assert.True(data.isStartEvent && data.dirty);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the second leg's reward, SKIL00000002
+    }
 
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
     [Fact]
