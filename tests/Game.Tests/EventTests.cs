@@ -64,16 +64,18 @@ public class EventTests
         }
     }
 
-    static void Shutters(Component eventMain)
+    // The shutters a part holds get their trigger names: each closing one plays "close", each opening one "open".
+    static void Shutters(Component part)
     {
-        foreach (var s in eventMain.GetType().GetFields(Fields).Where(f => typeof(EventShutter).IsAssignableFrom(f.FieldType)).Select(f => (EventShutter)f.GetValue(eventMain)))
-        {
-            Set(s, "animCloseTrigger", "close");
-            Set(s, "animOpenTrigger", "open");
-        }
+        foreach (var s in part.GetType().GetFields(Fields).Where(f => typeof(EventShutter).IsAssignableFrom(f.FieldType)).Select(f => (EventShutter)f.GetValue(part)))
+            foreach (var (field, state) in new[] { ("animCloseTrigger", "close"), ("animOpenTrigger", "open"), ("animOkTrigger", "open"), ("animIntroCloseTrigger", "close"), ("animIntroOpenTrigger", "open") })
+                for (var t = s.GetType(); t != null; t = t.BaseType)
+                    t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly)?.SetValue(s, state);
     }
 
-    static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects.Select(g => g.GetComponent<T>()).First(c => c != null);
+    static T Part<T>(Component owner, string field) => (T)owner.GetType().GetField(field, Fields).GetValue(owner);
+
+    static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects[Array.IndexOf(Prefabs, typeof(T))].GetComponent<T>();
 
     static EventManager MakeManager()
     {
@@ -123,6 +125,32 @@ public class EventTests
         Assert.Equal(3, data.runDistance);
         Assert.True(data.isStartEvent && data.dirty);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the second leg's reward, SKIL00000002
+    }
+
+    // Treasure dig: the time-out digs an undug spot; a treasure there grants the round's next reward; the board and the count are saved.
+    [Fact]
+    public void TreasureDigTimeOutHitGrantsNextReward()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2305;
+        saved.acquiredRewardCount = 4;   // round 2: rewards 3..5, one of them found
+        saved.pointStatus = new System.Collections.Generic.List<int> { 2, 1, 3, 3, 3, 3, 3, 3, 3, 3 };   // GOT, OPENED, the rest treasure
+        var map = Resources.Load<GameObject>("UI/Treasure/Prefabs/map_3.prefab").GetComponent<TreasureEventDigMap>();
+        Hold(map, "digPoints", 10);
+        Hold(map, "digMark", 10);
+        RunEvent<SystemEventData2305Treasure>("2305Treasure", info, m =>
+        {
+            var treasure = Prefab<TreasureEvent>(m);
+            var scene = Part<TreasureEventDigScene>(treasure, "TreasureScene");
+            Shutters(treasure);
+            Shutters(scene);
+            foreach (var list in new[] { "rewardDressupSample", "rewardOtherSample", "rewardGotMark" }) Hold(scene, list, 3);
+        });
+        Assert.Equal(5, saved.acquiredRewardCount);
+        Assert.Equal(2, saved.pointStatus.Count(p => p == 2));
+        Assert.Equal(7, saved.pointStatus.Count(p => p == 3));
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));   // the round's second reward, SKIL00000003
     }
 
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
