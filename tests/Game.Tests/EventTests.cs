@@ -44,23 +44,38 @@ public class EventTests
     {
         var f = prefab.GetType().GetField(field, Fields);
         var t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-        var parts = Enumerable.Range(0, n).Select(i => prefab.transform.Find($"{field}/{i}").gameObject).Select((g, i) => t == typeof(GameObject) ? (object)g : g.GetComponent(i < kinds.Length ? kinds[i] : t)).ToList();
+        var parts = Enumerable.Range(0, n).Select(i => !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) ? Activator.CreateInstance(t, true)
+            : prefab.transform.Find($"{field}/{i}").gameObject is var g && t == typeof(GameObject) ? g : g.GetComponent(i < kinds.Length ? kinds[i] : t)).ToList();
         var list = f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(t, n) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
         for (int i = 0; i < n; i++) if (f.FieldType.IsArray) list[i] = parts[i]; else list.Add(parts[i]);
         f.SetValue(prefab, list);
         return parts.OfType<Component>().ToList();
     }
 
+    // The clips' animation events at the end of a played state: (part, its animator field, state, event).
+    static readonly (Type part, string anim, string state, string call)[] ClipEvents =
+    {
+        (typeof(CountDownUI), "anim", "in", "CountUp"),
+        (typeof(JudgeUI), "anim", "in", "ViewFinish"),
+        (typeof(StampUI), "BaseAnim", "in", "InEffectFinish"),
+        (typeof(StampUI), "BaseAnim", "out", "OutEffectFinish"),
+        (typeof(MakeUI), "MakeAnim", "out", "OutEffectFinish"),
+    };
+
     // The shutters' clips: a close or open state that has played calls its animation event.
     static void ShutterClips()
     {
+        foreach (var (part, field, name, call) in ClipEvents)
+            foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(part.IsInstanceOfType))
+                if (part.GetField(field, Fields).GetValue(c) is Animator a && a.GetCurrentAnimatorStateInfo(0) is var st && st.IsName(name) && st.normalizedTime >= 1f)
+                    part.GetMethod(call, Fields).Invoke(c, null);
         foreach (var s in UnityEngine.Object.FindObjectsOfType<EventShutter>())
         {
             var anim = (Animator)typeof(EventShutter).GetField("anim", Fields).GetValue(s);
             var state = anim.GetCurrentAnimatorStateInfo(0);
             if (state.normalizedTime < 1f) continue;
             if (state.IsName("close") && !s.IsClosed) s.AnimationCallClosed();
-            if (state.IsName("open") && !s.IsOpened) s.AnimationCallOpend();
+            if (state.IsName("open") && !s.IsOpened) { s.AnimationCallOpend(); s.GetType().GetMethod("AnimationCallOpenComplete")?.Invoke(s, null); }
         }
     }
 
@@ -97,8 +112,20 @@ public class EventTests
         int f = 0;
         for (; f < maxFrames && !done; f++) { input?.Invoke(f); ShutterClips(); Engine.Step(); }
         Console.WriteLine($"{id}: {f} frames");
+        if (!done) Dump();
         Assert.True(done);
         return f;
+    }
+
+    static void Dump()
+    {
+        var eng = typeof(Engine).Assembly.GetType("UnityEngine.StandIn.Engine");
+        var list = (System.Collections.IList)eng.GetField("coroutines", Fields | System.Reflection.BindingFlags.Static).GetValue(null);
+        foreach (var c in list)
+        {
+            var stack = (System.Collections.IEnumerable)c.GetType().GetField("stack", Fields).GetValue(c);
+            Console.WriteLine("CO " + string.Join(" <- ", stack.Cast<object>().Select(e => e.GetType().Name)) + " wait " + c.GetType().GetField("wait", Fields).GetValue(c));
+        }
     }
 
     static IEnumerator Run(IEnumerator co, Action end) { yield return co; end(); }
@@ -151,6 +178,36 @@ public class EventTests
         Assert.Equal(2, saved.pointStatus.Count(p => p == 2));
         Assert.Equal(7, saved.pointStatus.Count(p => p == 3));
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));   // the round's second reward, SKIL00000003
+    }
+
+    // Kakigori: the gauge stopped at its time-out stamps 3 ice; 2 reach the first threshold and grant its reward, 1 carries over;
+    // the phase's ice count, the play count and the progress are saved.
+    [Fact]
+    public void KakigoriGaugeStampsIceAndGrantsThreshold()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2307;
+        saved.firstIceCount = 3;
+        var gear = XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1);
+        RunEvent<SystemEventData2307Kakigori>("2307Kakigori", info, m =>
+        {
+            var kakigori = Prefab<KakigoriEvent>(m);
+            Shutters(kakigori);
+            var phases = Part<PhaseSet>(Part<EventScene>(kakigori, "Scene"), "PhaseSet");
+            foreach (var list in new[] { "titleBgSprites", "bgSprits", "titleSprites", "infoSprites", "phaseColors", "stampObjs" }) Hold(phases, list, 2);
+            foreach (var stamp in Part<System.Collections.Generic.List<GameObject>>(phases, "stampObjs")) stamp.GetComponent<Animator>();
+            var action = Part<MakeAction>(Part<EventScene>(kakigori, "Scene"), "MakeAction");
+            var make = Part<MakeUI>(action, "Make");
+            Hold(make, "Judges", 3);
+            Set(Part<GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
+            Set(action, "Gauge", Part<GaugeUI>(make, "Gauge"));      // one gauge and one stamp card on the screen
+            Set(action, "Stamp", Part<StampUI>(phases, "stampUI"));
+        });
+        Assert.Equal((6, 1), (saved.firstIceCount, saved.count));
+        Assert.Equal(0.5f, saved.firstItemProgress);
+        Assert.Equal(0.25f, saved.progress);
+        Assert.Equal(gear + 1, XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1));
     }
 
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
