@@ -357,7 +357,8 @@ namespace ChaseGame
                 {
                     CallRoleChangeSE();
                 }
-                CharacterModels.Activate(role.ConvertGameRole(), false);
+                // Before the model is loaded (Ready before Init) there is nothing to switch yet.
+                CharacterModels?.Activate(role.ConvertGameRole(), false);
             }
         }
 

@@ -60,15 +60,24 @@ public class EventTests
         (typeof(StampUI), "BaseAnim", "in", "InEffectFinish"),
         (typeof(StampUI), "BaseAnim", "out", "OutEffectFinish"),
         (typeof(MakeUI), "MakeAnim", "out", "OutEffectFinish"),
+        (typeof(FlowerGet), "GetFlowerAnim", "in", "Finish"),
     };
+
+    static readonly System.Collections.Generic.Dictionary<(Component, string), float> played = new System.Collections.Generic.Dictionary<(Component, string), float>();
 
     // The shutters' clips: a close or open state that has played calls its animation event.
     static void ShutterClips()
     {
         foreach (var (part, field, name, call) in ClipEvents)
             foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(part.IsInstanceOfType))
-                if (part.GetField(field, Fields).GetValue(c) is Animator a && a.GetCurrentAnimatorStateInfo(0) is var st && st.IsName(name) && st.normalizedTime >= 1f)
+                if (part.GetField(field, Fields).GetValue(c) is Animator a && a.parameters.Any(p => p.name == name) && a.GetCurrentAnimatorStateInfo(0) is var st && st.IsName(name) && st.normalizedTime >= 1f)
+                {
+                    // once per played state
+                    var start = Mathf.Round((Time.time - st.normalizedTime * Animator.StateLength) * 100f);
+                    if (played.TryGetValue((c, call), out var at) && at == start) continue;
+                    played[(c, call)] = start;
                     part.GetMethod(call, Fields).Invoke(c, null);
+                }
         foreach (var s in UnityEngine.Object.FindObjectsOfType<EventShutter>())
         {
             var anim = (Animator)typeof(EventShutter).GetField("anim", Fields).GetValue(s);
@@ -110,7 +119,7 @@ public class EventTests
         bool done = false;
         manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
         int f = 0;
-        for (; f < maxFrames && !done; f++) { input?.Invoke(f); ShutterClips(); Engine.Step(); }
+        for (; f < maxFrames && !done; f++) { input?.Invoke(f); if (f % 6 == 0) ShutterClips(); Engine.Step(); }
         Console.WriteLine($"{id}: {f} frames");
         if (!done) Dump();
         Assert.True(done);
@@ -208,6 +217,61 @@ public class EventTests
         Assert.Equal(0.5f, saved.firstItemProgress);
         Assert.Equal(0.25f, saved.progress);
         Assert.Equal(gear + 1, XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1));
+    }
+
+    // One part shared by the parts of a prefab (the screen's event hub, its item buttons): every field of its type under root refers to it.
+    static void Share(Component root, object part, Type type = null)
+    {
+        type ??= part.GetType();
+        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>())
+            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(Fields | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == type))
+                    f.SetValue(c, part);
+    }
+
+    // The sprite lists a prefab's parts hold (one per shop type and the like): n entries each.
+    static void SpriteLists(Component root, int n)
+    {
+        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>())
+            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(Fields | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(System.Collections.Generic.List<Sprite>)))
+                    f.SetValue(c, Enumerable.Repeat<Sprite>(null, n).ToList());
+    }
+
+    // Trade shop (wedding): the battle pays 18 flowers; the player picks the first item (price 18, one in stock) and trades it:
+    // the price is taken, the item granted, the acquired count and the currency saved.
+    [Fact]
+    public void WeddingTradeShopTradesForCurrency()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2306;
+        int step = 0;
+        RunEvent<SystemEventData2306Wedding>("2306Wedding", info, m =>
+        {
+            var wedding = Prefab<WeddingEvent>(m);
+            Shutters(wedding);
+            var scene = Part<WeddingEventTradeScene>(wedding, "TradeScene");
+            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
+            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
+            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
+            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
+            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
+            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
+            SpriteLists(scene, 2);
+        }, f =>
+        {
+            // the player on the shown shop: the first item, the trade button, then the exit
+            var first = UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == 0);
+            if (first == null || first.OnPress == null || !Part<UnityEngine.UI.Button>(first, "button").interactable || f % 30 != 0) return;
+            if (step == 0) first.Press();
+            if (step == 1) UnityEngine.Object.FindObjectsOfType<TradeAction>().Select(a => Part<TradeExecuteButton>(a, "TradeExecuteButton")).First(b => b.OnPress != null).Press();
+            if (step == 3) UnityEngine.Object.FindObjectOfType<TradeExitButton>().Press();
+            step++;
+        });
+        Assert.Equal(new[] { 1, 0, 0 }, saved.firstAcquiredItems);
+        Assert.Equal(0, saved.firstWeddingCount);
+        Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));
     }
 
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
