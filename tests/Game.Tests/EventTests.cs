@@ -274,6 +274,35 @@ public class EventTests
         Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));
     }
 
+    // Halloween bingo: the last number of the card is drawn, every line is made, a new card is dealt, and at the shop's
+    // time-up the preselected item (price 0, first in stock) is traded; the card and the acquired items are saved.
+    [Fact]
+    public void HalloweenBingoLineOpensShopAndTimeUpTrades()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2310Halloween;
+        saved.isStartEvent = true;
+        saved.bingoCardNumber = 77;
+        saved.openedNumbers = new System.Collections.Generic.List<int> { 1, 2, 3, 4, 5, 6, 7, 8 };
+        RunEvent<SystemEventData2310Halloween>("2310Halloween", info, m =>
+        {
+            var halloween = Prefab<HalloweenEvent>(m);
+            Shutters(halloween);
+            var scene = Part<HalloweenEventBingoScene>(halloween, "BingoScene");
+            var buttons = Hold(Part<PageChangeAction>(scene, "PageChangeAction"), "TradeItemButtons", 3);
+            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "PageChangeAction"), "TradeItemButtons"));
+            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
+            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
+            SpriteLists(scene, 2);
+        });
+        Assert.Equal(new[] { 1, 0, 0 }, saved.acquiredItems);
+        Assert.Empty(saved.openedNumbers);
+        Assert.NotEqual(77, saved.bingoCardNumber);
+        Assert.Equal(1, saved.count);
+        Assert.True(XrpcDataManager.Instance.Check("HEAD00000003"));
+    }
+
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
     [Fact]
     public void BingoLineCheck()

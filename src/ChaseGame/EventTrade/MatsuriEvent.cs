@@ -109,13 +109,14 @@ namespace ChaseGame.EventTrade
                 // second-type results only for SECOND.
                 CurrentType = currentType;
 
-                // Time limit in seconds, passed on to the trade scene.
+                // Time limit in seconds; the trade scene keeps its own timer, and its last
+                // parameter is the preview character, the player's as in the other shops.
                 var timeLimitSec = 4;        // 制限時間
                 yield return TradeScene.Init(ItemIconPool, firstItemList, UserData.firstCurrencyCount,
                                                                     secondItemList, UserData.secondCurrencyCount,
                                                                     SystemData.period_message,
                                                                     currentType,
-                                                                    timeLimitSec);
+                                                                    GameConstants.GetCharacterID(GameConstants.Character.PLAYER1));
 
                 // 初期化終了チェック
                 if (!TradeScene.IsInitComplete)
