@@ -101,9 +101,10 @@ public class EventTests
 
     static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects[Array.IndexOf(Prefabs, typeof(T))].GetComponent<T>();
 
-    static EventManager MakeManager()
+    static EventManager MakeManager() => Fill(UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager")));
+
+    static EventManager Fill(EventManager manager)
     {
-        var manager = UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager"));
         manager.m_EventObjects.Clear();
         foreach (var t in Prefabs) manager.m_EventObjects.Add(((Component)typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(t).Invoke(null, new object[] { "Event/" + t.Name })).gameObject);
         return manager;
@@ -161,6 +162,35 @@ public class EventTests
         Assert.Equal(3, data.runDistance);
         Assert.True(data.isStartEvent && data.dirty);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the second leg's reward, SKIL00000002
+    }
+
+    // The result's dispatch: after the personal result, ResultScene hands the server's open event (here the run) to its
+    // event manager with the battle's result; the run's record is saved before the scene returns.
+    [Fact]
+    public void ResultSceneDispatchesTheOpenEvent()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
+        var ret = ResultTests.RunResult(info, 60 * 300, f =>
+        {
+            var manager = UnityEngine.Object.FindObjectOfType<EventManager>();
+            if (manager != null && manager.m_EventObjects.Count == 0)
+            {
+                Fill(manager);
+                for (int i = 1; i < manager.m_EventObjects.Count; i++) manager.m_EventObjects[i] = Resources.Load<GameObject>("Event/None");   // only the run's prefab is set up
+                var tsubaki = Prefab<TsubakiEvent>(manager);
+                Shutters(tsubaki);
+                var legs = Hold(tsubaki, "RunStartScenes", 3, typeof(TsubakiEventRun1Scene), typeof(TsubakiEventRunScene), typeof(TsubakiEventRunScene));
+                Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
+                foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } fs) Set((Component)fs.GetValue(leg), "next", null);
+            }
+            if (f % 6 == 0) ShutterClips();
+        });
+        Assert.NotNull(ret);
+        Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));
+        Assert.Equal(265, ret["Exp"]);
     }
 
     // Treasure dig: the time-out digs an undug spot; a treasure there grants the round's next reward; the board and the count are saved.

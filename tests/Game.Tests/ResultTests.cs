@@ -68,13 +68,13 @@ public class ResultTests
         return store.ResultInfo;
     }
 
-    internal static Dictionary<string, object> RunResult(IResultInfo info, int maxFrames = 60 * 200)
+    internal static Dictionary<string, object> RunResult(IResultInfo info, int maxFrames = 60 * 200, System.Action<int> onFrame = null)
     {
         Dictionary<string, object> ret = null;
         var root = new GameObject("UJKGameRoot").AddComponent<SceneStackBase>();
         root.StartCoroutine(root.co_scene_stack("Result", info, ud => ret = ud.sceneReturn as Dictionary<string, object>, () => { }));
         int f = 0;
-        for (; f < maxFrames && ret == null; f++) Engine.Step();
+        for (; f < maxFrames && ret == null; f++) { onFrame?.Invoke(f); Engine.Step(); }
         System.Console.WriteLine("frames " + f);
         return ret;
     }
