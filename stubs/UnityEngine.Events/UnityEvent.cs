@@ -9,7 +9,9 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        protected readonly List<System.Delegate> listeners = new List<System.Delegate>();
+        // Runtime listeners: not copied by Instantiate, so a clone (made without running constructors) starts with none.
+        [System.NonSerialized] List<System.Delegate> runtimeListeners;
+        protected List<System.Delegate> listeners => runtimeListeners ??= new List<System.Delegate>();
         public void RemoveAllListeners() => listeners.Clear();
     }
 

@@ -97,7 +97,12 @@ public class EventTests
                     t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly)?.SetValue(s, state);
     }
 
-    static T Part<T>(Component owner, string field) => (T)owner.GetType().GetField(field, Fields).GetValue(owner);
+    static T Part<T>(Component owner, string field)
+    {
+        for (var t = owner.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly) is { } f) return (T)f.GetValue(owner);
+        throw new ArgumentException(field);
+    }
 
     static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects[Array.IndexOf(Prefabs, typeof(T))].GetComponent<T>();
 
@@ -331,6 +336,49 @@ public class EventTests
         Assert.NotEqual(77, saved.bingoCardNumber);
         Assert.Equal(1, saved.count);
         Assert.True(XrpcDataManager.Instance.Check("HEAD00000003"));
+    }
+
+    // Sakuramochi exchange (a result mini-event through the result event manager): 18 tokens are given, the player picks
+    // the first item (price 18, one in stock) and trades; the tokens, the stock and the item are saved.
+    [Fact]
+    public void SakuramochiExchangeTradesTokens()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2303;
+        var manager = UnityEngine.Object.Instantiate(Resources.Load<ResultEventManager>("Result/ResultEventManager").gameObject).GetComponent<ResultEventManager>();
+        Sakuramochi2303 mochi = null;
+        int step = 0;
+        bool done = false;
+        manager.StartCoroutine(Run(Setup(), () => done = true));
+        IEnumerator Setup()
+        {
+            var prefab = Resources.Load<Sakuramochi2303>("Result/Sakuramochi2303");
+            Hold(Part<SakuramochiItemDataButtonList>(prefab, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons", 2);
+            Share(prefab, Part<TradeSpriteManager>(prefab, "m_TradeSpriteManager"));
+            mochi = UnityEngine.Object.Instantiate(prefab.gameObject, manager.transform).GetComponent<Sakuramochi2303>();
+            Set(manager, "m_EventFrameworkList", new System.Collections.Generic.List<ResultEventFrameWorkBase> { mochi });
+            yield return manager.StartEvent(info.ResultPlayerInfoList[0], true);
+        }
+        for (int f = 0; f < 60 * 60 && !done; f++)
+        {
+            var buttons = mochi == null ? null : Part<System.Collections.Generic.List<SakuramochiItemDataButton>>(Part<SakuramochiItemDataButtonList>(mochi, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons");
+            if (f % 30 == 0 && IOBehaviour.Main.GetBoolean(BooleanOutputType.ResultEventCanExit))
+            {
+                if (step == 0) Part<UnityEngine.UI.Button>(buttons[0], "m_TradeItemButton").onClick.Invoke();
+                if (step == 1) Part<UnityEngine.UI.Button>(Part<TradeButton>(mochi, "m_TradeButton"), "m_TradeButton").onClick.Invoke();
+                if (step == 3) Decide();
+                step++;
+            }
+            Engine.Step();
+            IOBehaviour.Main.SetInput(BooleanInputType.Decision, false);
+        }
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(0, saved.first_count);
+        Assert.Equal(new[] { 0, 3 }, saved.first_remains);
+        Assert.True(saved.dirty);
+        Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));
     }
 
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
