@@ -88,7 +88,9 @@ public abstract class ResultEventBase : MonoBehaviour
         SplitID(in item.ItemName, out kind, out intNumber);
         switch (kind)
         {
-            case "FRAG": break;
+            case "FRAG":
+                ChaseGame.UserData.XrpcDataManager.Instance.CharaCustomize.AddCharaFragment(intNumber, item.Count);
+                break;
             case "BODY":
             case "HEAD":
             case "SHOE":

@@ -167,11 +167,10 @@ public class ResultEventEkiden : ResultEventBase
     int resultDis = currentDis + distacne;
 
     // 横断演出を作成
-    m_CheckPoints = eventData.distance;
+    // A copy: the server's event data is kept for the next play, so it is not scaled in place.
+    m_CheckPoints = new List<int>(eventData.distance);
     for (int i = 0; i < m_CheckPoints.Count; i++)
     {
-      // Multiplying in place changes the list held by eventData itself, so running this twice on
-      // the same data would scale the checkpoints twice.
       m_CheckPoints[i] *= 1000;   //kmをmに変換
     }
 
@@ -631,7 +630,7 @@ public class ResultEventEkiden : ResultEventBase
       // The state is played at normalized time 1 so the "in" animation shows in its finished pose
       // without playing through.
       tsukaAnim[iconIdx].Play(tsukaAnim[iconIdx].GetCurrentAnimatorStateInfo(0).shortNameHash, 0, 1f);
-      downAnim[iconIdx].Play(tsukaAnim[iconIdx].GetCurrentAnimatorStateInfo(0).shortNameHash, 0, 1f);
+      downAnim[iconIdx].Play(downAnim[iconIdx].GetCurrentAnimatorStateInfo(0).shortNameHash, 0, 1f);
     }
   }
 

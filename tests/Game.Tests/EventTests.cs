@@ -381,6 +381,33 @@ public class EventTests
         Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));
     }
 
+    // Ekiden (a result mini-event): the player's run distance (1.2 km) passes the first checkpoint, whose reward is granted,
+    // and the saved distance grows by it.
+    [Fact]
+    public void EkidenRunPassesCheckpointAndSavesDistance()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        info.Players[0].RunDistance = 1200;
+        var saved = XrpcDataManager.Instance.EventData.Event2301;
+        var prefab = Resources.Load<ResultEventEkiden>("Result/Ekiden");
+        foreach (var list in new[] { "m_OutwardTsukas", "m_ReturnTsukas", "m_OutwardDowns", "m_ReturnDowns" }) Hold(prefab, list, 3);
+        Hold(prefab, "m_rewardItemObjs", 8);
+        foreach (var list in new[] { "m_JikkyoSprites", "m_RunnerImgaes", "m_BigRunnerImgaes" }) Set(prefab, list, Enumerable.Repeat<Sprite>(null, 8).ToList());
+        var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
+        var ekiden = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events")).GetComponent<ResultEventEkiden>();
+        ekiden.SetDatas(info.ResultPlayerInfoList[0], true);
+        bool done = false;
+        ekiden.StartCoroutine(Run(ekiden.MainEvent(), () => done = true));
+        for (int f = 0; f < 60 * 120 && !done; f++) Engine.Step();
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(1200, saved.runDistance);
+        Assert.True(saved.dirty && saved.isStartEvent);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the first checkpoint's SKIL00000002
+        Assert.Equal(0, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));
+    }
+
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
     [Fact]
     public void BingoLineCheck()
