@@ -79,7 +79,7 @@ public class ResultTests
         return ret;
     }
 
-    // J18: the result on a won ranked battle returns CP, MVP and experience, and saves the level-up and the matching rank.
+    // J18: the result on a won ranked battle returns CP, MVP and experience, and saves the level-up, the matching rank and the view mode.
     [Fact]
     public void ResultReturnsCpMvpExpAndSavesLevelAndRank()
     {
@@ -87,8 +87,11 @@ public class ResultTests
         var play = XrpcDataManager.Instance.UserPlay;
         play.SetMatchingRank(GameConstants.MatchingRank.RANK_1, 80);
         var info = MakeBattle(300, 200, (3, 4, 100), (1, 0, 50));
-        var ret = RunResult(info);
+        XrpcDataManager.Instance.UserCustomize.ResultShow = ResultShowMode.SIMPLE;
+        // a coin during the team result switches the plates to the detail view
+        var ret = RunResult(info, onFrame: f => IOBehaviour.Main.SetInput(BooleanInputType.COIN, f == 180));
         Assert.NotNull(ret);
+        Assert.Equal(ResultShowMode.DETAIL, XrpcDataManager.Instance.UserCustomize.ResultShow);
         Assert.Equal(100, ret["ContributePoint"]);
         Assert.Equal(true, ret["mvp"]);
         Assert.Equal(0, ret["mvpEntryNumber"]);
