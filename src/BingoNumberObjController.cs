@@ -53,8 +53,7 @@ public class BingoNumberObjController : MonoBehaviour
 
     public void StartEfectAnim(string triggerName)
     {
-        // This checks m_NumberAnimator while the trigger goes to m_NumberEfectAnimator.
-        if (m_NumberAnimator != null)
+        if (m_NumberEfectAnimator != null)
         {
             m_NumberEfectAnimator.SetTrigger(triggerName);
         }

@@ -408,6 +408,32 @@ public class EventTests
         Assert.Equal(0, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));
     }
 
+    // Bingo 2302 (a result mini-event): with two numbers left on the first card, the play's two draws fill it; the lines
+    // grant the card's reward, and the next card starts with no numbers.
+    [Fact]
+    public void Bingo2302LineGrantsCardRewardAndNextCard()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2302;
+        saved.numbers = Enumerable.Range(1, 14).ToList();
+        var prefab = Resources.Load<ResultEventBingo2302>("Result/Bingo2302");
+        foreach (var (list, n) in new[] { ("m_RewardItems", 9), ("m_GetRewardItems", 9), ("m_Number2List", 2), ("m_Number3List", 3), ("m_OffNumberList", 16), ("m_OpenNumberList", 16) }) Hold(prefab, list, n);
+        SpriteLists(prefab, 16);   // the card faces and each number's sprites
+        var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
+        var bingo = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events/List")).GetComponent<ResultEventBingo2302>();
+        bingo.SetDatas(info.ResultPlayerInfoList[0], false);
+        bool done = false;
+        bingo.StartCoroutine(Run(bingo.MainEvent(), () => done = true));
+        for (int f = 0; f < 60 * 120 && !done; f++) Engine.Step();
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(1, saved.bingoCard);
+        Assert.Empty(saved.numbers);
+        Assert.True(saved.dirty);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));   // card 1's reward, SKIL00000003
+    }
+
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
     [Fact]
     public void BingoLineCheck()
