@@ -60,6 +60,7 @@ public class EventTests
         (typeof(StampUI), "BaseAnim", "in", "InEffectFinish"),
         (typeof(StampUI), "BaseAnim", "out", "OutEffectFinish"),
         (typeof(MakeUI), "MakeAnim", "out", "OutEffectFinish"),
+        (typeof(ChaseGame.EventTrade.Idol.MakeUI), "MakeAnim", "out", "OutEffectFinish"),
         (typeof(FlowerGet), "GetFlowerAnim", "in", "Finish"),
     };
 
@@ -432,6 +433,40 @@ public class EventTests
         Assert.Empty(saved.numbers);
         Assert.True(saved.dirty);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));   // card 1's reward, SKIL00000003
+    }
+
+    // Idol trade shop: the gauge's time-out makes 3 (BAD), added to the shop's currency; with 5 needed for the first item
+    // nothing is traded at time-up, and the currency is saved.
+    [Fact]
+    public void IdolGaugeMakesCurrencyForTheShop()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2309;
+        saved.isStartEvent = true;
+        saved.firstCurrencyCount = 1;
+        RunEvent<SystemEventData2309Idol>("2309Idol", info, m =>
+        {
+            var idol = Prefab<ChaseGame.EventTrade.Idol.IdolEvent>(m);
+            Shutters(idol);
+            var scene = Part<ChaseGame.EventTrade.Idol.IdolEventTradeScene>(idol, "TradeScene");
+            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
+            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
+            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
+            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
+            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
+            var action = Part<ChaseGame.EventTrade.Idol.MakeAction>(scene, "MakeAction");
+            var make = Part<ChaseGame.EventTrade.Idol.MakeUI>(action, "Make");
+            Hold(make, "Judges", 3);
+            Hold(make, "RewardCounts", 3);
+            Set(Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
+            Set(action, "Gauge", Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"));
+            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
+            SpriteLists(scene, 2);
+        });
+        Assert.Equal(4, saved.firstCurrencyCount);
+        Assert.Equal(new[] { 0, 0 }, saved.firstAcquiredItems);
+        Assert.Equal(1, saved.count);
     }
 
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
