@@ -106,6 +106,24 @@ public class ResultTests
         Assert.Equal(100, XrpcDataManager.Instance.RankingData.Point);
     }
 
+    // Missions: the result's ranked play completes the first page, whose reward is granted; the page then counts as
+    // rewarded once the play is saved, and the next result grants nothing more.
+    [Fact]
+    public void ResultGrantsCompletedMissionPageOnce()
+    {
+        EnterCard(GameConstants.Mode.SOLO_MODE);
+        var missions = XrpcDataManager.Instance.MissionData;
+        missions.AddMissionTypeCount(MissionParam.MISSION_TYPE.SOLO_PLAY, 2);
+        missions.AddMissionTypeCount(MissionParam.MISSION_TYPE.SKILL_SET_NUM, 5);
+        missions.AddMissionTypeCount(MissionParam.MISSION_TYPE.COORDINATE_TAKE, 1);
+        Assert.NotNull(RunResult(MakeBattle(300, 200, (3, 4, 100))));
+        Assert.True(missions.IsAllClear(1));
+        Assert.True(XrpcDataManager.Instance.PossessionData.GetShogoPossession(2));
+        RunCo(XrpcDataManager.Instance.CoSaveAll(false));
+        Assert.True(missions.GetAllCleared(1));
+        Assert.False(missions.IsAllClear(2));
+    }
+
     // MVP: highest CP, then the winning side, then key power, then the lower entry number.
     [Fact]
     public void MvpTieBreaks()
