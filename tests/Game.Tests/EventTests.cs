@@ -348,6 +348,136 @@ public class EventTests
     public void ChristmasBingoTradesWithPricesWaived() =>
         BingoLineAndTimeUpTrade<ChaseGame.EventTrade.Christmas2312.ChristmasEvent, SystemEventData2312Christmas, ChaseGame.EventTrade.Christmas2312.ChristmasEventBingoScene>("2312Christmas", new ChaseGame.UserData.Event2312ChristmasData(), "BODY00000003");
 
+    // Sakuramochi exchange (a result mini-event through the result event manager): 18 tokens are given, the player picks
+    // the first item (price 18, one in stock) and trades; the tokens, the stock and the item are saved.
+    [Fact]
+    public void SakuramochiExchangeTradesTokens()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2303;
+        var manager = UnityEngine.Object.Instantiate(Resources.Load<ResultEventManager>("Result/ResultEventManager").gameObject).GetComponent<ResultEventManager>();
+        Sakuramochi2303 mochi = null;
+        int step = 0;
+        bool done = false;
+        manager.StartCoroutine(Run(Setup(), () => done = true));
+        IEnumerator Setup()
+        {
+            var prefab = Resources.Load<Sakuramochi2303>("Result/Sakuramochi2303");
+            Hold(Part<SakuramochiItemDataButtonList>(prefab, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons", 2);
+            Share(prefab, Part<TradeSpriteManager>(prefab, "m_TradeSpriteManager"));
+            mochi = UnityEngine.Object.Instantiate(prefab.gameObject, manager.transform).GetComponent<Sakuramochi2303>();
+            Set(manager, "m_EventFrameworkList", new System.Collections.Generic.List<ResultEventFrameWorkBase> { mochi });
+            yield return manager.StartEvent(info.ResultPlayerInfoList[0], true);
+        }
+        for (int f = 0; f < 60 * 60 && !done; f++)
+        {
+            var buttons = mochi == null ? null : Part<System.Collections.Generic.List<SakuramochiItemDataButton>>(Part<SakuramochiItemDataButtonList>(mochi, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons");
+            if (f % 30 == 0 && IOBehaviour.Main.GetBoolean(BooleanOutputType.ResultEventCanExit))
+            {
+                if (step == 0) Part<UnityEngine.UI.Button>(buttons[0], "m_TradeItemButton").onClick.Invoke();
+                if (step == 1) Part<UnityEngine.UI.Button>(Part<TradeButton>(mochi, "m_TradeButton"), "m_TradeButton").onClick.Invoke();
+                if (step == 3) Decide();
+                step++;
+            }
+            Engine.Step();
+            IOBehaviour.Main.SetInput(BooleanInputType.Decision, false);
+        }
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(0, saved.first_count);
+        Assert.Equal(new[] { 0, 3 }, saved.first_remains);
+        Assert.True(saved.dirty);
+        Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));
+    }
+
+    // Ekiden (a result mini-event): the player's run distance (1.2 km) passes the first checkpoint, whose reward is granted,
+    // and the saved distance grows by it.
+    [Fact]
+    public void EkidenRunPassesCheckpointAndSavesDistance()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        info.Players[0].RunDistance = 1200;
+        var saved = XrpcDataManager.Instance.EventData.Event2301;
+        var prefab = Resources.Load<ResultEventEkiden>("Result/Ekiden");
+        foreach (var list in new[] { "m_OutwardTsukas", "m_ReturnTsukas", "m_OutwardDowns", "m_ReturnDowns" }) Hold(prefab, list, 3);
+        Hold(prefab, "m_rewardItemObjs", 8);
+        foreach (var list in new[] { "m_JikkyoSprites", "m_RunnerImgaes", "m_BigRunnerImgaes" }) Set(prefab, list, Enumerable.Repeat<Sprite>(null, 8).ToList());
+        var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
+        var ekiden = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events")).GetComponent<ResultEventEkiden>();
+        ekiden.SetDatas(info.ResultPlayerInfoList[0], true);
+        bool done = false;
+        ekiden.StartCoroutine(Run(ekiden.MainEvent(), () => done = true));
+        for (int f = 0; f < 60 * 120 && !done; f++) Engine.Step();
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(1200, saved.runDistance);
+        Assert.True(saved.dirty && saved.isStartEvent);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the first checkpoint's SKIL00000002
+        Assert.Equal(0, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));
+    }
+
+    // Bingo 2302 (a result mini-event): with two numbers left on the first card, the play's two draws fill it; the lines
+    // grant the card's reward, and the next card starts with no numbers.
+    [Fact]
+    public void Bingo2302LineGrantsCardRewardAndNextCard()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2302;
+        saved.numbers = Enumerable.Range(1, 14).ToList();
+        var prefab = Resources.Load<ResultEventBingo2302>("Result/Bingo2302");
+        foreach (var (list, n) in new[] { ("m_RewardItems", 9), ("m_GetRewardItems", 9), ("m_Number2List", 2), ("m_Number3List", 3), ("m_OffNumberList", 16), ("m_OpenNumberList", 16) }) Hold(prefab, list, n);
+        SpriteLists(prefab, 16);   // the card faces and each number's sprites
+        var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
+        var bingo = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events/List")).GetComponent<ResultEventBingo2302>();
+        bingo.SetDatas(info.ResultPlayerInfoList[0], false);
+        bool done = false;
+        bingo.StartCoroutine(Run(bingo.MainEvent(), () => done = true));
+        for (int f = 0; f < 60 * 120 && !done; f++) Engine.Step();
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(1, saved.bingoCard);
+        Assert.Empty(saved.numbers);
+        Assert.True(saved.dirty);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));   // card 1's reward, SKIL00000003
+    }
+
+    // Idol trade shop: the gauge's time-out makes 3 (BAD), added to the shop's currency; with 5 needed for the first item
+    // nothing is traded at time-up, and the currency is saved.
+    [Fact]
+    public void IdolGaugeMakesCurrencyForTheShop()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2309;
+        saved.isStartEvent = true;
+        saved.firstCurrencyCount = 1;
+        RunEvent<SystemEventData2309Idol>("2309Idol", info, m =>
+        {
+            var idol = Prefab<ChaseGame.EventTrade.Idol.IdolEvent>(m);
+            Shutters(idol);
+            var scene = Part<ChaseGame.EventTrade.Idol.IdolEventTradeScene>(idol, "TradeScene");
+            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
+            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
+            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
+            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
+            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
+            var action = Part<ChaseGame.EventTrade.Idol.MakeAction>(scene, "MakeAction");
+            var make = Part<ChaseGame.EventTrade.Idol.MakeUI>(action, "Make");
+            Hold(make, "Judges", 3);
+            Hold(make, "RewardCounts", 3);
+            Set(Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
+            Set(action, "Gauge", Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"));
+            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
+            SpriteLists(scene, 2);
+        });
+        Assert.Equal(4, saved.firstCurrencyCount);
+        Assert.Equal(new[] { 0, 0 }, saved.firstAcquiredItems);
+        Assert.Equal(1, saved.count);
+    }
+
     // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
     [Fact]
     public void BingoLineCheck()
