@@ -16,6 +16,7 @@ public class EventTests
     public EventTests()
     {
         Engine.Reset();
+        played.Clear();
         UnityEngine.SceneManagement.SceneManager.ReferencedAsset = t =>
             typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
     }
@@ -66,8 +67,9 @@ public class EventTests
 
     static readonly System.Collections.Generic.Dictionary<(Component, string), float> played = new System.Collections.Generic.Dictionary<(Component, string), float>();
 
-    // The shutters' clips: a close or open state that has played calls its animation event.
-    static void ShutterClips()
+    // The prefabs' clips, played by the stand-in animator without their animation events: a state that has played calls
+    // its event (above); a shutter's close or open state calls the shutter's.
+    static void Clips()
     {
         foreach (var (part, field, name, call) in ClipEvents)
             foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(part.IsInstanceOfType))
@@ -126,7 +128,7 @@ public class EventTests
         bool done = false;
         manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
         int f = 0;
-        for (; f < maxFrames && !done; f++) { input?.Invoke(f); if (f % 6 == 0) ShutterClips(); Engine.Step(); }
+        for (; f < maxFrames && !done; f++) { input?.Invoke(f); if (f % 6 == 0) Clips(); Engine.Step(); }
         Console.WriteLine($"{id}: {f} frames");
         if (!done) Dump();
         Assert.True(done);
@@ -191,7 +193,7 @@ public class EventTests
                 Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
                 foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } fs) Set((Component)fs.GetValue(leg), "next", null);
             }
-            if (f % 6 == 0) ShutterClips();
+            if (f % 6 == 0) Clips();
         });
         Assert.NotNull(ret);
         Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
