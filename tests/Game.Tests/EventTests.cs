@@ -1,0 +1,553 @@
+using System;
+using System.Collections;
+using System.Linq;
+using ChaseGame;
+using ChaseGame.EventKakigori;
+using ChaseGame.EventTrade;
+using ChaseGame.EventTrade.Halloween;
+using ChaseGame.UserData;
+using UJKNET.UjkXrpcModuleTypes;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class EventTests
+{
+    public EventTests()
+    {
+        Engine.Reset();
+        played.Clear();
+        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = t =>
+            typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
+    }
+
+    // The result's event manager as the scene holds it: one event prefab per kind, in the manager's order.
+    static readonly Type[] Prefabs =
+    {
+        typeof(TsubakiEvent), typeof(TreasureEvent), typeof(WeddingEvent), typeof(KakigoriEvent), typeof(ChaseGame.EventQMAVerUp.QMAVerUpEvent),
+        typeof(MatsuriEvent), typeof(ChaseGame.EventTrade.Idol.IdolEvent), typeof(TALBETOR2023Event), typeof(ChaseGame.EventTrade.Halloween.HalloweenEvent),
+        typeof(YocchandoEvent), typeof(ChaseGame.EventTrade.Christmas2312.ChristmasEvent), typeof(Transform),
+    };
+
+    const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
+    // A value a prefab's inspector sets (a trigger name, an index).
+    internal static T Set<T>(T part, string field, object value) where T : Component
+    {
+        for (var t = part.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly) is { } f) { f.SetValue(part, value); return part; }
+        throw new ArgumentException(field);
+    }
+
+    // A prefab's list or array of parts (its inspector holds n of them): n blank children under the prefab, each with its part
+    // (of the given kinds, else of the element type).
+    internal static System.Collections.Generic.List<Component> Hold(Component prefab, string field, int n, params Type[] kinds)
+    {
+        var f = prefab.GetType().GetField(field, Fields);
+        var t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+        var parts = Enumerable.Range(0, n).Select(i => !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) ? Activator.CreateInstance(t, true)
+            : prefab.transform.Find($"{field}/{i}").gameObject is var g && t == typeof(GameObject) ? g : g.GetComponent(i < kinds.Length ? kinds[i] : t)).ToList();
+        var list = f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(t, n) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+        for (int i = 0; i < n; i++) if (f.FieldType.IsArray) list[i] = parts[i]; else list.Add(parts[i]);
+        f.SetValue(prefab, list);
+        return parts.OfType<Component>().ToList();
+    }
+
+    // The clips' animation events at the end of a played state: (part, its animator field, state, event).
+    static readonly (Type part, string anim, string state, string call)[] ClipEvents =
+    {
+        (typeof(CountDownUI), "anim", "in", "CountUp"),
+        (typeof(JudgeUI), "anim", "in", "ViewFinish"),
+        (typeof(StampUI), "BaseAnim", "in", "InEffectFinish"),
+        (typeof(StampUI), "BaseAnim", "out", "OutEffectFinish"),
+        (typeof(MakeUI), "MakeAnim", "out", "OutEffectFinish"),
+        (typeof(ChaseGame.EventTrade.Idol.MakeUI), "MakeAnim", "out", "OutEffectFinish"),
+        (typeof(FlowerGet), "GetFlowerAnim", "in", "Finish"),
+    };
+
+    static readonly System.Collections.Generic.Dictionary<(Component, string), float> played = new System.Collections.Generic.Dictionary<(Component, string), float>();
+
+    // The prefabs' clips, played by the stand-in animator without their animation events: a state that has played calls
+    // its event (above); a shutter's close or open state calls the shutter's.
+    static void Clips()
+    {
+        foreach (var (part, field, name, call) in ClipEvents)
+            foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(part.IsInstanceOfType))
+                if (part.GetField(field, Fields).GetValue(c) is Animator a && a.parameters.Any(p => p.name == name) && a.GetCurrentAnimatorStateInfo(0) is var st && st.IsName(name) && st.normalizedTime >= 1f)
+                {
+                    // once per played state
+                    var start = Mathf.Round((Time.time - st.normalizedTime * Animator.StateLength) * 100f);
+                    if (played.TryGetValue((c, call), out var at) && at == start) continue;
+                    played[(c, call)] = start;
+                    part.GetMethod(call, Fields).Invoke(c, null);
+                }
+        foreach (var s in UnityEngine.Object.FindObjectsOfType<EventShutter>())
+        {
+            var anim = (Animator)typeof(EventShutter).GetField("anim", Fields).GetValue(s);
+            var state = anim.GetCurrentAnimatorStateInfo(0);
+            if (state.normalizedTime < 1f) continue;
+            if (state.IsName("close") && !s.IsClosed) s.AnimationCallClosed();
+            if (state.IsName("open") && !s.IsOpened) { s.AnimationCallOpend(); s.GetType().GetMethod("AnimationCallOpenComplete")?.Invoke(s, null); }
+        }
+    }
+
+    // The shutters a part holds get their trigger names: each closing one plays "close", each opening one "open".
+    static void Shutters(Component part)
+    {
+        foreach (var s in part.GetType().GetFields(Fields).Where(f => typeof(EventShutter).IsAssignableFrom(f.FieldType)).Select(f => (EventShutter)f.GetValue(part)))
+            foreach (var (field, state) in new[] { ("animCloseTrigger", "close"), ("animOpenTrigger", "open"), ("animOkTrigger", "open"), ("animIntroCloseTrigger", "close"), ("animIntroOpenTrigger", "open") })
+                for (var t = s.GetType(); t != null; t = t.BaseType)
+                    t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly)?.SetValue(s, state);
+    }
+
+    static T Part<T>(Component owner, string field)
+    {
+        for (var t = owner.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly) is { } f) return (T)f.GetValue(owner);
+        throw new ArgumentException(field);
+    }
+
+    static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects[Array.IndexOf(Prefabs, typeof(T))].GetComponent<T>();
+
+    static EventManager MakeManager() => Fill(UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager")));
+
+    static EventManager Fill(EventManager manager)
+    {
+        manager.m_EventObjects.Clear();
+        foreach (var t in Prefabs) manager.m_EventObjects.Add(((Component)typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(t).Invoke(null, new object[] { "Event/" + t.Name })).gameObject);
+        return manager;
+    }
+
+    // Runs one result event through the manager, with the given input each frame, until it ends.
+    static int RunEvent<T>(string id, IResultInfo info, Action<EventManager> prefabs = null, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
+    {
+        var data = SystemDataManager.Instance.GetEventData<T>(id);
+        Assert.NotNull(data);
+        var manager = MakeManager();
+        prefabs?.Invoke(manager);
+        bool done = false;
+        manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
+        int f = 0;
+        for (; f < maxFrames && !done; f++) { input?.Invoke(f); if (f % 6 == 0) Clips(); Engine.Step(); }
+        Console.WriteLine($"{id}: {f} frames");
+        if (!done) Dump();
+        Assert.True(done);
+        return f;
+    }
+
+    static void Dump()
+    {
+        var eng = typeof(Engine).Assembly.GetType("UnityEngine.StandIn.Engine");
+        var list = (System.Collections.IList)eng.GetField("coroutines", Fields | System.Reflection.BindingFlags.Static).GetValue(null);
+        foreach (var c in list)
+        {
+            var stack = (System.Collections.IEnumerable)c.GetType().GetField("stack", Fields).GetValue(c);
+            Console.WriteLine("CO " + string.Join(" <- ", stack.Cast<object>().Select(e => e.GetType().Name)) + " wait " + c.GetType().GetField("wait", Fields).GetValue(c));
+        }
+    }
+
+    static IEnumerator Run(IEnumerator co, Action end) { yield return co; end(); }
+
+    static void Decide() => IOBehaviour.Main.SetInput(BooleanInputType.Decision, true);
+
+    // Tsubaki run: each play runs one unit; the leg that ends grants its checkpoint reward, and the distance is saved.
+    [Fact]
+    public void TsubakiRunGrantsLegRewardAndSavesDistance()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;   // saved by two plays before
+        RunEvent<SystemEventData2304Tsubaki>("2304Tsubaki", info, m =>
+        {
+            var tsubaki = Prefab<TsubakiEvent>(m);
+            Shutters(tsubaki);
+            var legs = Hold(tsubaki, "RunStartScenes", 3, typeof(TsubakiEventRun1Scene), typeof(TsubakiEventRunScene), typeof(TsubakiEventRunScene));
+            Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
+            foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } f) Set((Component)f.GetValue(leg), "next", null);
+            Set(legs[2], "StartCheckPointRewardIndex", 2); Set(legs[2], "EndCheckPointRewardIndex", 2);
+        });
+        var data = XrpcDataManager.Instance.EventData.Event2304;
+        Assert.Equal(3, data.runDistance);
+        Assert.True(data.isStartEvent && data.dirty);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the second leg's reward, SKIL00000002
+    }
+
+    // The result's dispatch: after the personal result, ResultScene hands the server's open event (here the run) to its
+    // event manager with the battle's result; the run's record is saved before the scene returns.
+    [Fact]
+    public void ResultSceneDispatchesTheOpenEvent()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
+        var ret = ResultTests.RunResult(info, 60 * 300, f =>
+        {
+            var manager = UnityEngine.Object.FindObjectOfType<EventManager>();
+            if (manager != null && manager.m_EventObjects.Count == 0)
+            {
+                Fill(manager);
+                for (int i = 1; i < manager.m_EventObjects.Count; i++) manager.m_EventObjects[i] = Resources.Load<GameObject>("Event/None");   // only the run's prefab is set up
+                var tsubaki = Prefab<TsubakiEvent>(manager);
+                Shutters(tsubaki);
+                var legs = Hold(tsubaki, "RunStartScenes", 3, typeof(TsubakiEventRun1Scene), typeof(TsubakiEventRunScene), typeof(TsubakiEventRunScene));
+                Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
+                foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } fs) Set((Component)fs.GetValue(leg), "next", null);
+            }
+            if (f % 6 == 0) Clips();
+        });
+        Assert.NotNull(ret);
+        Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));
+        Assert.Equal(265, ret["Exp"]);
+    }
+
+    // Treasure dig: the time-out digs an undug spot; a treasure there grants the round's next reward; the board and the count are saved.
+    [Fact]
+    public void TreasureDigTimeOutHitGrantsNextReward()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2305;
+        saved.acquiredRewardCount = 4;   // round 2: rewards 3..5, one of them found
+        saved.pointStatus = new System.Collections.Generic.List<int> { 2, 1, 3, 3, 3, 3, 3, 3, 3, 3 };   // GOT, OPENED, the rest treasure
+        var map = Resources.Load<GameObject>("UI/Treasure/Prefabs/map_3.prefab").GetComponent<TreasureEventDigMap>();
+        Hold(map, "digPoints", 10);
+        Hold(map, "digMark", 10);
+        RunEvent<SystemEventData2305Treasure>("2305Treasure", info, m =>
+        {
+            var treasure = Prefab<TreasureEvent>(m);
+            var scene = Part<TreasureEventDigScene>(treasure, "TreasureScene");
+            Shutters(treasure);
+            Shutters(scene);
+            foreach (var list in new[] { "rewardDressupSample", "rewardOtherSample", "rewardGotMark" }) Hold(scene, list, 3);
+        });
+        Assert.Equal(5, saved.acquiredRewardCount);
+        Assert.Equal(2, saved.pointStatus.Count(p => p == 2));
+        Assert.Equal(7, saved.pointStatus.Count(p => p == 3));
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));   // the round's second reward, SKIL00000003
+    }
+
+    // Kakigori: the gauge stopped at its time-out stamps 3 ice; 2 reach the first threshold and grant its reward, 1 carries over;
+    // the phase's ice count, the play count and the progress are saved.
+    [Fact]
+    public void KakigoriGaugeStampsIceAndGrantsThreshold()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2307;
+        saved.firstIceCount = 3;
+        var gear = XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1);
+        RunEvent<SystemEventData2307Kakigori>("2307Kakigori", info, m =>
+        {
+            var kakigori = Prefab<KakigoriEvent>(m);
+            Shutters(kakigori);
+            var phases = Part<PhaseSet>(Part<EventScene>(kakigori, "Scene"), "PhaseSet");
+            foreach (var list in new[] { "titleBgSprites", "bgSprits", "titleSprites", "infoSprites", "phaseColors", "stampObjs" }) Hold(phases, list, 2);
+            foreach (var stamp in Part<System.Collections.Generic.List<GameObject>>(phases, "stampObjs")) stamp.GetComponent<Animator>();
+            var action = Part<MakeAction>(Part<EventScene>(kakigori, "Scene"), "MakeAction");
+            var make = Part<MakeUI>(action, "Make");
+            Hold(make, "Judges", 3);
+            Set(Part<GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
+            Set(action, "Gauge", Part<GaugeUI>(make, "Gauge"));      // one gauge and one stamp card on the screen
+            Set(action, "Stamp", Part<StampUI>(phases, "stampUI"));
+        });
+        Assert.Equal((6, 1), (saved.firstIceCount, saved.count));
+        Assert.Equal(0.5f, saved.firstItemProgress);
+        Assert.Equal(0.25f, saved.progress);
+        Assert.Equal(gear + 1, XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1));
+    }
+
+    // One part shared by the parts of a prefab (the screen's event hub, its item buttons): every field of its type under root refers to it.
+    static void Share(Component root, object part, Type type = null)
+    {
+        type ??= part.GetType();
+        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>())
+            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(Fields | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == type))
+                    f.SetValue(c, part);
+    }
+
+    // The sprite lists a prefab's parts hold (one per shop type and the like): n entries each.
+    static void SpriteLists(Component root, int n)
+    {
+        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>())
+            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(Fields | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(System.Collections.Generic.List<Sprite>)))
+                    f.SetValue(c, Enumerable.Repeat<Sprite>(null, n).ToList());
+    }
+
+    // Trade shop (wedding): the battle pays 18 flowers; the player picks the first item (price 18, one in stock) and trades it:
+    // the price is taken, the item granted, the acquired count and the currency saved.
+    [Fact]
+    public void WeddingTradeShopTradesForCurrency()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2306;
+        int step = 0;
+        RunEvent<SystemEventData2306Wedding>("2306Wedding", info, m =>
+        {
+            var wedding = Prefab<WeddingEvent>(m);
+            Shutters(wedding);
+            var scene = Part<WeddingEventTradeScene>(wedding, "TradeScene");
+            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
+            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
+            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
+            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
+            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
+            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
+            SpriteLists(scene, 2);
+        }, f =>
+        {
+            // the player on the shown shop: the first item, the trade button, then the exit
+            var first = UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == 0);
+            if (first == null || first.OnPress == null || !Part<UnityEngine.UI.Button>(first, "button").interactable || f % 30 != 0) return;
+            if (step == 0) first.Press();
+            if (step == 1) UnityEngine.Object.FindObjectsOfType<TradeAction>().Select(a => Part<TradeExecuteButton>(a, "TradeExecuteButton")).First(b => b.OnPress != null).Press();
+            if (step == 3) UnityEngine.Object.FindObjectOfType<TradeExitButton>().Press();
+            step++;
+        });
+        Assert.Equal(new[] { 1, 0, 0 }, saved.firstAcquiredItems);
+        Assert.Equal(0, saved.firstWeddingCount);
+        Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));
+    }
+
+    static void BingoLineAndTimeUpTrade<TEvent, TData, TScene>(string id, ChaseGame.UserData.EventSaveData record, string item)
+        where TEvent : Component where TData : SystemEventDataBase where TScene : Component
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        dynamic saved = XrpcDataManager.Instance.EventData.GetType().GetFields().First(f => f.FieldType == record.GetType()).GetValue(XrpcDataManager.Instance.EventData);
+        saved.isStartEvent = true;
+        saved.bingoCardNumber = 77;
+        saved.openedNumbers = new System.Collections.Generic.List<int> { 1, 2, 3, 4, 5, 6, 7, 8 };
+        RunEvent<TData>(id, info, m =>
+        {
+            var bingo = Prefab<TEvent>(m);
+            Shutters(bingo);
+            var scene = Part<TScene>(bingo, "BingoScene");
+            var buttons = Hold(Part<PageChangeAction>(scene, "PageChangeAction"), "TradeItemButtons", 3);
+            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "PageChangeAction"), "TradeItemButtons"));
+            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
+            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
+            SpriteLists(scene, 2);
+        });
+        Assert.Equal(new[] { 1, 0, 0 }, (System.Collections.Generic.List<int>)saved.acquiredItems);
+        Assert.Empty((System.Collections.Generic.List<int>)saved.openedNumbers);
+        Assert.NotEqual(77, (int)saved.bingoCardNumber);
+        Assert.Equal(1, (int)saved.count);
+        Assert.True(XrpcDataManager.Instance.Check(item));
+    }
+
+    // Halloween bingo: the last number of the card is drawn, every line is made, a new card is dealt, and at the shop's
+    // time-up the preselected item (price 0, first in stock) is traded; the card and the acquired items are saved.
+    [Fact]
+    public void HalloweenBingoLineOpensShopAndTimeUpTrades() =>
+        BingoLineAndTimeUpTrade<HalloweenEvent, SystemEventData2310Halloween, HalloweenEventBingoScene>("2310Halloween", new ChaseGame.UserData.Event2310HalloweenData(), "HEAD00000003");
+
+    // Christmas bingo: the same card and shop, with the server's prices waived: the preselected item is traded at time-up.
+    [Fact]
+    public void ChristmasBingoTradesWithPricesWaived() =>
+        BingoLineAndTimeUpTrade<ChaseGame.EventTrade.Christmas2312.ChristmasEvent, SystemEventData2312Christmas, ChaseGame.EventTrade.Christmas2312.ChristmasEventBingoScene>("2312Christmas", new ChaseGame.UserData.Event2312ChristmasData(), "BODY00000003");
+
+    // Sakuramochi exchange (a result mini-event through the result event manager): 18 tokens are given, the player picks
+    // the first item (price 18, one in stock) and trades; the tokens, the stock and the item are saved.
+    [Fact]
+    public void SakuramochiExchangeTradesTokens()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2303;
+        var manager = UnityEngine.Object.Instantiate(Resources.Load<ResultEventManager>("Result/ResultEventManager").gameObject).GetComponent<ResultEventManager>();
+        Sakuramochi2303 mochi = null;
+        int step = 0;
+        bool done = false;
+        manager.StartCoroutine(Run(Setup(), () => done = true));
+        IEnumerator Setup()
+        {
+            var prefab = Resources.Load<Sakuramochi2303>("Result/Sakuramochi2303");
+            Hold(Part<SakuramochiItemDataButtonList>(prefab, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons", 2);
+            Share(prefab, Part<TradeSpriteManager>(prefab, "m_TradeSpriteManager"));
+            mochi = UnityEngine.Object.Instantiate(prefab.gameObject, manager.transform).GetComponent<Sakuramochi2303>();
+            Set(manager, "m_EventFrameworkList", new System.Collections.Generic.List<ResultEventFrameWorkBase> { mochi });
+            yield return manager.StartEvent(info.ResultPlayerInfoList[0], true);
+        }
+        for (int f = 0; f < 60 * 60 && !done; f++)
+        {
+            var buttons = mochi == null ? null : Part<System.Collections.Generic.List<SakuramochiItemDataButton>>(Part<SakuramochiItemDataButtonList>(mochi, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons");
+            if (f % 30 == 0 && IOBehaviour.Main.GetBoolean(BooleanOutputType.ResultEventCanExit))
+            {
+                if (step == 0) Part<UnityEngine.UI.Button>(buttons[0], "m_TradeItemButton").onClick.Invoke();
+                if (step == 1) Part<UnityEngine.UI.Button>(Part<TradeButton>(mochi, "m_TradeButton"), "m_TradeButton").onClick.Invoke();
+                if (step == 3) Decide();
+                step++;
+            }
+            Engine.Step();
+            IOBehaviour.Main.SetInput(BooleanInputType.Decision, false);
+        }
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(0, saved.first_count);
+        Assert.Equal(new[] { 0, 3 }, saved.first_remains);
+        Assert.True(saved.dirty);
+        Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));
+    }
+
+    // Ekiden (a result mini-event): the player's run distance (1.2 km) passes the first checkpoint, whose reward is granted,
+    // and the saved distance grows by it.
+    [Fact]
+    public void EkidenRunPassesCheckpointAndSavesDistance()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        info.Players[0].RunDistance = 1200;
+        var saved = XrpcDataManager.Instance.EventData.Event2301;
+        var prefab = Resources.Load<ResultEventEkiden>("Result/Ekiden");
+        foreach (var list in new[] { "m_OutwardTsukas", "m_ReturnTsukas", "m_OutwardDowns", "m_ReturnDowns" }) Hold(prefab, list, 3);
+        Hold(prefab, "m_rewardItemObjs", 8);
+        foreach (var list in new[] { "m_JikkyoSprites", "m_RunnerImgaes", "m_BigRunnerImgaes" }) Set(prefab, list, Enumerable.Repeat<Sprite>(null, 8).ToList());
+        var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
+        var ekiden = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events")).GetComponent<ResultEventEkiden>();
+        ekiden.SetDatas(info.ResultPlayerInfoList[0], true);
+        bool done = false;
+        ekiden.StartCoroutine(Run(ekiden.MainEvent(), () => done = true));
+        for (int f = 0; f < 60 * 120 && !done; f++) Engine.Step();
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(1200, saved.runDistance);
+        Assert.True(saved.dirty && saved.isStartEvent);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the first checkpoint's SKIL00000002
+        Assert.Equal(0, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));
+    }
+
+    // Bingo 2302 (a result mini-event): with two numbers left on the first card, the play's two draws fill it; the lines
+    // grant the card's reward, and the next card starts with no numbers.
+    [Fact]
+    public void Bingo2302LineGrantsCardRewardAndNextCard()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2302;
+        saved.numbers = Enumerable.Range(1, 14).ToList();
+        var prefab = Resources.Load<ResultEventBingo2302>("Result/Bingo2302");
+        foreach (var (list, n) in new[] { ("m_RewardItems", 9), ("m_GetRewardItems", 9), ("m_Number2List", 2), ("m_Number3List", 3), ("m_OffNumberList", 16), ("m_OpenNumberList", 16) }) Hold(prefab, list, n);
+        SpriteLists(prefab, 16);   // the card faces and each number's sprites
+        var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
+        var bingo = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events/List")).GetComponent<ResultEventBingo2302>();
+        bingo.SetDatas(info.ResultPlayerInfoList[0], false);
+        bool done = false;
+        bingo.StartCoroutine(Run(bingo.MainEvent(), () => done = true));
+        for (int f = 0; f < 60 * 120 && !done; f++) Engine.Step();
+        if (!done) Dump();
+        Assert.True(done);
+        Assert.Equal(1, saved.bingoCard);
+        Assert.Empty(saved.numbers);
+        Assert.True(saved.dirty);
+        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));   // card 1's reward, SKIL00000003
+    }
+
+    // Idol trade shop: the gauge's time-out makes 3 (BAD), added to the shop's currency; with 5 needed for the first item
+    // nothing is traded at time-up, and the currency is saved.
+    [Fact]
+    public void IdolGaugeMakesCurrencyForTheShop()
+    {
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var saved = XrpcDataManager.Instance.EventData.Event2309;
+        saved.isStartEvent = true;
+        saved.firstCurrencyCount = 1;
+        RunEvent<SystemEventData2309Idol>("2309Idol", info, m =>
+        {
+            var idol = Prefab<ChaseGame.EventTrade.Idol.IdolEvent>(m);
+            Shutters(idol);
+            var scene = Part<ChaseGame.EventTrade.Idol.IdolEventTradeScene>(idol, "TradeScene");
+            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
+            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
+            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
+            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
+            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
+            var action = Part<ChaseGame.EventTrade.Idol.MakeAction>(scene, "MakeAction");
+            var make = Part<ChaseGame.EventTrade.Idol.MakeUI>(action, "Make");
+            Hold(make, "Judges", 3);
+            Hold(make, "RewardCounts", 3);
+            Set(Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
+            Set(action, "Gauge", Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"));
+            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
+            SpriteLists(scene, 2);
+        });
+        Assert.Equal(4, saved.firstCurrencyCount);
+        Assert.Equal(new[] { 0, 0 }, saved.firstAcquiredItems);
+        Assert.Equal(1, saved.count);
+    }
+
+    // Bingo: the card is 1..9 laid out by its number's seed; three columns, three rows and two diagonals count as lines.
+    [Fact]
+    public void BingoLineCheck()
+    {
+        var bingo = Resources.Load<ChaseGame.EventTrade.Halloween.BingoAction>("Event/Bingo");
+        System.Collections.Generic.List<int> Card(int number, params int[] cells)
+        {
+            bingo.Setup(number, new System.Collections.Generic.List<int>());
+            var layout = (System.Collections.Generic.List<int>)typeof(ChaseGame.EventTrade.Halloween.BingoAction).GetField("NumberList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(bingo);
+            bingo.Setup(number, cells.Select(c => layout[c]).ToList());
+            return layout;
+        }
+        var first = Card(1234);
+        Assert.Equal(Enumerable.Range(1, 9), first.OrderBy(n => n));
+        Assert.Equal(first, Card(1234));
+        Assert.NotEqual(first, Card(4321));
+        Card(1234, 0, 1, 2);
+        Assert.Equal(new[] { BingoType.HORIZONTAL_1 }, bingo.CheckBingo(3));
+        Card(1234, 2, 5, 8, 7);
+        Assert.Equal(new[] { BingoType.VERTICAL_3 }, bingo.CheckBingo(3));
+        Card(1234, 0, 4, 8);
+        Assert.Equal(new[] { BingoType.BACKSLASH }, bingo.CheckBingo(3));
+        Card(1234, 2, 4, 6, 3, 5);
+        Assert.Equal(new[] { BingoType.HORIZONTAL_2, BingoType.SLASH }, bingo.CheckBingo(3));
+        Card(1234, 0, 1, 3, 5, 7, 8);
+        Assert.Empty(bingo.CheckBingo(3));
+        Card(1234, 0, 1, 2, 3, 4, 5, 6, 7, 8);
+        Assert.Equal(8, bingo.CheckBingo(3).Count);
+    }
+
+    // A trade needs the price in currency and the item still in stock (unlimited stock never runs out).
+    [Fact]
+    public void TradePriceAndStock()
+    {
+        var action = Resources.Load<TradeAction>("Event/TradeAction");
+        var disabled = action.transform.Find("TradeExecuteButton").GetComponent<TradeExecuteButton>();
+        bool Enabled(int currency, TradeItem item)
+        {
+            action.Setup(null, new TradeCurrency(currency), WeddingEvent.TradeType.FIRST);
+            action.SelectItem(null);
+            action.SelectItem(item);
+            var shown = (GameObject)typeof(TradeExecuteButton).GetField("disableButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(disabled);
+            return !shown.activeSelf;
+        }
+        Assert.True(Enabled(18, new TradeItem("HEAD00000002", 18, 0, 1)));
+        Assert.False(Enabled(17, new TradeItem("HEAD00000002", 18, 0, 1)));
+        Assert.False(Enabled(36, new TradeItem("HEAD00000002", 18, 1, 1)));
+        Assert.True(Enabled(36, new TradeItem("GEAR00000001", 18, 7, TradeItem.INFINITE)));
+        var item = new TradeItem("SKIL00000002", 18, 2, 3);
+        item.Consume(1);
+        Assert.True(item.IsSoldOut);
+        Assert.False(Enabled(100, item));
+    }
+
+    // Kakigori: the target is the first threshold above the total, counted from the previous one; past the last,
+    // targets repeat every last gap, and what is left over counts toward the next target.
+    [Fact]
+    public void KakigoriThresholdsAndCarryOver()
+    {
+        var norma = new NormaCurrency(3, new System.Collections.Generic.List<int> { 5, 10, 20 });
+        Assert.Equal((0, 5, 3, 2), (norma.TargetNormaIndex, norma.TargetBorder, norma.TargetCount, norma.NeedCount));
+        Assert.False(norma.CheckNorma(1));
+        Assert.True(norma.CheckNorma(2));
+        norma.Add(5);   // 2 reach the first threshold, 3 carry over to the next card
+        Assert.Equal((1, 5, 3, 2), (norma.TargetNormaIndex, norma.TargetBorder, norma.TargetCount, norma.NeedCount));
+        norma.Add(12);
+        Assert.Equal((2, 10, 0, 10), (norma.TargetNormaIndex, norma.TargetBorder, norma.TargetCount, norma.NeedCount));
+        norma.Add(14);
+        Assert.Equal((2, 10, 4, 6), (norma.TargetNormaIndex, norma.TargetBorder, norma.TargetCount, norma.NeedCount));
+    }
+}
