@@ -39,23 +39,8 @@ public class ModeSelectTests
     static object Field(object o, string name) => FieldOf(o.GetType(), name).GetValue(o);
     static void SetField(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
+    // The seven day slots of the login bonus sheet (the scene's content), kept for the assertions after the scene is gone.
     static List<LoginBonusRewardView> loginBonusDays;
-
-    // Scene content the blank scene cannot know: the seven day slots of the login bonus sheet, and the event prefabs
-    // in EVENTINDEX order (the QMA and TALBETOR stamp cards carry their event scripts).
-    static void SceneContent(ModeSelectScene scene)
-    {
-        ((EventManager)Field(scene, "EventManager")).m_EventObjects = Enumerable.Range(0, 12).Select(i =>
-            i == 4 ? Resources.Load<ChaseGame.EventQMAVerUp.QMAVerUpEvent>("Event/QMAVerUp").gameObject
-            : i == 7 ? Resources.Load<TALBETOR2023Event>("Event/TALBETOR2023").gameObject
-            : Resources.Load<GameObject>("Event/" + i)).ToList();
-        var page = Field(Field(scene, "m_missionWindow"), "m_missionPage");
-        var rows = Enumerable.Range(1, 3).Select(i => Resources.Load<ChaseGame.Mission.MissionList>("Mission/row" + i)).ToList();
-        rows.ForEach(r => r.transform.SetParent(((Component)page).transform));
-        SetField(page, "m_missionLists", rows);
-        var sheet = (LoginBonusSheetView)Field(scene, "m_loginBonusSheet");
-        SetField(sheet, "m_rewardViews", loginBonusDays = Enumerable.Range(1, 7).Select(i => Resources.Load<LoginBonusRewardView>("LoginBonus/day" + i)).ToList());
-    }
 
     // The mission window's open and close clips end in the Open / Close signals.
     static void WindowClipEvents(ChaseGame.Mission.MissionWindowBase w)
@@ -83,7 +68,7 @@ public class ModeSelectTests
         ModeSelectScene scene = null;
         for (int i = 0; i < 60 * seconds && !done; i++)
         {
-            if (!scene && (scene = UnityEngine.Object.FindObjectOfType<ModeSelectScene>())) SceneContent(scene);
+            if (!scene && (scene = UnityEngine.Object.FindObjectOfType<ModeSelectScene>())) loginBonusDays = ((LoginBonusSheetView)Field(scene, "m_loginBonusSheet")).RewardViews.ToList();
             if (scene && script != null) script(scene);
             // The open and close clips of the stamp card scenes end in their CallOpen / CallClose events.
             foreach (var e in UnityEngine.Object.FindObjectsOfType<ChaseGame.EventQMAVerUp.EventScene>()) { e.CallOpen(); e.CallClose(); }

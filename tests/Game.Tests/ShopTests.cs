@@ -121,52 +121,30 @@ public class ShopTests
 {
     public ShopTests() => Engine.Reset();
 
-    static readonly ShopConstants.SelectMenu[] Menus = { ShopConstants.SelectMenu.DRESS, ShopConstants.SelectMenu.SUBSKILL, ShopConstants.SelectMenu.ABILITY,
-        ShopConstants.SelectMenu.EMOTE, ShopConstants.SelectMenu.SHOGO, ShopConstants.SelectMenu.CD };
-    static readonly Type[] MenuTypes = { typeof(ShopDressMenu), typeof(ShopSkillMenu), typeof(ShopAbilityMenu), typeof(ShopEmoteMenu), typeof(ShopShogoMenu), typeof(ShopCdMenu) };
-
     List<string> exits = new List<string>();
     ShopScene shop;
     ShopItemManager items;
     UserPossessionData Possession => XrpcDataManager.Instance.PossessionData;
 
     // A card player's data as the entry leaves it (new data, tokens granted), the server's system data, then the scene "Shop"
-    // under a scene stack root, with the menus, slots, tabs and headers its scene file holds.
+    // under a scene stack root (its menus, slots, tabs and headers are the scene's content).
     void Open(int tokens, Action<UserPossessionData> before = null)
     {
         XrpcServer.Reset();
         ContinueTests.EnterWithCard("E004010000000801");
         XrpcDataManager.Instance.Add("GEAR00000001", tokens);
         before?.Invoke(Possession);
-        SceneManager.sceneFile += (scene, root) => { if (scene.name == "Shop") Build(root.GetComponent<ShopScene>()); };
         var root = new GameObject("root").AddComponent<SceneStackBase>();
         root.StartCoroutine(root.co_scene_stack("Shop", null, ud => exits.Add("exit"), () => exits.Add("unloaded")));
         Engine.Run(2);
+        shop = UnityEngine.Object.FindObjectOfType<ShopScene>();
         items = UnityEngine.Object.FindObjectOfType<ShopItemManager>();
         Engine.Run(60 * 2);
     }
 
-    void Build(ShopScene scene)
-    {
-        shop = scene;
-        var menus = SceneFile.Child<ShopMenus>(shop, "shopMenus");
-        var header = SceneFile.Child<ShopHeader>(shop, "shopHeader");
-        for (int m = 0; m < Menus.Length; m++)
-        {
-            var menu = this.menu[Menus[m]] = (ShopMenuBase)SceneFile.Part(menus, Menus[m].ToString(), MenuTypes[m]);
-            SceneFile.Add(menus, "shopMenus", ("mode", Menus[m]), ("shopMenu", menu));
-            SceneFile.Add(header, "headers", ("mode", Menus[m]), ("animator", SceneFile.Child<Animator>(header, Menus[m] + "/anim")), ("button", SceneFile.Child<Button>(header, Menus[m].ToString())));
-            for (int i = 0; i < 4; i++) SceneFile.Add(menu, "itemInfos", (null, SceneFile.Part(menu, "item" + i, typeof(ShopItemInfo))));
-            if (menu is ShopDressMenu dress)
-                foreach (var part in new[] { ShopConstants.TargetDressParts.HEAD, ShopConstants.TargetDressParts.BODY, ShopConstants.TargetDressParts.FOOT, ShopConstants.TargetDressParts.WEAPON, ShopConstants.TargetDressParts.OTHERS })
-                    SceneFile.Add(dress, "tabs", ("tab", part), ("tabButton", SceneFile.Child<Button>(dress, "tab" + part)), ("dressTab_no", SceneFile.Child<Image>(dress, "tab" + part + "/no")));
-        }
-    }
-
-    readonly Dictionary<ShopConstants.SelectMenu, ShopMenuBase> menu = new Dictionary<ShopConstants.SelectMenu, ShopMenuBase>();
-    ShopMenuBase Menu(ShopConstants.SelectMenu m) => menu[m];
+    T Menu<T>() where T : ShopMenuBase => shop.GetComponentInChildren<T>();
     void Tap(Component under, string path) { SceneFile.Child<Button>(under, path).onClick.Invoke(); Engine.Run(30); }
-    void Pick(ShopConstants.SelectMenu m, int slot) => Tap(Menu(m).transform.Find("item" + slot), "itemButton");
+    void Pick<T>(int slot) where T : ShopMenuBase => Tap(Menu<T>().transform.Find("itemInfos" + slot), "itemButton");
     void Buy() => Tap(shop, "button_buy");
     int Tokens => Possession.GetGear(GameConstants.Gear.ExchangeToken);
 
@@ -175,12 +153,12 @@ public class ShopTests
     public void BuyingADressItemAddsItAndTakesThePrice()
     {
         Open(100);
-        Pick(ShopConstants.SelectMenu.DRESS, 0);
+        Pick<ShopDressMenu>(0);
         Buy();
         Assert.True(Possession.GetAccessaryPossession("HEAD00000006"));
         Assert.Equal(1, Possession.GetStockCount("HEAD00000006"));
         Assert.Equal(60, Tokens);
-        Assert.True(((ShopDressMenu)Menu(ShopConstants.SelectMenu.DRESS)).head[0].isSoldout);
+        Assert.True(Menu<ShopDressMenu>().head[0].isSoldout);
         Buy();
         Assert.Equal(60, Tokens);
         Tap(shop, "button_back");
@@ -193,7 +171,7 @@ public class ShopTests
     public void BuyRefusedWhenTokensAreShort()
     {
         Open(39);
-        Pick(ShopConstants.SelectMenu.DRESS, 0);
+        Pick<ShopDressMenu>(0);
         Buy();
         Assert.False(Possession.GetAccessaryPossession("HEAD00000006"));
         Assert.Equal(0, Possession.GetStockCount("HEAD00000006"));
@@ -206,7 +184,7 @@ public class ShopTests
     {
         Open(500);
         Tap(shop, "shopHeader/SUBSKILL");
-        Pick(ShopConstants.SelectMenu.SUBSKILL, 0);
+        Pick<ShopSkillMenu>(0);
         for (int i = 0; i < 4; i++) Buy();
         Assert.Equal(3, Possession.GetSkillLevel(2));
         Assert.Equal(500 - 3 * 50, Tokens);
@@ -248,11 +226,11 @@ public class ShopTests
     {
         Open(0);
         var noPreview = SceneFile.Child<Animator>(shop, "noPreviewAnimator");
-        Pick(ShopConstants.SelectMenu.DRESS, 0);
+        Pick<ShopDressMenu>(0);
         Assert.True(noPreview.GetCurrentAnimatorStateInfo(0).IsName("in"));
         Tap(shop, "HitoOniChangeButton");
         Engine.Run(30);
-        Pick(ShopConstants.SelectMenu.DRESS, 0);
+        Pick<ShopDressMenu>(0);
         Assert.True(noPreview.GetCurrentAnimatorStateInfo(0).IsName("out"));
         Assert.Equal(CharaEquipRole.ONI, SceneFile.Child<Shop3dCharacter>(shop, "shop3DCharacter").m_characterRole);
     }
