@@ -6,7 +6,6 @@ using ChaseGame.Customize;
 using ChaseGame.UserData;
 using GameServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -15,13 +14,6 @@ public class CustomizeTests
 {
     public CustomizeTests() => Engine.Reset();
 
-    // How many rows the scene files give a list, where it is not the usual eight.
-    static readonly Dictionary<string, int> Rows = new Dictionary<string, int>
-    {
-        ["CharaSelectProfile.m_abilities"] = 3, ["CharaSelectProfile.m_abilityInfoText"] = 3, ["CustomizeSubUIAbility.customizeDataList"] = 2,
-        ["CustomizeSubUIDressUp.categoryList"] = 5,
-    };
-
     List<string> exits = new List<string>();
 
     void Open(Action<XrpcDataManager> before = null)
@@ -29,14 +21,6 @@ public class CustomizeTests
         XrpcServer.Reset();
         ContinueTests.EnterWithCard("E004010000000901");
         before?.Invoke(XrpcDataManager.Instance);
-        SceneManager.sceneFile += (scene, r) =>
-        {
-            var master = MasterDataManager.GetInstance();
-            SceneFile.Deep(r);
-            SceneFile.AllRows(r, f => Rows.TryGetValue(f, out var n) ? n : 8);
-            foreach (var table in typeof(MasterDataManager).GetFields()) SceneFile.Asset(r, table.GetValue(master));
-            foreach (var dress in r.GetComponentsInChildren<CustomizeSubUIDressUp>()) SceneFile.Set(dress, "oniOnlyCategory", new[] { CustomizeConstants.TargetDressParts.WEAPON });
-        };
         var root = new GameObject("root").AddComponent<SceneStackBase>();
         root.StartCoroutine(root.co_scene_stack("CustomizeSelectRoot", null, ud => exits.Add("exit " + ud.sceneReturn), () => exits.Add("unloaded")));
         Engine.Run(60 * 3);
@@ -45,7 +29,7 @@ public class CustomizeTests
     // The change animation's clip raises its signals when it plays; the blank clip's are raised here.
     static void Clip(Component under, string path)
     {
-        var events = SceneFile.Child<AnimationEventManager>(under, path);
+        var events = Child<AnimationEventManager>(under, path);
         events.OnAnimationSignal(AnimationEventManager.AnimationSignal.Signal0);
         events.OnAnimationSignal(AnimationEventManager.AnimationSignal.Signal1);
         Engine.Run(30);
@@ -54,12 +38,13 @@ public class CustomizeTests
     static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
     static XrpcDataManager Data => XrpcDataManager.Instance;
 
-    // The screen's own button over a data slot, as the scene file pairs them; a tap on it.
-    readonly Dictionary<Component, Component> buttons = new Dictionary<Component, Component>();
-    void Tap(Component data, Type buttonType)
+    // A blank child of a blank object, carrying a blank T (the engine's scene content).
+    internal static T Child<T>(Component under, string path) where T : Component => under.transform.Find(path).gameObject.GetComponent<T>();
+
+    // A tap on the screen's own button that the scene pairs with a data slot.
+    static void Tap(Component data, Type buttonType)
     {
-        if (!buttons.TryGetValue(data, out var button)) button = buttons[data] = SceneFile.Part(data, "button", buttonType, ("m_data", data));
-        SceneFile.Child<Button>(button, "m_button").onClick.Invoke();
+        Child<Button>(data.gameObject.GetComponent(buttonType), "m_button").onClick.Invoke();
         Engine.Run(30);
     }
     static Component Slot(Component ui, string list, int i, Type type) => ui.transform.Find(list + i).gameObject.GetComponent(type);
@@ -97,7 +82,7 @@ public class CustomizeTests
         Mode(CustomizeConstants.SettingMode.LEVELUP);
         var lvup = Find<CustomizeSubUILvup>();
         Tap(Slot(lvup, "skillDataList", 1, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
-        SceneFile.Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
+        Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
         Engine.Run(30);
         int unique = MasterDataManager.GetInstance().CharaData.GetCharaData(2).skillIDs[0];
         Assert.Equal(2, Data.PossessionData.GetSkillLevel(unique));
@@ -152,9 +137,9 @@ public class CustomizeTests
         var dress = Find<CustomizeSubUIDressUp>();
         string Shown() => string.Join(" ", Enumerable.Range(0, 3).Select(i => (DressUpItemData)Slot(dress, "itemDataList", i, typeof(DressUpItemData))).Where(d => d.IsEnable).Select(d => d.ItemID));
         Assert.Equal("HEAD00000004 HEAD00000005", Shown());
-        SceneFile.Child<Button>(dress, "sortUI/SortTypeButton").onClick.Invoke();
+        Child<Button>(dress, "sortUI/SortTypeButton").onClick.Invoke();
         Assert.Equal("HEAD00000005 HEAD00000004", Shown());
-        SceneFile.Child<Button>(dress, "sortUI/SortOrderButton").onClick.Invoke();
+        Child<Button>(dress, "sortUI/SortOrderButton").onClick.Invoke();
         Assert.Equal("HEAD00000004 HEAD00000005", Shown());
         Assert.Equal(((int)DressUpSort.SortType.NAME, (int)DressUpSort.SortOrderType.UP), (Data.UserCustomize.SelectDressSortType, Data.UserCustomize.SelectDressSortOrderType));
     }
@@ -167,7 +152,7 @@ public class CustomizeTests
         Mode(CustomizeConstants.SettingMode.LEVELUP);
         var lvup = Find<CustomizeSubUILvup>();
         Tap(Slot(lvup, "skillDataList", 1, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
-        SceneFile.Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
+        Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
         Engine.Run(30);
         int unique = MasterDataManager.GetInstance().CharaData.GetCharaData(2).skillIDs[0];
         Assert.Equal(0, Data.PossessionData.GetSkillLevel(unique));
