@@ -37,7 +37,6 @@ public class ModeSelectTests
 
     static FieldInfo FieldOf(Type t, string name) => t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) ?? FieldOf(t.BaseType, name);
     static object Field(object o, string name) => FieldOf(o.GetType(), name).GetValue(o);
-    static void SetField(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
     // The seven day slots of the login bonus sheet (the scene's content), kept for the assertions after the scene is gone.
     static List<LoginBonusRewardView> loginBonusDays;
@@ -206,18 +205,17 @@ public class ModeSelectTests
         Assert.False(ResultGrantsMissionReward());
     }
 
-    // The result screen's mission step (ResultScene.MissionResult) on the result's own blank scene content, its
-    // window showing its page as in the scene; true when it shows a mission reward.
+    // The result screen's mission step (ResultScene.MissionResult) on the result scene's content, its window showing the
+    // scene's page. The screen's other steps are the result job's, so its root is kept from starting and the step is run here.
     static bool ResultGrantsMissionReward()
     {
         Engine.Reset();
         var host = new GameObject("host").AddComponent<SceneStackBase>();
-        var result = Resources.Load<ResultScene>("Result/missions");
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => scene.GetRootGameObjects()[0].GetComponent<ResultScene>().enabled = false;
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Result", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        Engine.Step();
+        var result = UnityEngine.Object.FindObjectOfType<ResultScene>();
         var window = (ChaseGame.Mission.MissionWindowBase)Field(result, "m_missionWindow");
-        var page = (Component)Field(result, "m_missionPage");
-        SetField(window, "m_missionPage", page);
-        window.transform.SetParent(host.transform);
-        page.transform.SetParent(host.transform);
         IOBehaviour.Main.SetBoolean(BooleanOutputType.MissionFinished, false);
         bool done = false;
         IEnumerator Steps()
