@@ -37,25 +37,9 @@ public class ModeSelectTests
 
     static FieldInfo FieldOf(Type t, string name) => t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) ?? FieldOf(t.BaseType, name);
     static object Field(object o, string name) => FieldOf(o.GetType(), name).GetValue(o);
-    static void SetField(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
+    // The seven day slots of the login bonus sheet (the scene's content), kept for the assertions after the scene is gone.
     static List<LoginBonusRewardView> loginBonusDays;
-
-    // Scene content the blank scene cannot know: the seven day slots of the login bonus sheet, and the event prefabs
-    // in EVENTINDEX order (the QMA and TALBETOR stamp cards carry their event scripts).
-    static void SceneContent(ModeSelectScene scene)
-    {
-        ((EventManager)Field(scene, "EventManager")).m_EventObjects = Enumerable.Range(0, 12).Select(i =>
-            i == 4 ? Resources.Load<ChaseGame.EventQMAVerUp.QMAVerUpEvent>("Event/QMAVerUp").gameObject
-            : i == 7 ? Resources.Load<TALBETOR2023Event>("Event/TALBETOR2023").gameObject
-            : Resources.Load<GameObject>("Event/" + i)).ToList();
-        var page = Field(Field(scene, "m_missionWindow"), "m_missionPage");
-        var rows = Enumerable.Range(1, 3).Select(i => Resources.Load<ChaseGame.Mission.MissionList>("Mission/row" + i)).ToList();
-        rows.ForEach(r => r.transform.SetParent(((Component)page).transform));
-        SetField(page, "m_missionLists", rows);
-        var sheet = (LoginBonusSheetView)Field(scene, "m_loginBonusSheet");
-        SetField(sheet, "m_rewardViews", loginBonusDays = Enumerable.Range(1, 7).Select(i => Resources.Load<LoginBonusRewardView>("LoginBonus/day" + i)).ToList());
-    }
 
     // The mission window's open and close clips end in the Open / Close signals.
     static void WindowClipEvents(ChaseGame.Mission.MissionWindowBase w)
@@ -83,7 +67,7 @@ public class ModeSelectTests
         ModeSelectScene scene = null;
         for (int i = 0; i < 60 * seconds && !done; i++)
         {
-            if (!scene && (scene = UnityEngine.Object.FindObjectOfType<ModeSelectScene>())) SceneContent(scene);
+            if (!scene && (scene = UnityEngine.Object.FindObjectOfType<ModeSelectScene>())) loginBonusDays = ((LoginBonusSheetView)Field(scene, "m_loginBonusSheet")).RewardViews.ToList();
             if (scene && script != null) script(scene);
             // The open and close clips of the stamp card scenes end in their CallOpen / CallClose events.
             foreach (var e in UnityEngine.Object.FindObjectsOfType<ChaseGame.EventQMAVerUp.EventScene>()) { e.CallOpen(); e.CallClose(); }
@@ -221,18 +205,17 @@ public class ModeSelectTests
         Assert.False(ResultGrantsMissionReward());
     }
 
-    // The result screen's mission step (ResultScene.MissionResult) on the result's own blank scene content, its
-    // window showing its page as in the scene; true when it shows a mission reward.
+    // The result screen's mission step (ResultScene.MissionResult) on the result scene's content, its window showing the
+    // scene's page. The screen's other steps are the result job's, so its root is kept from starting and the step is run here.
     static bool ResultGrantsMissionReward()
     {
         Engine.Reset();
         var host = new GameObject("host").AddComponent<SceneStackBase>();
-        var result = Resources.Load<ResultScene>("Result/missions");
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => scene.GetRootGameObjects()[0].GetComponent<ResultScene>().enabled = false;
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Result", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        Engine.Step();
+        var result = UnityEngine.Object.FindObjectOfType<ResultScene>();
         var window = (ChaseGame.Mission.MissionWindowBase)Field(result, "m_missionWindow");
-        var page = (Component)Field(result, "m_missionPage");
-        SetField(window, "m_missionPage", page);
-        window.transform.SetParent(host.transform);
-        page.transform.SetParent(host.transform);
         IOBehaviour.Main.SetBoolean(BooleanOutputType.MissionFinished, false);
         bool done = false;
         IEnumerator Steps()
