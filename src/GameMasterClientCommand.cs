@@ -122,7 +122,7 @@ public class GameMasterClientCommand
         int testCount = 0;
 
         // サーバから帰ってきた最新位置＋１から、現在の時間までにクライアントが実施したコマンドを合成し現在とする
-        for (int i = baseCommandSequenceNumber; i <= newCmdSeqNum; i++)
+        for (int i = baseCommandSequenceNumber + 1; i <= newCmdSeqNum; i++)
         {
             // The table is a ring buffer indexed by sequence modulo its length; an older entry
             // left in a slot fails the check below and is skipped.
@@ -144,8 +144,8 @@ public class GameMasterClientCommand
         // The next merge starts from this number.
         baseCommandSequenceNumber = newCmdSeqNum;
 
-        // The loop always runs at least once when newCmdSeqNum is not below the base, so a null
-        // input is sent only when the range is empty.
+        // The loop runs once for each command past the merged base, so a null input is sent only
+        // when no command was sent since.
         if (0 < testCount)
         {
             tempCommandInput.ButtonUnMask(button);

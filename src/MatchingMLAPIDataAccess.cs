@@ -1495,6 +1495,7 @@ public class MatchingMLAPIDataAccess : MonoBehaviour, IDataAccessMatchingMLAPI, 
 								sb.Append($"{revisions[i]} ");
 							}
 							sb.Append($"]");
+							reader.SkipPadBits();
 							MatchingUseCase.ServerRecvHeartbeat(entryNumber, cs.fix, isStageReached, revisions);
 							
 							Debug.Log(sb.ToString());

@@ -39,6 +39,7 @@ public partial class NetworkingGameMasterUseCase : IInputNetworkingGameMaster
     {
         _gmEntity.ActionStart(gmDS);
         _dataAccess.ActionStart(iNetDA, gmDS);
+        _dataAccess.GameSubPhaseController.OnStateEnter += gmDS.PhaseStore.OnStateEnter;
         _dataAccess.GameMainDataStores.OnSetup += onGameMainDataStoresSetup;
         _dataAccess.GameMainDataStores.OnDispose += onGameMainDataStoresDispose;
         _dataAccess.LoadMatchMakePhaseScene();

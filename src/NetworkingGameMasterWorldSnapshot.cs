@@ -156,7 +156,7 @@ public class NetworkingGameMasterWorldSnapshotEntity
         // and charged key power starts at 2.
         foreach (var team in Enum.GetValues(typeof(BattleTeamDefs.EntryTeam)))
         {
-            uShortData[ushortStartIndex + (int)team] = (ushort)WorldSnapshot.MasterKey.GetNetValue((BattleTeamDefs.EntryTeam)team);
+            uShortData[ushortStartIndex + (int)(BattleTeamDefs.EntryTeam)team] = (ushort)WorldSnapshot.MasterKey.GetNetValue((BattleTeamDefs.EntryTeam)team);
         }
 
         //20 チャージポイント
@@ -409,7 +409,7 @@ public class NetworkingGameMasterWorldSnapshotEntity
         int ushortStartDataIndex = 0;
         foreach (var team in Enum.GetValues(typeof(BattleTeamDefs.EntryTeam)))
         {
-            WorldSnapshot.MasterKey.SetNetValue((BattleTeamDefs.EntryTeam)team, wsData.Ushorts[ushortStartDataIndex + (int)team]);
+            WorldSnapshot.MasterKey.SetNetValue((BattleTeamDefs.EntryTeam)team, wsData.Ushorts[ushortStartDataIndex + (int)(BattleTeamDefs.EntryTeam)team]);
         }
         ushortStartDataIndex = 20;
         WorldSnapshot.ChargePoint.Deserialize(wsData.Ushorts[ushortStartDataIndex]);
@@ -706,8 +706,8 @@ public class NetworkingGameMasterWorldSnapshotPlayerEntity : IWarpPointPlayer
         intFlags |= (IsPhysicsInvalid ? 1 : 0) << 4;
         intFlags |= (IsDashActivate ? 1 : 0) << 5;
         intFlags |= (Downed ? 1 : 0) << 6;
-        // The reader keeps three bits here, so only killer numbers 0 to 7 come back intact.
-        intFlags |= (KillerEntryNumber) << 7;  // 3bit
+        // Three bits, so killer numbers 0 to 7 round-trip.
+        intFlags |= (KillerEntryNumber & 7) << 7;  // 3bit
         intFlags |= (Invincible ? 1 : 0) << 10;
         // Two bits, so warp states 0 to 3 round-trip.
         intFlags |= ((int)WarpState & 3) << 11;  // 2bit

@@ -18,6 +18,7 @@ public class NetworkingModulesControler : MonoBehaviour
 
     void OnDestroy()
     {
+        useCase?.Shutdown();
         if (controlEvent == null) return;
         controlEvent.ClientSendStream -= useCase.ClientSendStream;
         controlEvent.ServerSendAllClientsStream -= useCase.ServerSendAllClientsStream;

@@ -23,6 +23,10 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
     private bool snapshotWritten;
     private bool snapshotRecved;
 
+    // Over the loopback transport: the host a client joined, and the clients that joined this host by entry number.
+    private NetworkingModulesUseCase remoteServer;
+    private readonly NetworkingModulesUseCase[] remoteClients = new NetworkingModulesUseCase[NetworkingModulesDataAccess.MaxEntry];
+
     public NetworkingModulesUseCase(NetworkingModulesPresenterEvent presenterEvent, NetworkingModulesDataAccess da)
     {
         presenter = presenterEvent;
@@ -39,16 +43,54 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
     private bool hasLocalServer => dataAccess.IsHost || dataAccess.IsServer || dataAccess.IsSingle;
     private bool hasLocalClient => dataAccess.MyEntryNumber >= 0;
 
-    // Starts the in-process session: the local player takes entry 0 and the server runs here too.
-    public void Start(NetworkingModulesDataAccess.Mode mode)
+    // Starts the session: single play keeps server and client in this process; a host (with its player at entry 0) or a
+    // headless server listens at the address; a client joins the host listening there and takes the entry it is given.
+    public void Start(NetworkingModulesDataAccess.Mode mode, string address = null)
     {
+        if (mode == NetworkingModulesDataAccess.Mode.Client)
+        {
+            remoteServer = NetworkingLoopback.Find(address);
+            int entry = remoteServer?.accept(this) ?? -1;
+            if (entry < 0) { remoteServer = null; presenter.OnServerShutdown?.Invoke(); return; }
+            dataAccess.SetMode(mode, entry);
+            dataAccess.Connect(entry);
+            presenter.OnClientStarted?.Invoke();
+            presenter.OnClientConnected?.Invoke((ulong)entry, entry);
+            return;
+        }
+        if (mode != NetworkingModulesDataAccess.Mode.Single) NetworkingLoopback.Listen(address, this);
         dataAccess.SetMode(mode, mode == NetworkingModulesDataAccess.Mode.Server ? -1 : 0);
         if (mode == NetworkingModulesDataAccess.Mode.Server) { presenter.OnServerStarted?.Invoke(); return; }
         dataAccess.Connect(0);
         if (mode == NetworkingModulesDataAccess.Mode.Single) presenter.OnSingleStarted?.Invoke();
-        else if (mode == NetworkingModulesDataAccess.Mode.Host) presenter.OnHostStarted?.Invoke();
-        else presenter.OnClientStarted?.Invoke();
+        else presenter.OnHostStarted?.Invoke();
         presenter.OnClientConnected?.Invoke(0UL, 0);
+    }
+
+    // A client joins: it takes the first free entry (none while the lobby is closed or full).
+    private int accept(NetworkingModulesUseCase client)
+    {
+        if (dataAccess.ApprovalRemainSec() <= 0) return -1;
+        for (int e = 0; e < remoteClients.Length; e++)
+        {
+            if (dataAccess.IsEntry(e) || e == dataAccess.MyEntryNumber) continue;
+            remoteClients[e] = client;
+            dataAccess.Connect(e);
+            presenter.OnClientConnected?.Invoke((ulong)e, e);
+            return e;
+        }
+        return -1;
+    }
+
+    public void Shutdown()
+    {
+        NetworkingLoopback.Close(this);
+        for (int e = 0; e < remoteClients.Length; e++)
+        {
+            remoteClients[e]?.presenter.OnServerShutdown?.Invoke();
+            remoteClients[e] = null;
+        }
+        remoteServer = null;
     }
 
     public int GetMyEntryNumber() => dataAccess.MyEntryNumber;
@@ -74,6 +116,7 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
         packet.CommandSequenceNumber = commandSequence;
         nextCommand.CopyTo(packet.CommandData);
         if (hasLocalServer) serverRecvCommand(dataAccess.MyEntryNumber, commandSequence, nextCommand);
+        else remoteServer?.serverRecvCommand(dataAccess.MyEntryNumber, commandSequence, nextCommand);
     }
 
     private void serverRecvCommand(int entryNumber, int sequence, ClientUserCommandData data)
@@ -108,14 +151,22 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
         if (!snapshotWritten) return;
         snapshotWritten = false;
         snapshotSequence++;
-        if (!hasLocalClient) return;
+        if (hasLocalClient) clientRecvSnapshot(snapshotSequence, lastRecvSequence[dataAccess.MyEntryNumber], nextSnapshot);
+        for (int e = 0; e < remoteClients.Length; e++)
+        {
+            if (remoteClients[e] != null && dataAccess.IsConnectClient(e)) remoteClients[e].clientRecvSnapshot(snapshotSequence, lastRecvSequence[e], nextSnapshot);
+        }
+    }
+
+    private void clientRecvSnapshot(int sequence, int lastCommandSequence, WorldSnapshotData data)
+    {
         var packet = recvedSnapshot.Packet;
-        packet.SnapshotSequenceNumber = snapshotSequence;
-        packet.LastCommandSequenceNumber = lastRecvSequence[dataAccess.MyEntryNumber];
-        nextSnapshot.CopyTo(packet.LastData);
+        packet.SnapshotSequenceNumber = sequence;
+        packet.LastCommandSequenceNumber = lastCommandSequence;
+        data.CopyTo(packet.LastData);
         recvedSnapshot.LatencyTickTime = 0;
-        recvedSnapshot.RecvLength = nextSnapshot.Bytes.Length + nextSnapshot.Ushorts.Length * 2 + nextSnapshot.Ints.Length * 4
-            + nextSnapshot.ULongs.Length * 8 + nextSnapshot.Floats.Length * 4 + nextSnapshot.Vec3s.Length * 12;
+        recvedSnapshot.RecvLength = data.Bytes.Length + data.Ushorts.Length * 2 + data.Ints.Length * 4
+            + data.ULongs.Length * 8 + data.Floats.Length * 4 + data.Vec3s.Length * 12;
         snapshotRecved = true;
         presenter.WorldSnapshotPacketView?.Invoke(recvedSnapshot);
     }
@@ -129,12 +180,30 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
     public void ClientSendStream(Stream stream)
     {
         if (hasLocalServer && hasLocalClient) presenter.ServerRecvStream(dataAccess.MyEntryNumber, stream);
+        else remoteServer?.presenter.ServerRecvStream(dataAccess.MyEntryNumber, copy(stream));
     }
 
     public void ServerSendAllClientsStream(NetworkingModulesControlEvent.ServerSendStreamCommand command, Stream stream)
     {
-        if (!hasLocalClient) return;
+        if (hasLocalClient)
+        {
+            stream.Seek(0, SeekOrigin.Begin);
+            presenter.OnClientRecvStream?.Invoke(command, stream);
+        }
+        for (int e = 0; e < remoteClients.Length; e++)
+        {
+            if (remoteClients[e] != null && dataAccess.IsConnectClient(e)) remoteClients[e].presenter.OnClientRecvStream?.Invoke(command, copy(stream));
+        }
+    }
+
+    // What goes over the transport is the stream's bytes.
+    private static Stream copy(Stream stream)
+    {
+        if (stream is MLAPI.Serialization.NetworkBuffer bits) return new MLAPI.Serialization.NetworkBuffer(bits.ToArray());
+        var bytes = new MemoryStream();
         stream.Seek(0, SeekOrigin.Begin);
-        presenter.OnClientRecvStream?.Invoke(command, stream);
+        stream.CopyTo(bytes);
+        bytes.Seek(0, SeekOrigin.Begin);
+        return bytes;
     }
 }

@@ -22,6 +22,8 @@ public class StageLoader
         Unload();
         StageName = stageName;
         stageRoot = new GameObject(stageName);
+        // The stage's group of respawn points, which the networking stage looks up by name.
+        new GameObject("RespawnPoints").transform.SetParent(stageRoot.transform);
         onLoaded?.Invoke();
     }
 

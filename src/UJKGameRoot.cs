@@ -134,6 +134,7 @@ public class UJKGameRoot : SceneStackBase
     IEnumerator coGameServerMain()
     {
         MasterDataManager.LoadMasterData();
+        SystemDataManager.Instance.GetSystemData(null);
         while (true)
         {
             Debug.Log($"{GetType().ToString()} MlapiGameMain is start.");

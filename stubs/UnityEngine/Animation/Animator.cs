@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine animation): Animator with kept parameters and named states that finish after a fixed time.
+// Stand-in for the Unity engine (UnityEngine animation): Animator with kept parameters and named states that finish after a fixed time;
+// with a controller (its graph shipped as data, Data/Animators/<name>.txt) it follows the graph's transitions and calls the states' behaviours.
 using System.Collections.Generic;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -41,6 +43,51 @@ namespace UnityEngine
         // The default state starts when first looked at, so a copy made by Instantiate starts afresh.
         float startTime = float.NaN;
         float Elapsed => Time.time - (float.IsNaN(startTime) ? startTime = Time.time : startTime);
+        RuntimeAnimatorController controller;
+        AnimatorGraph.State current;
+        internal static readonly List<Animator> driven = new List<Animator>();
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => controller;
+            set
+            {
+                controller = value;
+                current = null;
+                if (value?.Graph.Count > 0) { state = value.Graph[0].name; if (!driven.Contains(this)) driven.Add(this); }
+                else driven.Remove(this);
+            }
+        }
+
+        // Once a frame after the scripts' Update: the default state is entered first, then one transition whose bool is set
+        // (consumed as a trigger) or, for a transition without one, whose state has run its length.
+        internal static void StepAll()
+        {
+            foreach (var a in driven.ToArray())
+            {
+                if (a.destroyed) { driven.Remove(a); continue; }
+                if (!a.isActiveAndEnabled) continue;
+                if (a.current == null) { a.Go(a.state, 0f); continue; }
+                foreach (var (param, next) in a.current.transitions)
+                    if (param.Length == 0 ? a.Elapsed >= StateLength : a.GetBool(param))
+                    {
+                        if (param.Length > 0) a.SetBool(param, false);
+                        a.Go(next, 0f);
+                        break;
+                    }
+            }
+        }
+
+        void Go(string name, float normalizedTime)
+        {
+            var prev = current;
+            var from = GetCurrentAnimatorStateInfo(0);
+            Enter(name, normalizedTime);
+            current = controller.Graph.Find(s => s.name == state);
+            if (prev != null) foreach (var b in prev.behaviours) try { b.OnStateExit(this, from, 0); } catch (System.Exception ex) { Engine.Report(ex); }
+            var info = GetCurrentAnimatorStateInfo(0);
+            if (current != null) foreach (var b in current.behaviours) try { b.OnStateEnter(this, info, 0); } catch (System.Exception ex) { Engine.Report(ex); }
+        }
 
         public static int StringToHash(string name)
         {
@@ -124,6 +171,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             if (normalizedTime == float.NegativeInfinity) { if (stateName == state) return; normalizedTime = 0f; }
+            if (controller?.Graph.Count > 0) { Go(stateName, normalizedTime); return; }
             Enter(stateName, normalizedTime);
         }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(NameOf(stateNameHash), layer, normalizedTime);
@@ -152,5 +200,49 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+}
+
+namespace UnityEngine
+{
+    // An animator controller asset: its state graph is read by name from Data/Animators/<name>.txt, one state a line, the first
+    // the default: "<state> [<Behaviour> [field=value ...]]... [<bool>><next>]... [><next>]" (">next" leaves when the state has run).
+    public class RuntimeAnimatorController : Object
+    {
+        List<AnimatorGraph.State> graph;
+        internal List<AnimatorGraph.State> Graph => graph ??= AnimatorGraph.Read(name);
+    }
+
+    internal static class AnimatorGraph
+    {
+        internal class State
+        {
+            internal string name;
+            internal readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+            internal readonly List<(string param, string next)> transitions = new List<(string, string)>();
+        }
+
+        internal static List<State> Read(string name)
+        {
+            var list = new List<State>();
+            var file = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Data", "Animators", name + ".txt");
+            if (!System.IO.File.Exists(file)) return list;
+            foreach (var line in System.IO.File.ReadAllLines(file))
+            {
+                var w = line.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
+                if (w.Length == 0 || w[0].StartsWith("#")) continue;
+                var s = new State { name = w[0] };
+                for (int i = 1; i < w.Length; i++)
+                {
+                    int t = w[i].IndexOf('>'), e = w[i].IndexOf('=');
+                    if (t >= 0) s.transitions.Add((w[i].Substring(0, t), w[i].Substring(t + 1)));
+                    else if (e > 0) SceneManagement.SceneManager.SetMember(s.behaviours[s.behaviours.Count - 1], w[i].Substring(0, e), w[i].Substring(e + 1));
+                    else s.behaviours.Add(ScriptableObject.CreateInstance(SceneManagement.SceneManager.ResolveType(w[i])) as StateMachineBehaviour);
+                }
+                list.Add(s);
+            }
+            return list;
+        }
     }
 }

@@ -22,8 +22,21 @@ namespace UnityEngine.StandIn
 
         public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
 
+        // As the engine's own: await continuations of the game's scripts come back to the frame loop, run once a frame after Update.
+        sealed class FrameContext : System.Threading.SynchronizationContext
+        {
+            internal readonly System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)> posted = new System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+            internal void Run()
+            {
+                for (int n = posted.Count; n > 0 && posted.TryDequeue(out var w); n--) try { w.Item1(w.Item2); } catch (Exception ex) { Report(ex); }
+            }
+        }
+        static readonly FrameContext context = new FrameContext();
+
         public static void Step()
         {
+            if (System.Threading.SynchronizationContext.Current != context) System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             Time.Advance();
             if (Halted) return;
             foreach (var op in operations.ToArray())
@@ -39,6 +52,8 @@ namespace UnityEngine.StandIn
             Time.inFixed = false;
             foreach (var mb in list) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Call(mb, "Update");
             foreach (var c in coroutines.ToArray()) if (c.Ready(false)) c.Advance();
+            context.Run();
+            Animator.StepAll();
             foreach (var mb in list) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Call(mb, "LateUpdate");
             if (AfterUpdate != null) foreach (Action a in AfterUpdate.GetInvocationList()) try { a(); } catch (Exception ex) { Report(ex); }
             foreach (var c in coroutines.ToArray()) if (c.Ready(true)) c.Advance();
@@ -60,7 +75,7 @@ namespace UnityEngine.StandIn
             foreach (var g in gameObjects.Where(g => g.tr.parent == null).ToArray()) DestroyNow(g);
             foreach (var s in scriptables.ToArray()) DestroyNow(s);
             gameObjects.Clear(); behaviours.Clear(); scriptables.Clear(); coroutines.Clear();
-            operations.Clear(); pendingDestroy.Clear();
+            operations.Clear(); pendingDestroy.Clear(); Animator.driven.Clear(); context.posted.Clear();
             SceneManager.ResetScenes();
             reported.Clear();
             Time.ResetClock();
