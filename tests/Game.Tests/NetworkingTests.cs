@@ -1,0 +1,178 @@
+using System;
+using ChaseGame;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class NetworkingTests
+{
+    public NetworkingTests()
+    {
+        Engine.Reset();
+        MasterDataManager.LoadMasterData();
+        SystemDataManager.Instance.GetSystemData(null);
+    }
+
+    static bool RunUntil(Func<bool> done, int frames)
+    {
+        for (int i = 0; i < frames && !done(); i++)
+        {
+            Engine.Step();
+            if (i % 8 == 0) System.Threading.Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    // J12: the NetworkingMLAPI sub-scene runs the game master in single play through the sub-phases into the lobby, and the
+    // snapshot the server side sends reaches the client side carrying the phase.
+    [Fact]
+    public void SinglePlayRunsThePhasesIntoTheLobbyAndSendsSnapshots()
+    {
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60));
+        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        EntityRecvedSnapshot last = null;
+        hub.NetworkingModulesPresenterEventHub.WorldSnapshotPacketView += s => last = s;
+        var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
+        Assert.Equal(GameMainPhaseDefine.Phase.PREREAD, stores.PhaseStore.Phase);
+
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
+        Assert.True(hub.NetworkingModulesDataAccess.IsSingle);
+
+        var read = new NetworkingGameMasterWorldSnapshotEntity();
+        Assert.True(RunUntil(() =>
+        {
+            if (last == null) return false;
+            read.WorldSnapshotBufferRead(last.Packet.LastData);
+            return read.WorldSnapshot.PhaseHash == stores.PhaseStore.PhaseHash;
+        }, 600));
+        Assert.NotEqual(0, stores.PhaseStore.PhaseHash);
+    }
+
+    // The snapshot written by the server side reads back to the same state, and writing that again gives the same bits.
+    [Fact]
+    public void SnapshotWrittenAndReadBackIsTheSame()
+    {
+        var server = new NetworkingGameMasterWorldSnapshotEntity();
+        var ws = server.WorldSnapshot;
+        ws.PhaseHash = Animator.StringToHash("Base Layer.Game");
+        ws.TimeRemain = 123;
+        ws.MasterKey.SetNetValue(BattleTeamDefs.EntryTeam.B, 4567);
+        var p = ws.Players[2];
+        p.Team = BattleTeamDefs.EntryTeam.B;
+        p.Role = GameConstants.Role.chaser;
+        p.Downed = true;
+        p.KillerEntryNumber = -1;   // no killer: must not spill into the flags after it
+        p.Position = new Vector3(1.5f, -2f, 30.25f);
+        var data = new WorldSnapshotData();
+        server.WorldSnapshotBufferWrite(data);
+
+        var client = new NetworkingGameMasterWorldSnapshotEntity();
+        client.WorldSnapshotBufferRead(data);
+        var rs = client.WorldSnapshot;
+        Assert.Equal(ws.PhaseHash, rs.PhaseHash);
+        Assert.Equal(123, rs.TimeRemain);
+        Assert.Equal(4567, rs.MasterKey.GetNetValue(BattleTeamDefs.EntryTeam.B));
+        var rp = rs.Players[2];
+        Assert.Equal(BattleTeamDefs.EntryTeam.B, rp.Team);
+        Assert.Equal(GameConstants.Role.chaser, rp.Role);
+        Assert.True(rp.Downed);
+        Assert.False(rp.Invincible);
+        Assert.False(rp.EnableCharge);
+        Assert.Equal(p.Position, rp.Position);
+
+        var again = new WorldSnapshotData();
+        client.WorldSnapshotBufferWrite(again);
+        Assert.Equal(data.Bytes, again.Bytes);
+        Assert.Equal(data.Ints, again.Ints);
+        Assert.Equal(data.Ushorts, again.Ushorts);
+        Assert.Equal(data.ULongs, again.ULongs);
+        Assert.Equal(data.Vec3s, again.Vec3s);
+    }
+
+    // A client's table of commands as the server holds it.
+    class CommandTable : IInputNetworkingModules
+    {
+        public readonly ClientUserCommandPacket[] Packets = new ClientUserCommandPacket[8];
+        public int Head;
+        public CommandTable() { for (int i = 0; i < Packets.Length; i++) Packets[i] = new ClientUserCommandPacket(); }
+        public void Put(int seq, byte buttons, float h)
+        {
+            var e = new NetworkingGameMasterClientCommandEntity { ButtonMask = buttons, LeverH = h };
+            var packet = Packets[seq % Packets.Length];
+            packet.CommandSequenceNumber = seq;
+            e.ClientCommandBufferWrite(packet.CommandData);
+        }
+        public int GetMyEntryNumber() => -1;
+        public bool IsAsClientConnecting(out int entryNumber) { entryNumber = -1; return false; }
+        public void GetClientCommandNextData(out ClientUserCommandData ccData) => ccData = null;
+        public void ClientFrameUpdate() { }
+        public void WorldSnapshotSimulate(Action<int, EntityRecvedSnapshot, EntityUserCommandTable[], int> simulate) { }
+        public void ClientsCommandApply(Action<int, ClientUserCommandPacket[], int> apply) => apply(1, Packets, Head % Packets.Length);
+        public void GetWorldSnapshotNextData(out WorldSnapshotData wsData) => wsData = null;
+        public void ServerFrameUpdate() { }
+    }
+
+    // Commands that arrive out of order take effect by sequence number: the buttons of every command since the last applied
+    // are OR-ed, the lever keeps the value of the latest, and a lost command adds nothing.
+    [Fact]
+    public void ClientCommandsApplyBySequenceNumber()
+    {
+        var gm = new NetworkingGameMasterUseCase(null, null);
+        var server = new GameMasterWorldSnapshot(gm, null);
+        var applied = new ClientCommandApplyEvent();
+        byte buttons = 0; float h = 0;
+        applied.OnPlayerInputFixedUpdate = (entry, input) => { if (input != null) { buttons = input.ButtonMask(); h = input.H; } };
+        var table = new CommandTable();
+        table.Put(2, 0x01, 0f);
+        table.Head = 2;
+        server.OnServerInputFixedUpdate(table, applied, -1);
+        Assert.Equal(0x01, buttons);
+
+        table.Put(6, 0x08, -1f);
+        table.Put(3, 0x02, 1f);
+        table.Put(5, 0x10, 0f);
+        table.Put(12, 0x20, 0.5f);  // overwrites the slot of 4: command 4 is lost
+        table.Put(6, 0x08, -1f);
+        table.Head = 6;
+        server.OnServerInputFixedUpdate(table, applied, -1);
+        Assert.Equal(0x02 | 0x10 | 0x08, buttons);
+        Assert.Equal(-1f, h);
+    }
+
+    // Host and client over the loopback transport at the address the setting names: the client's command reaches the host
+    // under its entry, and the host's snapshot reaches the client with the last command the host applied.
+    [Fact]
+    public void HostAndClientExchangeACommandAndASnapshot()
+    {
+        NetworkingModulesUseCase Make(out NetworkingModulesPresenterEvent presenter)
+        {
+            presenter = new NetworkingModulesPresenterEvent();
+            return new NetworkingModulesUseCase(presenter, new GameObject("net").AddComponent<NetworkingModulesDataAccess>());
+        }
+        var host = Make(out var hostEvents);
+        var client = Make(out _);
+        host.Start(NetworkingModulesDataAccess.Mode.Host, NetworkingsCommandLineArgs.ServerAddress);
+        client.Start(NetworkingModulesDataAccess.Mode.Client, NetworkingsCommandLineArgs.ServerAddress);
+        int connected = -1;
+        Assert.Equal(1, client.GetMyEntryNumber());
+        Assert.True(client.IsAsClientConnecting(out connected));
+
+        client.GetClientCommandNextData(out var command);
+        command.Bytes[0] = 0x05;
+        client.ClientFrameUpdate();
+        int fromEntry = -1; byte sent = 0;
+        host.ClientsCommandApply((entry, packets, head) => { if (entry == 1) { fromEntry = entry; sent = packets[head].CommandData.Bytes[0]; } });
+        Assert.Equal((1, (byte)0x05), (fromEntry, sent));
+
+        host.GetWorldSnapshotNextData(out var snapshot);
+        snapshot.Ints[1] = 77;
+        host.ServerFrameUpdate();
+        int time = 0, lastCommand = -1;
+        client.WorldSnapshotSimulate((count, recved, commands, head) => { time = recved.Packet.LastData.Ints[1]; lastCommand = recved.Packet.LastCommandSequenceNumber; });
+        Assert.Equal((77, 0), (time, lastCommand));
+        host.Shutdown();
+    }
+}
