@@ -39,7 +39,13 @@ public class MatchingMLAPI : MonoBehaviour
         FPresenter.SetEnv(eventHub);
         useCase = new MatchingMLAPIUseCase(net, FDataAccess, FPresenter);
         FController.UseCase = useCase;
-        FPresenter.OnReady = rt => { readyType = rt; isReady = true; };
+        // The local player's ready ends the customizing, which the next heartbeat reports to the server as fixed.
+        FPresenter.OnReady = rt =>
+        {
+            readyType = rt;
+            isReady = true;
+            if (net.MyEntryNumber >= 0) useCase.SetSkipDemo(FPresenter.IsSkipDemo);
+        };
         useCase.LoadedUI();
 
         yield return wait(useCase.SelectMatchMakeMode(null));
@@ -69,9 +75,9 @@ public class MatchingMLAPI : MonoBehaviour
             // The lobby closes when the players are ready or its time is up; a server with no player waits for none.
             yield return new WaitUntil(() => isReady || net.ApprovalRemainSec() <= 0 || net.IsServer && net.ConnectCount == 0);
             if (!isReady) readyType = MatchingMlapiEntityDefines.ReadyType.Normal;
+            yield return new WaitUntil(() => FDataAccess.IsAllClientFixed || net.ApprovalRemainSec() <= 0);
             FDataAccess.DisconnectNotFixedClient();
             useCase.ReadyType(readyType);
-            if (net.MyEntryNumber >= 0) useCase.SetSkipDemo(FPresenter.IsSkipDemo);
             createComPlayers();
             // The CPUs' data reaches every member with the next heartbeats before the teams are made.
             yield return new WaitUntil(() => FDataAccess.IsAllApplyed);
@@ -84,7 +90,9 @@ public class MatchingMLAPI : MonoBehaviour
         {
             yield return new WaitUntil(() => FDataAccess.LastPhase == GameMainPhaseDefine.Phase.MatchMakingEnd);
         }
-        if (net.MyEntryNumber >= 0) useCase.FinishPlayerCustomize();
+        // With the teams made, each member's place on the result screen follows its team.
+        eventHub.GameMasterController.UseCase.RenewTeamFriends();
+        eventHub.NetworkingSyncPlayerCharacterDataAccess.BattlePlayerUnitRoot.CreateName(eventHub.GameMasterDataAccessEventHub.GameMainDataStores.BattlePlayerForUIDataStore);
         yield return wait(useCase.MachMakeResultShowFlow(null));
         isHeartbeat = false;
         IsMatchMakeFixed = true;

@@ -6,7 +6,8 @@ public class MatchingStore : IMatchingStore
 {
     private class PlayerDataStore : IMatchingPlayerDataStore
     {
-        public IMatchingPlayerDataStore.IMatchingPlayerData PlayerData { get; private set; }
+        // An entry nobody has taken yet holds empty data (character 0).
+        public IMatchingPlayerDataStore.IMatchingPlayerData PlayerData { get; private set; } = new MatchingMlapiEntityDefines.NetCommandPlayerCustomData();
         public void SetPlayerData(IMatchingPlayerDataStore.IMatchingPlayerData playerData) => PlayerData = playerData;
     }
 

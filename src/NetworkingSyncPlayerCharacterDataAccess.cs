@@ -48,6 +48,13 @@ public class NetworkingSyncPlayerCharacterDataAccess : MonoBehaviour, IDataAcces
 		this.eventHub = eh;
 		this.networkingSyncPlayerCharacterEntity = entity;
 		gameMainDataStores = entity.gameMainDataStores;
+		int count = Define.BATTLE_MAX_ENTRY_NUMBER;
+		inputs = new IChaseBattleNetInput[count];
+		for (int i = 0; i < count; i++) { inputs[i] = new NetworkingSyncPlayerInput(); }
+		charaLoadCoroutines = new Coroutine[count];
+		charaLoadComplete = new int[count];
+		loadCount = new int[count];
+		gameMainDataStores.MatchingStore.OnMatchMakeFix += onMatchMakeFix;
 		
 		gameMainDataStores.OnSetup += ongameMainDataStoresSetup;
 		gameMainDataStores.OnDispose += ongameMainDataStoresDispose;
@@ -110,6 +117,7 @@ public class NetworkingSyncPlayerCharacterDataAccess : MonoBehaviour, IDataAcces
 			// Drops the "(Clone)" suffix so the instance keeps the asset's name.
 			fPlayerUnitRootObject.name = fPlayerUnitRootObject.name.Replace("(Clone)","");
 			battlePlayerUnitRoot = fPlayerUnitRootObject.GetComponent<BattlePlayerUnitRoot>();
+			gameMainDataStores.BattlePlayerUnitRoot = battlePlayerUnitRoot;
 		}
 		int numberPlayers = gameMainDataStores.MatchingStore.Players.Length;
 
@@ -369,7 +377,8 @@ public class NetworkingSyncPlayerCharacterDataAccess : MonoBehaviour, IDataAcces
 			for (int i = 0; i < ws.Players.Length; i++)
 			{
 				IBattlePlayerUnit playerUnit = battlePlayerUnitRoot.BattlePlayerUnit(i);
-				if (playerUnit.Player != null)
+				// Only the units set up for a matched player (setupUnit) carry a result.
+				if (playerUnit.Player != null && playerUnit.Result != null)
 				{
 					Rigidbody rigidbody = playerUnit.Rigidbody;
 					BattlePlayerUnitResult result = playerUnit.Result;

@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using ChaseGame;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class MatchingTests
+{
+    public MatchingTests()
+    {
+        Engine.Reset();
+        MasterDataManager.LoadMasterData();
+        SystemDataManager.Instance.GetSystemData(null);
+    }
+
+    static bool RunUntil(Func<bool> done, int frames)
+    {
+        for (int i = 0; i < frames && !done(); i++)
+        {
+            Engine.Step();
+            System.Threading.Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    // J11: in single play the lobby root fills the empty seats with CPUs, makes the teams, chooses the stage and fixes the match.
+    [Fact]
+    public void SinglePlayLobbyFillsWithCpusAndFixesTheMatch()
+    {
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60));
+        var stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().GameMasterDataAccessEventHub.GameMainDataStores;
+        string fixedStage = null; int humans = -1;
+        stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => { fixedStage = stage; humans = human; };
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
+
+        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        Assert.True(RunUntil(() => fixedStage != null, 8000));
+        Assert.Equal("Shibuya01", fixedStage);
+        Assert.Equal(1, humans);
+        var players = stores.MatchingStore.Players.Select(p => p.PlayerData).ToArray();
+        Assert.True(players[0].IsHuman);
+        Assert.All(players.Skip(1), p => Assert.Equal("COM", p.GroupId));
+        var teams = Enumerable.Range(0, 6).Select(i => stores.BattleTeamStore.Member(i).Team).ToArray();
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.B));
+    }
+}
