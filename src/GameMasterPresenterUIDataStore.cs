@@ -89,13 +89,14 @@ public class GameMasterPresenterUIDataStore : IBattlePlayerForUIDataStore
             }
             else
             {
-                if (battleTeamStore.IsFriend(i))
+                // Friends and enemies are counted from the entry that stands for the client (0 on a server without one).
+                if (battleTeamStore.Member(i).Team == battleTeamStore.Member(clientEN).Team)
                 {
                     uiId = friendList.Count + 1;    // 味方のUIIdは 1 あるいは、それ以上
                     uiBP = new GameMasterPresenterUI(i, uiId, bpUnit.GameObject.transform);
                     friendList.Add(uiBP);
                 }
-                else if (battleTeamStore.IsEnemy(i))
+                else if (battleTeamStore.Member(i).Team != battleTeamStore.Member(clientEN).Team)
                 {
                     // Enemy ids start at the first index after the friend block, so the two ranges
                     // do not overlap as long as the teams are equal.

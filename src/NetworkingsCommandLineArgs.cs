@@ -1,7 +1,12 @@
 public static class NetworkingsCommandLineArgs
 {
     public static bool IsHeadlessServer => CommandLineArgument.IsExists("-server", true) || CommandLineArgument.IsExists("-batchmode", true);
-    public static bool IsNoSelectMatchMakeMode { get; set; } = CommandLineArgument.IsExists("-noselectmatchmake", true) || IsHeadlessServer;
+    private static bool? noSelectMatchMakeMode;
+    public static bool IsNoSelectMatchMakeMode
+    {
+        get => noSelectMatchMakeMode ?? (CommandLineArgument.IsExists("-noselectmatchmake", true) || IsHeadlessServer);
+        set => noSelectMatchMakeMode = value;
+    }
 
     /// <summary>The address a local match is hosted at or joined on ("-address name"); this machine unless set.</summary>
     public static string ServerAddress
