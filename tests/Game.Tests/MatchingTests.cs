@@ -13,6 +13,9 @@ public class MatchingTests
         Engine.Reset();
         MasterDataManager.LoadMasterData();
         SystemDataManager.Instance.GetSystemData(null);
+        // As the mode select leaves them for a nationwide play on a cabinet not hosting local matches.
+        ModeSelectScene.isLocalMatch = false;
+        MatchingMLAPI.MenuIsHost = false;
     }
 
     static bool RunUntil(Func<bool> done, int frames)
@@ -47,5 +50,30 @@ public class MatchingTests
         var teams = Enumerable.Range(0, 6).Select(i => stores.BattleTeamStore.Member(i).Team).ToArray();
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.B));
+    }
+
+    // J2: started with the server flag, the root loads the master data and runs a local match round with no client: the lobby
+    // fills with CPUs, the match is fixed and the battle scene loads.
+    [Fact]
+    public void HeadlessServerFillsTheLobbyWithCpusAndStartsTheRound()
+    {
+        CommandLineArgument.Args = new[] { "player", "-server" };
+        try
+        {
+            new GameObject("UJKGameRoot").AddComponent<UJKGameRoot>();
+            IGameMainDataStores stores = null;
+            Assert.True(RunUntil(() => (stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>()?.GameMasterDataAccessEventHub?.GameMainDataStores) != null, 120));
+            string fixedStage = null; int humans = -1;
+            stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => { fixedStage = stage; humans = human; };
+            Assert.True(RunUntil(() => SceneManager.GetSceneByName("BattleMlapi").isLoaded, 8000));
+            Assert.True(UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().NetworkingModulesDataAccess.IsServer);
+            Assert.Equal((0, "Shibuya01"), (humans, fixedStage));
+            Assert.All(stores.MatchingStore.Players, p => Assert.Equal("COM", p.PlayerData.GroupId));
+            Assert.Equal(GameMainPhaseDefine.Phase.ExEntryEntry, stores.PhaseStore.Phase);
+        }
+        finally
+        {
+            CommandLineArgument.Args = Environment.GetCommandLineArgs();
+        }
     }
 }
