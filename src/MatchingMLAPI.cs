@@ -46,6 +46,8 @@ public class MatchingMLAPI : MonoBehaviour
             isReady = true;
             if (net.MyEntryNumber >= 0) useCase.SetSkipDemo(FPresenter.IsSkipDemo);
         };
+        // The heartbeat reports the local character as loaded once its model is.
+        eventHub.NetworkingSyncPlayerCharacterDataAccess.OnLoadedMyCharaModel += FDataAccess.SetModelLoaded;
         useCase.LoadedUI();
 
         yield return wait(useCase.SelectMatchMakeMode(null));
@@ -61,7 +63,6 @@ public class MatchingMLAPI : MonoBehaviour
         yield return wait(useCase.LoadStage(null));
         yield return FDataAccess.coLoadBGM();
         FDataAccess.SetPresenterReady();
-        FDataAccess.SetModelLoaded();
         if (net.MyEntryNumber >= 0)
         {
             eventHub.GameMasterController.UseCase.ClientPlayerEntryNumber(net.MyEntryNumber);
@@ -111,6 +112,7 @@ public class MatchingMLAPI : MonoBehaviour
 
     void OnDestroy()
     {
+        if (eventHub != null) eventHub.NetworkingSyncPlayerCharacterDataAccess.OnLoadedMyCharaModel -= FDataAccess.SetModelLoaded;
         FController.Dispose();
     }
 

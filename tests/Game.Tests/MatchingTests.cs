@@ -76,4 +76,38 @@ public class MatchingTests
             CommandLineArgument.Args = Environment.GetCommandLineArgs();
         }
     }
+
+    static BattleTeamDefs.EntryTeam[] MakeUp(params (string group, int power)[] entries)
+    {
+        var g = new MatchingMlapiMatchingGroup();
+        for (int i = 0; i < entries.Length; i++) g.SetSetting(i, entries[i].group, entries[i].power);
+        g.MakeUp();
+        return g.Teams;
+    }
+
+    // Team making keeps a group together on one team, spills a group of more than three onto the other team, and never puts more
+    // than three on a team.
+    [Fact]
+    public void MakeUpKeepsGroupsTogetherWithAtMostThreeATeam()
+    {
+        var teams = MakeUp(("none", 100), ("circle1", 100), ("COM", 100), ("circle1", 100), ("COM", 100), ("none", 100));
+        Assert.Equal(teams[1], teams[3]);
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
+
+        teams = MakeUp(("circle2", 100), ("circle2", 100), ("circle2", 100), ("circle2", 100), ("COM", 100), ("COM", 100));
+        Assert.Equal(3, teams.Take(4).Count(t => t == teams[0]));
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.B));
+    }
+
+    // With more than three players outside "COM" the ungrouped ones are balanced by power: the strongest and the weakest
+    // play together against the two in between.
+    [Fact]
+    public void MakeUpBalancesUngroupedPlayersByPower()
+    {
+        var teams = MakeUp(("none", 400), ("none", 300), ("none", 200), ("none", 100), ("COM", 0), ("COM", 0));
+        Assert.Equal(teams[0], teams[3]);
+        Assert.Equal(teams[1], teams[2]);
+        Assert.NotEqual(teams[0], teams[1]);
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
+    }
 }

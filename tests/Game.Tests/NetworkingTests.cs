@@ -175,4 +175,51 @@ public class NetworkingTests
         Assert.Equal((77, 0), (time, lastCommand));
         host.Shutdown();
     }
+
+    // The operator's debug commands act only where the server runs: before a mode starts nothing changes, in single play the
+    // score is set.
+    [Fact]
+    public void DebugCommandsActOnlyWhereTheServerRuns()
+    {
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60));
+        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        var keys = hub.GameMasterDataAccessEventHub.GameMainDataStores.MasterKeyStore;
+        hub.GameMasterController.DebugScore(5, 7);
+        Assert.Equal(0, keys.ServerGetMasterKeyPower(BattleTeamDefs.EntryTeam.B));
+
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Assert.True(RunUntil(() => hub.NetworkingModulesDataAccess.IsSingle, 60));
+        hub.GameMasterController.DebugScore(5, 7);
+        Assert.Equal(7, keys.ServerGetMasterKeyPower(BattleTeamDefs.EntryTeam.B));
+    }
+
+    class Sink : IInputNetworkingModules
+    {
+        readonly WorldSnapshotData data = new WorldSnapshotData();
+        public int Sent;
+        public int GetMyEntryNumber() => -1;
+        public bool IsAsClientConnecting(out int entryNumber) { entryNumber = -1; return false; }
+        public void GetClientCommandNextData(out ClientUserCommandData ccData) => ccData = null;
+        public void ClientFrameUpdate() { }
+        public void WorldSnapshotSimulate(Action<int, EntityRecvedSnapshot, EntityUserCommandTable[], int> simulate) { }
+        public void ClientsCommandApply(Action<int, ClientUserCommandPacket[], int> apply) { }
+        public void GetWorldSnapshotNextData(out WorldSnapshotData wsData) => wsData = data;
+        public void ServerFrameUpdate() => Sent++;
+    }
+
+    // The server sends a world snapshot at most every 50 ms.
+    [Fact]
+    public void SnapshotsAreSentAtMostEvery50ms()
+    {
+        var gm = new NetworkingGameMasterUseCase(new GameMasterPresenterEventSO(), new GameObject("gm").AddComponent<GameMasterDataAccess>());
+        var server = new GameMasterWorldSnapshot(gm, null);
+        var sink = new Sink();
+        server.OnServerSnapshotUpdate(sink);
+        server.OnServerSnapshotUpdate(sink);
+        Assert.Equal(1, sink.Sent);
+        System.Threading.Thread.Sleep(60);
+        server.OnServerSnapshotUpdate(sink);
+        Assert.Equal(2, sink.Sent);
+    }
 }
