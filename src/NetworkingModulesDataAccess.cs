@@ -45,16 +45,22 @@ public class NetworkingModulesDataAccess : MonoBehaviour, IDataAccessNetworkingM
         entried[entryNumber] = true;
     }
 
+    /// <summary>An entry that was connected and is no more: the session tells both ends.</summary>
+    public System.Action<int> OnDisconnected { get; set; }
+
     public void DisconnectClient(int entryNumber)
     {
-        if (0 <= entryNumber && entryNumber < MaxEntry) connected[entryNumber] = false;
+        if (!IsConnectClient(entryNumber)) return;
+        connected[entryNumber] = false;
+        OnDisconnected?.Invoke(entryNumber);
     }
+
+    /// <summary>A client leaving its server: the session carries on without it.</summary>
+    public System.Action OnLeftServer { get; set; }
 
     public void DisconnectFromServer()
     {
-        if (MyEntryNumber >= 0) connected[MyEntryNumber] = false;
-        MyEntryNumber = -1;
-        CurrentMode = Mode.None;
+        if (IsClient) OnLeftServer?.Invoke();
     }
 
     public int ApprovalRemainSec() => Mathf.CeilToInt(approvalSeconds - (Time.time - approvalStartTime));

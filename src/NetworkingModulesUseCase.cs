@@ -38,6 +38,28 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
             for (int i = 0; i < TableSize; i++) serverCommands[e][i] = new ClientUserCommandPacket();
             lastRecvSequence[e] = -1;
         }
+        dataAccess.OnDisconnected += disconnected;
+        dataAccess.OnLeftServer += leftServer;
+    }
+
+    // The server lets a client go: its player is handed to the CPU here, and the client plays on without the server.
+    private void disconnected(int entryNumber)
+    {
+        presenter.OnClientDisconnected?.Invoke((ulong)entryNumber, entryNumber);
+        var client = remoteClients[entryNumber];
+        remoteClients[entryNumber] = null;
+        if (client?.remoteServer == this) client.leftServer();
+    }
+
+    // A client without its server plays on alone: the server's part runs here from now on, the others as CPUs.
+    private void leftServer()
+    {
+        var server = remoteServer;
+        remoteServer = null;
+        int me = dataAccess.MyEntryNumber;
+        server?.dataAccess.DisconnectClient(me);
+        dataAccess.SetMode(NetworkingModulesDataAccess.Mode.Single, me);
+        presenter.OnSingleChanged?.Invoke();
     }
 
     private bool hasLocalServer => dataAccess.IsHost || dataAccess.IsServer || dataAccess.IsSingle;
@@ -82,15 +104,21 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
         return -1;
     }
 
+    // The session ends: a client leaves its server; a host's or server's clients learn that the server is gone.
     public void Shutdown()
     {
         NetworkingLoopback.Close(this);
+        var server = remoteServer;
+        remoteServer = null;
+        server?.dataAccess.DisconnectClient(dataAccess.MyEntryNumber);
         for (int e = 0; e < remoteClients.Length; e++)
         {
-            remoteClients[e]?.presenter.OnServerShutdown?.Invoke();
+            var client = remoteClients[e];
             remoteClients[e] = null;
+            if (client?.remoteServer != this) continue;
+            client.remoteServer = null;
+            client.presenter.OnServerShutdown?.Invoke();
         }
-        remoteServer = null;
     }
 
     public int GetMyEntryNumber() => dataAccess.MyEntryNumber;
@@ -151,20 +179,21 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
         if (!snapshotWritten) return;
         snapshotWritten = false;
         snapshotSequence++;
-        if (hasLocalClient) clientRecvSnapshot(snapshotSequence, lastRecvSequence[dataAccess.MyEntryNumber], nextSnapshot);
+        long sentTicks = DateTime.Now.Ticks;
+        if (hasLocalClient) clientRecvSnapshot(snapshotSequence, lastRecvSequence[dataAccess.MyEntryNumber], nextSnapshot, sentTicks);
         for (int e = 0; e < remoteClients.Length; e++)
         {
-            if (remoteClients[e] != null && dataAccess.IsConnectClient(e)) remoteClients[e].clientRecvSnapshot(snapshotSequence, lastRecvSequence[e], nextSnapshot);
+            if (remoteClients[e] != null && dataAccess.IsConnectClient(e)) remoteClients[e].clientRecvSnapshot(snapshotSequence, lastRecvSequence[e], nextSnapshot, sentTicks);
         }
     }
 
-    private void clientRecvSnapshot(int sequence, int lastCommandSequence, WorldSnapshotData data)
+    private void clientRecvSnapshot(int sequence, int lastCommandSequence, WorldSnapshotData data, long sentTicks)
     {
         var packet = recvedSnapshot.Packet;
         packet.SnapshotSequenceNumber = sequence;
         packet.LastCommandSequenceNumber = lastCommandSequence;
         data.CopyTo(packet.LastData);
-        recvedSnapshot.LatencyTickTime = 0;
+        recvedSnapshot.LatencyTickTime = DateTime.Now.Ticks - sentTicks;
         recvedSnapshot.RecvLength = data.Bytes.Length + data.Ushorts.Length * 2 + data.Ints.Length * 4
             + data.ULongs.Length * 8 + data.Floats.Length * 4 + data.Vec3s.Length * 12;
         snapshotRecved = true;

@@ -147,13 +147,13 @@ public class NetworkingTests
     [Fact]
     public void HostAndClientExchangeACommandAndASnapshot()
     {
-        NetworkingModulesUseCase Make(out NetworkingModulesPresenterEvent presenter)
+        NetworkingModulesUseCase Make(out NetworkingModulesPresenterEvent presenter, out NetworkingModulesDataAccess modules)
         {
             presenter = new NetworkingModulesPresenterEvent();
-            return new NetworkingModulesUseCase(presenter, new GameObject("net").AddComponent<NetworkingModulesDataAccess>());
+            return new NetworkingModulesUseCase(presenter, modules = new GameObject("net").AddComponent<NetworkingModulesDataAccess>());
         }
-        var host = Make(out var hostEvents);
-        var client = Make(out _);
+        var host = Make(out var hostEvents, out var hostModules);
+        var client = Make(out _, out var clientModules);
         host.Start(NetworkingModulesDataAccess.Mode.Host, NetworkingsCommandLineArgs.ServerAddress);
         client.Start(NetworkingModulesDataAccess.Mode.Client, NetworkingsCommandLineArgs.ServerAddress);
         int connected = -1;
@@ -173,6 +173,14 @@ public class NetworkingTests
         int time = 0, lastCommand = -1;
         client.WorldSnapshotSimulate((count, recved, commands, head) => { time = recved.Packet.LastData.Ints[1]; lastCommand = recved.Packet.LastCommandSequenceNumber; });
         Assert.Equal((77, 0), (time, lastCommand));
+
+        // The host lets the client go: its entry is reported for the CPU to take, and the client plays on alone.
+        int left = -1;
+        hostEvents.OnClientDisconnected = (id, entry) => left = entry;
+        hostModules.DisconnectClient(1);
+        Assert.Equal(1, left);
+        Assert.True(clientModules.IsSingle);
+        Assert.Equal(1, client.GetMyEntryNumber());
         host.Shutdown();
     }
 
