@@ -16,6 +16,22 @@ public class MatchingTests
         // As the mode select leaves them for a nationwide play on a cabinet not hosting local matches.
         ModeSelectScene.isLocalMatch = false;
         MatchingMLAPI.MenuIsHost = false;
+        ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Zenkoku);
+    }
+
+    // Single play up to the match fix; the stage fixed and the stores.
+    static (string stage, IGameMainDataStores stores) FixSingleMatch()
+    {
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60));
+        var stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().GameMasterDataAccessEventHub.GameMainDataStores;
+        string fixedStage = null;
+        stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => fixedStage = stage;
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
+        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        Assert.True(RunUntil(() => fixedStage != null, 8000));
+        return (fixedStage, stores);
     }
 
     static bool RunUntil(Func<bool> done, int frames)
@@ -47,6 +63,9 @@ public class MatchingTests
         var players = stores.MatchingStore.Players.Select(p => p.PlayerData).ToArray();
         Assert.True(players[0].IsHuman);
         Assert.All(players.Skip(1), p => Assert.Equal("COM", p.GroupId));
+        // The CPUs come from the candidates within one rank of the player's, never with the player's own character.
+        Assert.All(players.Skip(1), p => Assert.InRange((int)p.MatchingRank, (int)players[0].MatchingRank - 1, (int)players[0].MatchingRank + 1));
+        Assert.All(players.Skip(1), p => Assert.NotEqual(players[0].CharaId, p.CharaId));
         var teams = Enumerable.Range(0, 6).Select(i => stores.BattleTeamStore.Member(i).Team).ToArray();
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.B));
@@ -109,5 +128,21 @@ public class MatchingTests
         Assert.Equal(teams[1], teams[2]);
         Assert.NotEqual(teams[0], teams[1]);
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
+    }
+
+    // Practice: the CPUs think at the level chosen for it, and a stage the practice list lacks falls back to Shibuya01.
+    [Fact]
+    public void PracticeUsesTheChosenCpuLevelAndFallsBackToAKnownStage()
+    {
+        ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Practice);
+        UJKGameRoot.AddPracticeSettings();
+        Engine.Step();
+        var settings = UnityEngine.Object.FindObjectOfType<PracticeSettings>();
+        settings.CPULv = 3;
+        settings.StageID = "Nowhere01";
+        var (stage, stores) = FixSingleMatch();
+        Assert.Equal("Shibuya01", stage);
+        var comParams = MasterDataManager.GetInstance().ComParameter.param;
+        Assert.All(stores.MatchingStore.Players.Skip(1), p => Assert.Equal(3, comParams.First(c => c.id == p.PlayerData.ComId).thinkLevel));
     }
 }
