@@ -230,4 +230,48 @@ public class NetworkingTests
         server.OnServerSnapshotUpdate(sink);
         Assert.Equal(2, sink.Sent);
     }
+
+    // The client's own commands, and the server's latest snapshot as it arrived.
+    class ClientSide : Sink, IInputNetworkingModules
+    {
+        public readonly EntityUserCommandTable[] Commands = new EntityUserCommandTable[8];
+        public readonly EntityRecvedSnapshot Snapshot = new EntityRecvedSnapshot();
+        public int Head;
+        public ClientSide() { for (int i = 0; i < Commands.Length; i++) Commands[i] = new EntityUserCommandTable(); }
+        public void Sent(int seq, byte buttons)
+        {
+            var packet = Commands[seq % Commands.Length].CommandPacket;
+            packet.CommandSequenceNumber = seq;
+            new NetworkingGameMasterClientCommandEntity { ButtonMask = buttons }.ClientCommandBufferWrite(packet.CommandData);
+            Head = seq % Commands.Length;
+        }
+        public new int GetMyEntryNumber() => 1;
+        public new void WorldSnapshotSimulate(Action<int, EntityRecvedSnapshot, EntityUserCommandTable[], int> simulate) => simulate(6, Snapshot, Commands, Head);
+    }
+
+    // The client rebuilds its input from the latest snapshot plus the commands sent since: each command once, the one the last
+    // frame merged not again.
+    [Fact]
+    public void ClientReplaysEachCommandSinceTheSnapshotOnce()
+    {
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<NetworkingEventHub>()?.GameMasterController.UseCase != null, 60));
+        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        var client = new GameMasterClientCommand(hub.GameMasterController.UseCase, hub);
+        var applied = new ClientCommandApplyEvent();
+        byte mine = 0;
+        applied.OnPlayerInputFixedUpdate = (entry, input) => { if (entry == 1) mine = input?.ButtonMask() ?? 0; };
+        var side = new ClientSide();
+        client.OnClientUpdate(side, applied);
+        side.Sent(1, 0x01);
+        side.Sent(2, 0x02);
+        side.Snapshot.Packet.SnapshotSequenceNumber = 1;
+        side.Snapshot.Packet.LastCommandSequenceNumber = 2;
+        client.OnClientInputFixedUpdate(side, applied);
+        Assert.Equal(0x03, mine);
+
+        side.Sent(3, 0x04);
+        client.OnClientInputFixedUpdate(side, applied);
+        Assert.Equal(0x04, mine);
+    }
 }
