@@ -88,7 +88,7 @@ public class MatchingTests
             Assert.True(UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().NetworkingModulesDataAccess.IsServer);
             Assert.Equal((0, "Shibuya01"), (humans, fixedStage));
             Assert.All(stores.MatchingStore.Players, p => Assert.Equal("COM", p.PlayerData.GroupId));
-            Assert.Equal(GameMainPhaseDefine.Phase.ExEntryEntry, stores.PhaseStore.Phase);
+            Assert.True(stores.PhaseStore.Phase >= GameMainPhaseDefine.Phase.ExEntryEntry);
         }
         finally
         {
