@@ -56,6 +56,11 @@ public class MatchingTests
         UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
         Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
 
+        // In the lobby the player changes role, through the server.
+        var role = stores.BattleTeamStore.Member(0).Role;
+        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendChangeClientRole();
+        Assert.True(RunUntil(() => stores.BattleTeamStore.Member(0).Role != role, 10));
+
         UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
         Assert.True(RunUntil(() => fixedStage != null, 8000));
         Assert.Equal("Shibuya01", fixedStage);
