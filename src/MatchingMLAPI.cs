@@ -29,8 +29,6 @@ public class MatchingMLAPI : MonoBehaviour
     MatchingMlapiEntityDefines.ReadyType readyType;
     bool isHeartbeat;
 
-    public bool IsMatchMakeFixed { get; private set; }
-
     IEnumerator Start()
     {
         eventHub = FindObjectOfType<NetworkingEventHub>();
@@ -83,7 +81,7 @@ public class MatchingMLAPI : MonoBehaviour
             // The CPUs' data reaches every member with the next heartbeats before the teams are made.
             yield return new WaitUntil(() => FDataAccess.IsAllApplyed);
             var players = eventHub.GameMasterDataAccessEventHub.GameMainDataStores.MatchingStore.Players;
-            for (int i = 0; i < players.Length; i++) useCase.SetMatchingGroupId(i, players[i].PlayerData?.GroupId ?? "COM", players[i].PlayerData?.Power ?? 0);
+            for (int i = 0; i < players.Length; i++) useCase.SetMatchingGroupId(i, players[i].PlayerData.GroupId, players[i].PlayerData.Power);
             useCase.TeamMake(FPresenter.TeamMake);
             eventHub.GameSubPhaseController.SetParameter(GameSubPhaseController.Parameters.toMatchTeamMaking);
         }
@@ -96,7 +94,6 @@ public class MatchingMLAPI : MonoBehaviour
         eventHub.NetworkingSyncPlayerCharacterDataAccess.BattlePlayerUnitRoot.CreateName(eventHub.GameMasterDataAccessEventHub.GameMainDataStores.BattlePlayerForUIDataStore);
         yield return wait(useCase.MachMakeResultShowFlow(null));
         isHeartbeat = false;
-        IsMatchMakeFixed = true;
         if (isServerSide)
         {
             eventHub.GameSubPhaseController.SetParameter(GameSubPhaseController.Parameters.leaveMatchMake);
