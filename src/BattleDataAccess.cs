@@ -54,7 +54,7 @@ public class BattleDataAccess : MonoBehaviour, IDataAccessBattle, IDisposable
     /// Only these phases have counters. A client that reports any other phase is disconnected in
     /// onServerRecvStream, and NetSync called with any other phase throws a KeyNotFoundException.
     /// </summary>
-    private GameMainPhaseDefine.Phase[] netSyncPhases = new GameMainPhaseDefine.Phase[] { GameMainPhaseDefine.Phase.WairMemberMatching, GameMainPhaseDefine.Phase.WairCalibrateOni, GameMainPhaseDefine.Phase.WairCalibrateHito, GameMainPhaseDefine.Phase.WairDemoState };
+    private GameMainPhaseDefine.Phase[] netSyncPhases = new GameMainPhaseDefine.Phase[] { GameMainPhaseDefine.Phase.WairMemberMatching, GameMainPhaseDefine.Phase.WairCalibrateOni, GameMainPhaseDefine.Phase.WairCalibrateHito, GameMainPhaseDefine.Phase.WairDemoState, GameMainPhaseDefine.Phase.EntryDemoExit, GameMainPhaseDefine.Phase.BattleRoleChangeEnter, GameMainPhaseDefine.Phase.BattleRoleChanging, GameMainPhaseDefine.Phase.BattleRoleChangeExit };
 
     /// <summary>
     /// The phase being synced right now. onPhaseChange sets waitPhaseEnd when the phase store moves

@@ -5,6 +5,8 @@ public partial class NetworkingGameMasterUseCase
     {
         _dataAccess.GameMainDataStores.PhaseStore.OnChange -= onChangePhase;
         _dataAccess.GameMainDataStores.PhaseStore.OnChange += onChangePhase;
+        // The sub-phase animator's state entries are the phases the store reports.
+        _dataAccess.GameSubPhaseController.OnStateEnter = _dataAccess.GameMainDataStores.PhaseStore.OnStateEnter;
     }
 
     private void onGameMainDataStoresDispose()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
@@ -28,11 +29,11 @@ public class NetworkingSyncPlayerCharacterDataAccess : MonoBehaviour, IDataAcces
 	private bool _setuped = false;
 	private NetworkingEventHub eventHub;
 	private NetworkingSyncPlayerCharacterEntity networkingSyncPlayerCharacterEntity;
-	private IChaseBattleNetInput[] inputs;
+	private IChaseBattleNetInput[] inputs = System.Linq.Enumerable.Range(0, MaxPlayerNum).Select(_ => (IChaseBattleNetInput)new NetworkingSyncPlayerInput()).ToArray();
 	private readonly ChaseGame.CompositeDisposable m_composite = new ChaseGame.CompositeDisposable();
-	private Coroutine[] charaLoadCoroutines;
-	private int[] charaLoadComplete;
-	private int[] loadCount;
+	private Coroutine[] charaLoadCoroutines = new Coroutine[MaxPlayerNum];
+	private int[] charaLoadComplete = new int[MaxPlayerNum];
+	private int[] loadCount = new int[MaxPlayerNum];
 	bool matchMakeFix = false;
 	private ContentsAssetLoadOperator<GameObject> battlePlayerUnitRootAop = null;
 
@@ -110,6 +111,8 @@ public class NetworkingSyncPlayerCharacterDataAccess : MonoBehaviour, IDataAcces
 			// Drops the "(Clone)" suffix so the instance keeps the asset's name.
 			fPlayerUnitRootObject.name = fPlayerUnitRootObject.name.Replace("(Clone)","");
 			battlePlayerUnitRoot = fPlayerUnitRootObject.GetComponent<BattlePlayerUnitRoot>();
+			yield return battlePlayerUnitRoot.CoGameMainDataStoreSetup(gameMainDataStores);
+			gameMainDataStores.BattlePlayerUnitRoot = battlePlayerUnitRoot;
 		}
 		int numberPlayers = gameMainDataStores.MatchingStore.Players.Length;
 

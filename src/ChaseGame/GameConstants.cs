@@ -206,7 +206,7 @@ namespace ChaseGame
             LOSE,
             ONI = LOSE,
             DRAW,
-            BOSS_WIN,
+            BOSS_WIN = LOSE,
         }
 
         public enum SETTLETYPE

@@ -26,6 +26,7 @@ namespace UnityEngine.StandIn
         {
             Time.Advance();
             if (Halted) return;
+            FrameSynchronizationContext.Main.Run();
             foreach (var op in operations.ToArray())
             {
                 bool done = true;
@@ -61,6 +62,7 @@ namespace UnityEngine.StandIn
             foreach (var s in scriptables.ToArray()) DestroyNow(s);
             gameObjects.Clear(); behaviours.Clear(); scriptables.Clear(); coroutines.Clear();
             operations.Clear(); pendingDestroy.Clear();
+            FrameSynchronizationContext.Main.Clear();
             SceneManager.ResetScenes();
             reported.Clear();
             Time.ResetClock();

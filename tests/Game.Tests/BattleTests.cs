@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ChaseGame;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class BattleTests
+{
+    public BattleTests() => Engine.Reset();
+
+    // The networking scene as its scene file wires it: one event hub shared by the game master,
+    // the character sync and the battle. The test then plays the lobby's part through the game
+    // master's own calls, and the sub-phase animator's part through GameSubPhaseController.StateEntered.
+    sealed class Match
+    {
+        public NetworkingEventHub Hub;
+        public NetworkingModulesDataAccess NetDA;
+        public NetworkingModulesUseCase NetUseCase;
+        public GameMasterDataAccess GmDA;
+        public GameSubPhaseController SubPhase;
+        public NetworkingGameMaster GameMaster;
+        public NetworkingGameMasterController GmController;
+        public NetworkingStage Stage;
+        public GameMainDataStores Stores;
+        public IInputNetworkingGameMaster GameMasterUseCase => GmController.UseCase;
+    }
+
+    static void Set(object o, string name, object value) =>
+        o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+    // The sub-phase animator controller's transitions: a parameter set by the game enters the next phase's state.
+    static readonly (GameSubPhaseController.Parameters, GameMainPhaseDefine.Phase)[] Transitions =
+    {
+        (GameSubPhaseController.Parameters.enterEntryDemo, GameMainPhaseDefine.Phase.ExEntryEntry),
+        (GameSubPhaseController.Parameters.leaveEntryDemo, GameMainPhaseDefine.Phase.EntryDemoExit),
+        (GameSubPhaseController.Parameters.enterReady, GameMainPhaseDefine.Phase.Normal),
+        (GameSubPhaseController.Parameters.RoleChangeIsStartTrigger, GameMainPhaseDefine.Phase.BattleRoleChangeEnter),
+        (GameSubPhaseController.Parameters.leaveRoleChangeEnter, GameMainPhaseDefine.Phase.BattleRoleChanging),
+        (GameSubPhaseController.Parameters.leaveRoleChanging, GameMainPhaseDefine.Phase.BattleRoleChangeExit),
+        (GameSubPhaseController.Parameters.leaveRoleChange, GameMainPhaseDefine.Phase.Normal),
+        (GameSubPhaseController.Parameters.OverTime, GameMainPhaseDefine.Phase.BattleOverTime),
+        (GameSubPhaseController.Parameters.leaveOverTimeFinish, GameMainPhaseDefine.Phase.OverTimeFinished),
+        (GameSubPhaseController.Parameters.SuddenDeath, GameMainPhaseDefine.Phase.BattleSuddenDeath),
+        (GameSubPhaseController.Parameters.BattleIsOver, GameMainPhaseDefine.Phase.GameEnd),
+        (GameSubPhaseController.Parameters.BattleResult, GameMainPhaseDefine.Phase.ExBattleResult),
+    };
+
+    static void StepSubPhases(GameSubPhaseController sub)
+    {
+        var anim = sub.GetComponent<Animator>();
+        foreach (var (param, phase) in Transitions)
+            if (anim.GetBool(param.ToString()))
+            {
+                anim.SetBool(param.ToString(), false);
+                sub.StateEntered(phase, (int)phase + 1);
+            }
+    }
+
+    static Match current;
+
+    static void RunUntil(Func<bool> done, int maxFrames)
+    {
+        var until = DateTime.UtcNow.AddSeconds(20);
+        for (int i = 0; i < maxFrames && !done() && DateTime.UtcNow < until; i++)
+        {
+            Engine.Step();
+            if (current != null) StepSubPhases(current.SubPhase);
+            if (i % 64 == 63) System.Threading.Thread.Sleep(1);
+        }
+    }
+
+    static Match StartSingleMatch()
+    {
+        var m = current = new Match();
+        var go = new GameObject("NetworkingMLAPI");
+        go.SetActive(false);
+        m.Hub = go.AddComponent<NetworkingEventHub>();
+        m.NetDA = go.AddComponent<NetworkingModulesDataAccess>();
+        m.GmDA = go.AddComponent<GameMasterDataAccess>();
+        m.SubPhase = go.AddComponent<GameSubPhaseController>();
+        var anim = go.AddComponent<Animator>();
+        var syncDA = go.AddComponent<NetworkingSyncPlayerCharacterDataAccess>();
+        var syncRoot = go.AddComponent<SyncPlayerCharacterRoot>();
+        m.GmController = go.AddComponent<NetworkingGameMasterController>();
+        m.GameMaster = go.AddComponent<NetworkingGameMaster>();
+        m.Stage = go.AddComponent<NetworkingStage>();
+        Set(m.Hub, "FNetworkingModulesDataAccess", m.NetDA);
+        Set(m.Hub, "FGameMasterController", m.GmController);
+        Set(m.Hub, "FGameMasterDataAccess", m.GmDA);
+        Set(m.Hub, "FGameSubPhaseController", m.SubPhase);
+        Set(m.Hub, "FNetworkingSyncPlayerCharacterDataAccess", syncDA);
+        Set(m.SubPhase, "FGameSubPhase", anim);
+        Set(m.GmDA, "FGameSubPhaseController", m.SubPhase);
+        Set(m.GmDA, "BattleSceneName", "Battle");
+        Set(m.GmDA, "MatchMakeSceneName", "");
+        Set(m.GameMaster, "FEventHub", m.Hub);
+        Set(m.GameMaster, "FController", m.GmController);
+        Set(syncRoot, "FDataAccess", syncDA);
+        Set(syncRoot, "FController", go.AddComponent<NetworkingSyncPlayerCharacterController>());
+        Set(syncRoot, "FPresenter", go.AddComponent<NetworkingSyncPlayerCharacterPresenter>());
+        var cam = new GameObject("FollowCamera");
+        cam.SetActive(false);
+        var follow = cam.AddComponent<FollowCamera>();
+        Set(follow, "FEventHub", m.Hub);
+        Set(follow, "FMainCamera", cam.AddComponent<CameraHVBase>());
+        go.SetActive(true);
+        cam.SetActive(true);
+
+        m.Stores = new GameMainDataStores();
+        syncRoot.ActionStart(m.Hub, m.Stores);
+        m.NetUseCase = new NetworkingModulesUseCase(m.Hub.NetworkingModulesPresenterEventHub, m.NetDA);
+        go.AddComponent<NetworkingModulesControler>().SetUseCase(m.Hub.NetworkingModulesControlEventHub, m.NetUseCase);
+        m.GameMaster.ActionStart(m.NetUseCase, m.NetDA, m.Hub.NetworkingModulesPresenterEventHub, m.Stores);
+        m.NetUseCase.Start(NetworkingModulesDataAccess.Mode.Single);
+        return m;
+    }
+
+    // The stage scene's content the battle reads: start points for each role, the CPU manager, the escape button.
+    static void BuildStage()
+    {
+        var root = new GameObject("RespawnPoints");
+        foreach (var (name, user) in new[] { ("Oni", RespawnPoint.User.Chaser), ("Hito", RespawnPoint.User.Getter) })
+        {
+            var list = new GameObject(name);
+            list.transform.SetParent(root.transform, false);
+            list.AddComponent<RespawnPointList>();
+            for (int i = 0; i < 3; i++)
+            {
+                var p = new GameObject($"{name}{i}");
+                p.transform.SetParent(list.transform, false);
+                p.transform.position = new Vector3(user == RespawnPoint.User.Chaser ? -20 : 20, 0, i * 3);
+                Set(p.AddComponent<RespawnPoint>(), "user", user);
+            }
+        }
+        var agent = new GameObject("CpuAgent");
+        agent.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        Set(new GameObject("CpuManager").AddComponent<CpuManager>(), "cpuAgentPrefabs", agent.AddComponent<CpuNavMeshAgent>());
+        new GameObject("CutSceneMng").AddComponent<CutSceneMng>();
+        new GameObject("BattleConditionVoice").AddComponent<BattleConditionVoiceEventReceiver>();
+        new GameObject("EscapeButton").AddComponent<EscapeButton>();
+    }
+
+    static MatchingMlapiEntityDefines.NetCommandPlayerCustomData PlayerData(int i) => new MatchingMlapiEntityDefines.NetCommandPlayerCustomData
+    {
+        GroupId = i == 0 ? "p" : "COM", CharaId = 1 + i, Name = $"P{i}", IsHuman = i == 0,
+        USkillId = 1, CSkillId = 2, USkillLevel = 1, CSkillLevel = 1, Customize = new CharacterModelCustomize(),
+        ChaserChatIds = new int[8], GetterChatIds = new int[8],
+    };
+
+    // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
+    static void Lobby(Match m)
+    {
+        var gm = m.GameMasterUseCase;
+        for (int i = 0; i < GameConstants.MaxPlayerNum; i++)
+        {
+            gm.SetPlayerCustomize(i, PlayerData(i));
+            gm.ServerSetTeam(i, i % 2 == 0 ? BattleTeamDefs.EntryTeam.TeamA : BattleTeamDefs.EntryTeam.TeamB);
+        }
+        gm.ClientPlayerEntryNumber(0);
+        gm.ServerSetTeamRole(GameConstants.Role.Oni, GameConstants.Role.Hito);
+        gm.MatchMakeFix(1, "Shibuya01", 1, GameConstants.Role.Oni, GameConstants.Role.Hito);
+        gm.SetStage(m.Stage, new List<UJKNET.UjkXrpcModuleTypes.SystemGameConfigBattleItemData.Data>());
+        RunUntil(() => m.Stores.BattlePlayerUnitRoot != null, 600);
+        Engine.Run(10);
+        for (int i = 0; i < GameConstants.MaxPlayerNum; i++) gm.SetPlayerCustomize(i, PlayerData(i));
+        RunUntil(() => m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits.All(u => u.Player != null), 600);
+        for (int i = 1; i < GameConstants.MaxPlayerNum; i++) gm.ServerCreateComPlayer(i);
+    }
+
+    [Fact]
+    public void Scratch()
+    {
+        var w = new System.IO.StreamWriter("/tmp/bt/out.txt") { AutoFlush = true };
+        Console.SetOut(w); Console.SetError(w);
+        var m = StartSingleMatch();
+        BuildStage();
+        Engine.Run(10);
+        m.Stage.LoadStage("Shibuya01");
+        RunUntil(() => m.Stage.IsLoaded, 600);
+        Console.WriteLine("stage loaded " + m.Stage.IsLoaded);
+        Lobby(m);
+        Console.WriteLine("units " + m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits.Count(u => u.Player != null));
+        m.SubPhase.StateEntered(GameMainPhaseDefine.Phase.ExEntry, 1);
+        m.SubPhase.StateEntered(GameMainPhaseDefine.Phase.ExEntryEntry, 2);
+        RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 600);
+        Console.WriteLine("phase " + m.Stores.PhaseStore.Phase + " time " + m.Stores.BattleTimerStore.TimeLeft);
+        m.GmController.UseCase.OnServerDebugScore(500, 0);
+        m.GmController.UseCase.OnServerDebugBattleIsOver();
+        RunUntil(() => false, 60*30);
+        Console.WriteLine("phase " + m.Stores.PhaseStore.Phase + " time " + m.Stores.BattleTimerStore.TimeLeft);
+    }
+}
