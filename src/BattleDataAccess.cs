@@ -314,6 +314,9 @@ public class BattleDataAccess : MonoBehaviour, IDataAccessBattle, IDisposable
     private void getGoalCutSceneModel(out GameObject modelGO, out int[] playerIndex, Action<GameObject, int[]> resultCallback)
     {
         int entryNumberGoal = GameMainDataStores.EscapeButtonStore.ServerGetFirstEscapeEntryNumber();
+        // A battle settled on time has no escaper: the client's player is shown, as the start cutscene does.
+        if (entryNumberGoal < 0)
+            entryNumberGoal = Math.Max(0, GameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber);
         IBattlePlayerUnit bpUnit = DataAccessNetworkingSyncPlayerCharacter.BattlePlayerUnitRoot.BattlePlayerUnit(entryNumberGoal);
         Debug.Log($"{GetType()} client {bpUnit.Player.ActiveModel.gameObject.name}:{bpUnit.Player.ActiveModel.transform.position}");
         modelGO = bpUnit.Player.ActiveModel;

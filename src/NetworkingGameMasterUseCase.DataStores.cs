@@ -1,4 +1,4 @@
-// The use case follows the battle's phase changes once the data stores are set up.
+// The use case follows the battle's phase changes once the data stores are set up, and hands the fixed result on.
 public partial class NetworkingGameMasterUseCase
 {
     private void onGameMainDataStoresSetup()
@@ -7,10 +7,15 @@ public partial class NetworkingGameMasterUseCase
         _dataAccess.GameMainDataStores.PhaseStore.OnChange += onChangePhase;
         // The sub-phase animator's state entries are the phases the store reports.
         _dataAccess.GameSubPhaseController.OnStateEnter = _dataAccess.GameMainDataStores.PhaseStore.OnStateEnter;
+        _dataAccess.GameMainDataStores.ResultInfoStore.OnFixResultInfo -= onFixResultInfo;
+        _dataAccess.GameMainDataStores.ResultInfoStore.OnFixResultInfo += onFixResultInfo;
     }
 
     private void onGameMainDataStoresDispose()
     {
         _dataAccess.GameMainDataStores.PhaseStore.OnChange -= onChangePhase;
+        _dataAccess.GameMainDataStores.ResultInfoStore.OnFixResultInfo -= onFixResultInfo;
     }
+
+    private void onFixResultInfo(IResultInfo resultInfo) => _presenter.OnSyncResult?.Invoke(resultInfo);
 }

@@ -35,6 +35,7 @@ public class BattleTests
     // The sub-phase animator controller's transitions: a parameter set by the game enters the next phase's state.
     static readonly (GameSubPhaseController.Parameters, GameMainPhaseDefine.Phase)[] Transitions =
     {
+        (GameSubPhaseController.Parameters.leaveMatchMake, GameMainPhaseDefine.Phase.ExEntry),
         (GameSubPhaseController.Parameters.enterEntryDemo, GameMainPhaseDefine.Phase.ExEntryEntry),
         (GameSubPhaseController.Parameters.leaveEntryDemo, GameMainPhaseDefine.Phase.EntryDemoExit),
         (GameSubPhaseController.Parameters.enterReady, GameMainPhaseDefine.Phase.Normal),
@@ -171,26 +172,54 @@ public class BattleTests
         for (int i = 1; i < GameConstants.MaxPlayerNum; i++) gm.ServerCreateComPlayer(i);
     }
 
-    [Fact]
-    public void Scratch()
+    // Loads the stage, plays the lobby's part, leaves the match making and steps until the battle reaches its Go.
+    static Match StartBattle()
     {
-        var w = new System.IO.StreamWriter("/tmp/bt/out.txt") { AutoFlush = true };
-        Console.SetOut(w); Console.SetError(w);
         var m = StartSingleMatch();
         BuildStage();
-        Engine.Run(10);
+        Engine.Run(2);
         m.Stage.LoadStage("Shibuya01");
         RunUntil(() => m.Stage.IsLoaded, 600);
-        Console.WriteLine("stage loaded " + m.Stage.IsLoaded);
         Lobby(m);
-        Console.WriteLine("units " + m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits.Count(u => u.Player != null));
-        m.SubPhase.StateEntered(GameMainPhaseDefine.Phase.ExEntry, 1);
-        m.SubPhase.StateEntered(GameMainPhaseDefine.Phase.ExEntryEntry, 2);
-        RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 600);
-        Console.WriteLine("phase " + m.Stores.PhaseStore.Phase + " time " + m.Stores.BattleTimerStore.TimeLeft);
-        m.GmController.UseCase.OnServerDebugScore(500, 0);
-        m.GmController.UseCase.OnServerDebugBattleIsOver();
-        RunUntil(() => false, 60*30);
-        Console.WriteLine("phase " + m.Stores.PhaseStore.Phase + " time " + m.Stores.BattleTimerStore.TimeLeft);
+        m.SubPhase.SetParameter(GameSubPhaseController.Parameters.leaveMatchMake);
+        RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 20);
+        return m;
+    }
+
+    // J13: a single-mode battle (one player, five CPUs) loaded by the game master as BattleRootMlapi runs from its start
+    // sequence to Go, and, the client's team ahead when time runs out, to a fixed result with a winner handed on as
+    // UJKGameRoot waits for it, the win ending played and the battle scene unloaded.
+    [Fact]
+    public void SingleBattleRunsToResultWithWinner()
+    {
+        var m = StartBattle();
+        IResultInfo result = null;
+        bool ended = false;
+        m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+        m.Hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
+        Assert.Contains("Battle", LoadedScenes());
+        Assert.Equal(GameMainPhaseDefine.Phase.Normal, m.Stores.PhaseStore.Phase);
+        Assert.True(m.Stores.BattleTimerStore.TimeLeft > 170);
+        var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
+        Assert.Equal(m.Stores.BattleTimerStore.TimeLeft, hud.TimeLeft);
+
+        m.GameMasterUseCase.OnServerDebugScore(600, 300);
+        m.GameMasterUseCase.OnServerDebugBattleIsOver();
+        RunUntil(() => ended, 60 * 30);
+
+        Assert.True(ended);
+        Assert.NotNull(result);
+        Assert.False(result.IsDraw);
+        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+        Assert.Equal(GameConstants.WINTYPE.WIN, hud.EndWinType);
+        Assert.Equal(GameConstants.SETTLETYPE.TIMEUP, hud.EndSettleType);
+        Engine.Run(5);
+        Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, m.Stores.PhaseStore.Phase);
+        Assert.DoesNotContain("Battle", LoadedScenes());
+    }
+
+    static IEnumerable<string> LoadedScenes()
+    {
+        for (int i = 0; i < SceneManager.sceneCount; i++) yield return SceneManager.GetSceneAt(i).name;
     }
 }
