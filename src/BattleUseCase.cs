@@ -59,6 +59,9 @@ public class BattleUseCase : IInputBattle, IDisposable
         
         this.battleRecoveryUseCase.Dispose();
         this.battleRecoveryUseCase = null;
+
+        this.battleSakasamaUseCase.Dispose();
+        this.battleSakasamaUseCase = null;
         
         this.entity.Dispose();
         this.entity = null;

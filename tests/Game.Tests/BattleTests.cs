@@ -173,7 +173,7 @@ public class BattleTests
     }
 
     // Loads the stage, plays the lobby's part, leaves the match making and steps until the battle reaches its Go.
-    static Match StartBattle()
+    static Match StartBattle(Action<Match> beforeBattle = null)
     {
         var m = StartSingleMatch();
         BuildStage();
@@ -181,6 +181,7 @@ public class BattleTests
         m.Stage.LoadStage("Shibuya01");
         RunUntil(() => m.Stage.IsLoaded, 600);
         Lobby(m);
+        beforeBattle?.Invoke(m);
         m.SubPhase.SetParameter(GameSubPhaseController.Parameters.leaveMatchMake);
         RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 20);
         return m;
@@ -216,6 +217,30 @@ public class BattleTests
         Engine.Run(5);
         Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, m.Stores.PhaseStore.Phase);
         Assert.DoesNotContain("Battle", LoadedScenes());
+    }
+
+    // J16: a tower floor's rules attach at the battle start: rule 4 adds rate x 1000 to the opponents' key on each
+    // second of the clock, and rule 2 reports (RESULTED) once the opponents' key passes its rate x 1000.
+    [Fact]
+    public void TowerRulesChangeKeyPerTickAndReportStatus()
+    {
+        var m = StartBattle(x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(
+            new[] { (4, 0.05f), (2, 0.4f) }, 1, 1, null));
+        var keys = m.Stores.MasterKeyStore;
+        var sakasama = m.Stores.SakasamaDataStore;
+        Assert.Equal(GameMainPhaseDefine.Phase.Normal, m.Stores.PhaseStore.Phase);
+        int own = keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
+        int time = m.Stores.BattleTimerStore.TimeLeft, enemy = keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB);
+        Assert.Equal((180 - time) * 50, enemy);
+        Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, sakasama.GetRuleStatus(0));
+        Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, sakasama.GetRuleStatus(1));
+
+        RunUntil(() => m.Stores.BattleTimerStore.TimeLeft == time - 3, 60 * 5);
+        Assert.Equal(enemy + 150, keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB));
+        Assert.Equal(own, keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA));
+        RunUntil(() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB) > 400, 60 * 10);
+        Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, sakasama.GetRuleStatus(1));
+        Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, sakasama.GetRuleStatus(0));
     }
 
     static IEnumerable<string> LoadedScenes()
