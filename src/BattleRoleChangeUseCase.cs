@@ -75,6 +75,7 @@ public class BattleRoleChangeUseCase : IDisposable
     /// </summary>
     private void onChangedToServer()
     {
+        roleJudgement.OnReady -= onReady;
         roleJudgement = gameMainDataStores.RuleJudgements.Role;
         roleJudgement.OnReady += onReady;
     }

@@ -63,14 +63,14 @@ public class BattleTests
 
     static Match current;
 
+    // Steps the frame loop until done, at about eight times real time: the battle also waits on real-time delays.
     static void RunUntil(Func<bool> done, int maxFrames)
     {
-        var until = DateTime.UtcNow.AddSeconds(20);
-        for (int i = 0; i < maxFrames && !done() && DateTime.UtcNow < until; i++)
+        for (int i = 0; i < maxFrames && !done(); i++)
         {
             Engine.Step();
             if (current != null) StepSubPhases(current.SubPhase);
-            if (i % 64 == 63) System.Threading.Thread.Sleep(1);
+            System.Threading.Thread.Sleep(2);
         }
     }
 
@@ -142,6 +142,7 @@ public class BattleTests
         Set(new GameObject("CpuManager").AddComponent<CpuManager>(), "cpuAgentPrefabs", agent.AddComponent<CpuNavMeshAgent>());
         new GameObject("CutSceneMng").AddComponent<CutSceneMng>();
         new GameObject("BattleConditionVoice").AddComponent<BattleConditionVoiceEventReceiver>();
+        new GameObject("UIFrame").AddComponent<UIFrame>();
         new GameObject("EscapeButton").AddComponent<EscapeButton>();
     }
 
@@ -241,6 +242,39 @@ public class BattleTests
         RunUntil(() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB) > 400, 60 * 10);
         Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, sakasama.GetRuleStatus(1));
         Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, sakasama.GetRuleStatus(0));
+    }
+
+    // Role change: the runners' last down readies the change; the sub-phases run through the shutter, the roles swap,
+    // downs reset, every unit is back at a start point of its new role, and the battle goes on in Normal.
+    [Fact]
+    public void RunnersDownedSwapRolesAndRespawn()
+    {
+        var m = StartBattle();
+        var team = m.Stores.BattleTeamStore;
+        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        Assert.Equal(GameConstants.Role.Oni, team.Member(0).Role);
+        Assert.Equal(GameConstants.Role.Hito, team.Member(1).Role);
+        var phases = new List<GameMainPhaseDefine.Phase>();
+        m.Stores.PhaseStore.OnChange += (_, to) => phases.Add(to);
+        foreach (var runner in new[] { 1, 3, 5 })
+        {
+            ((ServerAttackJudgement)m.Stores.RuleJudgements.Attack).ServerAttack(units[0], (BattlePlayerUnit)units[runner]);
+            Engine.Run(3);
+        }
+        Assert.Equal(0, team.DownRemain);
+        RunUntil(() => phases.Contains(GameMainPhaseDefine.Phase.Normal), 60 * 60);
+
+        Assert.Equal(new[] { GameMainPhaseDefine.Phase.BattleRoleChangeEnter, GameMainPhaseDefine.Phase.BattleRoleChanging,
+            GameMainPhaseDefine.Phase.BattleRoleChangeExit, GameMainPhaseDefine.Phase.Normal }, phases);
+        for (int i = 0; i < units.Length; i++)
+        {
+            Assert.Equal(i % 2 == 0 ? GameConstants.Role.Hito : GameConstants.Role.Oni, team.Member(i).Role);
+            Assert.False(team.Member(i).IsDown);
+            var points = i % 2 == 0 ? m.Stage.GetterRespawnTransformList : m.Stage.ChaserRespawnTransformList;
+            Assert.Contains(points, p => (p.position - units[i].Rigidbody.position).sqrMagnitude < 1f);
+        }
+        Assert.Equal(BattleTeamStore.DownCountMax, team.DownRemain);
+        Assert.Equal(1, m.Stores.ResultInfoStore.RoleChangeCount);
     }
 
     static IEnumerable<string> LoadedScenes()
