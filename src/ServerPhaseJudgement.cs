@@ -24,7 +24,13 @@ public class ServerPhaseJudgement : IGameMainPhaseJudge
 
     public void IntoOverTime() => IsOverTime = true;
     public void IntoSuddenDeath() => suddenDeath = true;
-    public void SetBattleIsOver(bool isOver) => IsOverBattle = isOver;
+    // Overtime finished: the battle is over and goes to its result.
+    public void SetBattleIsOver(bool isOver)
+    {
+        bool ready = isOver && !IsOverBattle;
+        IsOverBattle = isOver;
+        if (ready) (stores.PhaseStore as PhaseStore)?.ReadyBattleIsOver();
+    }
 
     public void BattleIsOvered()
     {

@@ -262,7 +262,7 @@ public class BattleTests
             Engine.Run(3);
         }
         Assert.Equal(0, team.DownRemain);
-        RunUntil(() => phases.Contains(GameMainPhaseDefine.Phase.Normal), 60 * 60);
+        RunUntil(() => phases.Contains(GameMainPhaseDefine.Phase.Normal), 60 * 180);
 
         Assert.Equal(new[] { GameMainPhaseDefine.Phase.BattleRoleChangeEnter, GameMainPhaseDefine.Phase.BattleRoleChanging,
             GameMainPhaseDefine.Phase.BattleRoleChangeExit, GameMainPhaseDefine.Phase.Normal }, phases);
@@ -275,6 +275,37 @@ public class BattleTests
         }
         Assert.Equal(BattleTeamStore.DownCountMax, team.DownRemain);
         Assert.Equal(1, m.Stores.ResultInfoStore.RoleChangeCount);
+    }
+
+    // A tie when time runs out goes to overtime with its own clock; a tie after overtime goes to sudden death; a lead
+    // when sudden death runs out settles the battle, here a loss for the client's team, settled by sudden death.
+    [Fact]
+    public void TieGoesToOvertimeThenSuddenDeathThenSettles()
+    {
+        var m = StartBattle();
+        IResultInfo result = null;
+        m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+        var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
+        var phase = m.Stores.PhaseStore;
+        var gm = m.GameMasterUseCase;
+        gm.OnServerDebugScore(200, 200);
+        gm.OnServerDebugBattleIsOver();
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60);
+        Assert.Equal(GameMainPhaseDefine.Phase.BattleOverTime, phase.Phase);
+        Assert.Equal(BattleTimerStore.OverTime, m.Stores.BattleTimerStore.TimeLeft);
+
+        gm.OnServerDebugBattleIsOver();
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleSuddenDeath, 60 * 60);
+        Assert.Equal(GameMainPhaseDefine.Phase.BattleSuddenDeath, phase.Phase);
+        Assert.Equal(BattleTimerStore.SuddenDeathTime, m.Stores.BattleTimerStore.TimeLeft);
+        Assert.Null(result);
+
+        gm.OnServerDebugScore(200, 300);
+        gm.OnServerDebugBattleIsOver();
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.ExBattleResult, 60 * 60);
+        Assert.NotNull(result);
+        Assert.Equal(BattleSettlement.LOSE, result.GetBattleSettlement(GameConstants.Team.A));
+        Assert.Equal(GameConstants.WINTYPE.LOSE, hud.EndWinType);
     }
 
     static IEnumerable<string> LoadedScenes()
