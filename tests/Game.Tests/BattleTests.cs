@@ -74,7 +74,7 @@ public class BattleTests
         }
     }
 
-    static Match StartSingleMatch()
+    static Match StartMatch(NetworkingModulesDataAccess.Mode mode)
     {
         var m = current = new Match();
         var go = new GameObject("NetworkingMLAPI");
@@ -116,7 +116,7 @@ public class BattleTests
         m.NetUseCase = new NetworkingModulesUseCase(m.Hub.NetworkingModulesPresenterEventHub, m.NetDA);
         go.AddComponent<NetworkingModulesControler>().SetUseCase(m.Hub.NetworkingModulesControlEventHub, m.NetUseCase);
         m.GameMaster.ActionStart(m.NetUseCase, m.NetDA, m.Hub.NetworkingModulesPresenterEventHub, m.Stores);
-        m.NetUseCase.Start(NetworkingModulesDataAccess.Mode.Single);
+        m.NetUseCase.Start(mode);
         return m;
     }
 
@@ -146,20 +146,20 @@ public class BattleTests
         new GameObject("EscapeButton").AddComponent<EscapeButton>();
     }
 
-    static MatchingMlapiEntityDefines.NetCommandPlayerCustomData PlayerData(int i) => new MatchingMlapiEntityDefines.NetCommandPlayerCustomData
+    static MatchingMlapiEntityDefines.NetCommandPlayerCustomData PlayerData(int i, bool human) => new MatchingMlapiEntityDefines.NetCommandPlayerCustomData
     {
-        GroupId = i == 0 ? "p" : "COM", CharaId = 1 + i, Name = $"P{i}", IsHuman = i == 0,
+        GroupId = human ? "p" : "COM", CharaId = 1 + i, Name = $"P{i}", IsHuman = human,
         USkillId = 1, CSkillId = 2, USkillLevel = 1, CSkillLevel = 1, Customize = new CharacterModelCustomize(),
         ChaserChatIds = new int[8], GetterChatIds = new int[8],
     };
 
     // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
-    static void Lobby(Match m)
+    static void Lobby(Match m, int[] humans)
     {
         var gm = m.GameMasterUseCase;
         for (int i = 0; i < GameConstants.MaxPlayerNum; i++)
         {
-            gm.SetPlayerCustomize(i, PlayerData(i));
+            gm.SetPlayerCustomize(i, PlayerData(i, humans.Contains(i)));
             gm.ServerSetTeam(i, i % 2 == 0 ? BattleTeamDefs.EntryTeam.TeamA : BattleTeamDefs.EntryTeam.TeamB);
         }
         gm.ClientPlayerEntryNumber(0);
@@ -168,20 +168,27 @@ public class BattleTests
         gm.SetStage(m.Stage, new List<UJKNET.UjkXrpcModuleTypes.SystemGameConfigBattleItemData.Data>());
         RunUntil(() => m.Stores.BattlePlayerUnitRoot != null, 600);
         Engine.Run(10);
-        for (int i = 0; i < GameConstants.MaxPlayerNum; i++) gm.SetPlayerCustomize(i, PlayerData(i));
+        for (int i = 0; i < GameConstants.MaxPlayerNum; i++) gm.SetPlayerCustomize(i, PlayerData(i, humans.Contains(i)));
         RunUntil(() => m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits.All(u => u.Player != null), 600);
-        for (int i = 1; i < GameConstants.MaxPlayerNum; i++) gm.ServerCreateComPlayer(i);
+        for (int i = 0; i < GameConstants.MaxPlayerNum; i++) if (!humans.Contains(i)) gm.ServerCreateComPlayer(i);
     }
 
     // Loads the stage, plays the lobby's part, leaves the match making and steps until the battle reaches its Go.
-    static Match StartBattle(Action<Match> beforeBattle = null)
+    static Match StartBattle(Action<Match> beforeBattle = null) => StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, beforeBattle);
+
+    static Match StartBattle(NetworkingModulesDataAccess.Mode mode, int[] humans, Action<Match> beforeBattle = null)
     {
-        var m = StartSingleMatch();
+        var m = StartMatch(mode);
+        foreach (var h in humans.Where(h => h != 0))
+        {
+            m.NetDA.Connect(h);
+            m.Hub.NetworkingModulesPresenterEventHub.OnClientConnected?.Invoke((ulong)h, h);
+        }
         BuildStage();
         Engine.Run(2);
         m.Stage.LoadStage("Shibuya01");
         RunUntil(() => m.Stage.IsLoaded, 600);
-        Lobby(m);
+        Lobby(m, humans);
         beforeBattle?.Invoke(m);
         m.SubPhase.SetParameter(GameSubPhaseController.Parameters.leaveMatchMake);
         RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 20);
@@ -306,6 +313,29 @@ public class BattleTests
         Assert.NotNull(result);
         Assert.Equal(BattleSettlement.LOSE, result.GetBattleSettlement(GameConstants.Team.A));
         Assert.Equal(GameConstants.WINTYPE.LOSE, hud.EndWinType);
+    }
+
+    // A client leaving the host's battle hands its unit to its CPU agent: the unit becomes CPU, its input is the agent's
+    // and the agent thinks; the battle goes on to Go without waiting for the lost client at its barriers.
+    [Fact]
+    public void DisconnectedClientBecomesCpu()
+    {
+        bool wasPlayer = false;
+        var m = StartBattle(NetworkingModulesDataAccess.Mode.Host, new[] { 0, 3 }, x => x.Stores.PhaseStore.OnChange += (_, to) =>
+        {
+            if (to != GameMainPhaseDefine.Phase.EntryDemoExit) return;
+            wasPlayer = !x.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(3).IsCpu && x.Stores.BattleTeamStore.Member(3).IsPlayer;
+            x.NetDA.DisconnectClient(3);
+            x.Hub.NetworkingModulesPresenterEventHub.OnClientDisconnected?.Invoke(3UL, 3);
+        });
+        var unit = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(3);
+        Assert.True(wasPlayer);
+        Assert.Equal(GameMainPhaseDefine.Phase.Normal, m.Stores.PhaseStore.Phase);
+        Assert.True(unit.IsCpu);
+        Assert.False(m.Stores.BattleTeamStore.Member(3).IsPlayer);
+        var agent = m.Stores.SyncStageObjects.CpuManager.CpuAgents[3];
+        Assert.True(agent.CpuAgentBrain.IsEnable);
+        Assert.Same(agent.CpuInput, unit.SyncUseCase.ChaseBattleInput);
     }
 
     static IEnumerable<string> LoadedScenes()
