@@ -62,12 +62,52 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
         }
     }
 
+    public const float RunSpeed = 6f;
+    public const float CatchDistance = 1f;
+
     public void OnFixedUpdate(bool isServer)
     {
         foreach (var unit in BattlePlayerUnits)
         {
             unit.Player?.UpdateArrow(Time.fixedDeltaTime);
+            if (isServer) move(unit);
             if (isServer && unit.RunDistance != null && unit.Rigidbody != null) unit.RunDistance.Add(unit.Rigidbody.position, false);
+        }
+        if (isServer) catchRunners();
+    }
+
+    // The server moves each body by its input's lever at the run speed, scaled by its speed rate; a downed body stands.
+    private void move(IBattlePlayerUnit unit)
+    {
+        var input = unit.SyncUseCase?.ChaseBattleInput;
+        if (unit.Rigidbody == null || input == null || unit.Player == null) return;
+        var dir = new Vector3(input.GetHorizontal(), 0f, input.GetVertical());
+        if (dir.sqrMagnitude > 1f) dir.Normalize();
+        if (IsCutScene || unit.TeamMember == null || unit.TeamMember.IsDown) dir = Vector3.zero;
+        unit.Rigidbody.velocity = dir * RunSpeed * (unit.SpeedRate?.Value ?? 1f);
+        if (dir != Vector3.zero) unit.Rigidbody.rotation = Quaternion.LookRotation(dir);
+    }
+
+    // A chaser that reaches a runner of the other team attacks it.
+    private void catchRunners()
+    {
+        if (!(gameMainDataStores?.RuleJudgements?.Attack is ServerAttackJudgement attack)) return;
+        var phase = gameMainDataStores.PhaseStore.Phase;
+        if (IsCutScene || phase != GameMainPhaseDefine.Phase.Normal && phase != GameMainPhaseDefine.Phase.BattleOverTime && phase != GameMainPhaseDefine.Phase.BattleSuddenDeath) return;
+        foreach (var oni in BattlePlayerUnits)
+        {
+            var om = oni.TeamMember;
+            if (oni.Rigidbody == null || oni.Player == null || om == null || om.IsDown || om.Role != GameConstants.Role.Oni) continue;
+            foreach (var hito in BattlePlayerUnits)
+            {
+                var hm = hito.TeamMember;
+                if (hito.Rigidbody == null || hito.Player == null || hm == null || hm.IsDown || hm.Role != GameConstants.Role.Hito || hm.Team == om.Team) continue;
+                if ((hito.Rigidbody.position - oni.Rigidbody.position).sqrMagnitude <= CatchDistance * CatchDistance && hito is BattlePlayerUnit target)
+                {
+                    attack.ServerAttack(oni, target);
+                    return;
+                }
+            }
         }
     }
 

@@ -418,6 +418,11 @@ public class BattlePresenter : MonoBehaviour, IOutputBattle, IDisposable
 
 		this.gameMainDataStores.BattleTeamStore.OnDown += this.onDown;
 		this.gameMainDataStores.BattleTeamStore.OnResetDown += this.onResetDown;
+		for (var i = 0; i < this.gameMainDataStores.CheckPointStore.CheckPoints.Length; ++i)
+		{
+			this.gameMainDataStores.CheckPointStore.CheckPoints[i].OnChangeCheckPoint += this.onChangeCheckPoint;
+		}
+		this.gameMainDataStores.CheckPointStore.OnChangeCheckPointCount += this.onChangeCheckPointCount;
 
 		for (var playerNumber = 0; playerNumber < battleTeamStore.Members.Length; ++playerNumber)
 		{

@@ -86,6 +86,7 @@ public class ChasePlayer : IDisposable
     public void ResetState()
     {
         LastRequest = null;
+        StateBehaviour.ShareData.gimmickMotion = GameConstants.GimmickMotionType.None;
         StateBehaviour.ChangeState(PlayerCharaStateKey.STATE_HASH_IDLE);
         DisableArrow();
     }

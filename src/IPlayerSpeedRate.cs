@@ -1,3 +1,4 @@
 public interface IPlayerSpeedRate
 {
+    float Value { get; }
 }

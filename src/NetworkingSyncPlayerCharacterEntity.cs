@@ -128,6 +128,9 @@ public class NetworkingSyncPlayerInput : IChaseBattleNetInput, IChaseBattleInput
 				skillIndex = 0;
 				break;
 			case GameMainPhaseDefine.Phase.Game:
+			case GameMainPhaseDefine.Phase.Normal:
+			case GameMainPhaseDefine.Phase.BattleOverTime:
+			case GameMainPhaseDefine.Phase.BattleSuddenDeath:
 			case GameMainPhaseDefine.Phase.Lobby:
 			case GameMainPhaseDefine.Phase.MatchMakingZero:
 			case GameMainPhaseDefine.Phase.MatchMakingEnd:

@@ -189,6 +189,7 @@ namespace ChaseGame
 
         public enum GimmickMotionType
         {
+            None,
             BigJump,
         }
 

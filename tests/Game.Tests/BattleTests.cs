@@ -154,7 +154,7 @@ public class BattleTests
     };
 
     // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
-    static void Lobby(Match m, int[] humans)
+    static void Lobby(Match m, int[] humans, GameConstants.Role clientTeamRole)
     {
         var gm = m.GameMasterUseCase;
         for (int i = 0; i < GameConstants.MaxPlayerNum; i++)
@@ -163,8 +163,9 @@ public class BattleTests
             gm.ServerSetTeam(i, i % 2 == 0 ? BattleTeamDefs.EntryTeam.TeamA : BattleTeamDefs.EntryTeam.TeamB);
         }
         gm.ClientPlayerEntryNumber(0);
-        gm.ServerSetTeamRole(GameConstants.Role.Oni, GameConstants.Role.Hito);
-        gm.MatchMakeFix(1, "Shibuya01", 1, GameConstants.Role.Oni, GameConstants.Role.Hito);
+        var otherRole = clientTeamRole == GameConstants.Role.Oni ? GameConstants.Role.Hito : GameConstants.Role.Oni;
+        gm.ServerSetTeamRole(clientTeamRole, otherRole);
+        gm.MatchMakeFix(1, "Shibuya01", 1, clientTeamRole, otherRole);
         gm.SetStage(m.Stage, new List<UJKNET.UjkXrpcModuleTypes.SystemGameConfigBattleItemData.Data>());
         RunUntil(() => m.Stores.BattlePlayerUnitRoot != null, 600);
         Engine.Run(10);
@@ -176,7 +177,8 @@ public class BattleTests
     // Loads the stage, plays the lobby's part, leaves the match making and steps until the battle reaches its Go.
     static Match StartBattle(Action<Match> beforeBattle = null) => StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, beforeBattle);
 
-    static Match StartBattle(NetworkingModulesDataAccess.Mode mode, int[] humans, Action<Match> beforeBattle = null)
+    static Match StartBattle(NetworkingModulesDataAccess.Mode mode, int[] humans, Action<Match> beforeBattle = null,
+        GameConstants.Role clientTeamRole = GameConstants.Role.Oni)
     {
         var m = StartMatch(mode);
         foreach (var h in humans.Where(h => h != 0))
@@ -188,7 +190,7 @@ public class BattleTests
         Engine.Run(2);
         m.Stage.LoadStage("Shibuya01");
         RunUntil(() => m.Stage.IsLoaded, 600);
-        Lobby(m, humans);
+        Lobby(m, humans, clientTeamRole);
         beforeBattle?.Invoke(m);
         m.SubPhase.SetParameter(GameSubPhaseController.Parameters.leaveMatchMake);
         RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 20);
@@ -336,6 +338,30 @@ public class BattleTests
         var agent = m.Stores.SyncStageObjects.CpuManager.CpuAgents[3];
         Assert.True(agent.CpuAgentBrain.IsEnable);
         Assert.Same(agent.CpuInput, unit.SyncUseCase.ChaseBattleInput);
+    }
+
+    // J14: the CPU chasers path to the client's runner, who stands still, reach it and down it.
+    [Fact]
+    public void CpuChaserRunsDownRunner()
+    {
+        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, null, GameConstants.Role.Hito);
+        var team = m.Stores.BattleTeamStore;
+        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        Assert.Equal(GameConstants.Role.Hito, team.Member(0).Role);
+        Assert.True(units[1].IsCpu);
+        Assert.Equal(GameConstants.Role.Oni, team.Member(1).Role);
+        var me = units[0].Rigidbody.position;
+        float start = Enumerable.Range(0, 6).Where(i => i % 2 == 1).Min(i => (units[i].Rigidbody.position - me).magnitude);
+        Assert.True(start > 10f);
+        int downedBy = -1;
+        team.OnDown += (killer, target, _) => { if (target == 0) downedBy = killer; };
+
+        RunUntil(() => downedBy >= 0, 60 * 20);
+
+        Assert.True(team.Member(0).IsDown);
+        Assert.Equal(1, downedBy % 2);
+        Assert.True(units[downedBy].IsCpu);
+        Assert.True((units[downedBy].Rigidbody.position - me).magnitude <= BattlePlayerUnitRoot.CatchDistance + 0.5f);
     }
 
     static IEnumerable<string> LoadedScenes()
