@@ -232,6 +232,7 @@ public class CpuManager : MonoBehaviour ,ICpuManager
     void OnPhaseChange(GameMainPhaseDefine.Phase fromPhase, GameMainPhaseDefine.Phase toPhase)
     {
         if (toPhase == GameMainPhaseDefine.Phase.MainGame ||
+            toPhase == GameMainPhaseDefine.Phase.Normal ||
             toPhase == GameMainPhaseDefine.Phase.Res)
         {
             if (!isForceChangeLevel)

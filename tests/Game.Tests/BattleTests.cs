@@ -64,13 +64,13 @@ public class BattleTests
     static Match current;
 
     // Steps the frame loop until done, at about eight times real time: the battle also waits on real-time delays.
-    static void RunUntil(Func<bool> done, int maxFrames)
+    static void RunUntil(Func<bool> done, int maxFrames, bool paced = true)
     {
         for (int i = 0; i < maxFrames && !done(); i++)
         {
             Engine.Step();
             if (current != null) StepSubPhases(current.SubPhase);
-            System.Threading.Thread.Sleep(2);
+            if (paced) System.Threading.Thread.Sleep(2);
         }
     }
 
@@ -151,6 +151,7 @@ public class BattleTests
         GroupId = human ? "p" : "COM", CharaId = 1 + i, Name = $"P{i}", IsHuman = human,
         USkillId = 1, CSkillId = 2, USkillLevel = 1, CSkillLevel = 1, Customize = new CharacterModelCustomize(),
         ChaserChatIds = new int[8], GetterChatIds = new int[8],
+        MatchingRank = (GameConstants.MatchingRank)new[] { 0, 5, 0, 14, 0, 14 }[i], ComId = (ushort)(i == 5 ? 1 : 0),
     };
 
     // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
@@ -362,6 +363,23 @@ public class BattleTests
         Assert.Equal(1, downedBy % 2);
         Assert.True(units[downedBy].IsCpu);
         Assert.True((units[downedBy].Rigidbody.position - me).magnitude <= BattlePlayerUnitRoot.CatchDistance + 0.5f);
+    }
+
+    // A CPU's think level comes from its master ComParameter row when its ComId has one, else from its matching rank
+    // (ceil(rank / 13 x 9), within 1..9); it rises by one for every 30 s of the playing phase.
+    [Fact]
+    public void CpuThinkLevelFromMasterOrRankRisesWithPhaseTime()
+    {
+        var m = StartBattle();
+        var agents = m.Stores.SyncStageObjects.CpuManager.CpuAgents;
+        int start = m.Stores.BattleTimerStore.TimeLeft;
+        RunUntil(() => m.Stores.BattleTimerStore.TimeLeft == start - 1, 120);
+        int[] levels() => agents.Select(a => a.CpuAgentBrain.ThinkLevel).ToArray();
+        var master = MasterDataManager.GetInstance().ComParameter.param.First(p => p.id == 1).thinkLevel;
+        Assert.Equal(new[] { 4, 1, 9, 1, master }, levels().Skip(1));
+
+        RunUntil(() => m.Stores.BattleTimerStore.TimeLeft == start - 31, 60 * 40, paced: false);
+        Assert.Equal(new[] { 5, 2, 9, 2, master + 1 }, levels().Skip(1));
     }
 
     static IEnumerable<string> LoadedScenes()
