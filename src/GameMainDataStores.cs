@@ -72,7 +72,27 @@ public class GameMainDataStores : IGameMainDataStores
     public void SetStage(ISyncStageObjects sso, List<SystemGameConfigBattleItemData.Data> battleItems)
     {
         setStageStores(sso, battleItems);
+        initStageObjects(sso);
         OnSetup?.Invoke();
+    }
+
+    // The stage's pooled skill and item objects work on these stores.
+    private void initStageObjects(ISyncStageObjects sso)
+    {
+        if (sso == null) return;
+        sso.SyncBattleItemObject?.Init(this);
+        sso.PineBombDataStore?.Init(this);
+        (sso.KagikoAoEDataStore as KagikoAoEDataStore)?.Init();
+        sso.AilesMauditasDataStore?.Init(this);
+        sso.MiyomiChokureiDataStore?.Init(this);
+        sso.KurehaIssenDataStore?.Init(this, SkillDataStore);
+        sso.ChiamoHeavenWingsDataStore?.Init(this);
+        sso.TsubakiInvideDataStore?.Init(this);
+        sso.JoukaSlashDataStore?.Init(this);
+        sso.MirokuThunderboltDataStore?.Init(this);
+        sso.ThrowSakuraMochiDataStore?.Init(this);
+        sso.WaterMelonLandMineDataStore?.Init(this);
+        sso.BotanEquipGhostDataStore?.Init(this);
     }
 
     private void setStageStores(ISyncStageObjects sso, List<SystemGameConfigBattleItemData.Data> battleItems)
@@ -93,6 +113,7 @@ public class GameMainDataStores : IGameMainDataStores
     public void Dispose()
     {
         OnDispose?.Invoke();
+        SyncStageObjects?.SyncBattleItemObject?.Dispose();
         BattlePlayerForUIDataStore?.Dispose();
         BattlePlayerUnitRoot = null;
     }

@@ -143,6 +143,7 @@ public class BattleTests
         new GameObject("CutSceneMng").AddComponent<CutSceneMng>();
         new GameObject("BattleConditionVoice").AddComponent<BattleConditionVoiceEventReceiver>();
         new GameObject("UIFrame").AddComponent<UIFrame>();
+        BuildItemObjects();
         new GameObject("EscapeButton").AddComponent<EscapeButton>();
     }
 
@@ -153,6 +154,38 @@ public class BattleTests
         ChaserChatIds = new int[8], GetterChatIds = new int[8],
         MatchingRank = (GameConstants.MatchingRank)new[] { 0, 5, 0, 14, 0, 14 }[i], ComId = (ushort)(i == 5 ? 1 : 0),
     };
+
+    // Sets a prefab's fields before it wakes, as its prefab file would have.
+    static T Prefab<T>(string name, params (string field, Component value)[] fields) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        var c = go.AddComponent<T>();
+        foreach (var (field, value) in fields)
+        {
+            value.transform.SetParent(go.transform, false);
+            Set(c, field, value);
+        }
+        go.SetActive(true);
+        return c;
+    }
+
+    static T Part<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
+
+    // The stage's item objects: one manager each for the smoke balls and the walls under the sync object.
+    static void BuildItemObjects()
+    {
+        var wall = Prefab<ItemWallObject>("ItemWall", ("hitCollider", Part<BoxCollider>("hit")), ("destrucibleCollider", Part<BoxCollider>("destructible")));
+        var smoke = Prefab<ItemSmokeObject>("ItemSmoke", ("bootParticle", Part<ParticleSystem>("boot")), ("smokeParticle1", Part<ParticleSystem>("smoke1")),
+            ("smokeParticle2", Part<ParticleSystem>("smoke2")), ("colliderForCpu", Part<BoxCollider>("cpu")));
+        var sync = new GameObject("SyncBattleItemObject").AddComponent<SyncBattleItemObject>();
+        var walls = new GameObject("Walls").AddComponent<ItemWallObjectManager>();
+        Set(walls, "itemWallPrefab", wall);
+        walls.transform.SetParent(sync.transform, false);
+        var smokes = new GameObject("Smokes").AddComponent<ItemSmokeObjectManager>();
+        Set(smokes, "itemSmokePrefab", smoke);
+        smokes.transform.SetParent(sync.transform, false);
+    }
 
     // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
     static void Lobby(Match m, int[] humans, GameConstants.Role clientTeamRole)
@@ -380,6 +413,40 @@ public class BattleTests
 
         RunUntil(() => m.Stores.BattleTimerStore.TimeLeft == start - 31, 60 * 40, paced: false);
         Assert.Equal(new[] { 5, 2, 9, 2, master + 1 }, levels().Skip(1));
+    }
+
+    // J15 items: a used wall is spawned by the server behind its user and broadcast, one point of damage breaks it and
+    // its removal is broadcast; a used smoke ball spawns ahead of its user and expires after 3 s.
+    [Fact]
+    public void ItemsSpawnOnUseAndExpire()
+    {
+        var m = StartBattle();
+        var items = (ItemDataStore)m.Stores.ItemDataStore;
+        var body = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Rigidbody;
+        var walls = UnityEngine.Object.FindObjectOfType<ItemWallObjectManager>().GetComponentsInChildren<ItemWallObject>();
+        var smokes = UnityEngine.Object.FindObjectOfType<ItemSmokeObjectManager>().GetComponentsInChildren<ItemSmokeObject>();
+        Assert.Equal(6, walls.Length);
+        Assert.DoesNotContain(walls, w => w.IsActive);
+
+        items.SetPlayerPossessItem(0, (int)GameConstants.ItemType.ITEM_WALL + 1);
+        m.Stores.RuleJudgements.ItemJudgement.UseItem(0);
+        var wall = Assert.Single(walls, w => w.IsActive);
+        Assert.Equal(0, items.PossessItem(0));
+        Assert.True((wall.transform.position - (body.position - body.transform.forward * 0.5f)).sqrMagnitude < 0.01f);
+        Engine.Run(60);
+        Assert.True(wall.IsActive);
+        wall.Damage(1);
+        Engine.Run(2);
+        Assert.False(wall.IsActive);
+
+        items.SetPlayerPossessItem(0, (int)GameConstants.ItemType.SMOKE_BALL + 1);
+        m.Stores.RuleJudgements.ItemJudgement.UseItem(0);
+        var smoke = Assert.Single(smokes, x => x.IsActive);
+        Assert.True((smoke.transform.position - (body.position + body.transform.forward)).sqrMagnitude < 0.01f);
+        Engine.Run(170);
+        Assert.True(smoke.IsActive);
+        Engine.Run(15);
+        Assert.False(smoke.IsActive);
     }
 
     static IEnumerable<string> LoadedScenes()
