@@ -45,6 +45,12 @@ public class BattlePlayerUnit : MonoBehaviour, IBattlePlayerUnit
         if (chaseCharaBody == null) chaseCharaBody = gameObject.AddComponent<ChaseCharacterBody>();
         if (effect == null) effect = gameObject.AddComponent<BattlePlayerUnitEffects>();
         if (item == null) item = transform;
+        // A body made without its prefab gets one collider, tagged as a player, for both roles.
+        if (hitoCollider == null && oniCollider == null)
+        {
+            hitoCollider = oniCollider = gameObject.AddComponent<BoxCollider>();
+            gameObject.tag = "Player";
+        }
     }
 
     // Shows the model for the role; unchanged types are skipped unless forced.

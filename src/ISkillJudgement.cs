@@ -1,3 +1,4 @@
 public interface ISkillJudgement
 {
+    void Use(int entryNumber, IChaseBattleInput input);
 }

@@ -144,6 +144,7 @@ public class BattleTests
         new GameObject("BattleConditionVoice").AddComponent<BattleConditionVoiceEventReceiver>();
         new GameObject("UIFrame").AddComponent<UIFrame>();
         BuildItemObjects();
+        BuildPineBombs();
         new GameObject("EscapeButton").AddComponent<EscapeButton>();
     }
 
@@ -185,6 +186,29 @@ public class BattleTests
         var smokes = new GameObject("Smokes").AddComponent<ItemSmokeObjectManager>();
         Set(smokes, "itemSmokePrefab", smoke);
         smokes.transform.SetParent(sync.transform, false);
+    }
+
+    // The pine bomb skill's pool: bombs tagged "Bomb" and blasts whose trigger reaches 3.5 m around them.
+    static void BuildPineBombs()
+    {
+        var bomb = Prefab<PineBomb>("PineBomb");
+        bomb.gameObject.tag = "Bomb";
+        bomb.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        var sphere = Part<BoxCollider>("sphereCol");
+        sphere.isTrigger = true;
+        sphere.size = Vector3.one * 7f;
+        var blast = Prefab<PineBombBlast>("PineBombBlast", ("effect", Part<ParticleSystem>("effect")));
+        sphere.transform.SetParent(blast.transform, false);
+        Set(blast, "sphereCol", sphere.gameObject);
+        blast.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        bomb.gameObject.SetActive(false);
+        sphere.gameObject.SetActive(false);
+        var store = new GameObject("PineBombDataStore");
+        store.SetActive(false);
+        var ds = store.AddComponent<PineBombDataStore>();
+        Set(ds, "PineBomb", bomb);
+        Set(ds, "PineBombBlast", blast);
+        store.SetActive(true);
     }
 
     // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
@@ -447,6 +471,38 @@ public class BattleTests
         Assert.True(smoke.IsActive);
         Engine.Run(15);
         Assert.False(smoke.IsActive);
+    }
+
+    // J15 skills, delayed blasts: a chaser's pine bomb skill fired with a full gauge drops 4 or 5 bombs ahead of it on
+    // every peer; after 2 s they blow up, and a blast reaching a runner of the other team downs it, credited to the user.
+    [Fact]
+    public void PineBombBlastDownsRunnerAhead()
+    {
+        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.PineBomb, 1, 2, 1));
+        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        units[0].Rigidbody.position = new Vector3(0, 0, 50);
+        units[1].Rigidbody.position = new Vector3(0, 0, 51.5f);
+        int downedBy = -1;
+        m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
+        m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
+        var press = new NetworkingPlayerInput();
+        press.IsButtonPress[3] = true;
+        var input = new NetworkingSyncPlayerInput();
+        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+
+        m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
+        Engine.Run(1);
+        var bombs = UnityEngine.Object.FindObjectsOfType<PineBomb>().Where(b => b.name.Contains("Clone")).ToArray();
+        Assert.InRange(bombs.Length, 4, 5);
+        Assert.All(bombs, b => Assert.True((b.transform.position - new Vector3(0, 0, 51.3f)).magnitude < 9f));
+        Assert.Equal(-1, downedBy);
+        Engine.Run(100);
+        Assert.Equal(-1, downedBy);
+
+        RunUntil(() => downedBy >= 0, 60);
+        Assert.Equal(0, downedBy);
+        Assert.True(m.Stores.BattleTeamStore.Member(1).IsDown);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<PineBomb>().Where(b => b.name.Contains("Clone")));
     }
 
     static IEnumerable<string> LoadedScenes()
