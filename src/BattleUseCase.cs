@@ -59,9 +59,6 @@ public class BattleUseCase : IInputBattle, IDisposable
         
         this.battleRecoveryUseCase.Dispose();
         this.battleRecoveryUseCase = null;
-
-        this.battleSakasamaUseCase.Dispose();
-        this.battleSakasamaUseCase = null;
         
         this.entity.Dispose();
         this.entity = null;
@@ -79,6 +76,10 @@ public class BattleUseCase : IInputBattle, IDisposable
         }
 
         this.eventHub = null;
+
+        // Last: its rules unhook from the stores, which a client without server judgements may not all have.
+        this.battleSakasamaUseCase.Dispose();
+        this.battleSakasamaUseCase = null;
 
         Debug.Log($"{this.GetType()} Dispose() leave.");
     }

@@ -145,7 +145,10 @@ public class BattleTests
         new GameObject("UIFrame").AddComponent<UIFrame>();
         BuildItemObjects();
         BuildPineBombs();
-        new GameObject("EscapeButton").AddComponent<EscapeButton>();
+        var gate = new GameObject("EscapeButton");
+        gate.transform.position = new Vector3(40, 0, 40);
+        gate.AddComponent<BoxCollider>().isTrigger = true;
+        gate.AddComponent<EscapeButton>();
     }
 
     static MatchingMlapiEntityDefines.NetCommandPlayerCustomData PlayerData(int i, bool human) => new MatchingMlapiEntityDefines.NetCommandPlayerCustomData
@@ -503,6 +506,33 @@ public class BattleTests
         Assert.Equal(0, downedBy);
         Assert.True(m.Stores.BattleTeamStore.Member(1).IsDown);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<PineBomb>().Where(b => b.name.Contains("Clone")));
+    }
+
+    // Escape: the runners' full key opens the gate; a runner reaching it escapes first, the battle is over and the
+    // runners' team wins, with the escaper in the goal cutscene.
+    [Fact]
+    public void RunnerThroughOpenGateWinsTheBattle()
+    {
+        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, null, GameConstants.Role.Hito);
+        IResultInfo result = null;
+        m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+        var escape = (EscapeButtonStore)m.Stores.EscapeButtonStore;
+        var gate = UnityEngine.Object.FindObjectOfType<EscapeButton>();
+        var runner = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Rigidbody;
+        runner.position = gate.transform.position + new Vector3(0, 0, 3);
+        Engine.Run(2);
+        Assert.False(escape.IsEscapePossible);
+        Assert.False(gate.IsEnable);
+
+        m.GameMasterUseCase.OnServerDebugScore(1000, 400);
+        Assert.True(escape.IsEscapePossible);
+        Assert.True(gate.IsEnable);
+        runner.position = gate.transform.position;
+        RunUntil(() => result != null, 60 * 20);
+
+        Assert.Equal(0, escape.ServerGetFirstEscapeEntryNumber());
+        Assert.NotNull(result);
+        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
     }
 
     static IEnumerable<string> LoadedScenes()
