@@ -9,4 +9,5 @@ public interface ITsubakiInvideDataStore
     void Dispose();
     void Activate(int actEntryNumber, IPlayerSkill playerSkill);
     void Deactivate(int actEntryNumber);
+    ISkillEffectArea[] SkillEffectAreas { get; }
 }

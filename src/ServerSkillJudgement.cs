@@ -13,6 +13,14 @@ public class ServerSkillJudgement : ISkillJudgement
         stores.SkillDataStore.OnPlaySkill += onPlaySkill;
         var pineBomb = stores.SyncStageObjects?.PineBombDataStore;
         if (pineBomb != null) pineBomb.OnTriggerEnteredBlastPlayer += (blast, col) => skillHit(blast.ActEntryNumber, col);
+        foreach (var area in stores.SyncStageObjects?.TsubakiInvideDataStore?.SkillEffectAreas ?? new ISkillEffectArea[0])
+            area.OnTriggerEnterPlayer += onAreaEntered;
+    }
+
+    // An attack area downs the players of the other team it reaches.
+    private void onAreaEntered(ISkillEffectArea area, Collider collider)
+    {
+        if (area.EffectType == GameConstants.AreaEffectType.Attack) skillHit(area.ActivatePlayerEntryNumber, collider);
     }
 
     public void Use(int entryNumber, IChaseBattleInput input) => stores.SkillDataStore.OnServerInputUpdate(entryNumber, input);
@@ -30,6 +38,10 @@ public class ServerSkillJudgement : ISkillJudgement
         {
             case GameConstants.SkillType.PineBomb:
                 stage.PineBombDataStore?.ActivateBombs(Mathf.Max(1, level(entryNumber, skillId)), entryNumber, unit.Rigidbody);
+                break;
+            // The skill each area declares: Tsubaki's invide areas are Mei_Skill_2.
+            case GameConstants.SkillType.Mei_Skill_2:
+                stage.TsubakiInvideDataStore?.Activate(entryNumber, null);
                 break;
         }
     }

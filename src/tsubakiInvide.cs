@@ -141,8 +141,9 @@ public class TsubakiInvide : MonoBehaviour, ISkillEffectArea
         ActivateArea();
 
         yield return new WaitForSeconds(DURATION_TIME);
-        // Deactivate sets flowCoroutine to null while this coroutine keeps running, so a later
+        // flowCoroutine is cleared first, so Deactivate does not stop this coroutine and a later
         // Activate cannot stop this tail; it hides the warning and particles 1.1 s later.
+        flowCoroutine = null;
         Deactivate();
 
         yield return new WaitForSeconds(1.1f);

@@ -145,6 +145,7 @@ public class BattleTests
         new GameObject("UIFrame").AddComponent<UIFrame>();
         BuildItemObjects();
         BuildPineBombs();
+        BuildTsubakiInvide();
         var gate = new GameObject("EscapeButton");
         gate.transform.position = new Vector3(40, 0, 40);
         gate.AddComponent<BoxCollider>().isTrigger = true;
@@ -212,6 +213,21 @@ public class BattleTests
         Set(ds, "PineBomb", bomb);
         Set(ds, "PineBombBlast", blast);
         store.SetActive(true);
+    }
+
+    // Tsubaki's invide pool: an omen, then a 3 m hit area, on a kinematic body.
+    static void BuildTsubakiInvide()
+    {
+        var hit = Part<BoxCollider>("ColObj");
+        hit.isTrigger = true;
+        hit.size = Vector3.one * 3f;
+        var area = Prefab<TsubakiInvide>("TsubakiInvide", ("ColObj", hit), ("CpuControl", Part<BoxCollider>("CpuControl")), ("actParticle", Part<ParticleSystem>("act")));
+        var omen = new GameObject("Omen");
+        omen.transform.SetParent(area.transform, false);
+        Set(area, "OmenObj", omen);
+        area.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        var store = new GameObject("TsubakiInvideDataStore").AddComponent<TsubakiInvideDataStore>();
+        Set(store, "tsubakiInvidePrefab", area);
     }
 
     // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
@@ -533,6 +549,38 @@ public class BattleTests
         Assert.Equal(0, escape.ServerGetFirstEscapeEntryNumber());
         Assert.NotNull(result);
         Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+    }
+
+    // J15 skills, area attacks: Tsubaki's invide picks the runner ahead, warns over it, and 0.8 s later its hit area downs
+    // the runner, credited to the user.
+    [Fact]
+    public void TsubakiInvideDownsTheRunnerAhead()
+    {
+        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.Mei_Skill_2, 1, 2, 1));
+        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        units[0].Rigidbody.position = new Vector3(0, 0, 50);
+        units[1].Rigidbody.position = new Vector3(0, 0, 53f);
+        int downedBy = -1;
+        m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
+        m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
+        var press = new NetworkingPlayerInput();
+        press.IsButtonPress[3] = true;
+        var input = new NetworkingSyncPlayerInput();
+        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+
+        m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
+        Engine.Run(1);
+        var area = Assert.Single(UnityEngine.Object.FindObjectsOfType<TsubakiInvide>(), a => a.ActivatePlayerEntryNumber == 0);
+        Assert.Equal(1, area.TargetPlayerEntryNumber);
+        Engine.Run(40);
+        Assert.Equal(-1, downedBy);
+        RunUntil(() => downedBy >= 0, 30);
+        Assert.Equal(0, downedBy);
+        Engine.Run(20);
+        Assert.Equal(-1, area.ActivatePlayerEntryNumber);
+        Assert.True(area.transform.Find("Omen").gameObject.activeSelf);
+        Engine.Run(70);
+        Assert.False(area.transform.Find("Omen").gameObject.activeSelf);
     }
 
     static IEnumerable<string> LoadedScenes()
