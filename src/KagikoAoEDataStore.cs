@@ -126,8 +126,8 @@ public class KagikoAoEDataStore : MonoBehaviour, IKagikoAoEDataStore
         // id must lie in 0..2 and level must be at least 1, or these lookups throw.
         var effect = kagikoAoEs[id];
         effect.Activate(id, actEntryNumber, aoeEffectTable[level - 1], position, direction);
-        // Reusing a slot that is still active adds it to the list a second time.
-        activeKagikoAoEList.Add(effect);
+        // A slot re-used while still active stays in the list once.
+        if (!activeKagikoAoEList.Contains(effect)) activeKagikoAoEList.Add(effect);
     }
 
     private void deactivateEffect(int id)

@@ -160,9 +160,8 @@ public class KurehaIssenDataStore : MonoBehaviour, IKurehaIssenDataStore
         // aimed.
         this.kurehaIseenOmenObjs.FirstOrDefault(x => x.ActPlayerEntryNumber == actEntryNumber)?.UnFollow();
 
-        // Re-using a slot still in the list adds it twice, and LateUpdate then ages it twice per
-        // frame.
-        this.activeSkillList.Add(skillObj);
+        // A slot re-used while still in the list stays in it once.
+        if (!this.activeSkillList.Contains(skillObj)) this.activeSkillList.Add(skillObj);
     }
 
     // エフェクト停止

@@ -323,13 +323,13 @@ public class PineBombDataStore : MonoBehaviour, IPineBombDataStore
     }
     
     /// <summary>
-    /// A blast touching another bomb queues that bomb, so explosions chain through later frames. If
-    /// the collider is not one of the pooled bombs, b is null and this throws.
+    /// A blast touching another bomb queues that bomb, so explosions chain through later frames. A
+    /// collider that is not one of the pooled bombs is ignored.
     /// </summary>
     private void onTriggerEnteredBomb(PineBombBlast blast, Collider collider)
     {
         var b = pineBombs.FirstOrDefault(bomb => bomb.gameObject == collider.gameObject);
-        IgniteBomb(b.Id);
+        if (b != null) IgniteBomb(b.Id);
     }
 
     /// <summary>

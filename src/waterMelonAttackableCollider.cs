@@ -56,9 +56,6 @@ public class WaterMelonAttackableCollider : MonoBehaviour, IBreakableObject
         if (other.tag == "Player")
         {
             Damage(999);
-            // Damage(999) already fired the callback if life was left, so this raises it a second
-            // time.
-            OnTriggerDistoract?.Invoke();
         }
     }
 }

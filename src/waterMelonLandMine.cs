@@ -101,8 +101,6 @@ public class WaterMelonLandMine : MonoBehaviour, IWaterMelonLandMine
         if (other.tag == "Player")
         {
             Debug.Log($"{GetType()} is Player");
-            // The exit also raises the entered callback.
-            OnTriggerEnteredPlayer?.Invoke(this, other);
             if (enteringPlayerList.Contains(other))
             {
                 enteringPlayerList.Remove(other);
