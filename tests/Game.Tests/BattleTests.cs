@@ -583,6 +583,36 @@ public class BattleTests
         Assert.False(area.transform.Find("Omen").gameObject.activeSelf);
     }
 
+    // Tsubaki's target: the nearest runner that is within 8 m or within 30 degrees ahead; with none such, the nearest.
+    [Fact]
+    public void TsubakiTargetsNearestRunnerCloseOrAhead()
+    {
+        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1, 3, 5 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.Mei_Skill_2, 1, 2, 1));
+        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        var press = new NetworkingPlayerInput();
+        press.IsButtonPress[3] = true;
+        var input = new NetworkingSyncPlayerInput();
+        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+        int target(Vector3 p1, Vector3 p3, Vector3 p5)
+        {
+            units[0].Rigidbody.position = new Vector3(0, 0, 50);
+            units[1].Rigidbody.position = p1;
+            units[3].Rigidbody.position = p3;
+            units[5].Rigidbody.position = p5;
+            m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
+            m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
+            Engine.Run(1);
+            var area = UnityEngine.Object.FindObjectsOfType<TsubakiInvide>().Single(a => a.ActivatePlayerEntryNumber == 0);
+            int t = area.TargetPlayerEntryNumber;
+            area.Deactivate();
+            return t;
+        }
+
+        Assert.Equal(3, target(new Vector3(0, 0, 38), new Vector3(0, 0, 70), new Vector3(30, 0, 50)));
+        Assert.Equal(1, target(new Vector3(0, 0, 44), new Vector3(0, 0, 70), new Vector3(30, 0, 50)));
+        Assert.Equal(1, target(new Vector3(0, 0, 38), new Vector3(20, 0, 30), new Vector3(30, 0, 50)));
+    }
+
     static IEnumerable<string> LoadedScenes()
     {
         for (int i = 0; i < SceneManager.sceneCount; i++) yield return SceneManager.GetSceneAt(i).name;
