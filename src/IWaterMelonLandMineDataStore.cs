@@ -11,4 +11,5 @@ public interface IWaterMelonLandMineDataStore
     void ActivateBlast(int id);
     void Init(IGameMainDataStores iGMDS);
     void Activate(int level, int actor, Rigidbody rb);
+    ISkillEffectArea[] SkillEffectAreas { get; }
 }

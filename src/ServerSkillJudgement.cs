@@ -15,6 +15,13 @@ public class ServerSkillJudgement : ISkillJudgement
         if (pineBomb != null) pineBomb.OnTriggerEnteredBlastPlayer += (blast, col) => skillHit(blast.ActEntryNumber, col);
         foreach (var area in stores.SyncStageObjects?.TsubakiInvideDataStore?.SkillEffectAreas ?? new ISkillEffectArea[0])
             area.OnTriggerEnterPlayer += onAreaEntered;
+        var landMine = stores.SyncStageObjects?.WaterMelonLandMineDataStore;
+        if (landMine != null)
+        {
+            // A mine broken by a touch or damage blows up.
+            landMine.OnAttacked += mine => landMine.ActivateBlast(mine.Id);
+            foreach (var area in landMine.SkillEffectAreas ?? new ISkillEffectArea[0]) area.OnTriggerEnterPlayer += onAreaEntered;
+        }
     }
 
     // An attack area downs the players of the other team it reaches.
@@ -42,6 +49,9 @@ public class ServerSkillJudgement : ISkillJudgement
             // The skill each area declares: Tsubaki's invide areas are Mei_Skill_2.
             case GameConstants.SkillType.Mei_Skill_2:
                 stage.TsubakiInvideDataStore?.Activate(entryNumber, null);
+                break;
+            case GameConstants.SkillType.Lemon_Skill_3:
+                stage.WaterMelonLandMineDataStore?.Activate(Mathf.Max(1, level(entryNumber, skillId)), entryNumber, unit.Rigidbody);
                 break;
         }
     }

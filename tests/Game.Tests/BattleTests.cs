@@ -146,6 +146,7 @@ public class BattleTests
         BuildItemObjects();
         BuildPineBombs();
         BuildTsubakiInvide();
+        BuildLandMines();
         var gate = new GameObject("EscapeButton");
         gate.transform.position = new Vector3(40, 0, 40);
         gate.AddComponent<BoxCollider>().isTrigger = true;
@@ -228,6 +229,30 @@ public class BattleTests
         area.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         var store = new GameObject("TsubakiInvideDataStore").AddComponent<TsubakiInvideDataStore>();
         Set(store, "tsubakiInvidePrefab", area);
+    }
+
+    // The watermelon land mines: a mine whose breakable part is armed once nobody stands on it, and a 3 m blast.
+    static void BuildLandMines()
+    {
+        var attackable = Part<WaterMelonAttackableCollider>("attackable");
+        attackable.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        var body = Part<BoxCollider>("objCol");
+        var mine = Prefab<WaterMelonLandMine>("LandMine", ("attackableCol", attackable), ("objCol", body));
+        mine.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        mine.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        var hit = Part<BoxCollider>("ColObj");
+        hit.isTrigger = true;
+        hit.size = Vector3.one * 6f;
+        var blast = Prefab<WaterMelonLandMineBlast>("LandMineBlast", ("ColObj", hit), ("actParticle", Part<ParticleSystem>("act")));
+        blast.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        hit.gameObject.SetActive(false);
+        mine.gameObject.SetActive(false);
+        var store = new GameObject("WaterMelonLandMineDataStore");
+        store.SetActive(false);
+        var ds = store.AddComponent<WaterMelonLandMineDataStore>();
+        Set(ds, "waterMelonLandMinePrefab", mine);
+        Set(ds, "waterMelonLandMineBlastPrefab", blast);
+        store.SetActive(true);
     }
 
     // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
@@ -611,6 +636,41 @@ public class BattleTests
         Assert.Equal(3, target(new Vector3(0, 0, 38), new Vector3(0, 0, 70), new Vector3(30, 0, 50)));
         Assert.Equal(1, target(new Vector3(0, 0, 44), new Vector3(0, 0, 70), new Vector3(30, 0, 50)));
         Assert.Equal(1, target(new Vector3(0, 0, 38), new Vector3(20, 0, 30), new Vector3(30, 0, 50)));
+    }
+
+    // Watermelon land mine: laid under its user, it arms only once the user steps off; a runner of the other team
+    // touching the armed mine breaks it and the blast downs the runner, credited to the mine's owner.
+    [Fact]
+    public void LandMineArmsWhenSteppedOffThenBlastsRunner()
+    {
+        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.Lemon_Skill_3, 1, 2, 1));
+        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        units[0].Rigidbody.position = new Vector3(0, 0, 50);
+        units[1].Rigidbody.position = new Vector3(0, 0, 60);
+        int downedBy = -1;
+        m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
+        m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
+        var press = new NetworkingPlayerInput();
+        press.IsButtonPress[3] = true;
+        var input = new NetworkingSyncPlayerInput();
+        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+
+        m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
+        Engine.Run(2);
+        var mine = Assert.Single(UnityEngine.Object.FindObjectsOfType<WaterMelonLandMine>(), x => x.ActEntryNumber == 0);
+        var armed = mine.transform.Find("attackable").gameObject;
+        Assert.Equal(new Vector3(0, 0, 50), mine.transform.position);
+        Assert.False(armed.activeSelf);
+
+        units[0].Rigidbody.position = new Vector3(0, 0, 40);
+        Engine.Run(2);
+        Assert.True(armed.activeSelf);
+        Assert.Equal(-1, downedBy);
+
+        units[1].Rigidbody.position = new Vector3(0.5f, 0, 50);
+        RunUntil(() => downedBy >= 0, 30);
+        Assert.Equal(0, downedBy);
+        Assert.False(mine.gameObject.activeSelf);
     }
 
     static IEnumerable<string> LoadedScenes()
