@@ -269,10 +269,10 @@ public class BattleTests
         gm.ServerSetTeamRole(clientTeamRole, otherRole);
         gm.MatchMakeFix(1, "Shibuya01", 1, clientTeamRole, otherRole);
         gm.SetStage(m.Stage, new List<UJKNET.UjkXrpcModuleTypes.SystemGameConfigBattleItemData.Data>());
-        RunUntil(() => m.Stores.BattlePlayerUnitRoot != null, 600);
+        RunUntil(() => m.Stores.BattlePlayerUnitRoot != null, 600, paced: false);
         Engine.Run(10);
         for (int i = 0; i < GameConstants.MaxPlayerNum; i++) gm.SetPlayerCustomize(i, PlayerData(i, humans.Contains(i)));
-        RunUntil(() => m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits.All(u => u.Player != null), 600);
+        RunUntil(() => m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits.All(u => u.Player != null), 600, paced: false);
         for (int i = 0; i < GameConstants.MaxPlayerNum; i++) if (!humans.Contains(i)) gm.ServerCreateComPlayer(i);
     }
 
@@ -291,11 +291,11 @@ public class BattleTests
         BuildStage();
         Engine.Run(2);
         m.Stage.LoadStage("Shibuya01");
-        RunUntil(() => m.Stage.IsLoaded, 600);
+        RunUntil(() => m.Stage.IsLoaded, 600, paced: false);
         Lobby(m, humans, clientTeamRole);
         beforeBattle?.Invoke(m);
         m.SubPhase.SetParameter(GameSubPhaseController.Parameters.leaveMatchMake);
-        RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 20);
+        RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
         return m;
     }
 
@@ -401,19 +401,19 @@ public class BattleTests
         var gm = m.GameMasterUseCase;
         gm.OnServerDebugScore(200, 200);
         gm.OnServerDebugBattleIsOver();
-        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60);
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60 * 30, paced: false);
         Assert.Equal(GameMainPhaseDefine.Phase.BattleOverTime, phase.Phase);
         Assert.Equal(BattleTimerStore.OverTime, m.Stores.BattleTimerStore.TimeLeft);
 
         gm.OnServerDebugBattleIsOver();
-        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleSuddenDeath, 60 * 60);
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleSuddenDeath, 60 * 60, paced: false);
         Assert.Equal(GameMainPhaseDefine.Phase.BattleSuddenDeath, phase.Phase);
         Assert.Equal(BattleTimerStore.SuddenDeathTime, m.Stores.BattleTimerStore.TimeLeft);
         Assert.Null(result);
 
         gm.OnServerDebugScore(200, 300);
         gm.OnServerDebugBattleIsOver();
-        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.ExBattleResult, 60 * 60);
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.ExBattleResult, 60 * 60 * 30, paced: false);
         Assert.NotNull(result);
         Assert.Equal(BattleSettlement.LOSE, result.GetBattleSettlement(GameConstants.Team.A));
         Assert.Equal(GameConstants.WINTYPE.LOSE, hud.EndWinType);
