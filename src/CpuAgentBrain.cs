@@ -145,7 +145,8 @@ public class CpuAgentBrain : IDisposable
         ThinkLevel = Mathf.Clamp(personality.ThinkLevel + currentTurnTime / LevelUpSeconds, CpuPersonalityData.LevelMin, CpuPersonalityData.LevelMax);
     }
 
-    public void ForceChangeThinkLevel(int level) => ThinkLevel = level;
+    // A negative level releases a forced one: the personality's level comes back.
+    public void ForceChangeThinkLevel(int level) => ThinkLevel = level < 0 ? personality.ThinkLevel : level;
 
     public void Dispose()
     {
