@@ -96,7 +96,7 @@ public class MirokuThunderboltDataStore : MonoBehaviour, IMirokuThunderboltDataS
 		// Direction and origin are captured once, so strikes stay in a straight line even if the
 		// caster turns or moves during the sequence.
 		Vector3 actorForward = actorTransform.forward;
-		Vector3 actorPosition = actorTransform.localPosition;
+		Vector3 actorPosition = actorTransform.position;
 		float cycleCount = 1.0f;
 		foreach (var bolt in bolts)
 		{

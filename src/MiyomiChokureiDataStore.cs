@@ -150,10 +150,9 @@ public class MiyomiChokureiDataStore : MonoBehaviour, IMiyomiChokureiDataStore {
 	//========================================
 	//	アクティブ化
 	//----------------------------------------
+	// The server broadcasts the circles; every peer, the server included, generates them on receipt.
 	public void Activate(int entryNumber, int level, BattleTeamDefs.EntryTeam senderTeam, List<int> targetList) {
-		foreach(int targetEntryNumber in targetList) {
-			Generate(entryNumber, level, senderTeam, targetEntryNumber);
-		}
+		SendActivate(entryNumber, level, senderTeam, targetList);
 	}
 
 
