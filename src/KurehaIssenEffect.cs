@@ -70,9 +70,7 @@ public class KurehaIssenEffect : MonoBehaviour
 
     private void OnEnterAtackArea(Collider col)
     {
-        // Unlike the confuse path this call has no null check, so a damage hit with no listener
-        // throws.
-        this.OnTriggerEnteredPlayer(col, SkillEffectType.AddDamege);
+        this.OnTriggerEnteredPlayer?.Invoke(col, SkillEffectType.AddDamege);
     }
 
     private void OnEnterStunArea(Collider col)
