@@ -29,7 +29,7 @@ public class NetworkingSyncPlayerCharacterDataAccess : MonoBehaviour, IDataAcces
 	private bool _setuped = false;
 	private NetworkingEventHub eventHub;
 	private NetworkingSyncPlayerCharacterEntity networkingSyncPlayerCharacterEntity;
-	private IChaseBattleNetInput[] inputs = System.Linq.Enumerable.Range(0, MaxPlayerNum).Select(_ => (IChaseBattleNetInput)new NetworkingSyncPlayerInput()).ToArray();
+	private IChaseBattleNetInput[] inputs = Enumerable.Range(0, MaxPlayerNum).Select(_ => (IChaseBattleNetInput)new NetworkingSyncPlayerInput()).ToArray();
 	private readonly ChaseGame.CompositeDisposable m_composite = new ChaseGame.CompositeDisposable();
 	private Coroutine[] charaLoadCoroutines = new Coroutine[MaxPlayerNum];
 	private int[] charaLoadComplete = new int[MaxPlayerNum];
