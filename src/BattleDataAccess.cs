@@ -54,7 +54,7 @@ public class BattleDataAccess : MonoBehaviour, IDataAccessBattle, IDisposable
     /// Only these phases have counters. A client that reports any other phase is disconnected in
     /// onServerRecvStream, and NetSync called with any other phase throws a KeyNotFoundException.
     /// </summary>
-    private GameMainPhaseDefine.Phase[] netSyncPhases = new GameMainPhaseDefine.Phase[] { GameMainPhaseDefine.Phase.WairMemberMatching, GameMainPhaseDefine.Phase.WairCalibrateOni, GameMainPhaseDefine.Phase.WairCalibrateHito, GameMainPhaseDefine.Phase.WairDemoState };
+    private GameMainPhaseDefine.Phase[] netSyncPhases = new GameMainPhaseDefine.Phase[] { GameMainPhaseDefine.Phase.WairMemberMatching, GameMainPhaseDefine.Phase.WairCalibrateOni, GameMainPhaseDefine.Phase.WairCalibrateHito, GameMainPhaseDefine.Phase.WairDemoState, GameMainPhaseDefine.Phase.EntryDemoExit, GameMainPhaseDefine.Phase.BattleRoleChangeEnter, GameMainPhaseDefine.Phase.BattleRoleChanging, GameMainPhaseDefine.Phase.BattleRoleChangeExit };
 
     /// <summary>
     /// The phase being synced right now. onPhaseChange sets waitPhaseEnd when the phase store moves
@@ -314,6 +314,9 @@ public class BattleDataAccess : MonoBehaviour, IDataAccessBattle, IDisposable
     private void getGoalCutSceneModel(out GameObject modelGO, out int[] playerIndex, Action<GameObject, int[]> resultCallback)
     {
         int entryNumberGoal = GameMainDataStores.EscapeButtonStore.ServerGetFirstEscapeEntryNumber();
+        // A battle settled on time has no escaper: the client's player is shown, as the start cutscene does.
+        if (entryNumberGoal < 0)
+            entryNumberGoal = Math.Max(0, GameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber);
         IBattlePlayerUnit bpUnit = DataAccessNetworkingSyncPlayerCharacter.BattlePlayerUnitRoot.BattlePlayerUnit(entryNumberGoal);
         Debug.Log($"{GetType()} client {bpUnit.Player.ActiveModel.gameObject.name}:{bpUnit.Player.ActiveModel.transform.position}");
         modelGO = bpUnit.Player.ActiveModel;

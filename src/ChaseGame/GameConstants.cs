@@ -189,6 +189,7 @@ namespace ChaseGame
 
         public enum GimmickMotionType
         {
+            None,
             BigJump,
         }
 
@@ -206,7 +207,7 @@ namespace ChaseGame
             LOSE,
             ONI = LOSE,
             DRAW,
-            BOSS_WIN,
+            BOSS_WIN = LOSE,
         }
 
         public enum SETTLETYPE
