@@ -71,6 +71,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
         {
             unit.Player?.UpdateArrow(Time.fixedDeltaTime);
             if (isServer) move(unit);
+            if (isServer) unit.PlayerSkill006?.OnServerFixedUpdate();
             if (isServer && unit.RunDistance != null && unit.Rigidbody != null) unit.RunDistance.Add(unit.Rigidbody.position, false);
         }
         if (isServer) catchRunners();
@@ -84,6 +85,8 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
         var dir = new Vector3(input.GetHorizontal(), 0f, input.GetVertical());
         if (dir.sqrMagnitude > 1f) dir.Normalize();
         if (IsCutScene || unit.TeamMember == null || unit.TeamMember.IsDown) dir = Vector3.zero;
+        // A stunned body stands for its stun time.
+        if ((gameMainDataStores?.RuleJudgements?.Stun as ServerStunJudgement)?.StunTimeLeft(unit.EntryNumber) > 0f) dir = Vector3.zero;
         unit.Rigidbody.velocity = dir * RunSpeed * (unit.SpeedRate?.Value ?? 1f);
         if (dir != Vector3.zero) unit.Rigidbody.rotation = Quaternion.LookRotation(dir);
     }

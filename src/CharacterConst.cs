@@ -3,5 +3,7 @@ public static class CharacterConst
     public enum SkillID
     {
         LandMine = ChaseGame.GameConstants.SkillType.Lemon_Skill_3,
+        // The skill whose play starts Kureha's slash omen (KurehaIssenDataStore).
+        KurehaIssen = 11,
     }
 }

@@ -5,6 +5,7 @@ using ChaseGame;
 
 public interface IThrowSakuraMochiDataStore
 {
+    ISkillEffectArea[] SkillEffectAreas { get; }
     void Init(IGameMainDataStores iGMDS);
     void Dispose();
     void SendTsubakiInvidePosData(int actEntryNumber, Rigidbody rigidbody);

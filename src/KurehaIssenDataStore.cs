@@ -36,6 +36,7 @@ public class KurehaIssenDataStore : MonoBehaviour, IKurehaIssenDataStore
     private NetworkingEventHub eventHub;
     private NetworkingModulesControlEvent netControlEvent;
     private IGameMainDataStores gameMainDataStores;
+    private ISkillDataStore skillDataStore;
     private bool isGetEventHub = false;
 
     private void OnEnable()
@@ -67,8 +68,7 @@ public class KurehaIssenDataStore : MonoBehaviour, IKurehaIssenDataStore
 
     private void OnDisable() {
         if (this.isGetEventHub) {
-            var skill = this.gameMainDataStores.SkillDataStore;
-            skill.OnPlaySkill -= this.OnPlaySkill;
+            this.skillDataStore.OnPlaySkill -= this.OnPlaySkill;
 
             var event2 = this.eventHub.NetworkingModulesPresenterEventHub;
             event2.OnClientRecvStream -= this.ReceiveServerData;
@@ -78,6 +78,7 @@ public class KurehaIssenDataStore : MonoBehaviour, IKurehaIssenDataStore
     // 初期化処理
     public void Init(IGameMainDataStores iGMDS, ISkillDataStore iSDS) {
         this.gameMainDataStores = iGMDS;
+        this.skillDataStore = iSDS;
         iSDS.OnPlaySkill += this.OnPlaySkill;
 
         for (int i = 0; i < this.kurehaIseenOmenObjs.Length; i++)

@@ -31,6 +31,8 @@ public class KurehaIssenManager : MonoBehaviour, IKurehaIssenManager
         // Clamped at zero so the caller's "left <= 0" check ends the slash without a negative
         // time.
         this.LeftTime = this.LeftTime < deltaTime ? 0f : this.LeftTime - deltaTime;
+        // The slash travels EFFECT_DISTANCE ahead over its life.
+        this.kurehaIssenEffect.Move(EFFECT_DISTANCE * (1f - this.LeftTime / LIFE_TIME));
         return this.LeftTime;
     }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using ChaseGame;
 using UnityEngine;
 
@@ -22,12 +23,65 @@ public class ServerSkillJudgement : ISkillJudgement
             landMine.OnAttacked += mine => landMine.ActivateBlast(mine.Id);
             foreach (var area in landMine.SkillEffectAreas ?? new ISkillEffectArea[0]) area.OnTriggerEnterPlayer += onAreaEntered;
         }
+        // Kureha's slash downs with its blade and stuns with its confusing edge.
+        var kureha = stores.SyncStageObjects?.KurehaIssenDataStore;
+        if (kureha != null) kureha.OnTriggerEnteredPlayer += (slash, col, effect) =>
+        {
+            if (effect == SkillEffectType.AddDamege) skillHit(slash.ActEntryNumber, col);
+            else stun(slash.ActEntryNumber, col, ConfusionTime);
+        };
+        var miroku = stores.SyncStageObjects?.MirokuThunderboltDataStore;
+        if (miroku != null)
+        {
+            foreach (var area in miroku.SkillAtttackEffectAreas) area.OnTriggerEnterPlayer += onAreaEntered;
+            foreach (var area in miroku.SkillSpeedChangeAreaEffectAreas)
+            {
+                area.OnTriggerEnterPlayer += onAreaEntered;
+                area.OnTriggerExitPlayer += (a, col) => slow(a, col, 1f);
+            }
+        }
+        foreach (var area in stores.SyncStageObjects?.ThrowSakuraMochiDataStore?.SkillEffectAreas ?? new ISkillEffectArea[0])
+            area.OnTriggerEnterPlayer += onAreaEntered;
+        // Everyone inside a Miyomi circle when it closes is held for the skill's effect time.
+        var miyomi = stores.SyncStageObjects?.MiyomiChokureiDataStore;
+        if (miyomi != null) miyomi.OnSkillActivate += (col, actor, lv) =>
+            stun(actor, col, MasterDataManager.GetInstance().SkillData.GetSkillData(GameConstants.SkillType.MiyomiChokurei)?.GetEffect2(lv) ?? 0f);
     }
+
+    // The stun of Kureha's confusing edge, in seconds.
+    public const float ConfusionTime = 2f;
 
     // An attack area downs the players of the other team it reaches.
     private void onAreaEntered(ISkillEffectArea area, Collider collider)
     {
-        if (area.EffectType == GameConstants.AreaEffectType.Attack) skillHit(area.ActivatePlayerEntryNumber, collider);
+        switch (area.EffectType)
+        {
+            case GameConstants.AreaEffectType.Attack: skillHit(area.ActivatePlayerEntryNumber, collider); break;
+            // A lightning strike or a sakura mochi stuns for its first effect value in seconds.
+            case GameConstants.AreaEffectType.Lightning:
+            case GameConstants.AreaEffectType.float1: stun(area.ActivatePlayerEntryNumber, collider, area.EffectValues.x); break;
+            // Miroku's field slows by its first effect value while the player stays in it.
+            case GameConstants.AreaEffectType.Mingdi: slow(area, collider, 1f + area.EffectValues.x); break;
+        }
+    }
+
+    private IBattlePlayerUnit enemy(int actEntryNumber, Collider collider)
+    {
+        var target = collider != null ? collider.GetComponentInParent<BattlePlayerUnit>() : null;
+        var actor = stores.BattlePlayerUnitRoot?.BattlePlayerUnit(actEntryNumber);
+        return target != null && actor != null && target.TeamMember.Team != actor.TeamMember.Team ? target : null;
+    }
+
+    private void stun(int actEntryNumber, Collider collider, float time)
+    {
+        var target = enemy(actEntryNumber, collider);
+        if (target != null && !target.TeamMember.IsDown) stores.RuleJudgements.Stun?.Stun(actEntryNumber, target.EntryNumber, time);
+    }
+
+    private void slow(ISkillEffectArea area, Collider collider, float rate)
+    {
+        var target = enemy(area.ActivatePlayerEntryNumber, collider);
+        if (target != null) (stores.RuleJudgements.SpeedrateNonMultiplayUpJudgement as SpeedrateNonMultiplayUpJudgement)?.SetValue(target.EntryNumber, rate);
     }
 
     public void Use(int entryNumber, IChaseBattleInput input) => stores.SkillDataStore.OnServerInputUpdate(entryNumber, input);
@@ -52,6 +106,24 @@ public class ServerSkillJudgement : ISkillJudgement
                 break;
             case GameConstants.SkillType.Lemon_Skill_3:
                 stage.WaterMelonLandMineDataStore?.Activate(Mathf.Max(1, level(entryNumber, skillId)), entryNumber, unit.Rigidbody);
+                break;
+            // Kureha's omen starts from the skill store; the unit aims while the button is held and slashes on release.
+            case (GameConstants.SkillType)CharacterConst.SkillID.KurehaIssen:
+                unit.PlayerSkill006?.Start(entryNumber, Mathf.Max(1, level(entryNumber, skillId)));
+                break;
+            case GameConstants.SkillType.QIN_MIROKULIGHTNING:
+                stage.MirokuThunderboltDataStore?.Activate(entryNumber, unit.Rigidbody.transform, null);
+                break;
+            // One circle chases each opponent still up (the debug toggle aims at the user's own team).
+            case GameConstants.SkillType.MiyomiChokurei:
+                var team = unit.TeamMember.Team;
+                bool own = stores.SkillDataStore.SkillMiyomiChokurei.IsTargetOwnTeam;
+                var targets = stores.BattleTeamStore.Members.Where(x => (x.Team == team) == own && !x.IsDown).Select(x => x.EntryNumber).ToList();
+                stage.MiyomiChokureiDataStore?.Activate(entryNumber, Mathf.Max(1, level(entryNumber, skillId)), team, targets);
+                break;
+            // The skill the sakura mochi declares.
+            case GameConstants.SkillType.TsubakiInvite:
+                stage.ThrowSakuraMochiDataStore?.Activate(entryNumber, null);
                 break;
         }
     }

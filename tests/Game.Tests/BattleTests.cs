@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
-public class BattleTests
+public partial class BattleTests
 {
     public BattleTests() => Engine.Reset();
 
@@ -120,9 +120,14 @@ public class BattleTests
         return m;
     }
 
+    // Skill pools a test adds to the next stage's content.
+    static Action stageSkills;
+
     // The stage scene's content the battle reads: start points for each role, the CPU manager, the escape button.
     static void BuildStage()
     {
+        stageSkills?.Invoke();
+        stageSkills = null;
         var root = new GameObject("RespawnPoints");
         foreach (var (name, user) in new[] { ("Oni", RespawnPoint.User.Chaser), ("Hito", RespawnPoint.User.Getter) })
         {

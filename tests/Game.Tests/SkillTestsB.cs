@@ -1,0 +1,231 @@
+using System.Linq;
+using ChaseGame;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public partial class BattleTests
+{
+    // J15, the second half of the skills: Kureha's issen, Miroku's thunderbolt, Miyomi's chokurei and the sakura mochi,
+    // each played by a chaser in a single-mode battle (the battle's helpers above), its pool built as the stage holds it.
+    public class SkillTestsB
+    {
+        public SkillTestsB() => Engine.Reset();
+
+        // Prefabs stay out of the scene: under an inactive holder they neither wake nor touch anything, their clones do.
+        static T Held<T>(T prefab) where T : Component
+        {
+            var holder = GameObject.Find("Prefabs") ?? new GameObject("Prefabs");
+            holder.SetActive(false);
+            prefab.transform.SetParent(holder.transform, false);
+            return prefab;
+        }
+
+        static BoxCollider Trigger(string name, Vector3 size)
+        {
+            var c = Part<BoxCollider>(name);
+            c.isTrigger = true;
+            c.size = size;
+            return c;
+        }
+
+        // Kureha's pool: slashes whose blade and confusing edge are 3 m boxes, and the omens of 17 ground tiles.
+        static void BuildKureha()
+        {
+            var blade = Trigger("hit", new Vector3(3, 2, 2)).gameObject.AddComponent<KurehaIssenEffectHitBox>();
+            var edge = Trigger("confuse", new Vector3(3, 2, 2)).gameObject.AddComponent<KurehaIssenEffectHitBox>();
+            var effect = Prefab<KurehaIssenEffect>("effect", ("hitBoxCollider", blade), ("confuseHitBoxCollider", edge));
+            Set(effect, "effectObjs", new KurehaIssenParticleEffect[0]);
+            var slash = Prefab<KurehaIssenManager>("KurehaIssen", ("kurehaIssenEffect", effect));
+            slash.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            var omen = Prefab<KurehaIssenOmen>("omen", ("KurehaIssenOmenGroundPrefab", Part<KurehaIssenOmenGround>("ground")));
+            Set(omen, "particleSystems", new ParticleSystem[0]);
+            var omens = Prefab<KurehaIseenOmenManager>("KurehaOmen", ("kurehaIssenOmenPrefab", omen));
+            var store = new GameObject("KurehaIssenDataStore");
+            store.SetActive(false);
+            var ds = store.AddComponent<KurehaIssenDataStore>();
+            Set(ds, "KurehaIssenPefab", Held(slash));
+            Set(ds, "KurehaIseenOmenPrefabs", Held(omens));
+            store.SetActive(true);
+        }
+
+        // Miroku's strikes (omen, a 3 m lightning, a 6 m slowing field) and the static ground they fall on, 1 m down.
+        static void BuildMiroku()
+        {
+            var ground = new GameObject("Ground");
+            ground.transform.position = new Vector3(0, -1.5f, 0);
+            ground.AddComponent<BoxCollider>().size = new Vector3(400, 1, 400);
+            ground.AddComponent<StageObjectAttribute>().type = StageObjectType.StaticCollider;
+            var lightning = Trigger("lightning", new Vector3(3, 4, 3)).gameObject.AddComponent<MirokuThunderboltLightning>();
+            Set(lightning, "lightningCollider", lightning.GetComponent<Collider>());
+            Set(lightning, "particles", new System.Collections.Generic.List<ParticleSystem>());
+            var field = Trigger("field", new Vector3(6, 4, 6)).gameObject.AddComponent<MirokuThunderboltField>();
+            Set(field, "fieldCollider", field.GetComponent<Collider>());
+            Set(field, "fieldAnimator", field.gameObject.AddComponent<Animator>());
+            Set(field, "particles", new System.Collections.Generic.List<ParticleSystem>());
+            var omen = Prefab<MirokuThunderboltOmen>("omen");
+            Set(omen, "omenParticle", new System.Collections.Generic.List<ParticleSystem>());
+            var bolt = Prefab<MirokuThunderbolt>("MirokuThunderbolt", ("thunderboltOmen", omen), ("thunderboltLightning", lightning), ("thunderboltField", field));
+            bolt.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            var store = new GameObject("MirokuThunderboltDataStore");
+            store.SetActive(false);
+            Set(store.AddComponent<MirokuThunderboltDataStore>(), "MirokuThunderboltPrefab", Held(bolt));
+            store.SetActive(true);
+        }
+
+        // Miyomi's circles: a 3 m trigger on a moving body.
+        static void BuildMiyomi()
+        {
+            var circle = Held(new GameObject("MiyomiCircle").transform).gameObject.AddComponent<MiyomiChokureiChaseObject>();
+            var anim = Part<Animator>("anim");
+            anim.transform.SetParent(circle.transform, false);
+            Set(circle, "animator", anim);
+            circle.gameObject.AddComponent<Rigidbody>();
+            var col = circle.gameObject.AddComponent<BoxCollider>();
+            col.isTrigger = true;
+            col.size = new Vector3(3, 2, 3);
+            var store = new GameObject("MiyomiChokureiDataStore").AddComponent<MiyomiChokureiDataStore>();
+            Set(store, "circleObject", circle);
+        }
+
+        // The sakura mochi: a small thrown body whose hit trigger is 0.4 m, at its front.
+        static void BuildSakuraMochi()
+        {
+            var hit = Trigger("hit", Vector3.one * 0.4f);
+            hit.center = new Vector3(0, 0, 0.3f);
+            var mochi = Prefab<ThrowSakuraMochi>("SakuraMochi", ("hitParticle", Part<ParticleSystem>("hitParticle")),
+                ("hitCollider", hit), ("objCollider", Part<BoxCollider>("obj")));
+            var model = new GameObject("model");
+            model.transform.SetParent(mochi.transform, false);
+            Set(mochi, "sakuraMochi", model);
+            Set(mochi, "rigid", mochi.gameObject.AddComponent<Rigidbody>());
+            Set(new GameObject("ThrowSakuraMochiDataStore").AddComponent<ThrowSakuraMochiDataStore>(), "throwSakuraMochiPrefab", Held(mochi));
+        }
+
+        // A battle where the client (entry 0, a chaser facing +z at z 50) holds the given skill with a full gauge, and the
+        // runner of entry 1, a human standing still, is at z 50 + ahead.
+        static Match Battle(System.Action pool, int skill, float ahead)
+        {
+            stageSkills = pool;
+            var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, skill, 1, 2, 1));
+            var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+            units[0].Rigidbody.position = new Vector3(0, 0, 50);
+            units[0].Rigidbody.rotation = Quaternion.identity;
+            units[1].Rigidbody.position = new Vector3(0, 0, 50 + ahead);
+            m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
+            return m;
+        }
+
+        static void Use(Match m)
+        {
+            var press = new NetworkingPlayerInput();
+            press.IsButtonPress[3] = true;
+            var input = new NetworkingSyncPlayerInput();
+            input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+            m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
+        }
+
+        static float Stun(Match m, int entry) => ((ServerStunJudgement)m.Stores.RuleJudgements.Stun).StunTimeLeft(entry);
+
+        // Kureha: the skill shows the omen over the user; the button let go, the unit fires and the slash, broadcast by
+        // the server, runs 25 m ahead in 0.5 s: its blade downs the runner 10 m ahead, credited to the user, its edge
+        // stuns it; then slash and omen end.
+        [Fact]
+        public void KurehaIssenSlashDownsRunnerAhead()
+        {
+            var m = Battle(BuildKureha, (int)CharacterConst.SkillID.KurehaIssen, 10f);
+            int downedBy = -1;
+            m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
+            var omen = UnityEngine.Object.FindObjectsOfType<KurehaIseenOmenManager>().Where(x => x.name.Contains("Clone")).ToArray();
+            Assert.DoesNotContain(omen, x => x.IsActive);
+
+            Use(m);
+            var aiming = Assert.Single(omen, x => x.IsActive);
+            Assert.Equal(0, aiming.ActPlayerEntryNumber);
+            Engine.Run(2);
+            var state = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Player.StateBehaviour;
+            Assert.Equal(PlayerCharaStateKey.STATE_HASH_UNIQUESKILL006FIRE, state.CurrentHash);
+            var slash = Assert.Single(UnityEngine.Object.FindObjectsOfType<KurehaIssenEffectHitBox>(), x => x.name.StartsWith("hit") && x.gameObject.activeInHierarchy);
+            RunUntil(() => downedBy >= 0, 30);
+            Assert.Equal(0, downedBy);
+            Assert.True(Stun(m, 1) > 0f);
+            Assert.True(slash.transform.position.z > 59f);
+            Engine.Run(30);
+            Assert.False(slash.gameObject.activeInHierarchy);
+            Assert.False(aiming.IsActive);
+        }
+
+        // Miroku: four strikes fall 10, 20, 30 and 40 m ahead on the ground, 0.2 s apart; after the 1.25 s omen the first
+        // lightning stuns the runner 10 m ahead for 3 s and its field slows it while it stays inside.
+        [Fact]
+        public void MirokuThunderboltStunsAndSlowsRunnerAhead()
+        {
+            var m = Battle(BuildMiroku, (int)GameConstants.SkillType.QIN_MIROKULIGHTNING, 10f);
+            var speed = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(1).SpeedRate;
+            var bolts = UnityEngine.Object.FindObjectsOfType<MirokuThunderbolt>().Where(x => x.name.Contains("Clone")).ToArray();
+
+            Use(m);
+            Engine.Run(50);
+            var used = bolts.Where(x => x.ActivatePlayerEntryNumber == 0).OrderBy(x => x.transform.position.z).ToArray();
+            Assert.Equal(new[] { 60f, 70f, 80f, 90f }, used.Select(x => Mathf.Round(x.transform.position.z)));
+            Assert.All(used, x => Assert.Equal(-1f, x.transform.position.y, 3));
+            Assert.Equal(0f, Stun(m, 1));
+
+            RunUntil(() => Stun(m, 1) > 0f, 60);
+            Assert.InRange(Stun(m, 1), 2.9f, 3.01f);
+            Engine.Run(2);
+            Assert.Equal(0.85f, speed.Value, 3);
+            m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(1).Rigidbody.position = new Vector3(20, 0, 60);
+            Engine.Run(2);
+            Assert.Equal(1f, speed.Value);
+        }
+
+        // Miyomi: a circle appears on each runner still up and chases it; after 3 s the runner inside is held for the
+        // skill's effect time (5 s at level 1) and the circles are gone; the user's own team is left alone.
+        [Fact]
+        public void MiyomiChokureiCirclesHoldRunnersAfterThreeSeconds()
+        {
+            var m = Battle(BuildMiyomi, (int)GameConstants.SkillType.MiyomiChokurei, 5f);
+            var pool = UnityEngine.Object.FindObjectOfType<MiyomiChokureiDataStore>().transform;
+            var circles = Enumerable.Range(0, 20).Select(i => pool.GetChild(i).GetComponent<MiyomiChokureiChaseObject>()).ToArray();
+
+            Use(m);
+            Engine.Run(2);
+            Assert.Equal(3, circles.Count(x => x.gameObject.activeSelf));
+            var runner = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(1).Rigidbody;
+            runner.position += new Vector3(1, 0, 0);
+            Engine.Run(150);
+            Assert.Equal(0f, Stun(m, 1));
+            Assert.Contains(circles, x => x.gameObject.activeSelf && (x.transform.position - runner.position).magnitude < 1.5f);
+
+            RunUntil(() => Stun(m, 1) > 0f, 60);
+            Assert.InRange(Stun(m, 1), 4.9f, 5.01f);
+            Assert.Equal(0f, Stun(m, 0));
+            Engine.Run(60);
+            Assert.DoesNotContain(circles, x => x.gameObject.activeSelf);
+        }
+
+        // Sakura mochi: thrown ahead at 15 m/s by the server's broadcast, it stops on the runner 5 m ahead and stuns it
+        // for 1 s; the slot is freed a second later.
+        [Fact]
+        public void SakuraMochiStopsOnRunnerAndStunsIt()
+        {
+            var m = Battle(BuildSakuraMochi, (int)GameConstants.SkillType.TsubakiInvite, 5f);
+
+            Use(m);
+            Engine.Run(1);
+            var mochi = Assert.Single(UnityEngine.Object.FindObjectsOfType<ThrowSakuraMochi>(), x => x.ActivatePlayerEntryNumber == 0);
+            Assert.Equal(0f, Stun(m, 1));
+            RunUntil(() => Stun(m, 1) > 0f, 40);
+            Assert.InRange(Stun(m, 1), 0.9f, 1.01f);
+            Engine.Run(2);
+            float z = mochi.transform.position.z;
+            Assert.InRange(z, 54f, 55.5f);
+            Engine.Run(10);
+            Assert.Equal(z, mochi.transform.position.z);
+            Engine.Run(60);
+            Assert.False(mochi.gameObject.activeSelf);
+            Assert.Equal(-1, mochi.ActivatePlayerEntryNumber);
+        }
+    }
+}
