@@ -42,6 +42,9 @@ public class BattleTeamStore : IBattleTeamStore
     public int ClientPlayerEntryNumber { get; set; } = -1;
     public IBattleTeamMember[] Members => members;
     public int DownRemain { get; private set; } = DownCountMax;
+    // Each team's downs while it runs (sakasama rules may change them); DownRemain starts from the runners' count.
+    private readonly int[] respawnCounts = { DownCountMax, DownCountMax };
+    private int runnersRespawnCount => respawnCounts[(int)(System.Array.Find(members, m => m.Role == GameConstants.Role.Hito)?.Team ?? BattleTeamDefs.EntryTeam.TeamA)];
     public BattleTeamDefs.EntryTeam SecondAttackTeam { get; private set; } = BattleTeamDefs.EntryTeam.TeamB;
 
     public Action<int, int, int> OnDown { get; set; }
@@ -68,7 +71,7 @@ public class BattleTeamStore : IBattleTeamStore
             m.Role = m.Team == BattleTeamDefs.EntryTeam.TeamA ? teamARole : teamBRole;
             m.NextRole = m.Role == GameConstants.Role.Oni ? GameConstants.Role.Hito : GameConstants.Role.Oni;
         }
-        DownRemain = DownCountMax;
+        DownRemain = runnersRespawnCount;
         OnServerChangeTeamRole?.Invoke(this);
     }
 
@@ -81,7 +84,7 @@ public class BattleTeamStore : IBattleTeamStore
             m.NextRole = m.Role == GameConstants.Role.Oni ? GameConstants.Role.Hito : GameConstants.Role.Oni;
             m.ResetDown();
         }
-        DownRemain = DownCountMax;
+        DownRemain = runnersRespawnCount;
         OnServerChangeTeamRole?.Invoke(this);
     }
 
@@ -94,7 +97,11 @@ public class BattleTeamStore : IBattleTeamStore
 
     public void ServerChangeCustomize(int entryNumber) => OnServerChangeCustomize?.Invoke(entryNumber);
     public void ServerSetSecondAttackTeam(BattleTeamDefs.EntryTeam team) => SecondAttackTeam = team;
-    public void ServerDirectChangeRespawnCount(BattleTeamDefs.EntryTeam team, int count) => DownRemain = count;
+    public void ServerDirectChangeRespawnCount(BattleTeamDefs.EntryTeam team, int count)
+    {
+        respawnCounts[(int)team] = count;
+        DownRemain = runnersRespawnCount;
+    }
 
     // A runner taken down uses up one of the team's downs.
     public void ServerDown(int killerEntryNumber, int targetEntryNumber)

@@ -15,8 +15,10 @@ public class DashGaugeJudgement : IDashGauge
     private readonly float[] consumeRates = { 1f, 1f, 1f, 1f, 1f, 1f };
     private readonly float[] recoveryRates = { 1f, 1f, 1f, 1f, 1f, 1f };
     private readonly float[] stunRecovery = new float[N];
+    private readonly bool[] stunned = new bool[N];
+    private readonly IGameMainDataStores stores;
 
-    public DashGaugeJudgement(IGameMainDataStores iGMDS) { }
+    public DashGaugeJudgement(IGameMainDataStores iGMDS) => stores = iGMDS;
 
     public Action<int, float> OnChangeGaugeEnergy { get; set; }
 
@@ -35,6 +37,10 @@ public class DashGaugeJudgement : IDashGauge
             {
                 gauges[i] = Mathf.Min(GaugeMax, gauges[i] + RecoveryPerSecond * recoveryRates[i] * dt);
             }
+            // Getting up from a stun refills the gauge by the sakasama rule's share of a full gauge.
+            bool stun = (stores?.RuleJudgements?.Stun as ServerStunJudgement)?.StunTimeLeft(i) > 0f;
+            if (stunned[i] && !stun) gauges[i] = Mathf.Min(GaugeMax, gauges[i] + stunRecovery[i] * GaugeMax);
+            stunned[i] = stun;
             if (before != gauges[i]) OnChangeGaugeEnergy?.Invoke(i, gauges[i]);
         }
     }

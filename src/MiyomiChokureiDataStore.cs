@@ -80,6 +80,9 @@ public class MiyomiChokureiDataStore : MonoBehaviour, IMiyomiChokureiDataStore {
 		skillData = skill.GetSkillData(GameConstants.SkillType.MiyomiChokurei);
 
 		gameMainDataStores = iGMDS;
+		// A downed target loses its circles; a role change clears them all.
+		iGMDS.BattleTeamStore.OnDown += (killer, target, downRemain) => Down(target);
+		iGMDS.PhaseStore.OnChange += (from, to) => { if(to == GameMainPhaseDefine.Phase.BattleRoleChangeEnter) RoleChange(); };
 
 		// プールを作成
 		for(int i = 0; i < POOL_MAX; ++i) {

@@ -1,4 +1,4 @@
-// The unit's current speed multiplier, taken from the speed-rate rule for this entry.
+// The unit's current speed multiplier, taken from the speed-rate rules for this entry.
 public class PlayerSpeedRate : IPlayerSpeedRate
 {
     private readonly int entryNumber;
@@ -10,5 +10,13 @@ public class PlayerSpeedRate : IPlayerSpeedRate
         ruleJudgements = judgements;
     }
 
-    public float Value => ruleJudgements?.SpeedrateNonMultiplayUpJudgement?.Value(entryNumber) ?? 1f;
+    // A skill's rate replaces the multiplied speed (dash, items, rules) while it is set; 1 leaves that speed.
+    public float Value
+    {
+        get
+        {
+            float skill = ruleJudgements?.SpeedrateNonMultiplayUpJudgement?.Value(entryNumber) ?? 1f;
+            return skill != 1f ? skill : ruleJudgements?.SpeedrateMultiplayUpJudgement?.Value(entryNumber) ?? 1f;
+        }
+    }
 }

@@ -993,7 +993,8 @@ namespace ChaseGame
                 // made an outsider and loses its CPU brain, and the enemy is kept.
                 if (gameMainDataStores.BattleTeamStore.IsFriend(i) && (int)rate <= remainEnemiesCount)
                 {
-                    cpuManager.CpuAgents[i].CpuAgentBrain.IsEnable = false;
+                    // CPU agents run on the server only.
+                    if (gameMainDataStores.IsServer) cpuManager.CpuAgents[i].CpuAgentBrain.IsEnable = false;
                     gameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(i).IsOutSide = true;//脱落者に切り替え
                 }
                 else
@@ -1016,7 +1017,7 @@ namespace ChaseGame
                 ICpuManager cpuManager = gameMainDataStores.SyncStageObjects.CpuManager;
                 for (int i = 0; i < gameMainDataStores.BattleTeamStore.Members.Length; i++)
                 {
-                    if (gameMainDataStores.BattleTeamStore.IsEnemy(i))
+                    if (gameMainDataStores.BattleTeamStore.IsEnemy(i) && gameMainDataStores.IsServer)
                     {
                         // Stops the enemy CPUs first, so they stand still before the emote plays.
                         cpuManager.CpuAgents[i].CpuAgentBrain.IsEnable = false;

@@ -228,4 +228,93 @@ public partial class BattleTests
             Assert.Equal(-1, mochi.ActivatePlayerEntryNumber);
         }
     }
+
+    // J16, the tower rules beside the key-per-tick and key-notification ones: each distinct path a rule id takes.
+    public class TowerRuleTestsB
+    {
+        public TowerRuleTestsB() => Engine.Reset();
+
+        static Match Floor(params (int, float)[] rules) =>
+            StartBattle(x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(rules, 1, 1, null));
+
+        // First floor: 23 caps the client's team key at half, which 54 (race mode) then fills; 54 also keeps two
+        // players in play, counting in entry order, and puts the client's later friends out with their CPUs stopped;
+        // 50 gives the runners (the other team) one down; 10 forbids the friends' skills; 51 speeds the friends up;
+        // 52 sets the tower clock; 9 reports once the time left is below its rate.
+        // Second floor: 53 sets the client's key to half, 8 puts both keys' floor at 0.2, and 3 takes 0.02 off each second
+        // down to that floor; 49 halves a human friend's key loss on a stun and 40 refills its dash gauge by half when it
+        // gets up; 47 turns the stage's effect areas off for the friends only.
+        [Fact]
+        public void TowerRulesApplyTheirEffects()
+        {
+            var m = Floor((23, 0.5f), (54, 2f), (50, 1f), (10, 1f), (51, 1.5f), (52, 60f), (9, 55f));
+            var s = m.Stores;
+            var units = s.BattlePlayerUnitRoot.BattlePlayerUnits;
+            Assert.Equal(500, s.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA));
+            Assert.Equal(2, s.SakasamaDataStore.JoinPlayer);
+            Assert.Equal(new[] { false, false, true, false, true, false }, units.Select(u => u.IsOutSide));
+            Assert.False(s.SyncStageObjects.CpuManager.CpuAgents[2].CpuAgentBrain.IsEnable);
+            Assert.True(s.SyncStageObjects.CpuManager.CpuAgents[3].CpuAgentBrain.IsEnable);
+            Assert.Equal(1, s.BattleTeamStore.DownRemain);
+            int played = 0;
+            s.SkillDataStore.OnPlaySkill += (e, id) => played++;
+            m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
+            var press = new NetworkingPlayerInput();
+            press.IsButtonPress[3] = true;
+            var input = new NetworkingSyncPlayerInput();
+            input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+            s.RuleJudgements.SkillJudgement.Use(0, input);
+            s.RuleJudgements.SkillJudgement.Use(1, input);
+            Assert.Equal(1, played);
+            Assert.Equal(1.5f, units[0].SpeedRate.Value);
+            Assert.Equal(1f, units[1].SpeedRate.Value);
+            Assert.InRange(s.BattleTimerStore.TimeLeft, 55, 60);
+            Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, s.SakasamaDataStore.GetRuleStatus(6));
+            RunUntil(() => s.BattleTimerStore.TimeLeft < 55, 60 * 5, paced: false);
+            Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(6));
+
+            Engine.Reset();
+            m = Floor((53, 0.5f), (8, 0.2f), (3, 0.02f), (49, 50f), (40, 0.5f), (47, 1f));
+            s = m.Stores;
+            var keys = s.MasterKeyStore;
+            int own() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
+            int time = s.BattleTimerStore.TimeLeft;
+            Assert.Equal(500 - (180 - time) * 20, own());
+            RunUntil(() => s.BattleTimerStore.TimeLeft == time - 1, 90);
+            Assert.Equal(500 - (181 - time) * 20, own());
+            RunUntil(() => s.BattleTimerStore.TimeLeft == 180 - 16, 60 * 20, paced: false);
+            Assert.Equal(200, own());
+            Assert.Equal(0, keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB));
+
+            var stun = (ServerStunJudgement)s.RuleJudgements.Stun;
+            var key = (PlayerKeyPowerStore)s.PlayerKeyPowerStore;
+            key.ServerAddKeyPower(0, 300);
+            key.ServerAddKeyPower(2, 300);
+            stun.Stun(1, 0, 0.1f);
+            stun.Stun(1, 2, 0.1f);
+            Assert.Equal(250, key.ServerGetKeyPower(0));
+            Assert.Equal(200, key.ServerGetKeyPower(2));
+            var dash = s.RuleJudgements.DashGauge;
+            Engine.Run(12);
+            dash.ServerActivate(0);
+            dash.ServerActivate(2);
+            Engine.Run(120);
+            dash.ServerDeactivate(0);
+            dash.ServerDeactivate(2);
+            int before = dash.GaugeRate(0);
+            stun.Stun(1, 0, 0.1f);
+            stun.Stun(1, 2, 0.1f);
+            Engine.Run(12);
+            Assert.InRange(dash.GaugeRate(0), before + 50, before + 60);
+            Assert.InRange(dash.GaugeRate(2), before, before + 10);
+
+            var area = new GameObject("Area").AddComponent<StageEffectArea>();
+            area.Id = 3;
+            var areas = (StageEffectAreaDataStore)s.StageEffectAreaDataStore;
+            areas.ServerEnter(0, area);
+            areas.ServerEnter(1, area);
+            Assert.Equal(-1, areas.EnteredArea(0));
+            Assert.Equal(3, areas.EnteredArea(1));
+        }
+    }
 }
