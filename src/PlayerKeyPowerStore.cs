@@ -30,11 +30,11 @@ public class PlayerKeyPowerStore : IPlayerKeyPowerStore
     public void SakasamaRuleChargeMinimumRequireKeyPower(int entryNumber, float rate) => minimumRequire[entryNumber] = rate;
     public void SakasamaRuleChargeNotAllowedCancel(int entryNumber, float rate) => notAllowedCancel[entryNumber] = rate != 0f;
 
-    // Picking up key power (scaled by the rule's rate) flags the pickup for this snapshot.
+    // Picking up key power (scaled by the rule's rate) flags the pickup for this snapshot; a loss is not scaled.
     public void ServerAddKeyPower(int entryNumber, int power)
     {
         getTrigger[entryNumber] = power > 0;
-        setKeyPower(entryNumber, keyPowers[entryNumber] + Mathf.RoundToInt(power * getKeyPowerRates[entryNumber]));
+        setKeyPower(entryNumber, keyPowers[entryNumber] + (power > 0 ? Mathf.RoundToInt(power * getKeyPowerRates[entryNumber]) : power));
     }
 
     public void ServerSetCharging(int entryNumber, bool isCharging, bool isAuto)

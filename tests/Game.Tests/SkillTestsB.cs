@@ -243,7 +243,8 @@ public partial class BattleTests
         // 52 sets the tower clock; 9 reports once the time left is below its rate.
         // Second floor: 53 sets the client's key to half, 8 puts both keys' floor at 0.2, and 3 takes 0.02 off each second
         // down to that floor; 49 halves a human friend's key loss on a stun and 40 refills its dash gauge by half when it
-        // gets up; 47 turns the stage's effect areas off for the friends only.
+        // gets up; 29 doubles the friends' key pickups, not their losses; 47 turns the stage's effect areas off for the
+        // friends only.
         [Fact]
         public void TowerRulesApplyTheirEffects()
         {
@@ -274,7 +275,7 @@ public partial class BattleTests
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(6));
 
             Engine.Reset();
-            m = Floor((53, 0.5f), (8, 0.2f), (3, 0.02f), (49, 50f), (40, 0.5f), (47, 1f));
+            m = Floor((53, 0.5f), (8, 0.2f), (3, 0.02f), (49, 50f), (40, 0.5f), (47, 1f), (29, 2f));
             s = m.Stores;
             var keys = s.MasterKeyStore;
             int own() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
@@ -290,10 +291,12 @@ public partial class BattleTests
             var key = (PlayerKeyPowerStore)s.PlayerKeyPowerStore;
             key.ServerAddKeyPower(0, 300);
             key.ServerAddKeyPower(2, 300);
+            key.ServerAddKeyPower(1, 300);
+            Assert.Equal(new[] { 600, 300, 600 }, new[] { 0, 1, 2 }.Select(key.ServerGetKeyPower));
             stun.Stun(1, 0, 0.1f);
             stun.Stun(1, 2, 0.1f);
-            Assert.Equal(250, key.ServerGetKeyPower(0));
-            Assert.Equal(200, key.ServerGetKeyPower(2));
+            Assert.Equal(550, key.ServerGetKeyPower(0));
+            Assert.Equal(500, key.ServerGetKeyPower(2));
             var dash = s.RuleJudgements.DashGauge;
             Engine.Run(12);
             dash.ServerActivate(0);
