@@ -245,6 +245,8 @@ public partial class BattleTests
         // down to that floor; 49 halves a human friend's key loss on a stun and 40 refills its dash gauge by half when it
         // gets up; 29 doubles the friends' key pickups, not their losses; 47 turns the stage's effect areas off for the
         // friends only.
+        // Third floor: 1 sets the other team's key; 5 reports when the roles are next ready after the client's team
+        // filled its key.
         [Fact]
         public void TowerRulesApplyTheirEffects()
         {
@@ -318,6 +320,22 @@ public partial class BattleTests
             areas.ServerEnter(1, area);
             Assert.Equal(-1, areas.EnteredArea(0));
             Assert.Equal(3, areas.EnteredArea(1));
+
+            Engine.Reset();
+            m = Floor((1, 0.4f), (5, 1f));
+            s = m.Stores;
+            Assert.Equal(400, s.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB));
+            units = s.BattlePlayerUnitRoot.BattlePlayerUnits;
+            ((ServerAttackJudgement)s.RuleJudgements.Attack).ServerAttack(units[0], (BattlePlayerUnit)units[1]);
+            Engine.Run(3);
+            m.GameMasterUseCase.OnServerDebugScore(1000, 400);
+            Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, s.SakasamaDataStore.GetRuleStatus(1));
+            foreach (var runner in new[] { 3, 5 })
+            {
+                ((ServerAttackJudgement)s.RuleJudgements.Attack).ServerAttack(units[0], (BattlePlayerUnit)units[runner]);
+                Engine.Run(3);
+            }
+            Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(1));
         }
     }
 }
