@@ -108,6 +108,8 @@ namespace ChaseGame.Tutorial
             submonitor?.SetEvent(uiEvent, commonEvent);
             remainingHito?.SetEvent(uiEvent, commonEvent);
             dialogButton?.SetEvent(uiEvent, commonEvent);
+            timerObj?.GetComponent<TutorialGameUITime>()?.SetEvent(uiEvent, commonEvent);
+            scoreObj?.GetComponent<TutorialGameUIScore>()?.SetEvent(uiEvent, commonEvent);
 
             // These subscriptions are removed in OnDisable. Calling SetEvent twice without a
             // disable in between would subscribe the handlers twice.
@@ -139,6 +141,7 @@ namespace ChaseGame.Tutorial
         public void SetTimerEvent(TutorialUIEvent timerEvent)
         {
             timerEvent.TutorialTimerEvent = null;
+            timerObj?.GetComponent<TutorialGameUITime>()?.SetTimerEvent(timerEvent);
         }
 
         private void OnDisable()
@@ -149,6 +152,8 @@ namespace ChaseGame.Tutorial
             submonitor?.Dispose();
             remainingHito?.Dispose();
             dialogButton?.Dispose();
+            timerObj?.GetComponent<TutorialGameUITime>()?.Dispose();
+            scoreObj?.GetComponent<TutorialGameUIScore>()?.Dispose();
 
             // Guarded because OnDisable can run before SetEvent has ever assigned uiEvent.
             if (uiEvent != null)

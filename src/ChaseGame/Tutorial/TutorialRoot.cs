@@ -122,6 +122,8 @@ namespace ChaseGame.Tutorial
             //init
             TutoData.Timer = m_timerSystem;
             TutoData.DataSet = m_tutorialDataSet;
+            // The intro's cut scenes play on the cut-scene manager of the run scene.
+            TutoData.TutorialCutMng = FindObjectOfType<CutSceneMng>();
             // Looks objects up by name, so the scene must hold objects named TutorialUI,
             // TutoUIManager and Stage, or these calls fail.
             TutoData.TutorialUI = GameObject.Find("TutorialUI").GetComponent<TutorialGameUI>();
