@@ -13,6 +13,8 @@ public class TutorialTests
     }
 
     readonly List<TutorialPhase> phases = new List<TutorialPhase>();
+    // The phases that ended on their time-out rather than on their goal.
+    readonly List<TutorialPhase> timedOut = new List<TutorialPhase>();
     bool ended;
     int comicPages;
 
@@ -23,6 +25,8 @@ public class TutorialTests
         IOBehaviour.Main.SetInput(b, false);
     }
 
+    TutorialPhase Current => phases.Count == 0 ? TutorialPhase.Error : phases[phases.Count - 1];
+
     // One frame of the player's hands, and of the comic's animation clip: each page reaches its waiting loop, the last ends the comic.
     void Step()
     {
@@ -32,15 +36,27 @@ public class TutorialTests
             if (++comicPages > 3) comic.OnEndComic();
             else { comic.OnLoopWait(); Press(BooleanInputType.Decision); return; }
         }
+        Input.SetAxis("CameraHorizontal", Current == TutorialPhase.BasicAction_Camera || Current == TutorialPhase.BasicAction_CameraForward ? 1f : 0f);
+        if (Time.frameCount % 20 == 0)
+        {
+            if (!TutoData.TutorialUI.InfoDialog.IsFinish) { Press(BooleanInputType.R); return; }
+            if (Current == TutorialPhase.BasicAction_Fingering) { Press(BooleanInputType.Decision); return; }
+        }
         Engine.Step();
     }
 
-    void StartTutorial()
+    // The root as mode select's choice loads it; a scene argument is the phase to start at.
+    void StartTutorial(object startPhase = null)
     {
         var root = new GameObject("UJKGameRoot").AddComponent<SceneStackBase>();
-        root.StartCoroutine(root.co_scene_stack("TutorialRoot", null, ud => { }, () => ended = true));
+        root.StartCoroutine(root.co_scene_stack("TutorialRoot", startPhase, ud => { }, () => ended = true));
         for (int f = 0; f < 600 && TutoData.EventHub?.TutorialCommonEventHub == null; f++) Engine.Step();
-        TutoData.EventHub.TutorialCommonEventHub.OnChangePhase += p => { phases.Add(p); System.Console.Error.WriteLine($"t={Time.time:F1} PHASE {p}"); };
+        TutoData.EventHub.TutorialCommonEventHub.OnChangePhase += p =>
+        {
+            if (phases.Count > 0 && TutoData.Timer.IsFinish) timedOut.Add(Current);
+            phases.Add(p);
+            System.Console.Error.WriteLine($"t={Time.time:F1} PHASE {(int)p} {p} {TutoData.Timer.IsFinish}");
+        };
     }
 
     // J17: the tutorial root, loaded under a scene-stack root, plays every phase of its data in order, the goals it is not
@@ -54,5 +70,86 @@ public class TutorialTests
         Assert.Equal(TutorialPhase.Tutorial_Finish, phases.Last());
         Assert.Equal(Enumerable.Range(0, (int)TutorialPhase.Tutorial_Finish + 1).Select(i => (TutorialPhase)i), phases);
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("TutorialRun").IsValid());
+        // The camera turn, the turn back and the decide at the trackpad end on their goals.
+        Assert.DoesNotContain(TutorialPhase.BasicAction_Camera, timedOut);
+        Assert.DoesNotContain(TutorialPhase.BasicAction_CameraForward, timedOut);
+        Assert.DoesNotContain(TutorialPhase.BasicAction_Fingering, timedOut);
+        Assert.Contains(TutorialPhase.ExplainRule_Attack, timedOut);
+    }
+
+    // A goal step left alone ends on its time-out, counted only while no dialog holds the clock, and hands on to the data's next phase.
+    [Fact]
+    public void StepAdvancesOnTimeOutCountedAfterItsDialog()
+    {
+        StartTutorial(TutorialPhase.BasicAction_Walk);
+        float dialogEnd = -1;
+        for (int f = 0; f < 60 * 30 && phases.Count < 2; f++)
+        {
+            Engine.Step();
+            if (dialogEnd < 0 && TutoData.TutorialUI != null && TutoData.TutorialUI.InfoDialog.IsFinish && Time.time > 1f)
+            {
+                dialogEnd = Time.time;
+                Assert.False(TutoData.Timer.IsFinish);
+            }
+        }
+        Assert.Equal(new[] { TutorialPhase.BasicAction_Walk, TutorialPhase.BasicAction_Jump }, phases);
+        Assert.True(TutoData.Timer.IsFinish);
+        var limit = TutoData.DataSet.section.First(x => x.phase == TutorialPhase.BasicAction_Walk).limitTime;
+        // The clock resumes as the dialog closes, half a second before the dialog reports its end.
+        Assert.InRange(Time.time - dialogEnd, limit - 0.6f, limit);
+    }
+
+    // The tutorial's check point rule: only a runner takes a point, and only one not yet taken.
+    [Fact]
+    public void CheckPointAcceptsOnlyARunnerOnAnUncheckedPoint()
+    {
+        StartTutorial(TutorialPhase.BasicAction_Walk);
+        Engine.Run(60);
+        var stores = TutoData.EventHub.GameMainDataStores;
+        var cp = TutoData.TutorialStageMng.CheckPointList[0];
+        int taken = 0;
+        void check(ChaseGame.GameConstants.Role role) => stores.RuleJudgements.CheckPoint.Check(cp.CheckPointID, 0, role, stores.BattleTeamStore.Member(0).Team,
+            () => { taken++; stores.CheckPointStore.ServerCheck(cp.CheckPointID, 0); });
+        Assert.Equal(ChaseGame.GameConstants.Role.Hito, stores.BattleTeamStore.Member(0).Role);
+        check(ChaseGame.GameConstants.Role.Oni);
+        Assert.Equal(0, taken);
+        Assert.False(cp.Checked);
+        check(stores.BattleTeamStore.Member(0).Role);
+        Assert.Equal(1, taken);
+        Assert.True(cp.Checked);
+        check(ChaseGame.GameConstants.Role.Hito);
+        Assert.Equal(1, taken);
+    }
+
+    // The tutorial dash gauge: full at 150 (shown as 100), drains 33.3 a second while dashing, an emptied gauge waits 2 s,
+    // then recovers 26 a second only while recovery is on.
+    [Fact]
+    public void DashGaugeDrainsWhileDashingAndRecoversOnlyWhenAllowed()
+    {
+        var stores = new GameMainDataStores();
+        var gauge = new TutorialDashGaugeJudgement(stores);
+        var dash = new PlayerDash(0, gauge);
+        void seconds(float s) { for (int i = 0; i < Mathf.RoundToInt(s / Time.fixedDeltaTime); i++) gauge.OnServerFixedUpdate(); }
+        Assert.Equal(100, gauge.GaugeRate(0));
+        Assert.True(dash.TryActivate());
+        seconds(1f);
+        Assert.Equal(78, gauge.GaugeRate(0));
+        Assert.Equal(150f - 33.3f, dash.Energy, 1);
+        Assert.False(dash.TryActivate());
+        seconds(4f);
+        Assert.Equal(0, gauge.GaugeRate(0));
+        Assert.False(gauge.IsActivating(0));
+        gauge.SetIsRecovery(true);
+        seconds(1.4f);
+        Assert.Equal(0, gauge.GaugeRate(0));
+        seconds(1.1f);
+        Assert.InRange(dash.Energy, 24f, 27f);
+        gauge.SetIsRecovery(false);
+        float held = dash.Energy;
+        seconds(1f);
+        Assert.Equal(held, dash.Energy);
+        gauge.ClientApply(0, false, 40);
+        Assert.Equal(60f, dash.Energy, 1);
+        Assert.Equal(40, gauge.GaugeRate(0));
     }
 }

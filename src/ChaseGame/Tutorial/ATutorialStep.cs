@@ -161,12 +161,12 @@ namespace ChaseGame.Tutorial
             if((int)sectionData.phase < (int)TutorialPhase.HitAndAway_LookAround　|| (int)TutorialPhase.HitAndAway_Ready < (int)sectionData.phase)
             {
                 //ハンターだったら、逃走者に変更する
-                if (PlayerBPU.TeamMember.Role == GameConstants.Role.HUNTER)
+                if (PlayerBPU.TeamMember.Role == GameConstants.Role.Oni)
                 {
                     RoleChangeNoEffect();
 
                     //HUD表示を変更
-                    TutoData.EventHub.TutorialUIEventHub.OnChangeRole?.Invoke(GameConstants.Role.CHASER, 3);
+                    TutoData.EventHub.TutorialUIEventHub.OnChangeRole?.Invoke(GameConstants.Role.Hito, 3);
                 }
             }
             //ヒットアンドアウェイ
@@ -174,13 +174,13 @@ namespace ChaseGame.Tutorial
             {
                 if ((int)TutorialPhase.HitAndAway_LookAround <= (int)sectionData.phase && (int)sectionData.phase <= (int)TutorialPhase.HitAndAway_Ready)
                 {
-                    if (PlayerBPU.TeamMember.Role == GameConstants.Role.CHASER)
+                    if (PlayerBPU.TeamMember.Role == GameConstants.Role.Hito)
                     {
                         RoleChangeNoEffect();
 
                         int changeIndex = (int)sectionData.phase > (int)TutorialPhase.HitAndAway_Attack ? 1 : 2;
                         //HUD表示を変更
-                        TutoData.EventHub.TutorialUIEventHub.OnChangeRole?.Invoke(GameConstants.Role.HUNTER, changeIndex);
+                        TutoData.EventHub.TutorialUIEventHub.OnChangeRole?.Invoke(GameConstants.Role.Oni, changeIndex);
                     }
                 }
             }

@@ -93,9 +93,9 @@ public class TutorialRun : MonoBehaviour
     private void Update()
     {
         if(isTutorialFinished){return;}
-        // Escape finishes the tutorial; once set, Update, FixedUpdate and LateUpdate all return
-        // early, and nothing here clears it again.
-        isTutorialFinished = Input.GetKeyDown(KeyCode.Escape);
+        // Escape finishes the tutorial in a debug build only, as the root ends it; once set, Update,
+        // FixedUpdate and LateUpdate all return early, and nothing here clears it again.
+        isTutorialFinished = Input.GetKeyDown(KeyCode.Escape) && Debug.isDebugBuild;
 
         //通常操作
         if (!isStarted) { return; }

@@ -231,9 +231,7 @@ namespace ChaseGame.Tutorial
                     if (text.speaker != m_currentSpeaker)
                     {
                         m_waitAnimationCoroutine = StartCoroutine(Display(text.speaker, Animation.ANIME_IN));
-                        // This waits on m_waitCoroutine, which is null here, so it waits one frame
-                        // and not for the speaker animation.
-                        yield return m_waitCoroutine;
+                        yield return m_waitAnimationCoroutine;
                     }
 
                     if (m_currentSpeaker == Speaker.DESIRAN_BLACK)
@@ -269,7 +267,7 @@ namespace ChaseGame.Tutorial
             // Sends out the panel of the last speaker; the timer is resumed only after that, then
             // the dialog waits 0.5 s before IsFinish becomes true.
             m_waitAnimationCoroutine = StartCoroutine(Display(m_currentSpeaker, Animation.ANINE_OUT));
-            yield return m_waitCoroutine;
+            yield return m_waitAnimationCoroutine;
 
             if (data.isTimerManage == true)
             {
