@@ -43,6 +43,8 @@ public class BattlePlayerUnit : MonoBehaviour, IBattlePlayerUnit
         EntryNumber = entryNumber;
         if (rigidbodyBody == null) rigidbodyBody = gameObject.AddComponent<Rigidbody>();
         if (chaseCharaBody == null) chaseCharaBody = gameObject.AddComponent<ChaseCharacterBody>();
+        if (hitoCollider == null) hitoCollider = gameObject.AddComponent<BoxCollider>();
+        if (oniCollider == null) oniCollider = hitoCollider;
         if (effect == null) effect = gameObject.AddComponent<BattlePlayerUnitEffects>();
         if (item == null) item = transform;
     }

@@ -17,4 +17,14 @@ public class CheckPointMlapi : MonoBehaviour, ICheckPoint
         CheckerEntryNumber = check ? entryNumber : -1;
         OnChangeCheckPoint?.Invoke(this);
     }
+
+    // A player's body touching the point asks the battle's check point rule; the rule's consent checks it for that player.
+    void OnTriggerEnter(Collider other)
+    {
+        var unit = System.Array.Find(FindObjectsOfType<BattlePlayerUnit>(), u => u.CurrentCollider == other);
+        var stores = unit?.GameMainDataStores;
+        if (stores?.RuleJudgements?.CheckPoint == null || unit.TeamMember == null) return;
+        stores.RuleJudgements.CheckPoint.Check(CheckPointID, unit.EntryNumber, unit.TeamMember.Role, unit.TeamMember.Team,
+            () => stores.CheckPointStore.ServerCheck(CheckPointID, unit.EntryNumber));
+    }
 }

@@ -37,6 +37,13 @@ public class TutorialTests
             else { comic.OnLoopWait(); Press(BooleanInputType.Decision); return; }
         }
         Input.SetAxis("CameraHorizontal", Current == TutorialPhase.BasicAction_Camera || Current == TutorialPhase.BasicAction_CameraForward ? 1f : 0f);
+        int point = Current - TutorialPhase.BasicAction_Walk;
+        if (point >= 0 && point < 3) Steer(TutoData.TutorialStageMng.CheckPointList[point].transform.position);
+        else if (Current == TutorialPhase.BasicAction_Dash) Steer(TutoData.TutorialStageMng.ChargePointInTutorial.position);
+        else IOBehaviour.Main.SetInput(Vector2InputType.Move, Vector2.zero);
+        if (Current == TutorialPhase.BasicAction_Dash && Time.frameCount % 20 == 10) { Press(BooleanInputType.BoostButton); return; }
+        if (Current == TutorialPhase.BasicAction_Jump && Time.frameCount % 20 == 10) { Press(BooleanInputType.JumpButton); return; }
+        if (Current == TutorialPhase.BasicAction_Sliding && Time.frameCount % 20 == 10) { Press(BooleanInputType.SlidingButton); return; }
         if (Time.frameCount % 20 == 0)
         {
             if (!TutoData.TutorialUI.InfoDialog.IsFinish) { Press(BooleanInputType.R); return; }
@@ -46,6 +53,20 @@ public class TutorialTests
     }
 
     // The root as mode select's choice loads it; a scene argument is the phase to start at.
+    // The stick pushed toward a point, as seen from the camera; let go near it.
+    static void Steer(Vector3 target)
+    {
+        var to = target - TutoData.EventHub.GameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Rigidbody.position;
+        to.y = 0f;
+        var forward = Camera.main.transform.forward;
+        forward.y = 0f;
+        forward.Normalize();
+        var right = Vector3.Cross(Vector3.up, forward);
+        to = to.magnitude < 0.3f ? Vector3.zero : to.normalized;
+        var stick = new Vector2(Vector3.Dot(to, right), Vector3.Dot(to, forward));
+        IOBehaviour.Main.SetInput(Vector2InputType.Move, stick);
+    }
+
     void StartTutorial(object startPhase = null)
     {
         var root = new GameObject("UJKGameRoot").AddComponent<SceneStackBase>();
@@ -70,10 +91,9 @@ public class TutorialTests
         Assert.Equal(TutorialPhase.Tutorial_Finish, phases.Last());
         Assert.Equal(Enumerable.Range(0, (int)TutorialPhase.Tutorial_Finish + 1).Select(i => (TutorialPhase)i), phases);
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("TutorialRun").IsValid());
-        // The camera turn, the turn back and the decide at the trackpad end on their goals.
-        Assert.DoesNotContain(TutorialPhase.BasicAction_Camera, timedOut);
-        Assert.DoesNotContain(TutorialPhase.BasicAction_CameraForward, timedOut);
-        Assert.DoesNotContain(TutorialPhase.BasicAction_Fingering, timedOut);
+        // The basic actions end on their goals: camera turn and back, decide at the trackpad, walk, jump and slide to the check
+        // points, dash the gauge down to half; the chapters after them end on their time-outs.
+        Assert.Empty(timedOut.Where(p => p < TutorialPhase.BasicAction_End));
         Assert.Contains(TutorialPhase.ExplainRule_Attack, timedOut);
     }
 
