@@ -77,6 +77,10 @@ public class BattleUseCase : IInputBattle, IDisposable
 
         this.eventHub = null;
 
+        // Last: its rules unhook from the stores, which a client without server judgements may not all have.
+        this.battleSakasamaUseCase.Dispose();
+        this.battleSakasamaUseCase = null;
+
         Debug.Log($"{this.GetType()} Dispose() leave.");
     }
 

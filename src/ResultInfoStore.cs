@@ -43,6 +43,22 @@ public class ResultInfoStore : IResultInfoStore
         resultInfo.RoleChangeCount = RoleChangeCount;
         resultInfo.TimeRemain = stores.BattleTimerStore.TimeLeft;
         resultInfo.ListIndexClientPlayer = Math.Max(0, stores.BattleTeamStore.ClientPlayerEntryNumber);
+        // A tower floor's result: its rules as the battle left them, co-op when the circle brought others.
+        if (stores.SakasamaDataStore.IsSakasamaMode)
+            resultInfo.SakasamaResult = new ResultSakasamaTower(ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SelectFloorID,
+                System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, SakasamaDataStore.SlotCount), stores.SakasamaDataStore.GetRuleStatus), UnityEngine.Object.FindObjectOfType<MatchingConfig>()?.MatchCount > 0);
+        // Each team's role at the end of the battle, and the match as it was made.
+        resultInfo.Roles.Clear();
+        foreach (var t in new[] { BattleTeamDefs.EntryTeam.TeamA, BattleTeamDefs.EntryTeam.TeamB })
+            resultInfo.Roles.Add(Array.Find(stores.BattleTeamStore.Members, m => m.Team == t)?.Role ?? default);
+        if (stores.MatchingStore is MatchingStore match)
+        {
+            resultInfo.MatchingId = match.MatchId.ToString();
+            resultInfo.StageId = match.StageId;
+            resultInfo.HumCount = match.HumanCount;
+            resultInfo.aFirstRole = match.FirstRoleA;
+            resultInfo.bFirstRole = match.FirstRoleB;
+        }
         OnFixResultInfo?.Invoke(resultInfo);
     }
 

@@ -14,6 +14,7 @@ namespace ChaseGame
             Zenkoku,
             VERSUS_ZENKOKU = Zenkoku,
             CasualMatch = Zenkoku,
+            SOLO_MODE = Zenkoku,
             Battle = Zenkoku,
             Local,
             VERSUS_LOCAL = Local,
@@ -24,18 +25,17 @@ namespace ChaseGame
             Floor = Sakasama,
             Practice,
             PRACTICE = Practice,
-            SOLO_MODE = Practice,
             Tutorial,
             TUTORIAL = Tutorial,
             Shop,
-            CUSTOMIZE,
-            PRESENT_CLOSET,
+            CUSTOMIZE = Shop,
+            PRESENT_CLOSET = Shop,
             ARCHIVES,
-            LEAGUE,
-            SECURITY,
-            SERVICE_TOWER,
-            SHOGOIN_RAID,
-            ServerDemo,
+            LEAGUE = Local,
+            SECURITY = Zenkoku,
+            SERVICE_TOWER = Sakasama,
+            SHOGOIN_RAID = Sakasama,
+            ServerDemo = ARCHIVES + 1,
             mode_3on3_aaaaaabbbbbb,
         }
 
@@ -87,7 +87,7 @@ namespace ChaseGame
             getter = Hito,
             Caught = Hito,
             Player = Hito,
-            Player1 = Hito,
+            Player1 = Oni,
             Warrior = Hito,
             LEADER = Hito,
             Kaneo = Hito,
@@ -99,7 +99,7 @@ namespace ChaseGame
             HUNTED = Oni,
             killer = Oni,
             IT = Oni,
-            Player2 = Oni,
+            Player2 = Hito,
             Teacher = Oni,
         }
 
@@ -189,6 +189,7 @@ namespace ChaseGame
 
         public enum GimmickMotionType
         {
+            None,
             BigJump,
         }
 
@@ -206,7 +207,7 @@ namespace ChaseGame
             LOSE,
             ONI = LOSE,
             DRAW,
-            BOSS_WIN,
+            BOSS_WIN = LOSE,
         }
 
         public enum SETTLETYPE
@@ -220,7 +221,7 @@ namespace ChaseGame
         {
             Notfound,
             OPEN,
-            CANCHALLENGE,
+            CANCHALLENGE = OPEN,
             Single,
             Multi,
             SingleMulti,

@@ -26,6 +26,7 @@ namespace UnityEngine.StandIn
         {
             Time.Advance();
             if (Halted) return;
+            FrameSynchronizationContext.Main.Run();
             foreach (var op in operations.ToArray())
             {
                 bool done = true;
@@ -39,6 +40,7 @@ namespace UnityEngine.StandIn
             Time.inFixed = false;
             foreach (var mb in list) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Call(mb, "Update");
             foreach (var c in coroutines.ToArray()) if (c.Ready(false)) c.Advance();
+            Animator.StepAll();
             foreach (var mb in list) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Call(mb, "LateUpdate");
             if (AfterUpdate != null) foreach (Action a in AfterUpdate.GetInvocationList()) try { a(); } catch (Exception ex) { Report(ex); }
             foreach (var c in coroutines.ToArray()) if (c.Ready(true)) c.Advance();
@@ -60,7 +62,8 @@ namespace UnityEngine.StandIn
             foreach (var g in gameObjects.Where(g => g.tr.parent == null).ToArray()) DestroyNow(g);
             foreach (var s in scriptables.ToArray()) DestroyNow(s);
             gameObjects.Clear(); behaviours.Clear(); scriptables.Clear(); coroutines.Clear();
-            operations.Clear(); pendingDestroy.Clear();
+            operations.Clear(); pendingDestroy.Clear(); Animator.driven.Clear();
+            FrameSynchronizationContext.Main.Clear();
             SceneManager.ResetScenes();
             reported.Clear();
             Time.ResetClock();

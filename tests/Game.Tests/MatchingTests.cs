@@ -1,0 +1,153 @@
+using System;
+using System.Linq;
+using ChaseGame;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class MatchingTests
+{
+    public MatchingTests()
+    {
+        Engine.Reset();
+        MasterDataManager.LoadMasterData();
+        SystemDataManager.Instance.GetSystemData(null);
+        // As the mode select leaves them for a nationwide play on a cabinet not hosting local matches.
+        ModeSelectScene.isLocalMatch = false;
+        MatchingMLAPI.MenuIsHost = false;
+        ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Zenkoku);
+    }
+
+    // Single play up to the match fix; the stage fixed and the stores.
+    static (string stage, IGameMainDataStores stores) FixSingleMatch()
+    {
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60));
+        var stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().GameMasterDataAccessEventHub.GameMainDataStores;
+        string fixedStage = null;
+        stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => fixedStage = stage;
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
+        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        Assert.True(RunUntil(() => fixedStage != null, 8000));
+        return (fixedStage, stores);
+    }
+
+    static bool RunUntil(Func<bool> done, int frames)
+    {
+        for (int i = 0; i < frames && !done(); i++)
+        {
+            Engine.Step();
+            System.Threading.Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    // J11: in single play the lobby root fills the empty seats with CPUs, makes the teams, chooses the stage and fixes the match.
+    [Fact]
+    public void SinglePlayLobbyFillsWithCpusAndFixesTheMatch()
+    {
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60));
+        var stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().GameMasterDataAccessEventHub.GameMainDataStores;
+        string fixedStage = null; int humans = -1;
+        stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => { fixedStage = stage; humans = human; };
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
+
+        // In the lobby the player changes role, through the server.
+        var role = stores.BattleTeamStore.Member(0).Role;
+        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendChangeClientRole();
+        Assert.True(RunUntil(() => stores.BattleTeamStore.Member(0).Role != role, 10));
+
+        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        Assert.True(RunUntil(() => fixedStage != null, 8000));
+        Assert.Equal("Shibuya01", fixedStage);
+        Assert.Equal(1, humans);
+        var players = stores.MatchingStore.Players.Select(p => p.PlayerData).ToArray();
+        Assert.True(players[0].IsHuman);
+        Assert.All(players.Skip(1), p => Assert.Equal("COM", p.GroupId));
+        // The CPUs come from the candidates within one rank of the player's, never with the player's own character.
+        Assert.All(players.Skip(1), p => Assert.InRange((int)p.MatchingRank, (int)players[0].MatchingRank - 1, (int)players[0].MatchingRank + 1));
+        Assert.All(players.Skip(1), p => Assert.NotEqual(players[0].CharaId, p.CharaId));
+        var teams = Enumerable.Range(0, 6).Select(i => stores.BattleTeamStore.Member(i).Team).ToArray();
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.B));
+    }
+
+    // J2: started with the server flag, the root loads the master data and runs a local match round with no client: the lobby
+    // fills with CPUs, the match is fixed and the battle scene loads.
+    [Fact]
+    public void HeadlessServerFillsTheLobbyWithCpusAndStartsTheRound()
+    {
+        CommandLineArgument.Args = new[] { "player", "-server" };
+        try
+        {
+            new GameObject("UJKGameRoot").AddComponent<UJKGameRoot>();
+            IGameMainDataStores stores = null;
+            Assert.True(RunUntil(() => (stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>()?.GameMasterDataAccessEventHub?.GameMainDataStores) != null, 120));
+            string fixedStage = null; int humans = -1;
+            stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => { fixedStage = stage; humans = human; };
+            Assert.True(RunUntil(() => SceneManager.GetSceneByName("BattleMlapi").isLoaded, 8000));
+            Assert.True(UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().NetworkingModulesDataAccess.IsServer);
+            Assert.Equal((0, "Shibuya01"), (humans, fixedStage));
+            Assert.All(stores.MatchingStore.Players, p => Assert.Equal("COM", p.PlayerData.GroupId));
+            Assert.True(stores.PhaseStore.Phase >= GameMainPhaseDefine.Phase.ExEntryEntry);
+        }
+        finally
+        {
+            CommandLineArgument.Args = Environment.GetCommandLineArgs();
+        }
+    }
+
+    static BattleTeamDefs.EntryTeam[] MakeUp(params (string group, int power)[] entries)
+    {
+        var g = new MatchingMlapiMatchingGroup();
+        for (int i = 0; i < entries.Length; i++) g.SetSetting(i, entries[i].group, entries[i].power);
+        g.MakeUp();
+        return g.Teams;
+    }
+
+    // Team making keeps a group together on one team, spills a group of more than three onto the other team, and never puts more
+    // than three on a team.
+    [Fact]
+    public void MakeUpKeepsGroupsTogetherWithAtMostThreeATeam()
+    {
+        var teams = MakeUp(("none", 100), ("circle1", 100), ("COM", 100), ("circle1", 100), ("COM", 100), ("none", 100));
+        Assert.Equal(teams[1], teams[3]);
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
+
+        teams = MakeUp(("circle2", 100), ("circle2", 100), ("circle2", 100), ("circle2", 100), ("COM", 100), ("COM", 100));
+        Assert.Equal(3, teams.Take(4).Count(t => t == teams[0]));
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.B));
+    }
+
+    // With more than three players outside "COM" the ungrouped ones are balanced by power: the strongest and the weakest
+    // play together against the two in between.
+    [Fact]
+    public void MakeUpBalancesUngroupedPlayersByPower()
+    {
+        var teams = MakeUp(("none", 400), ("none", 300), ("none", 200), ("none", 100), ("COM", 0), ("COM", 0));
+        Assert.Equal(teams[0], teams[3]);
+        Assert.Equal(teams[1], teams[2]);
+        Assert.NotEqual(teams[0], teams[1]);
+        Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
+    }
+
+    // Practice: the CPUs think at the level chosen for it, and a stage the practice list lacks falls back to Shibuya01.
+    [Fact]
+    public void PracticeUsesTheChosenCpuLevelAndFallsBackToAKnownStage()
+    {
+        ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Practice);
+        UJKGameRoot.AddPracticeSettings();
+        Engine.Step();
+        var settings = UnityEngine.Object.FindObjectOfType<PracticeSettings>();
+        settings.CPULv = 3;
+        settings.StageID = "Nowhere01";
+        var (stage, stores) = FixSingleMatch();
+        Assert.Equal("Shibuya01", stage);
+        var comParams = MasterDataManager.GetInstance().ComParameter.param;
+        Assert.All(stores.MatchingStore.Players.Skip(1), p => Assert.Equal(3, comParams.First(c => c.id == p.PlayerData.ComId).thinkLevel));
+    }
+}
