@@ -40,6 +40,8 @@ public class TutorialTests
         int point = Current - TutorialPhase.BasicAction_Walk;
         if (point >= 0 && point < 3) Steer(TutoData.TutorialStageMng.CheckPointList[point].transform.position);
         else if (Current == TutorialPhase.BasicAction_Dash) Steer(TutoData.TutorialStageMng.ChargePointInTutorial.position);
+        else if (Current == TutorialPhase.ExplainRule_HitoCheckPoint && TutoData.TutorialStageMng.CheckPointList.Skip(3).FirstOrDefault(c => !c.Checked) is CheckPointMlapi cp) Steer(cp.transform.position);
+        else if (Current == TutorialPhase.ExplainRule_HitoEscape) Steer(Object.FindObjectOfType<EscapeButton>().transform.position);
         else IOBehaviour.Main.SetInput(Vector2InputType.Move, Vector2.zero);
         if (Current == TutorialPhase.BasicAction_Dash && Time.frameCount % 20 == 10) { Press(BooleanInputType.BoostButton); return; }
         if (Current == TutorialPhase.BasicAction_Jump && Time.frameCount % 20 == 10) { Press(BooleanInputType.JumpButton); return; }
@@ -95,6 +97,9 @@ public class TutorialTests
         // points, dash the gauge down to half; the chapters after them end on their time-outs.
         Assert.Empty(timedOut.Where(p => p < TutorialPhase.BasicAction_End));
         Assert.Contains(TutorialPhase.ExplainRule_Attack, timedOut);
+        // The runner's chapter: touching the last two check points, and reaching the escape button once the dialog opens it.
+        Assert.DoesNotContain(TutorialPhase.ExplainRule_HitoCheckPoint, timedOut);
+        Assert.DoesNotContain(TutorialPhase.ExplainRule_HitoEscape, timedOut);
     }
 
     // A goal step left alone ends on its time-out, counted only while no dialog holds the clock, and hands on to the data's next phase.
