@@ -27,6 +27,9 @@ public class TutorialTests
 
     TutorialPhase Current => phases.Count == 0 ? TutorialPhase.Error : phases[phases.Count - 1];
 
+    // What the tutorial clock on the game screen showed during the oni's attack step.
+    readonly HashSet<string> clock = new HashSet<string>();
+
     // One frame of the player's hands, and of the comic's animation clip: each page reaches its waiting loop, the last ends the comic.
     void Step()
     {
@@ -36,6 +39,9 @@ public class TutorialTests
             if (++comicPages > 3) comic.OnEndComic();
             else { comic.OnLoopWait(); Press(BooleanInputType.Decision); return; }
         }
+        if (Current == TutorialPhase.ExplainRule_Attack)
+            clock.Add(((TMPro.TMP_Text)typeof(TutorialGameUITime).GetField("m_time", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .GetValue(Object.FindObjectOfType<TutorialGameUITime>())).text);
         Input.SetAxis("CameraHorizontal", Current == TutorialPhase.BasicAction_Camera || Current == TutorialPhase.BasicAction_CameraForward ? 1f : 0f);
         int point = Current - TutorialPhase.BasicAction_Walk;
         if (point >= 0 && point < 3) Steer(TutoData.TutorialStageMng.CheckPointList[point].transform.position);
@@ -97,6 +103,8 @@ public class TutorialTests
         // points, dash the gauge down to half; the chapters after them end on their time-outs.
         Assert.Empty(timedOut.Where(p => p < TutorialPhase.BasicAction_End));
         Assert.Contains(TutorialPhase.ExplainRule_Attack, timedOut);
+        // The clock counts the step's time down in wide digits.
+        Assert.Contains("００５", clock);
         // The runner's chapter: touching the last two check points, and reaching the escape button once the dialog opens it.
         Assert.DoesNotContain(TutorialPhase.ExplainRule_HitoCheckPoint, timedOut);
         Assert.DoesNotContain(TutorialPhase.ExplainRule_HitoEscape, timedOut);
