@@ -60,7 +60,6 @@ public class TutorialTests
         Engine.Step();
     }
 
-    // The root as mode select's choice loads it; a scene argument is the phase to start at.
     // The stick pushed toward a point, as seen from the camera; let go near it.
     static void Steer(Vector3 target)
     {
@@ -75,6 +74,7 @@ public class TutorialTests
         IOBehaviour.Main.SetInput(Vector2InputType.Move, stick);
     }
 
+    // The root as mode select's choice loads it; a scene argument is the phase to start at.
     void StartTutorial(object startPhase = null)
     {
         var root = new GameObject("UJKGameRoot").AddComponent<SceneStackBase>();
@@ -84,7 +84,6 @@ public class TutorialTests
         {
             if (phases.Count > 0 && TutoData.Timer.IsFinish) timedOut.Add(Current);
             phases.Add(p);
-            System.Console.Error.WriteLine($"t={Time.time:F1} PHASE {(int)p} {p} {TutoData.Timer.IsFinish}");
         };
     }
 
