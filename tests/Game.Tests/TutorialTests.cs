@@ -82,7 +82,7 @@ public class TutorialTests
         for (int f = 0; f < 600 && TutoData.EventHub?.TutorialCommonEventHub == null; f++) Engine.Step();
         TutoData.EventHub.TutorialCommonEventHub.OnChangePhase += p =>
         {
-            if (phases.Count > 0 && TutoData.Timer.IsFinish) timedOut.Add(Current);
+            if (phases.Count > 0 && TutoData.Timer.IsFinish && TutoData.DataSet.section.First(x => x.phase == Current).limitTime > 0) timedOut.Add(Current);
             phases.Add(p);
         };
     }
