@@ -184,4 +184,32 @@ public class TutorialTests
         Assert.Equal(60f, dash.Energy, 1);
         Assert.Equal(40, gauge.GaugeRate(0));
     }
+
+    // The talk dialog types its sentence a character at a time; R shows the rest at once, a second R moves on before the
+    // sentence's wait is over, and the dialog closes after its last sentence.
+    [Fact]
+    public void TalkDialogTypesAndRSkipsAndAdvances()
+    {
+        StartTutorial(TutorialPhase.ExplainRule_HitoRoleChange);
+        for (int f = 0; f < 600 && phases.Count == 0; f++) Engine.Step();
+        var dialog = TutoData.TutorialUI.InfoDialog;
+        var text = (TMPro.TMP_Text)typeof(TutorialTalkDialog).GetField("m_siroDialog", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialog);
+        const string sentence = "ExplainRule HitoRoleChange。";
+        // The shown text ends in an invisible padding tag.
+        string typed() => text.text.Split('<')[0];
+        for (int f = 0; f < 600 && typed().Length < 3; f++) Engine.Step();
+        Assert.False(dialog.IsFinish);
+        Assert.StartsWith(typed(), sentence);
+        Assert.NotEqual(sentence, typed());
+        Press(BooleanInputType.R);
+        Engine.Step();
+        Assert.Equal(sentence, typed());
+        float shown = Time.time;
+        Engine.Run(5);
+        Press(BooleanInputType.R);
+        for (int f = 0; f < 120 && !dialog.IsFinish; f++) Engine.Step();
+        Assert.True(dialog.IsFinish);
+        // The sentence would have waited a second; the press cut it short (the dialog still takes half a second to close).
+        Assert.InRange(Time.time - shown, 0.5f, 1f);
+    }
 }
