@@ -3,5 +3,9 @@ public static class CharacterConst
     public enum SkillID
     {
         LandMine = ChaseGame.GameConstants.SkillType.Lemon_Skill_3,
+        AilesMaudites = 12,
+        BotanEquipGhost = 13,
+        ChiamoHeavenWings = 14,
+        JoukaSlash = 15,
     }
 }

@@ -53,7 +53,7 @@ public class ChiamoHeavenWingsDataStore : MonoBehaviour, IChiamoHeavenWingsDataS
         // overlapping activation reuses the oldest area.
         currentIndex = (currentIndex + 1) % chiamoHeavenWingsEffects.Length;
 
-        float duration = 0f;
+        float duration = ServerSkillJudgement.Effect2(gameMainDataStores, actEntryNumber, (int)CharacterConst.SkillID.ChiamoHeavenWings);
         chiamoHeavenWingsEffects[currentIndex].Activate(actEntryNumber, duration);
     }
 

@@ -40,6 +40,7 @@ public class ChiamoHeavenWingsEffectArea : MonoBehaviour, ISkillEffectArea
     Collider hitCollider;
 
     List<Collider> touchPlayerColliderList;
+    Coroutine finish;
 
     public void Init(IGameMainDataStores iGMDS)
     {
@@ -88,12 +89,18 @@ public class ChiamoHeavenWingsEffectArea : MonoBehaviour, ISkillEffectArea
         {
             landingEffect?.gameObject.SetActive(false);
         }
+        ActivateArea(actEntryNumber, duration, battlePlayerUnit.Rigidbody.position);
     }
 
     void ActivateArea(int actEntryNumber, float duration, Vector3 spawnPosition)
     {
         touchPlayerColliderList.Clear();
         ActivatePlayerEntryNumber = actEntryNumber;
+        transform.position = spawnPosition;
+        ChangeAreaEffectEmissionState(true);
+        hitCollider?.gameObject.SetActive(true);
+        if (finish != null) StopCoroutine(finish);
+        finish = StartCoroutine(coFinish(duration));
     }
 
     public void Deactivate()
@@ -111,11 +118,13 @@ public class ChiamoHeavenWingsEffectArea : MonoBehaviour, ISkillEffectArea
             }
             touchPlayerColliderList.Clear();
         }
+        ActivatePlayerEntryNumber = NonPlayerEntryNumber;
     }
 
     IEnumerator coFinish(float duration)
     {
         yield return new WaitForSeconds(duration);
+        finish = null;
         Deactivate();
     }
 

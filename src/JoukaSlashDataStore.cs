@@ -73,8 +73,9 @@ public class JoukaSlashDataStore : MonoBehaviour, IJoukaSlashDataStore
     // スキル発動
     public int Activate(int aId, int actor, Rigidbody actorRigidBody)
     {
-        // Finds the slash prepared with this skill id; if none matches, joukaSlash is null here.
+        // Finds the slash prepared with this skill id; with none prepared there is nothing to fire.
         JoukaSlash joukaSlash = joukaSlashes.FirstOrDefault(x => x.activeSkillId == aId);
+        if (joukaSlash == null) return -1;
 
         // Charge held for 1 second with max 2 gives scale 0.5; under 0.8 seconds clamps to 0.4.
         float scaleRate = Mathf.Clamp(joukaSlash.PressingTime / ChargeTimeMax, SCALE_RATE_MIN, SCALE_RATE_MAX);

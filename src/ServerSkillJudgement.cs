@@ -3,7 +3,7 @@ using UnityEngine;
 
 // Skills on the server: a played skill starts its stage objects, which every peer replays from the broadcast;
 // their hits on the other team go through the attack judgement.
-public class ServerSkillJudgement : ISkillJudgement
+public partial class ServerSkillJudgement : ISkillJudgement
 {
     private readonly IGameMainDataStores stores;
 
@@ -11,6 +11,7 @@ public class ServerSkillJudgement : ISkillJudgement
     {
         stores = iGMDS;
         stores.SkillDataStore.OnPlaySkill += onPlaySkill;
+        subscribeAreaSkills();
         var pineBomb = stores.SyncStageObjects?.PineBombDataStore;
         if (pineBomb != null) pineBomb.OnTriggerEnteredBlastPlayer += (blast, col) => skillHit(blast.ActEntryNumber, col);
         foreach (var area in stores.SyncStageObjects?.TsubakiInvideDataStore?.SkillEffectAreas ?? new ISkillEffectArea[0])
@@ -43,6 +44,15 @@ public class ServerSkillJudgement : ISkillJudgement
         if (unit?.Rigidbody == null || stage == null) return;
         switch ((GameConstants.SkillType)skillId)
         {
+            case GameConstants.SkillType.Kageko:
+                (stage.KagikoAoEDataStore as KagikoAoEDataStore)?.ActivateEffect(Mathf.Max(1, level(entryNumber, skillId)), entryNumber, unit.Rigidbody);
+                break;
+            case (GameConstants.SkillType)CharacterConst.SkillID.AilesMaudites:
+            case (GameConstants.SkillType)CharacterConst.SkillID.BotanEquipGhost:
+            case (GameConstants.SkillType)CharacterConst.SkillID.ChiamoHeavenWings:
+            case (GameConstants.SkillType)CharacterConst.SkillID.JoukaSlash:
+                playAreaSkill(entryNumber, skillId, unit, stage);
+                break;
             case GameConstants.SkillType.PineBomb:
                 stage.PineBombDataStore?.ActivateBombs(Mathf.Max(1, level(entryNumber, skillId)), entryNumber, unit.Rigidbody);
                 break;

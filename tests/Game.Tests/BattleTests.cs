@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
-public class BattleTests
+public partial class BattleTests
 {
     public BattleTests() => Engine.Reset();
 
