@@ -117,3 +117,100 @@ public partial class BattleTests
         Assert.Equal(-1, slash.activeSkillId);
     }
 }
+
+public partial class BattleTests
+{
+    // A pool whose prefab is an area root on a kinematic body with a 3 m trigger child, far from the battle.
+    static void BuildFollowAreaA<TStore, TArea>(string poolField, params (string field, Component value)[] parts) where TStore : MonoBehaviour where TArea : Component
+    {
+        var area = Prefab<TArea>(typeof(TArea).Name, parts.Append(("hitCollider", (Component)TriggerA("hit", 3f))).ToArray());
+        area.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        area.transform.position = new Vector3(0, -100, 0);
+        var store = new GameObject(typeof(TStore).Name);
+        store.SetActive(false);
+        Set(store.AddComponent<TStore>(), poolField, area);
+        store.SetActive(true);
+    }
+
+    // Ailes Maudites: its area follows the user and downs a runner entering it, credited to the user, unless a stage
+    // obstacle (layer 9) stands between them; after its time the area is gone.
+    [Fact]
+    public void AilesMauditesAreaFollowsUserAndDownsRunnerInSight()
+    {
+        BuildFollowAreaA<AilesMauditesDataStore, AilesMauditesHitCollider>("ailesMauditasPrefabs");
+        var wall = new GameObject("Wall") { layer = 9 };
+        wall.transform.position = new Vector3(0, 0, 54.5f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4, 2, 0.2f);
+        var m = StartSkillBattleA((int)CharacterConst.SkillID.AilesMaudites, 60f, out var units);
+        int downedBy = -1;
+        m.Stores.BattleTeamStore.OnDown += (killer, t, _) => { if (t == 1) downedBy = killer; };
+        FireSkillA(m);
+        Engine.Run(1);
+        var area = Assert.Single(Object.FindObjectsOfType<AilesMauditesHitCollider>(), a => a.ActivatePlayerEntryNumber == 0);
+        units[0].Rigidbody.position = new Vector3(0, 0, 53.5f);
+        Engine.Run(1);
+        Assert.Equal(new Vector3(0, 0, 53.5f), area.transform.position);
+
+        units[1].Rigidbody.position = new Vector3(0, 0, 55f);
+        Engine.Run(10);
+        Assert.Equal(-1, downedBy);
+        units[1].Rigidbody.position = new Vector3(0, 0, 60f);
+        Engine.Run(2);
+        wall.SetActive(false);
+        units[1].Rigidbody.position = new Vector3(0, 0, 55f);
+        RunUntil(() => downedBy >= 0, 10);
+        Assert.Equal(0, downedBy);
+        RunUntil(() => area.ActivatePlayerEntryNumber < 0, 60 * 6);
+        Assert.False(area.transform.Find("hit").gameObject.activeSelf);
+    }
+
+    // Botan's ghost: it follows its user and stuns a runner touching it for the skill's effect time, taking key power;
+    // after its time it no longer reaches anyone.
+    [Fact]
+    public void BotanGhostStunsRunnerTouchingIt()
+    {
+        BuildFollowAreaA<BotanEquipGhostDataStore, BotanEquipGhostEffect>("botanEquipGhostEffectPrefab", ("animator", Part<Animator>("animator")));
+        var m = StartSkillBattleA((int)CharacterConst.SkillID.BotanEquipGhost, 60f, out var units);
+        var stun = (ServerStunJudgement)m.Stores.RuleJudgements.Stun;
+        FireSkillA(m);
+        Engine.Run(1);
+        var ghost = Assert.Single(Object.FindObjectsOfType<BotanEquipGhostEffect>(), a => a.ActivatePlayerEntryNumber == 0);
+        units[0].Rigidbody.position = new Vector3(0, 0, 55f);
+        Engine.Run(1);
+        Assert.Equal(new Vector3(0, 0, 55f), ghost.transform.position);
+        Assert.Equal(0f, stun.StunTimeLeft(1));
+
+        units[1].Rigidbody.position = new Vector3(0, 0, 56f);
+        Engine.Run(2);
+        Assert.InRange(stun.StunTimeLeft(1), 0.9f, 1f);
+        RunUntil(() => ghost.ActivatePlayerEntryNumber < 0, 60 * 6);
+        Assert.False(ghost.transform.Find("hit").gameObject.activeSelf);
+    }
+
+    // Chiamo's heaven wings: the area lands on the user and drains the dash gauge of the other team's players in it;
+    // after the skill's effect time (3 s at level 1) it closes, reporting the players still inside as gone.
+    [Fact]
+    public void ChiamoWingsDrainRunnersDashGaugeThenClose()
+    {
+        BuildFollowAreaA<ChiamoHeavenWingsDataStore, ChiamoHeavenWingsEffectArea>("chiamoHeavenWingsEffectPrefab",
+            ("activateEffect", Part<ParticleSystem>("activate")), ("areaEffect", Part<ParticleSystem>("area")), ("landingEffect", Part<ParticleSystem>("landing")));
+        var m = StartSkillBattleA((int)CharacterConst.SkillID.ChiamoHeavenWings, 51f, out var units);
+        var dash = m.Stores.RuleJudgements.DashGauge;
+        Assert.Equal(100, dash.GaugeRate(1));
+        int exited = -1;
+        foreach (var a in ((ChiamoHeavenWingsDataStore)m.Stores.SyncStageObjects.ChiamoHeavenWingsDataStore).ChiamoHeavenWingsEffects)
+            a.OnTriggerExitPlayer += (_, col) => exited = col.GetComponentInParent<BattlePlayerUnit>().EntryNumber;
+        FireSkillA(m);
+        Engine.Run(2);
+        var area = Assert.Single(Object.FindObjectsOfType<ChiamoHeavenWingsEffectArea>(), a => a.ActivatePlayerEntryNumber == 0);
+        Assert.Equal(new Vector3(0, 0, 50), area.transform.position);
+        Assert.InRange(dash.GaugeRate(1), 0, 5);
+        Assert.Equal(100, dash.GaugeRate(0));
+
+        Engine.Run(170);
+        Assert.Equal(0, area.ActivatePlayerEntryNumber);
+        RunUntil(() => area.ActivatePlayerEntryNumber < 0, 30);
+        Assert.False(area.transform.Find("hit").gameObject.activeSelf);
+        Assert.Equal(1, exited);
+    }
+}
