@@ -8,7 +8,7 @@ using Xunit;
 // used by a player in a single-mode battle with its pool on the stage, as BattleTests sets the battle up.
 public partial class BattleTests
 {
-    // The user (entry 0, a chaser) at z 50 facing +z, the runner (entry 1) at runnerZ; the user's skill fired with a full gauge.
+    // A single-mode battle with two human players: the user (entry 0, a chaser, with the skill) at z 50 facing +z, the runner (entry 1) at runnerZ.
     static Match StartSkillBattleA(int skillId, float runnerZ, out BattlePlayerUnit[] units)
     {
         var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, skillId, 1, 2, 1));
@@ -18,6 +18,7 @@ public partial class BattleTests
         return m;
     }
 
+    // The special button pressed with a full gauge.
     static void FireSkillA(Match m)
     {
         m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
