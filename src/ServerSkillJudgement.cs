@@ -4,7 +4,7 @@ using UnityEngine;
 
 // Skills on the server: a played skill starts its stage objects, which every peer replays from the broadcast;
 // their hits on the other team go through the attack judgement.
-public class ServerSkillJudgement : ISkillJudgement
+public partial class ServerSkillJudgement : ISkillJudgement
 {
     private readonly IGameMainDataStores stores;
 
@@ -12,6 +12,7 @@ public class ServerSkillJudgement : ISkillJudgement
     {
         stores = iGMDS;
         stores.SkillDataStore.OnPlaySkill += onPlaySkill;
+        subscribeAreaSkills();
         var pineBomb = stores.SyncStageObjects?.PineBombDataStore;
         if (pineBomb != null) pineBomb.OnTriggerEnteredBlastPlayer += (blast, col) => skillHit(blast.ActEntryNumber, col);
         foreach (var area in stores.SyncStageObjects?.TsubakiInvideDataStore?.SkillEffectAreas ?? new ISkillEffectArea[0])
@@ -51,7 +52,7 @@ public class ServerSkillJudgement : ISkillJudgement
     // The stun of Kureha's confusing edge, in seconds.
     public const float ConfusionTime = 2f;
 
-    // An attack area downs the players of the other team it reaches.
+    // An area's effect on the players of the other team it reaches: an attack downs them.
     private void onAreaEntered(ISkillEffectArea area, Collider collider)
     {
         switch (area.EffectType)
@@ -65,24 +66,13 @@ public class ServerSkillJudgement : ISkillJudgement
         }
     }
 
-    private IBattlePlayerUnit enemy(int actEntryNumber, Collider collider)
+    private void stun(int actEntryNumber, Collider collider, float time) => enemyOf(actEntryNumber, collider, t =>
     {
-        var target = collider != null ? collider.GetComponentInParent<BattlePlayerUnit>() : null;
-        var actor = stores.BattlePlayerUnitRoot?.BattlePlayerUnit(actEntryNumber);
-        return target != null && actor != null && target.TeamMember.Team != actor.TeamMember.Team ? target : null;
-    }
+        if (!stores.BattleTeamStore.Member(t).IsDown) stores.RuleJudgements.Stun?.Stun(actEntryNumber, t, time);
+    });
 
-    private void stun(int actEntryNumber, Collider collider, float time)
-    {
-        var target = enemy(actEntryNumber, collider);
-        if (target != null && !target.TeamMember.IsDown) stores.RuleJudgements.Stun?.Stun(actEntryNumber, target.EntryNumber, time);
-    }
-
-    private void slow(ISkillEffectArea area, Collider collider, float rate)
-    {
-        var target = enemy(area.ActivatePlayerEntryNumber, collider);
-        if (target != null) (stores.RuleJudgements.SpeedrateNonMultiplayUpJudgement as SpeedrateNonMultiplayUpJudgement)?.SetValue(target.EntryNumber, rate);
-    }
+    private void slow(ISkillEffectArea area, Collider collider, float rate) => enemyOf(area.ActivatePlayerEntryNumber, collider, t =>
+        (stores.RuleJudgements.SpeedrateNonMultiplayUpJudgement as SpeedrateNonMultiplayUpJudgement)?.SetValue(t, rate));
 
     public void Use(int entryNumber, IChaseBattleInput input) => stores.SkillDataStore.OnServerInputUpdate(entryNumber, input);
 
@@ -97,6 +87,15 @@ public class ServerSkillJudgement : ISkillJudgement
         if (unit?.Rigidbody == null || stage == null) return;
         switch ((GameConstants.SkillType)skillId)
         {
+            case GameConstants.SkillType.Kageko:
+                (stage.KagikoAoEDataStore as KagikoAoEDataStore)?.ActivateEffect(Mathf.Max(1, level(entryNumber, skillId)), entryNumber, unit.Rigidbody);
+                break;
+            case (GameConstants.SkillType)CharacterConst.SkillID.AilesMaudites:
+            case (GameConstants.SkillType)CharacterConst.SkillID.BotanEquipGhost:
+            case (GameConstants.SkillType)CharacterConst.SkillID.ChiamoHeavenWings:
+            case (GameConstants.SkillType)CharacterConst.SkillID.JoukaSlash:
+                playAreaSkill(entryNumber, skillId, unit, stage);
+                break;
             case GameConstants.SkillType.PineBomb:
                 stage.PineBombDataStore?.ActivateBombs(Mathf.Max(1, level(entryNumber, skillId)), entryNumber, unit.Rigidbody);
                 break;

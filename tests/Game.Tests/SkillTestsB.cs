@@ -301,11 +301,8 @@ public partial class BattleTests
             Assert.Equal(500, key.ServerGetKeyPower(2));
             var dash = s.RuleJudgements.DashGauge;
             Engine.Run(12);
-            dash.ServerActivate(0);
-            dash.ServerActivate(2);
-            Engine.Run(120);
-            dash.ServerDeactivate(0);
-            dash.ServerDeactivate(2);
+            dash.ServerConsumeDashGauge(0, 60f);
+            dash.ServerConsumeDashGauge(2, 60f);
             int before = dash.GaugeRate(0);
             stun.Stun(1, 0, 0.1f);
             stun.Stun(1, 2, 0.1f);
