@@ -24,12 +24,12 @@ public partial class ServerSkillJudgement : ISkillJudgement
             landMine.OnAttacked += mine => landMine.ActivateBlast(mine.Id);
             foreach (var area in landMine.SkillEffectAreas ?? new ISkillEffectArea[0]) area.OnTriggerEnterPlayer += onAreaEntered;
         }
-        // Kureha's slash downs with its blade and stuns with its confusing edge.
+        // Kureha's slash downs with its blade and stuns with its confusing edge for the skill's effect time.
         var kureha = stores.SyncStageObjects?.KurehaIssenDataStore;
         if (kureha != null) kureha.OnTriggerEnteredPlayer += (slash, col, effect) =>
         {
             if (effect == SkillEffectType.AddDamege) skillHit(slash.ActEntryNumber, col);
-            else stun(slash.ActEntryNumber, col, ConfusionTime);
+            else stun(slash.ActEntryNumber, col, Effect2(stores, slash.ActEntryNumber, (int)CharacterConst.SkillID.KurehaIssen));
         };
         var miroku = stores.SyncStageObjects?.MirokuThunderboltDataStore;
         if (miroku != null)
@@ -48,9 +48,6 @@ public partial class ServerSkillJudgement : ISkillJudgement
         if (miyomi != null) miyomi.OnSkillActivate += (col, actor, lv) =>
             stun(actor, col, MasterDataManager.GetInstance().SkillData.GetSkillData(GameConstants.SkillType.MiyomiChokurei)?.GetEffect2(lv) ?? 0f);
     }
-
-    // The stun of Kureha's confusing edge, in seconds.
-    public const float ConfusionTime = 2f;
 
     // An area's effect on the players of the other team it reaches: an attack downs them.
     private void onAreaEntered(ISkillEffectArea area, Collider collider)

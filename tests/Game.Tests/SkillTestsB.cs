@@ -129,7 +129,7 @@ public partial class BattleTests
 
         // Kureha: the skill shows the omen over the user; the button let go, the unit fires and the slash, broadcast by
         // the server, runs 25 m ahead in 0.5 s: its blade downs the runner 10 m ahead, credited to the user, its edge
-        // stuns it; then slash and omen end.
+        // stuns it for the skill's effect time (2 s at level 1); then slash and omen end.
         [Fact]
         public void KurehaIssenSlashDownsRunnerAhead()
         {
@@ -148,7 +148,7 @@ public partial class BattleTests
             var slash = Assert.Single(UnityEngine.Object.FindObjectsOfType<KurehaIssenEffectHitBox>(), x => x.name.StartsWith("hit") && x.gameObject.activeInHierarchy);
             RunUntil(() => downedBy >= 0, 30);
             Assert.Equal(0, downedBy);
-            Assert.True(Stun(m, 1) > 0f);
+            Assert.InRange(Stun(m, 1), 1.5f, 2.01f);
             Assert.True(slash.transform.position.z > 59f);
             Engine.Run(30);
             Assert.False(slash.gameObject.activeInHierarchy);
