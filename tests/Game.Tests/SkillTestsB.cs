@@ -156,7 +156,7 @@ public partial class BattleTests
         }
 
         // Miroku: four strikes fall 10, 20, 30 and 40 m ahead on the ground, 0.2 s apart; after the 1.25 s omen the first
-        // lightning stuns the runner 10 m ahead for 3 s and its field slows it while it stays inside.
+        // lightning stuns the runner 10 m ahead for 3 s and its field slows it until the field ends 10 s after the strike.
         [Fact]
         public void MirokuThunderboltStunsAndSlowsRunnerAhead()
         {
@@ -175,9 +175,11 @@ public partial class BattleTests
             Assert.InRange(Stun(m, 1), 2.9f, 3.01f);
             Engine.Run(2);
             Assert.Equal(0.85f, speed.Value, 3);
-            m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(1).Rigidbody.position = new Vector3(20, 0, 60);
-            Engine.Run(2);
+            Engine.Run(60 * 9);
+            Assert.Equal(0.85f, speed.Value, 3);
+            RunUntil(() => speed.Value == 1f, 60 * 2, paced: false);
             Assert.Equal(1f, speed.Value);
+            Assert.Equal(-1, used[0].ActivatePlayerEntryNumber);
         }
 
         // Miyomi: a circle appears on each runner still up and chases it; after 3 s the runner inside is held for the
