@@ -69,7 +69,7 @@ public class EventTests
 
     // The prefabs' clips, played by the stand-in animator without their animation events: a state that has played calls
     // its event (above); a shutter's close or open state calls the shutter's.
-    static void Clips()
+    internal static void Clips()
     {
         foreach (var (part, field, name, call) in ClipEvents)
             foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(part.IsInstanceOfType))
@@ -109,14 +109,7 @@ public class EventTests
 
     static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects[Array.IndexOf(Prefabs, typeof(T))].GetComponent<T>();
 
-    static EventManager MakeManager() => Fill(UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager")));
-
-    static EventManager Fill(EventManager manager)
-    {
-        manager.m_EventObjects.Clear();
-        foreach (var t in Prefabs) manager.m_EventObjects.Add(((Component)typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(t).Invoke(null, new object[] { "Event/" + t.Name })).gameObject);
-        return manager;
-    }
+    static EventManager MakeManager() => UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager"));
 
     // Runs one result event through the manager, with the given input each frame, until it ends.
     static int RunEvent<T>(string id, IResultInfo info, Action<EventManager> prefabs = null, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
@@ -157,15 +150,7 @@ public class EventTests
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;   // saved by two plays before
-        RunEvent<SystemEventData2304Tsubaki>("2304Tsubaki", info, m =>
-        {
-            var tsubaki = Prefab<TsubakiEvent>(m);
-            Shutters(tsubaki);
-            var legs = Hold(tsubaki, "RunStartScenes", 3, typeof(TsubakiEventRun1Scene), typeof(TsubakiEventRunScene), typeof(TsubakiEventRunScene));
-            Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
-            foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } f) Set((Component)f.GetValue(leg), "next", null);
-            Set(legs[2], "StartCheckPointRewardIndex", 2); Set(legs[2], "EndCheckPointRewardIndex", 2);
-        });
+        RunEvent<SystemEventData2304Tsubaki>("2304Tsubaki", info);
         var data = XrpcDataManager.Instance.EventData.Event2304;
         Assert.Equal(3, data.runDistance);
         Assert.True(data.isStartEvent && data.dirty);
@@ -180,21 +165,7 @@ public class EventTests
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
-        var ret = ResultTests.RunResult(info, 60 * 300, f =>
-        {
-            var manager = UnityEngine.Object.FindObjectOfType<EventManager>();
-            if (manager != null && manager.m_EventObjects.Count == 0)
-            {
-                Fill(manager);
-                for (int i = 1; i < manager.m_EventObjects.Count; i++) manager.m_EventObjects[i] = Resources.Load<GameObject>("Event/None");   // only the run's prefab is set up
-                var tsubaki = Prefab<TsubakiEvent>(manager);
-                Shutters(tsubaki);
-                var legs = Hold(tsubaki, "RunStartScenes", 3, typeof(TsubakiEventRun1Scene), typeof(TsubakiEventRunScene), typeof(TsubakiEventRunScene));
-                Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
-                foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } fs) Set((Component)fs.GetValue(leg), "next", null);
-            }
-            if (f % 6 == 0) Clips();
-        });
+        var ret = ResultTests.RunResult(info, 60 * 300);
         Assert.NotNull(ret);
         Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));

@@ -9,12 +9,14 @@ namespace UnityEngine
     {
         static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
 
-        public static T Load<T>(string path) where T : Object
+        public static T Load<T>(string path) where T : Object => (T)Loaded(path, typeof(T));
+
+        internal static Object Loaded(string path, Type t)
         {
-            if (loaded.TryGetValue((path, typeof(T)), out var o) && o) return (T)o;
-            var blank = Blank(typeof(T), path.Substring(path.LastIndexOf('/') + 1));
-            loaded[(path, typeof(T))] = blank;
-            return (T)blank;
+            if (loaded.TryGetValue((path, t), out var o) && o) return o;
+            var blank = Blank(t, path.Substring(path.LastIndexOf('/') + 1));
+            loaded[(path, t)] = blank;
+            return blank;
         }
 
         internal static Object Blank(Type t, string name)
@@ -23,7 +25,7 @@ namespace UnityEngine
             if (t == typeof(GameObject)) return new GameObject(name, false, false) { blank = true };
             if (typeof(Component).IsAssignableFrom(t))
             {
-                var c = new GameObject(name, typeof(RectTransform).IsAssignableFrom(t), false) { blank = true }.AttachNew(t);
+                var c = SceneContent.Prefab(new GameObject(name, typeof(RectTransform).IsAssignableFrom(t), false) { blank = true }.AttachNew(t));
                 SceneManager.Fill(c, 0);
                 return c;
             }
