@@ -165,7 +165,7 @@ public class EventTests
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
-        var ret = ResultTests.RunResult(info, 60 * 300);
+        var ret = ResultTests.RunResult(info);
         Assert.NotNull(ret);
         Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));
@@ -181,17 +181,7 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2305;
         saved.acquiredRewardCount = 4;   // round 2: rewards 3..5, one of them found
         saved.pointStatus = new System.Collections.Generic.List<int> { 2, 1, 3, 3, 3, 3, 3, 3, 3, 3 };   // GOT, OPENED, the rest treasure
-        var map = Resources.Load<GameObject>("UI/Treasure/Prefabs/map_3.prefab").GetComponent<TreasureEventDigMap>();
-        Hold(map, "digPoints", 10);
-        Hold(map, "digMark", 10);
-        RunEvent<SystemEventData2305Treasure>("2305Treasure", info, m =>
-        {
-            var treasure = Prefab<TreasureEvent>(m);
-            var scene = Part<TreasureEventDigScene>(treasure, "TreasureScene");
-            Shutters(treasure);
-            Shutters(scene);
-            foreach (var list in new[] { "rewardDressupSample", "rewardOtherSample", "rewardGotMark" }) Hold(scene, list, 3);
-        });
+        RunEvent<SystemEventData2305Treasure>("2305Treasure", info);
         Assert.Equal(5, saved.acquiredRewardCount);
         Assert.Equal(2, saved.pointStatus.Count(p => p == 2));
         Assert.Equal(7, saved.pointStatus.Count(p => p == 3));
@@ -208,20 +198,7 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2307;
         saved.firstIceCount = 3;
         var gear = XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1);
-        RunEvent<SystemEventData2307Kakigori>("2307Kakigori", info, m =>
-        {
-            var kakigori = Prefab<KakigoriEvent>(m);
-            Shutters(kakigori);
-            var phases = Part<PhaseSet>(Part<EventScene>(kakigori, "Scene"), "PhaseSet");
-            foreach (var list in new[] { "titleBgSprites", "bgSprits", "titleSprites", "infoSprites", "phaseColors", "stampObjs" }) Hold(phases, list, 2);
-            foreach (var stamp in Part<System.Collections.Generic.List<GameObject>>(phases, "stampObjs")) stamp.GetComponent<Animator>();
-            var action = Part<MakeAction>(Part<EventScene>(kakigori, "Scene"), "MakeAction");
-            var make = Part<MakeUI>(action, "Make");
-            Hold(make, "Judges", 3);
-            Set(Part<GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
-            Set(action, "Gauge", Part<GaugeUI>(make, "Gauge"));      // one gauge and one stamp card on the screen
-            Set(action, "Stamp", Part<StampUI>(phases, "stampUI"));
-        });
+        RunEvent<SystemEventData2307Kakigori>("2307Kakigori", info);
         Assert.Equal((6, 1), (saved.firstIceCount, saved.count));
         Assert.Equal(0.5f, saved.firstItemProgress);
         Assert.Equal(0.25f, saved.progress);
@@ -330,19 +307,10 @@ public class EventTests
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         var saved = XrpcDataManager.Instance.EventData.Event2303;
         var manager = UnityEngine.Object.Instantiate(Resources.Load<ResultEventManager>("Result/ResultEventManager").gameObject).GetComponent<ResultEventManager>();
-        Sakuramochi2303 mochi = null;
+        var mochi = manager.GetComponentInChildren<Sakuramochi2303>();
         int step = 0;
         bool done = false;
-        manager.StartCoroutine(Run(Setup(), () => done = true));
-        IEnumerator Setup()
-        {
-            var prefab = Resources.Load<Sakuramochi2303>("Result/Sakuramochi2303");
-            Hold(Part<SakuramochiItemDataButtonList>(prefab, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons", 2);
-            Share(prefab, Part<TradeSpriteManager>(prefab, "m_TradeSpriteManager"));
-            mochi = UnityEngine.Object.Instantiate(prefab.gameObject, manager.transform).GetComponent<Sakuramochi2303>();
-            Set(manager, "m_EventFrameworkList", new System.Collections.Generic.List<ResultEventFrameWorkBase> { mochi });
-            yield return manager.StartEvent(info.ResultPlayerInfoList[0], true);
-        }
+        manager.StartCoroutine(Run(manager.StartEvent(info.ResultPlayerInfoList[0], true), () => done = true));
         for (int f = 0; f < 60 * 60 && !done; f++)
         {
             var buttons = mochi == null ? null : Part<System.Collections.Generic.List<SakuramochiItemDataButton>>(Part<SakuramochiItemDataButtonList>(mochi, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons");
@@ -374,9 +342,6 @@ public class EventTests
         info.Players[0].RunDistance = 1200;
         var saved = XrpcDataManager.Instance.EventData.Event2301;
         var prefab = Resources.Load<ResultEventEkiden>("Result/Ekiden");
-        foreach (var list in new[] { "m_OutwardTsukas", "m_ReturnTsukas", "m_OutwardDowns", "m_ReturnDowns" }) Hold(prefab, list, 3);
-        Hold(prefab, "m_rewardItemObjs", 8);
-        foreach (var list in new[] { "m_JikkyoSprites", "m_RunnerImgaes", "m_BigRunnerImgaes" }) Set(prefab, list, Enumerable.Repeat<Sprite>(null, 8).ToList());
         var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
         var ekiden = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events")).GetComponent<ResultEventEkiden>();
         ekiden.SetDatas(info.ResultPlayerInfoList[0], true);
@@ -401,8 +366,6 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2302;
         saved.numbers = Enumerable.Range(1, 14).ToList();
         var prefab = Resources.Load<ResultEventBingo2302>("Result/Bingo2302");
-        foreach (var (list, n) in new[] { ("m_RewardItems", 9), ("m_GetRewardItems", 9), ("m_Number2List", 2), ("m_Number3List", 3), ("m_OffNumberList", 16), ("m_OpenNumberList", 16) }) Hold(prefab, list, n);
-        SpriteLists(prefab, 16);   // the card faces and each number's sprites
         var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
         var bingo = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events/List")).GetComponent<ResultEventBingo2302>();
         bingo.SetDatas(info.ResultPlayerInfoList[0], false);

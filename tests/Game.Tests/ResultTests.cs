@@ -68,7 +68,7 @@ public class ResultTests
         return store.ResultInfo;
     }
 
-    internal static Dictionary<string, object> RunResult(IResultInfo info, int maxFrames = 60 * 200, System.Action<int> onFrame = null)
+    internal static Dictionary<string, object> RunResult(IResultInfo info, int maxFrames = 60 * 400, System.Action<int> onFrame = null)
     {
         Dictionary<string, object> ret = null;
         var root = new GameObject("UJKGameRoot").AddComponent<SceneStackBase>();

@@ -95,7 +95,7 @@ namespace UnityEngine
         {
             var found = components.FirstOrDefault(c => type.IsInstanceOfType(c));
             if (found != null || !blank || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return found;
-            var c = AttachNew(type);
+            var c = SceneContent.Prefab(AttachNew(type));
             SceneManager.Fill(c, 1);
             if (activeInHierarchy && c is MonoBehaviour mb) Lifecycle.Activate(mb);
             return c;
