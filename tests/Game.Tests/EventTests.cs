@@ -21,37 +21,7 @@ public class EventTests
             typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
     }
 
-    // The result's event manager as the scene holds it: one event prefab per kind, in the manager's order.
-    static readonly Type[] Prefabs =
-    {
-        typeof(TsubakiEvent), typeof(TreasureEvent), typeof(WeddingEvent), typeof(KakigoriEvent), typeof(ChaseGame.EventQMAVerUp.QMAVerUpEvent),
-        typeof(MatsuriEvent), typeof(ChaseGame.EventTrade.Idol.IdolEvent), typeof(TALBETOR2023Event), typeof(ChaseGame.EventTrade.Halloween.HalloweenEvent),
-        typeof(YocchandoEvent), typeof(ChaseGame.EventTrade.Christmas2312.ChristmasEvent), typeof(Transform),
-    };
-
     const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-
-    // A value a prefab's inspector sets (a trigger name, an index).
-    internal static T Set<T>(T part, string field, object value) where T : Component
-    {
-        for (var t = part.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly) is { } f) { f.SetValue(part, value); return part; }
-        throw new ArgumentException(field);
-    }
-
-    // A prefab's list or array of parts (its inspector holds n of them): n blank children under the prefab, each with its part
-    // (of the given kinds, else of the element type).
-    internal static System.Collections.Generic.List<Component> Hold(Component prefab, string field, int n, params Type[] kinds)
-    {
-        var f = prefab.GetType().GetField(field, Fields);
-        var t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-        var parts = Enumerable.Range(0, n).Select(i => !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) ? Activator.CreateInstance(t, true)
-            : prefab.transform.Find($"{field}/{i}").gameObject is var g && t == typeof(GameObject) ? g : g.GetComponent(i < kinds.Length ? kinds[i] : t)).ToList();
-        var list = f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(t, n) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
-        for (int i = 0; i < n; i++) if (f.FieldType.IsArray) list[i] = parts[i]; else list.Add(parts[i]);
-        f.SetValue(prefab, list);
-        return parts.OfType<Component>().ToList();
-    }
 
     // The clips' animation events at the end of a played state: (part, its animator field, state, event).
     static readonly (Type part, string anim, string state, string call)[] ClipEvents =
@@ -91,15 +61,6 @@ public class EventTests
         }
     }
 
-    // The shutters a part holds get their trigger names: each closing one plays "close", each opening one "open".
-    static void Shutters(Component part)
-    {
-        foreach (var s in part.GetType().GetFields(Fields).Where(f => typeof(EventShutter).IsAssignableFrom(f.FieldType)).Select(f => (EventShutter)f.GetValue(part)))
-            foreach (var (field, state) in new[] { ("animCloseTrigger", "close"), ("animOpenTrigger", "open"), ("animOkTrigger", "open"), ("animIntroCloseTrigger", "close"), ("animIntroOpenTrigger", "open") })
-                for (var t = s.GetType(); t != null; t = t.BaseType)
-                    t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly)?.SetValue(s, state);
-    }
-
     static T Part<T>(Component owner, string field)
     {
         for (var t = owner.GetType(); t != null; t = t.BaseType)
@@ -107,17 +68,14 @@ public class EventTests
         throw new ArgumentException(field);
     }
 
-    static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects[Array.IndexOf(Prefabs, typeof(T))].GetComponent<T>();
-
     static EventManager MakeManager() => UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager"));
 
     // Runs one result event through the manager, with the given input each frame, until it ends.
-    static int RunEvent<T>(string id, IResultInfo info, Action<EventManager> prefabs = null, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
+    static int RunEvent<T>(string id, IResultInfo info, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
     {
         var data = SystemDataManager.Instance.GetEventData<T>(id);
         Assert.NotNull(data);
         var manager = MakeManager();
-        prefabs?.Invoke(manager);
         bool done = false;
         manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
         int f = 0;
@@ -162,10 +120,12 @@ public class EventTests
     [Fact]
     public void ResultSceneDispatchesTheOpenEvent()
     {
+        var path = ResultTests.OpenOnly("2304Tsubaki");
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
         var ret = ResultTests.RunResult(info);
+        ResultTests.Restore(path);
         Assert.NotNull(ret);
         Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));
@@ -205,25 +165,6 @@ public class EventTests
         Assert.Equal(gear + 1, XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1));
     }
 
-    // One part shared by the parts of a prefab (the screen's event hub, its item buttons): every field of its type under root refers to it.
-    static void Share(Component root, object part, Type type = null)
-    {
-        type ??= part.GetType();
-        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>())
-            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (var f in t.GetFields(Fields | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == type))
-                    f.SetValue(c, part);
-    }
-
-    // The sprite lists a prefab's parts hold (one per shop type and the like): n entries each.
-    static void SpriteLists(Component root, int n)
-    {
-        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>())
-            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (var f in t.GetFields(Fields | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(System.Collections.Generic.List<Sprite>)))
-                    f.SetValue(c, Enumerable.Repeat<Sprite>(null, n).ToList());
-    }
-
     // Trade shop (wedding): the battle pays 18 flowers; the player picks the first item (price 18, one in stock) and trades it:
     // the price is taken, the item granted, the acquired count and the currency saved.
     [Fact]
@@ -233,19 +174,7 @@ public class EventTests
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         var saved = XrpcDataManager.Instance.EventData.Event2306;
         int step = 0;
-        RunEvent<SystemEventData2306Wedding>("2306Wedding", info, m =>
-        {
-            var wedding = Prefab<WeddingEvent>(m);
-            Shutters(wedding);
-            var scene = Part<WeddingEventTradeScene>(wedding, "TradeScene");
-            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
-            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
-            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
-            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
-            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
-            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
-            SpriteLists(scene, 2);
-        }, f =>
+        RunEvent<SystemEventData2306Wedding>("2306Wedding", info, f =>
         {
             // the player on the shown shop: the first item, the trade button, then the exit
             var first = UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == 0);
@@ -269,17 +198,7 @@ public class EventTests
         saved.isStartEvent = true;
         saved.bingoCardNumber = 77;
         saved.openedNumbers = new System.Collections.Generic.List<int> { 1, 2, 3, 4, 5, 6, 7, 8 };
-        RunEvent<TData>(id, info, m =>
-        {
-            var bingo = Prefab<TEvent>(m);
-            Shutters(bingo);
-            var scene = Part<TScene>(bingo, "BingoScene");
-            var buttons = Hold(Part<PageChangeAction>(scene, "PageChangeAction"), "TradeItemButtons", 3);
-            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "PageChangeAction"), "TradeItemButtons"));
-            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
-            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
-            SpriteLists(scene, 2);
-        });
+        RunEvent<TData>(id, info);
         Assert.Equal(new[] { 1, 0, 0 }, (System.Collections.Generic.List<int>)saved.acquiredItems);
         Assert.Empty((System.Collections.Generic.List<int>)saved.openedNumbers);
         Assert.NotEqual(77, (int)saved.bingoCardNumber);
@@ -390,25 +309,7 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2309;
         saved.isStartEvent = true;
         saved.firstCurrencyCount = 1;
-        RunEvent<SystemEventData2309Idol>("2309Idol", info, m =>
-        {
-            var idol = Prefab<ChaseGame.EventTrade.Idol.IdolEvent>(m);
-            Shutters(idol);
-            var scene = Part<ChaseGame.EventTrade.Idol.IdolEventTradeScene>(idol, "TradeScene");
-            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
-            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
-            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
-            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
-            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
-            var action = Part<ChaseGame.EventTrade.Idol.MakeAction>(scene, "MakeAction");
-            var make = Part<ChaseGame.EventTrade.Idol.MakeUI>(action, "Make");
-            Hold(make, "Judges", 3);
-            Hold(make, "RewardCounts", 3);
-            Set(Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
-            Set(action, "Gauge", Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"));
-            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
-            SpriteLists(scene, 2);
-        });
+        RunEvent<SystemEventData2309Idol>("2309Idol", info);
         Assert.Equal(4, saved.firstCurrencyCount);
         Assert.Equal(new[] { 0, 0 }, saved.firstAcquiredItems);
         Assert.Equal(1, saved.count);
