@@ -121,11 +121,15 @@ public class EventTests
     public void ResultSceneDispatchesTheOpenEvent()
     {
         var path = ResultTests.OpenOnly("2304Tsubaki");
-        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
-        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
-        XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
-        var ret = ResultTests.RunResult(info);
-        ResultTests.Restore(path);
+        System.Collections.Generic.Dictionary<string, object> ret;
+        try
+        {
+            ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+            var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+            XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
+            ret = ResultTests.RunResult(info);
+        }
+        finally { ResultTests.Restore(path); }
         Assert.NotNull(ret);
         Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));
