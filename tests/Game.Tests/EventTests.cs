@@ -33,6 +33,8 @@ public class EventTests
         (typeof(MakeUI), "MakeAnim", "out", "OutEffectFinish"),
         (typeof(ChaseGame.EventTrade.Idol.MakeUI), "MakeAnim", "out", "OutEffectFinish"),
         (typeof(FlowerGet), "GetFlowerAnim", "in", "Finish"),
+        (typeof(ChaseGame.EventTrade.Idol.IntroUI), "IntroAnim", "out", "IntroFinish"),
+        (typeof(ChaseGame.EventTrade.Halloween.IntroUI), "IntroAnim", "out", "IntroFinish"),
     };
 
     static readonly System.Collections.Generic.Dictionary<(Component, string), float> played = new System.Collections.Generic.Dictionary<(Component, string), float>();
