@@ -21,37 +21,7 @@ public class EventTests
             typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
     }
 
-    // The result's event manager as the scene holds it: one event prefab per kind, in the manager's order.
-    static readonly Type[] Prefabs =
-    {
-        typeof(TsubakiEvent), typeof(TreasureEvent), typeof(WeddingEvent), typeof(KakigoriEvent), typeof(ChaseGame.EventQMAVerUp.QMAVerUpEvent),
-        typeof(MatsuriEvent), typeof(ChaseGame.EventTrade.Idol.IdolEvent), typeof(TALBETOR2023Event), typeof(ChaseGame.EventTrade.Halloween.HalloweenEvent),
-        typeof(YocchandoEvent), typeof(ChaseGame.EventTrade.Christmas2312.ChristmasEvent), typeof(Transform),
-    };
-
     const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-
-    // A value a prefab's inspector sets (a trigger name, an index).
-    internal static T Set<T>(T part, string field, object value) where T : Component
-    {
-        for (var t = part.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly) is { } f) { f.SetValue(part, value); return part; }
-        throw new ArgumentException(field);
-    }
-
-    // A prefab's list or array of parts (its inspector holds n of them): n blank children under the prefab, each with its part
-    // (of the given kinds, else of the element type).
-    internal static System.Collections.Generic.List<Component> Hold(Component prefab, string field, int n, params Type[] kinds)
-    {
-        var f = prefab.GetType().GetField(field, Fields);
-        var t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-        var parts = Enumerable.Range(0, n).Select(i => !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) ? Activator.CreateInstance(t, true)
-            : prefab.transform.Find($"{field}/{i}").gameObject is var g && t == typeof(GameObject) ? g : g.GetComponent(i < kinds.Length ? kinds[i] : t)).ToList();
-        var list = f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(t, n) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
-        for (int i = 0; i < n; i++) if (f.FieldType.IsArray) list[i] = parts[i]; else list.Add(parts[i]);
-        f.SetValue(prefab, list);
-        return parts.OfType<Component>().ToList();
-    }
 
     // The clips' animation events at the end of a played state: (part, its animator field, state, event).
     static readonly (Type part, string anim, string state, string call)[] ClipEvents =
@@ -63,13 +33,15 @@ public class EventTests
         (typeof(MakeUI), "MakeAnim", "out", "OutEffectFinish"),
         (typeof(ChaseGame.EventTrade.Idol.MakeUI), "MakeAnim", "out", "OutEffectFinish"),
         (typeof(FlowerGet), "GetFlowerAnim", "in", "Finish"),
+        (typeof(ChaseGame.EventTrade.Idol.IntroUI), "IntroAnim", "out", "IntroFinish"),
+        (typeof(ChaseGame.EventTrade.Halloween.IntroUI), "IntroAnim", "out", "IntroFinish"),
     };
 
     static readonly System.Collections.Generic.Dictionary<(Component, string), float> played = new System.Collections.Generic.Dictionary<(Component, string), float>();
 
     // The prefabs' clips, played by the stand-in animator without their animation events: a state that has played calls
     // its event (above); a shutter's close or open state calls the shutter's.
-    static void Clips()
+    internal static void Clips()
     {
         foreach (var (part, field, name, call) in ClipEvents)
             foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(part.IsInstanceOfType))
@@ -91,15 +63,6 @@ public class EventTests
         }
     }
 
-    // The shutters a part holds get their trigger names: each closing one plays "close", each opening one "open".
-    static void Shutters(Component part)
-    {
-        foreach (var s in part.GetType().GetFields(Fields).Where(f => typeof(EventShutter).IsAssignableFrom(f.FieldType)).Select(f => (EventShutter)f.GetValue(part)))
-            foreach (var (field, state) in new[] { ("animCloseTrigger", "close"), ("animOpenTrigger", "open"), ("animOkTrigger", "open"), ("animIntroCloseTrigger", "close"), ("animIntroOpenTrigger", "open") })
-                for (var t = s.GetType(); t != null; t = t.BaseType)
-                    t.GetField(field, Fields | System.Reflection.BindingFlags.DeclaredOnly)?.SetValue(s, state);
-    }
-
     static T Part<T>(Component owner, string field)
     {
         for (var t = owner.GetType(); t != null; t = t.BaseType)
@@ -107,24 +70,14 @@ public class EventTests
         throw new ArgumentException(field);
     }
 
-    static T Prefab<T>(EventManager manager) where T : Component => manager.m_EventObjects[Array.IndexOf(Prefabs, typeof(T))].GetComponent<T>();
-
-    static EventManager MakeManager() => Fill(UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager")));
-
-    static EventManager Fill(EventManager manager)
-    {
-        manager.m_EventObjects.Clear();
-        foreach (var t in Prefabs) manager.m_EventObjects.Add(((Component)typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(t).Invoke(null, new object[] { "Event/" + t.Name })).gameObject);
-        return manager;
-    }
+    static EventManager MakeManager() => UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager"));
 
     // Runs one result event through the manager, with the given input each frame, until it ends.
-    static int RunEvent<T>(string id, IResultInfo info, Action<EventManager> prefabs = null, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
+    static int RunEvent<T>(string id, IResultInfo info, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
     {
         var data = SystemDataManager.Instance.GetEventData<T>(id);
         Assert.NotNull(data);
         var manager = MakeManager();
-        prefabs?.Invoke(manager);
         bool done = false;
         manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
         int f = 0;
@@ -157,15 +110,7 @@ public class EventTests
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;   // saved by two plays before
-        RunEvent<SystemEventData2304Tsubaki>("2304Tsubaki", info, m =>
-        {
-            var tsubaki = Prefab<TsubakiEvent>(m);
-            Shutters(tsubaki);
-            var legs = Hold(tsubaki, "RunStartScenes", 3, typeof(TsubakiEventRun1Scene), typeof(TsubakiEventRunScene), typeof(TsubakiEventRunScene));
-            Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
-            foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } f) Set((Component)f.GetValue(leg), "next", null);
-            Set(legs[2], "StartCheckPointRewardIndex", 2); Set(legs[2], "EndCheckPointRewardIndex", 2);
-        });
+        RunEvent<SystemEventData2304Tsubaki>("2304Tsubaki", info);
         var data = XrpcDataManager.Instance.EventData.Event2304;
         Assert.Equal(3, data.runDistance);
         Assert.True(data.isStartEvent && data.dirty);
@@ -177,24 +122,16 @@ public class EventTests
     [Fact]
     public void ResultSceneDispatchesTheOpenEvent()
     {
-        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
-        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
-        XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
-        var ret = ResultTests.RunResult(info, 60 * 300, f =>
+        var path = ResultTests.OpenOnly("2304Tsubaki");
+        System.Collections.Generic.Dictionary<string, object> ret;
+        try
         {
-            var manager = UnityEngine.Object.FindObjectOfType<EventManager>();
-            if (manager != null && manager.m_EventObjects.Count == 0)
-            {
-                Fill(manager);
-                for (int i = 1; i < manager.m_EventObjects.Count; i++) manager.m_EventObjects[i] = Resources.Load<GameObject>("Event/None");   // only the run's prefab is set up
-                var tsubaki = Prefab<TsubakiEvent>(manager);
-                Shutters(tsubaki);
-                var legs = Hold(tsubaki, "RunStartScenes", 3, typeof(TsubakiEventRun1Scene), typeof(TsubakiEventRunScene), typeof(TsubakiEventRunScene));
-                Set(legs[1], "StartCheckPointRewardIndex", 1); Set(legs[1], "EndCheckPointRewardIndex", 1);
-                foreach (var leg in legs) foreach (var skit in new[] { "SkitScene", "PrevSkitScene" }) if (leg.GetType().GetField(skit) is { } fs) Set((Component)fs.GetValue(leg), "next", null);
-            }
-            if (f % 6 == 0) Clips();
-        });
+            ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+            var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+            XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
+            ret = ResultTests.RunResult(info);
+        }
+        finally { ResultTests.Restore(path); }
         Assert.NotNull(ret);
         Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));
@@ -210,17 +147,7 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2305;
         saved.acquiredRewardCount = 4;   // round 2: rewards 3..5, one of them found
         saved.pointStatus = new System.Collections.Generic.List<int> { 2, 1, 3, 3, 3, 3, 3, 3, 3, 3 };   // GOT, OPENED, the rest treasure
-        var map = Resources.Load<GameObject>("UI/Treasure/Prefabs/map_3.prefab").GetComponent<TreasureEventDigMap>();
-        Hold(map, "digPoints", 10);
-        Hold(map, "digMark", 10);
-        RunEvent<SystemEventData2305Treasure>("2305Treasure", info, m =>
-        {
-            var treasure = Prefab<TreasureEvent>(m);
-            var scene = Part<TreasureEventDigScene>(treasure, "TreasureScene");
-            Shutters(treasure);
-            Shutters(scene);
-            foreach (var list in new[] { "rewardDressupSample", "rewardOtherSample", "rewardGotMark" }) Hold(scene, list, 3);
-        });
+        RunEvent<SystemEventData2305Treasure>("2305Treasure", info);
         Assert.Equal(5, saved.acquiredRewardCount);
         Assert.Equal(2, saved.pointStatus.Count(p => p == 2));
         Assert.Equal(7, saved.pointStatus.Count(p => p == 3));
@@ -237,43 +164,11 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2307;
         saved.firstIceCount = 3;
         var gear = XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1);
-        RunEvent<SystemEventData2307Kakigori>("2307Kakigori", info, m =>
-        {
-            var kakigori = Prefab<KakigoriEvent>(m);
-            Shutters(kakigori);
-            var phases = Part<PhaseSet>(Part<EventScene>(kakigori, "Scene"), "PhaseSet");
-            foreach (var list in new[] { "titleBgSprites", "bgSprits", "titleSprites", "infoSprites", "phaseColors", "stampObjs" }) Hold(phases, list, 2);
-            foreach (var stamp in Part<System.Collections.Generic.List<GameObject>>(phases, "stampObjs")) stamp.GetComponent<Animator>();
-            var action = Part<MakeAction>(Part<EventScene>(kakigori, "Scene"), "MakeAction");
-            var make = Part<MakeUI>(action, "Make");
-            Hold(make, "Judges", 3);
-            Set(Part<GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
-            Set(action, "Gauge", Part<GaugeUI>(make, "Gauge"));      // one gauge and one stamp card on the screen
-            Set(action, "Stamp", Part<StampUI>(phases, "stampUI"));
-        });
+        RunEvent<SystemEventData2307Kakigori>("2307Kakigori", info);
         Assert.Equal((6, 1), (saved.firstIceCount, saved.count));
         Assert.Equal(0.5f, saved.firstItemProgress);
         Assert.Equal(0.25f, saved.progress);
         Assert.Equal(gear + 1, XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1));
-    }
-
-    // One part shared by the parts of a prefab (the screen's event hub, its item buttons): every field of its type under root refers to it.
-    static void Share(Component root, object part, Type type = null)
-    {
-        type ??= part.GetType();
-        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>())
-            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (var f in t.GetFields(Fields | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == type))
-                    f.SetValue(c, part);
-    }
-
-    // The sprite lists a prefab's parts hold (one per shop type and the like): n entries each.
-    static void SpriteLists(Component root, int n)
-    {
-        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>())
-            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (var f in t.GetFields(Fields | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(System.Collections.Generic.List<Sprite>)))
-                    f.SetValue(c, Enumerable.Repeat<Sprite>(null, n).ToList());
     }
 
     // Trade shop (wedding): the battle pays 18 flowers; the player picks the first item (price 18, one in stock) and trades it:
@@ -285,19 +180,7 @@ public class EventTests
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         var saved = XrpcDataManager.Instance.EventData.Event2306;
         int step = 0;
-        RunEvent<SystemEventData2306Wedding>("2306Wedding", info, m =>
-        {
-            var wedding = Prefab<WeddingEvent>(m);
-            Shutters(wedding);
-            var scene = Part<WeddingEventTradeScene>(wedding, "TradeScene");
-            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
-            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
-            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
-            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
-            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
-            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
-            SpriteLists(scene, 2);
-        }, f =>
+        RunEvent<SystemEventData2306Wedding>("2306Wedding", info, f =>
         {
             // the player on the shown shop: the first item, the trade button, then the exit
             var first = UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == 0);
@@ -321,17 +204,7 @@ public class EventTests
         saved.isStartEvent = true;
         saved.bingoCardNumber = 77;
         saved.openedNumbers = new System.Collections.Generic.List<int> { 1, 2, 3, 4, 5, 6, 7, 8 };
-        RunEvent<TData>(id, info, m =>
-        {
-            var bingo = Prefab<TEvent>(m);
-            Shutters(bingo);
-            var scene = Part<TScene>(bingo, "BingoScene");
-            var buttons = Hold(Part<PageChangeAction>(scene, "PageChangeAction"), "TradeItemButtons", 3);
-            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "PageChangeAction"), "TradeItemButtons"));
-            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
-            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
-            SpriteLists(scene, 2);
-        });
+        RunEvent<TData>(id, info);
         Assert.Equal(new[] { 1, 0, 0 }, (System.Collections.Generic.List<int>)saved.acquiredItems);
         Assert.Empty((System.Collections.Generic.List<int>)saved.openedNumbers);
         Assert.NotEqual(77, (int)saved.bingoCardNumber);
@@ -359,19 +232,10 @@ public class EventTests
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         var saved = XrpcDataManager.Instance.EventData.Event2303;
         var manager = UnityEngine.Object.Instantiate(Resources.Load<ResultEventManager>("Result/ResultEventManager").gameObject).GetComponent<ResultEventManager>();
-        Sakuramochi2303 mochi = null;
+        var mochi = manager.GetComponentInChildren<Sakuramochi2303>();
         int step = 0;
         bool done = false;
-        manager.StartCoroutine(Run(Setup(), () => done = true));
-        IEnumerator Setup()
-        {
-            var prefab = Resources.Load<Sakuramochi2303>("Result/Sakuramochi2303");
-            Hold(Part<SakuramochiItemDataButtonList>(prefab, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons", 2);
-            Share(prefab, Part<TradeSpriteManager>(prefab, "m_TradeSpriteManager"));
-            mochi = UnityEngine.Object.Instantiate(prefab.gameObject, manager.transform).GetComponent<Sakuramochi2303>();
-            Set(manager, "m_EventFrameworkList", new System.Collections.Generic.List<ResultEventFrameWorkBase> { mochi });
-            yield return manager.StartEvent(info.ResultPlayerInfoList[0], true);
-        }
+        manager.StartCoroutine(Run(manager.StartEvent(info.ResultPlayerInfoList[0], true), () => done = true));
         for (int f = 0; f < 60 * 60 && !done; f++)
         {
             var buttons = mochi == null ? null : Part<System.Collections.Generic.List<SakuramochiItemDataButton>>(Part<SakuramochiItemDataButtonList>(mochi, "m_TradeItemDataButtonList"), "m_SakuramochiItemDataListButtons");
@@ -403,9 +267,6 @@ public class EventTests
         info.Players[0].RunDistance = 1200;
         var saved = XrpcDataManager.Instance.EventData.Event2301;
         var prefab = Resources.Load<ResultEventEkiden>("Result/Ekiden");
-        foreach (var list in new[] { "m_OutwardTsukas", "m_ReturnTsukas", "m_OutwardDowns", "m_ReturnDowns" }) Hold(prefab, list, 3);
-        Hold(prefab, "m_rewardItemObjs", 8);
-        foreach (var list in new[] { "m_JikkyoSprites", "m_RunnerImgaes", "m_BigRunnerImgaes" }) Set(prefab, list, Enumerable.Repeat<Sprite>(null, 8).ToList());
         var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
         var ekiden = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events")).GetComponent<ResultEventEkiden>();
         ekiden.SetDatas(info.ResultPlayerInfoList[0], true);
@@ -430,8 +291,6 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2302;
         saved.numbers = Enumerable.Range(1, 14).ToList();
         var prefab = Resources.Load<ResultEventBingo2302>("Result/Bingo2302");
-        foreach (var (list, n) in new[] { ("m_RewardItems", 9), ("m_GetRewardItems", 9), ("m_Number2List", 2), ("m_Number3List", 3), ("m_OffNumberList", 16), ("m_OpenNumberList", 16) }) Hold(prefab, list, n);
-        SpriteLists(prefab, 16);   // the card faces and each number's sprites
         var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
         var bingo = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events/List")).GetComponent<ResultEventBingo2302>();
         bingo.SetDatas(info.ResultPlayerInfoList[0], false);
@@ -456,25 +315,7 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2309;
         saved.isStartEvent = true;
         saved.firstCurrencyCount = 1;
-        RunEvent<SystemEventData2309Idol>("2309Idol", info, m =>
-        {
-            var idol = Prefab<ChaseGame.EventTrade.Idol.IdolEvent>(m);
-            Shutters(idol);
-            var scene = Part<ChaseGame.EventTrade.Idol.IdolEventTradeScene>(idol, "TradeScene");
-            var buttons = Hold(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons", 3);
-            var list = Part<System.Collections.Generic.List<TradeItemButton>>(Part<PageChangeAction>(scene, "FirstPageChangeAction"), "TradeItemButtons");
-            Set(Part<PageChangeAction>(scene, "SecondPageChangeAction"), "TradeItemButtons", list);
-            Set(Part<SelectAction>(scene, "SelectAction"), "TradeItemButtons", list);
-            for (int i = 0; i < 3; i++) Set(buttons[i], "index", i);
-            var action = Part<ChaseGame.EventTrade.Idol.MakeAction>(scene, "MakeAction");
-            var make = Part<ChaseGame.EventTrade.Idol.MakeUI>(action, "Make");
-            Hold(make, "Judges", 3);
-            Hold(make, "RewardCounts", 3);
-            Set(Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"), "Speeds", new System.Collections.Generic.List<float> { 0.02f });
-            Set(action, "Gauge", Part<ChaseGame.EventTrade.Idol.GaugeUI>(make, "Gauge"));
-            Share(scene, Part<TradeEvent>(scene, "TradeEvent"));
-            SpriteLists(scene, 2);
-        });
+        RunEvent<SystemEventData2309Idol>("2309Idol", info);
         Assert.Equal(4, saved.firstCurrencyCount);
         Assert.Equal(new[] { 0, 0 }, saved.firstAcquiredItems);
         Assert.Equal(1, saved.count);
