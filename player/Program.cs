@@ -26,7 +26,8 @@ static class Program
 
         UnityEngine.SceneManagement.SceneManager.ReferencedAsset = MasterTableOf;
         new GameObject("UJKGameRoot").AddComponent<UJKGameRoot>();
-        bool realTime = !Console.IsInputRedirected && frames < 0;
+        // The headless server runs in real time, as the game's real-time waits (lobby, role change) expect.
+        bool realTime = NetworkingsCommandLineArgs.IsHeadlessServer || !Console.IsInputRedirected && frames < 0;
         int wait = 0;
         Vector2 stick = Vector2.zero;
         for (int frame = 0; frames < 0 || frame < frames; frame++)

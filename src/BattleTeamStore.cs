@@ -51,7 +51,8 @@ public class BattleTeamStore : IBattleTeamStore
     public Action<int> OnServerChangeCustomize { get; set; }
     public Action<BattleTeamStore> OnServerChangeTeamRole { get; set; }
 
-    public IBattleTeamMember Member(int entryNumber) => members[entryNumber];
+    // A server with no player of its own (client entry -1) reads the first member, as the role change does.
+    public IBattleTeamMember Member(int entryNumber) => members[Math.Max(entryNumber, 0)];
     public bool IsDownCountMax() => DownRemain >= DownCountMax;
     public bool IsFriend(int entryNumber) => members[entryNumber].IsClientFriend;
     public bool IsEnemy(int entryNumber) => members[entryNumber].IsClientEnemy;

@@ -46,7 +46,6 @@ public class MatchingMLAPI : MonoBehaviour
         };
         // The heartbeat reports the local character as loaded once its model is.
         eventHub.NetworkingSyncPlayerCharacterDataAccess.OnLoadedMyCharaModel += FDataAccess.SetModelLoaded;
-        useCase.LoadedUI();
 
         yield return wait(useCase.SelectMatchMakeMode(null));
         startNetworking(FPresenter.SelectedMode);
@@ -64,6 +63,8 @@ public class MatchingMLAPI : MonoBehaviour
         if (net.MyEntryNumber >= 0)
         {
             eventHub.GameMasterController.UseCase.ClientPlayerEntryNumber(net.MyEntryNumber);
+            // The lobby's customize screens open for the local player once its entry (and so its role) is known.
+            useCase.LoadedUI();
             useCase.SendClientCustomize(true);
         }
         isHeartbeat = true;

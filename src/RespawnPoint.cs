@@ -8,7 +8,7 @@ public class RespawnPoint : MonoBehaviour
         Getter,
     }
 
-    [SerializeField] private User user = User.Getter;
+    [SerializeField] internal User user = User.Getter;
 
     public User GetUser => user;
 }

@@ -1,6 +1,7 @@
 using System;
 
-// When the runners' downs are used up, the roles are ready to change; the change runs from ChangeStarted to ChangeCompleted.
+// When the runners' downs are used up, the roles are ready to change (in overtime the last down ends the battle instead);
+// the change runs from ChangeStarted to ChangeCompleted.
 public class ServerRoleJudgement : IRoleJudgement
 {
     private readonly IGameMainDataStores stores;
@@ -16,7 +17,7 @@ public class ServerRoleJudgement : IRoleJudgement
 
     private void onDown(int killer, int target, int downRemain)
     {
-        if (changing || downRemain > 0 || stores.RuleJudgements.Phase?.IsOverBattle == true) return;
+        if (changing || downRemain > 0 || stores.RuleJudgements.Phase?.IsOverBattle == true || stores.RuleJudgements.Phase?.IsOverTime == true) return;
         changing = true;
         OnReady?.Invoke();
     }

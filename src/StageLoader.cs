@@ -22,8 +22,25 @@ public class StageLoader
         Unload();
         StageName = stageName;
         stageRoot = new GameObject(stageName);
-        // The stage's group of respawn points, which the networking stage looks up by name.
-        new GameObject("RespawnPoints").transform.SetParent(stageRoot.transform);
+        // The stage's group of respawn points, which the networking stage looks up by name: three for each role, the chasers'
+        // across the stage from the runners'.
+        var points = new GameObject("RespawnPoints");
+        points.transform.SetParent(stageRoot.transform);
+        foreach (var (name, user, x) in new[] { ("Oni", RespawnPoint.User.Chaser, -20f), ("Hito", RespawnPoint.User.Getter, 20f) })
+        {
+            var list = new GameObject(name);
+            list.transform.SetParent(points.transform, false);
+            list.AddComponent<RespawnPointList>();
+            for (int i = 0; i < 3; i++)
+            {
+                var point = new GameObject(name + i);
+                point.transform.SetParent(list.transform, false);
+                point.transform.position = new Vector3(x, 0f, i * 3f);
+                point.AddComponent<RespawnPoint>().user = user;
+            }
+        }
+        // The stage's objects that swap with the turns of the role changes.
+        new GameObject("TurnedGameObjectRoot").AddComponent<TurnedGameObjectRoot>().transform.SetParent(stageRoot.transform);
         onLoaded?.Invoke();
     }
 

@@ -135,6 +135,7 @@ public class UJKGameRoot : SceneStackBase
     {
         MasterDataManager.LoadMasterData();
         SystemDataManager.Instance.GetSystemData(null);
+        yield return CoAddSubScene("HeadPhonesSetting", null);
         while (true)
         {
             Debug.Log($"{GetType().ToString()} MlapiGameMain is start.");

@@ -76,8 +76,9 @@ public class MatchingTests
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.B));
     }
 
-    // J2: started with the server flag, the root loads the master data and runs a local match round with no client: the lobby
-    // fills with CPUs, the match is fixed and the battle scene loads.
+    // J2: started with the server flag, the root loads the master data and runs local match rounds with no client: the lobby
+    // fills with CPUs, the match is fixed, the battle loads and plays among the CPUs to its result (ended early by the
+    // server's debug call, one team ahead), and the loop starts the next round.
     [Fact]
     public void HeadlessServerFillsTheLobbyWithCpusAndStartsTheRound()
     {
@@ -85,15 +86,30 @@ public class MatchingTests
         try
         {
             new GameObject("UJKGameRoot").AddComponent<UJKGameRoot>();
-            IGameMainDataStores stores = null;
-            Assert.True(RunUntil(() => (stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>()?.GameMasterDataAccessEventHub?.GameMainDataStores) != null, 120));
+            NetworkingEventHub hub = null;
+            Assert.True(RunUntil(() => (hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>())?.GameMasterDataAccessEventHub?.GameMainDataStores != null, 120));
+            var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
             string fixedStage = null; int humans = -1;
             stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => { fixedStage = stage; humans = human; };
+            IResultInfo result = null;
+            hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
             Assert.True(RunUntil(() => SceneManager.GetSceneByName("BattleMlapi").isLoaded, 8000));
-            Assert.True(UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().NetworkingModulesDataAccess.IsServer);
+            Assert.True(hub.NetworkingModulesDataAccess.IsServer);
             Assert.Equal((0, "Shibuya01"), (humans, fixedStage));
             Assert.All(stores.MatchingStore.Players, p => Assert.Equal("COM", p.PlayerData.GroupId));
-            Assert.True(stores.PhaseStore.Phase >= GameMainPhaseDefine.Phase.ExEntryEntry);
+
+            Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 600));
+            Assert.All(stores.BattlePlayerUnitRoot.BattlePlayerUnits, u => Assert.True(u.IsCpu));
+            hub.GameMasterController.UseCase.OnServerDebugScore(600, 300);
+            hub.GameMasterController.UseCase.OnServerDebugBattleIsOver();
+            Assert.True(RunUntil(() => result != null, 60 * 30));
+            Assert.False(result.IsDraw);
+            Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+
+            // The round ends: the networking sub-scene goes, and the next round's comes with new stores.
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<NetworkingEventHub>() is var next && next != null && next != hub
+                && next.GameMasterDataAccessEventHub.GameMainDataStores is { } s && s != stores && s.PhaseStore.Phase >= GameMainPhaseDefine.Phase.ExMatchingInit, 60 * 30));
+            Assert.False(SceneManager.GetSceneByName("BattleMlapi").isLoaded);
         }
         finally
         {
