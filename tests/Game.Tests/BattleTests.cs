@@ -299,35 +299,53 @@ public class BattleTests
         return m;
     }
 
-    // J13: a single-mode battle (one player, five CPUs) loaded by the game master as BattleRootMlapi runs from its start
-    // sequence to Go, and, the client's team ahead when time runs out, to a fixed result with a winner handed on as
-    // UJKGameRoot waits for it, the win ending played and the battle scene unloaded.
+    // J13: a single play (one player, five CPUs) in the networking sub-scene as UJKGameRoot adds it: the lobby fixes the
+    // match, the game master loads BattleMlapi, the sub-phase animator runs its start sequence to Go and, the client's team
+    // ahead when time runs out, to a fixed result with a winner handed on as UJKGameRoot waits for it, the win ending played
+    // and the battle scene unloaded.
     [Fact]
     public void SingleBattleRunsToResultWithWinner()
     {
-        var m = StartBattle();
+        current = null;
+        MasterDataManager.LoadMasterData();
+        SystemDataManager.Instance.GetSystemData(null);
+        ModeSelectScene.isLocalMatch = false;
+        MatchingMLAPI.MenuIsHost = false;
+        ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Zenkoku);
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60);
+        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
         IResultInfo result = null;
         bool ended = false;
-        m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
-        m.Hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
-        Assert.Contains("BattleMlapi", LoadedScenes());
-        Assert.Equal(GameMainPhaseDefine.Phase.Normal, m.Stores.PhaseStore.Phase);
-        Assert.True(m.Stores.BattleTimerStore.TimeLeft > 170);
-        var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
-        Assert.Equal(m.Stores.BattleTimerStore.TimeLeft, hud.TimeLeft);
+        hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+        hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600);
+        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
 
-        m.GameMasterUseCase.OnServerDebugScore(600, 300);
-        m.GameMasterUseCase.OnServerDebugBattleIsOver();
-        RunUntil(() => ended, 60 * 30);
+        Assert.Contains("BattleMlapi", LoadedScenes());
+        Assert.Equal(GameMainPhaseDefine.Phase.Normal, stores.PhaseStore.Phase);
+        Assert.True(stores.BattleTimerStore.TimeLeft > 170);
+        Assert.Equal(0, stores.BattleTeamStore.ClientPlayerEntryNumber);
+        Assert.Equal(5, stores.BattlePlayerUnitRoot.BattlePlayerUnits.Count(u => u.IsCpu));
+        var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
+        Assert.Equal(stores.BattleTimerStore.TimeLeft, hud.TimeLeft);
+
+        var team = stores.BattleTeamStore.Member(0).Team;
+        hub.GameMasterController.UseCase.OnServerDebugScore(team == BattleTeamDefs.EntryTeam.TeamA ? 600 : 300, team == BattleTeamDefs.EntryTeam.TeamA ? 300 : 600);
+        hub.GameMasterController.UseCase.OnServerDebugBattleIsOver();
+        RunUntil(() => ended, 60 * 60, paced: false);
 
         Assert.True(ended);
         Assert.NotNull(result);
         Assert.False(result.IsDraw);
-        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(team == BattleTeamDefs.EntryTeam.TeamA ? GameConstants.Team.A : GameConstants.Team.B));
         Assert.Equal(GameConstants.WINTYPE.WIN, hud.EndWinType);
         Assert.Equal(GameConstants.SETTLETYPE.TIMEUP, hud.EndSettleType);
         Engine.Run(5);
-        Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, m.Stores.PhaseStore.Phase);
+        Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, stores.PhaseStore.Phase);
         Assert.DoesNotContain("BattleMlapi", LoadedScenes());
     }
 
