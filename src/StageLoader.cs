@@ -39,6 +39,8 @@ public class StageLoader
                 point.AddComponent<RespawnPoint>().user = user;
             }
         }
+        // The root of the stage's outer walls (their colliders are art), under which the networking stage builds the ceiling.
+        new GameObject("DontEntryObjects").transform.SetParent(stageRoot.transform);
         // The stage's objects that swap with the turns of the role changes.
         new GameObject("TurnedGameObjectRoot").AddComponent<TurnedGameObjectRoot>().transform.SetParent(stageRoot.transform);
         onLoaded?.Invoke();
