@@ -111,7 +111,8 @@ public class MatchingMLAPI : MonoBehaviour
     void OnDestroy()
     {
         if (eventHub != null) eventHub.NetworkingSyncPlayerCharacterDataAccess.OnLoadedMyCharaModel -= FDataAccess.SetModelLoaded;
-        FController.Dispose();
+        // The controller drops its reference when disabled, before this; the root that built the use case disposes it.
+        useCase?.Dispose();
     }
 
     // Single plays here alone; a local match is hosted here (or served, headless) unless the menu names another host;

@@ -336,7 +336,7 @@ public class BattleTests
         var team = stores.BattleTeamStore.Member(0).Team;
         hub.GameMasterController.UseCase.OnServerDebugScore(team == BattleTeamDefs.EntryTeam.TeamA ? 600 : 300, team == BattleTeamDefs.EntryTeam.TeamA ? 300 : 600);
         hub.GameMasterController.UseCase.OnServerDebugBattleIsOver();
-        RunUntil(() => ended, 60 * 60, paced: false);
+        RunUntil(() => ended, 60 * 30);
 
         Assert.True(ended);
         Assert.NotNull(result);
