@@ -120,29 +120,13 @@ public class BattleTests
         return m;
     }
 
-    // The stage scene's content the battle reads: start points for each role, the CPU manager, the escape button.
+    // The stage scene's content the battle reads beyond what the stage loader and the battle scene give: the CPU manager,
+    // the item and skill pools, the escape button.
     static void BuildStage()
     {
-        var root = new GameObject("RespawnPoints");
-        foreach (var (name, user) in new[] { ("Oni", RespawnPoint.User.Chaser), ("Hito", RespawnPoint.User.Getter) })
-        {
-            var list = new GameObject(name);
-            list.transform.SetParent(root.transform, false);
-            list.AddComponent<RespawnPointList>();
-            for (int i = 0; i < 3; i++)
-            {
-                var p = new GameObject($"{name}{i}");
-                p.transform.SetParent(list.transform, false);
-                p.transform.position = new Vector3(user == RespawnPoint.User.Chaser ? -20 : 20, 0, i * 3);
-                Set(p.AddComponent<RespawnPoint>(), "user", user);
-            }
-        }
         var agent = new GameObject("CpuAgent");
         agent.AddComponent<UnityEngine.AI.NavMeshAgent>();
         Set(new GameObject("CpuManager").AddComponent<CpuManager>(), "cpuAgentPrefabs", agent.AddComponent<CpuNavMeshAgent>());
-        new GameObject("CutSceneMng").AddComponent<CutSceneMng>();
-        new GameObject("BattleConditionVoice").AddComponent<BattleConditionVoiceEventReceiver>();
-        new GameObject("UIFrame").AddComponent<UIFrame>();
         BuildItemObjects();
         BuildPineBombs();
         BuildTsubakiInvide();
