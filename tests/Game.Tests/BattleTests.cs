@@ -421,6 +421,33 @@ public class BattleTests
         Assert.Equal(GameConstants.WINTYPE.LOSE, hud.EndWinType);
     }
 
+    // In overtime the runners' last down finishes the overtime and the battle goes to its result; the roles do not change.
+    [Fact]
+    public void LastDownInOvertimeEndsTheBattleWithoutRoleChange()
+    {
+        var m = StartBattle();
+        IResultInfo result = null;
+        m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+        var phase = m.Stores.PhaseStore;
+        m.GameMasterUseCase.OnServerDebugScore(200, 200);
+        m.GameMasterUseCase.OnServerDebugBattleIsOver();
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60 * 30, paced: false);
+        var phases = new List<GameMainPhaseDefine.Phase>();
+        phase.OnChange += (_, to) => phases.Add(to);
+        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        foreach (var runner in new[] { 1, 3, 5 })
+        {
+            ((ServerAttackJudgement)m.Stores.RuleJudgements.Attack).ServerAttack(units[0], (BattlePlayerUnit)units[runner]);
+            Engine.Run(3);
+        }
+        RunUntil(() => result != null, 60 * 30);
+
+        Assert.NotNull(result);
+        Assert.Equal(GameMainPhaseDefine.Phase.OverTimeFinished, phases.First());
+        Assert.DoesNotContain(GameMainPhaseDefine.Phase.BattleRoleChangeEnter, phases);
+        Assert.Equal(GameConstants.Role.Oni, m.Stores.BattleTeamStore.Member(0).Role);
+    }
+
     // A client leaving the host's battle hands its unit to its CPU agent: the unit becomes CPU, its input is the agent's
     // and the agent thinks; the battle goes on to Go without waiting for the lost client at its barriers.
     [Fact]
