@@ -283,7 +283,7 @@ public class BattleTests
         return m;
     }
 
-    // J13: a single play (one player, five CPUs) in the networking sub-scene as UJKGameRoot adds it: the lobby fixes the
+    // J13: a single play (a card player, five CPUs) in the networking sub-scene as UJKGameRoot adds it: the lobby fixes the
     // match, the game master loads BattleMlapi, the sub-phase animator runs its start sequence to Go and, the client's team
     // ahead when time runs out, to a fixed result with a winner handed on as UJKGameRoot waits for it, the win ending played
     // and the battle scene unloaded.
@@ -292,10 +292,9 @@ public class BattleTests
     {
         current = null;
         MasterDataManager.LoadMasterData();
-        SystemDataManager.Instance.GetSystemData(null);
+        ResultTests.EnterCard(GameConstants.Mode.Zenkoku);
         ModeSelectScene.isLocalMatch = false;
         MatchingMLAPI.MenuIsHost = false;
-        ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Zenkoku);
         SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
         RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60);
         var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
