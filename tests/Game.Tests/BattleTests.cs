@@ -123,31 +123,15 @@ public partial class BattleTests
     // Skill pools a test adds to the next stage's content.
     static Action stageSkills;
 
-    // The stage scene's content the battle reads: start points for each role, the CPU manager, the escape button.
+    // The stage scene's content the battle reads beyond what the stage loader and the battle scene give: the CPU manager,
+    // the item and skill pools, the escape button.
     static void BuildStage()
     {
         stageSkills?.Invoke();
         stageSkills = null;
-        var root = new GameObject("RespawnPoints");
-        foreach (var (name, user) in new[] { ("Oni", RespawnPoint.User.Chaser), ("Hito", RespawnPoint.User.Getter) })
-        {
-            var list = new GameObject(name);
-            list.transform.SetParent(root.transform, false);
-            list.AddComponent<RespawnPointList>();
-            for (int i = 0; i < 3; i++)
-            {
-                var p = new GameObject($"{name}{i}");
-                p.transform.SetParent(list.transform, false);
-                p.transform.position = new Vector3(user == RespawnPoint.User.Chaser ? -20 : 20, 0, i * 3);
-                Set(p.AddComponent<RespawnPoint>(), "user", user);
-            }
-        }
         var agent = new GameObject("CpuAgent");
         agent.AddComponent<UnityEngine.AI.NavMeshAgent>();
         Set(new GameObject("CpuManager").AddComponent<CpuManager>(), "cpuAgentPrefabs", agent.AddComponent<CpuNavMeshAgent>());
-        new GameObject("CutSceneMng").AddComponent<CutSceneMng>();
-        new GameObject("BattleConditionVoice").AddComponent<BattleConditionVoiceEventReceiver>();
-        new GameObject("UIFrame").AddComponent<UIFrame>();
         BuildItemObjects();
         BuildPineBombs();
         BuildTsubakiInvide();
@@ -304,35 +288,52 @@ public partial class BattleTests
         return m;
     }
 
-    // J13: a single-mode battle (one player, five CPUs) loaded by the game master as BattleRootMlapi runs from its start
-    // sequence to Go, and, the client's team ahead when time runs out, to a fixed result with a winner handed on as
-    // UJKGameRoot waits for it, the win ending played and the battle scene unloaded.
+    // J13: a single play (a card player, five CPUs) in the networking sub-scene as UJKGameRoot adds it: the lobby fixes the
+    // match, the game master loads BattleMlapi, the sub-phase animator runs its start sequence to Go and, the client's team
+    // ahead when time runs out, to a fixed result with a winner handed on as UJKGameRoot waits for it, the win ending played
+    // and the battle scene unloaded.
     [Fact]
     public void SingleBattleRunsToResultWithWinner()
     {
-        var m = StartBattle();
+        current = null;
+        MasterDataManager.LoadMasterData();
+        ResultTests.EnterCard(GameConstants.Mode.Zenkoku);
+        ModeSelectScene.isLocalMatch = false;
+        MatchingMLAPI.MenuIsHost = false;
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60);
+        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
         IResultInfo result = null;
         bool ended = false;
-        m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
-        m.Hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
-        Assert.Contains("BattleMlapi", LoadedScenes());
-        Assert.Equal(GameMainPhaseDefine.Phase.Normal, m.Stores.PhaseStore.Phase);
-        Assert.True(m.Stores.BattleTimerStore.TimeLeft > 170);
-        var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
-        Assert.Equal(m.Stores.BattleTimerStore.TimeLeft, hud.TimeLeft);
+        hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+        hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600);
+        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
 
-        m.GameMasterUseCase.OnServerDebugScore(600, 300);
-        m.GameMasterUseCase.OnServerDebugBattleIsOver();
+        Assert.Contains("BattleMlapi", LoadedScenes());
+        Assert.Equal(GameMainPhaseDefine.Phase.Normal, stores.PhaseStore.Phase);
+        Assert.True(stores.BattleTimerStore.TimeLeft > 170);
+        Assert.Equal(0, stores.BattleTeamStore.ClientPlayerEntryNumber);
+        Assert.Equal(5, stores.BattlePlayerUnitRoot.BattlePlayerUnits.Count(u => u.IsCpu));
+        var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
+        Assert.Equal(stores.BattleTimerStore.TimeLeft, hud.TimeLeft);
+
+        var team = stores.BattleTeamStore.Member(0).Team;
+        hub.GameMasterController.UseCase.OnServerDebugScore(team == BattleTeamDefs.EntryTeam.TeamA ? 600 : 300, team == BattleTeamDefs.EntryTeam.TeamA ? 300 : 600);
+        hub.GameMasterController.UseCase.OnServerDebugBattleIsOver();
         RunUntil(() => ended, 60 * 30);
 
         Assert.True(ended);
         Assert.NotNull(result);
         Assert.False(result.IsDraw);
-        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(team == BattleTeamDefs.EntryTeam.TeamA ? GameConstants.Team.A : GameConstants.Team.B));
         Assert.Equal(GameConstants.WINTYPE.WIN, hud.EndWinType);
         Assert.Equal(GameConstants.SETTLETYPE.TIMEUP, hud.EndSettleType);
         Engine.Run(5);
-        Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, m.Stores.PhaseStore.Phase);
+        Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, stores.PhaseStore.Phase);
         Assert.DoesNotContain("BattleMlapi", LoadedScenes());
     }
 
@@ -422,6 +423,33 @@ public partial class BattleTests
         Assert.NotNull(result);
         Assert.Equal(BattleSettlement.LOSE, result.GetBattleSettlement(GameConstants.Team.A));
         Assert.Equal(GameConstants.WINTYPE.LOSE, hud.EndWinType);
+    }
+
+    // In overtime the runners' last down finishes the overtime and the battle goes to its result; the roles do not change.
+    [Fact]
+    public void LastDownInOvertimeEndsTheBattleWithoutRoleChange()
+    {
+        var m = StartBattle();
+        IResultInfo result = null;
+        m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+        var phase = m.Stores.PhaseStore;
+        m.GameMasterUseCase.OnServerDebugScore(200, 200);
+        m.GameMasterUseCase.OnServerDebugBattleIsOver();
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60 * 30, paced: false);
+        var phases = new List<GameMainPhaseDefine.Phase>();
+        phase.OnChange += (_, to) => phases.Add(to);
+        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        foreach (var runner in new[] { 1, 3, 5 })
+        {
+            ((ServerAttackJudgement)m.Stores.RuleJudgements.Attack).ServerAttack(units[0], (BattlePlayerUnit)units[runner]);
+            Engine.Run(3);
+        }
+        RunUntil(() => result != null, 60 * 30);
+
+        Assert.NotNull(result);
+        Assert.Equal(GameMainPhaseDefine.Phase.OverTimeFinished, phases.First());
+        Assert.DoesNotContain(GameMainPhaseDefine.Phase.BattleRoleChangeEnter, phases);
+        Assert.Equal(GameConstants.Role.Oni, m.Stores.BattleTeamStore.Member(0).Role);
     }
 
     // A client leaving the host's battle hands its unit to its CPU agent: the unit becomes CPU, its input is the agent's
