@@ -8,6 +8,7 @@ using UnityEngine;
 public class AilesMauditesDataStore : MonoBehaviour, IAilesMauditasDataStore
 {
     private IGameMainDataStores gameMainDataStores;
+    private ISkillDataStore skillDataStore;
 
     [SerializeField]
     private AilesMauditesHitCollider ailesMauditasPrefabs;
@@ -36,6 +37,23 @@ public class AilesMauditesDataStore : MonoBehaviour, IAilesMauditasDataStore
             this.deactivateCollider(i);
             ailesMauditesHitColliders[i].Init(gameMainDataStores, i);
         }
+        // Every peer hears the skill played (a client from the skill sync) and shows the areas on the caster; what
+        // they reach is judged on the server.
+        skillDataStore = iGMDS.SkillDataStore;
+        skillDataStore.OnPlaySkill += onPlaySkill;
+    }
+
+    private void OnDisable()
+    {
+        if (skillDataStore != null) skillDataStore.OnPlaySkill -= onPlaySkill;
+    }
+
+    // The area grows by the skill's effect value and stays out for the follow time.
+    private void onPlaySkill(int actEntryNumber, int skillId)
+    {
+        if (skillId != (int)CharacterConst.SkillID.AilesMaudites || gameMainDataStores.BattlePlayerUnitRoot?.BattlePlayerUnit(actEntryNumber)?.Rigidbody == null) return;
+        Activate(actEntryNumber, ServerSkillJudgement.Effect2(gameMainDataStores, actEntryNumber, skillId), (GameConstants.SkillType)skillId);
+        StartCoroutine(ServerSkillJudgement.deactivateAfter(ServerSkillJudgement.FollowAreaTime, () => Deactivate(actEntryNumber)));
     }
 
     /// <summary>

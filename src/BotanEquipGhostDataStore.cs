@@ -12,6 +12,7 @@ public class BotanEquipGhostDataStore : MonoBehaviour, IBotanEquipGhostDataStore
     private BotanEquipGhostEffect botanEquipGhostEffectPrefab;
     private BotanEquipGhostEffect[] botanEquipGhostEffects;
     private IGameMainDataStores gameMainDataStores;
+    private ISkillDataStore skillDataStore;
 
     /// <summary>
     /// Prefabから生成したボタンイクエップのインデックス
@@ -44,6 +45,22 @@ public class BotanEquipGhostDataStore : MonoBehaviour, IBotanEquipGhostDataStore
                 OnTriggerEnteredPlayer?.Invoke(ghost, col);
             };
         }
+        // Every peer hears the skill played (a client from the skill sync) and shows the ghost following the caster;
+        // what it touches is judged on the server.
+        skillDataStore = iGMDS.SkillDataStore;
+        skillDataStore.OnPlaySkill += onPlaySkill;
+    }
+
+    private void OnDisable()
+    {
+        if (skillDataStore != null) skillDataStore.OnPlaySkill -= onPlaySkill;
+    }
+
+    private void onPlaySkill(int actEntryNumber, int skillId)
+    {
+        if (skillId != (int)CharacterConst.SkillID.BotanEquipGhost || gameMainDataStores.BattlePlayerUnitRoot?.BattlePlayerUnit(actEntryNumber)?.Rigidbody == null) return;
+        Activate(actEntryNumber);
+        StartCoroutine(ServerSkillJudgement.deactivateAfter(ServerSkillJudgement.FollowAreaTime, () => Deactivate(actEntryNumber)));
     }
 
     /// <summary>

@@ -19,6 +19,7 @@ public class ChiamoHeavenWingsDataStore : MonoBehaviour, IChiamoHeavenWingsDataS
     ChiamoHeavenWingsEffectArea chiamoHeavenWingsEffectPrefab;
     ChiamoHeavenWingsEffectArea[] chiamoHeavenWingsEffects;
     IGameMainDataStores gameMainDataStores;
+    ISkillDataStore skillDataStore;
     int currentIndex;
 
     public void Init(IGameMainDataStores iGMDS)
@@ -36,6 +37,20 @@ public class ChiamoHeavenWingsDataStore : MonoBehaviour, IChiamoHeavenWingsDataS
             deactivateEffect(i);
             chiamoHeavenWingsEffects[i].Init(gameMainDataStores);
         }
+        // Every peer hears the skill played (a client from the skill sync) and lands the wings on the caster; the
+        // gauge they drain is judged on the server.
+        skillDataStore = iGMDS.SkillDataStore;
+        skillDataStore.OnPlaySkill += onPlaySkill;
+    }
+
+    void OnDisable()
+    {
+        if (skillDataStore != null) skillDataStore.OnPlaySkill -= onPlaySkill;
+    }
+
+    void onPlaySkill(int actEntryNumber, int skillId)
+    {
+        if (skillId == (int)CharacterConst.SkillID.ChiamoHeavenWings) Activate(actEntryNumber, null);
     }
 
     public void Dispose()

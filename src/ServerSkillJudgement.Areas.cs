@@ -4,6 +4,7 @@ using UnityEngine;
 
 // The skills whose areas follow or surround their user: Kagiko's fan, Jouka's slash, Ailes Maudites' areas,
 // Botan's ghost and Chiamo's wings. The areas report the players they reach; the effect goes through the stores.
+// Ailes Maudites', Botan's and Chiamo's stores start their areas themselves on every peer from the skill played.
 public partial class ServerSkillJudgement
 {
     // How long the areas that follow their user stay out.
@@ -50,17 +51,6 @@ public partial class ServerSkillJudgement
     {
         switch ((CharacterConst.SkillID)skillId)
         {
-            case CharacterConst.SkillID.AilesMaudites:
-                stage.AilesMauditasDataStore?.Activate(entryNumber, Effect2(stores, entryNumber, skillId), (GameConstants.SkillType)skillId);
-                run(stage.AilesMauditasDataStore, deactivateAfter(FollowAreaTime, () => stage.AilesMauditasDataStore.Deactivate(entryNumber)));
-                break;
-            case CharacterConst.SkillID.BotanEquipGhost:
-                stage.BotanEquipGhostDataStore?.Activate(entryNumber);
-                run(stage.BotanEquipGhostDataStore, deactivateAfter(FollowAreaTime, () => stage.BotanEquipGhostDataStore.Deactivate(entryNumber)));
-                break;
-            case CharacterConst.SkillID.ChiamoHeavenWings:
-                stage.ChiamoHeavenWingsDataStore?.Activate(entryNumber, null);
-                break;
             case CharacterConst.SkillID.JoukaSlash:
                 run(stage.JoukaSlashDataStore, joukaSlash(stage.JoukaSlashDataStore, entryNumber, unit));
                 break;
@@ -69,7 +59,7 @@ public partial class ServerSkillJudgement
 
     private static void run(object store, IEnumerator routine) => (store as MonoBehaviour)?.StartCoroutine(routine);
 
-    private static IEnumerator deactivateAfter(float time, System.Action deactivate)
+    internal static IEnumerator deactivateAfter(float time, System.Action deactivate)
     {
         yield return new WaitForSeconds(time);
         deactivate();

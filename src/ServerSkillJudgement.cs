@@ -87,9 +87,6 @@ public partial class ServerSkillJudgement : ISkillJudgement
             case GameConstants.SkillType.Kageko:
                 (stage.KagikoAoEDataStore as KagikoAoEDataStore)?.ActivateEffect(Mathf.Max(1, level(entryNumber, skillId)), entryNumber, unit.Rigidbody);
                 break;
-            case (GameConstants.SkillType)CharacterConst.SkillID.AilesMaudites:
-            case (GameConstants.SkillType)CharacterConst.SkillID.BotanEquipGhost:
-            case (GameConstants.SkillType)CharacterConst.SkillID.ChiamoHeavenWings:
             case (GameConstants.SkillType)CharacterConst.SkillID.JoukaSlash:
                 playAreaSkill(entryNumber, skillId, unit, stage);
                 break;

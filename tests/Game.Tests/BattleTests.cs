@@ -116,7 +116,7 @@ public partial class BattleTests
         m.NetUseCase = new NetworkingModulesUseCase(m.Hub.NetworkingModulesPresenterEventHub, m.NetDA);
         go.AddComponent<NetworkingModulesControler>().SetUseCase(m.Hub.NetworkingModulesControlEventHub, m.NetUseCase);
         m.GameMaster.ActionStart(m.NetUseCase, m.NetDA, m.Hub.NetworkingModulesPresenterEventHub, m.Stores);
-        m.NetUseCase.Start(mode);
+        m.NetUseCase.Start(mode, mode == NetworkingModulesDataAccess.Mode.Client ? NetworkingsCommandLineArgs.ServerAddress : null);
         return m;
     }
 

@@ -1,0 +1,97 @@
+using System.Linq;
+using ChaseGame;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// J15 skills on a client peer: Ailes Maudites, Botan's ghost and Chiamo's wings, used on the host, reach a client through
+// the world snapshot the host sends (the skill sync) and the client's stores show them following the caster.
+public partial class BattleTests
+{
+    static void BuildFollowAreasForPeers()
+    {
+        BuildFollowAreaA<AilesMauditesDataStore, AilesMauditesHitCollider>("ailesMauditasPrefabs");
+        BuildFollowAreaA<BotanEquipGhostDataStore, BotanEquipGhostEffect>("botanEquipGhostEffectPrefab", ("animator", Part<Animator>("animator")));
+        BuildFollowAreaA<ChiamoHeavenWingsDataStore, ChiamoHeavenWingsEffectArea>("chiamoHeavenWingsEffectPrefab",
+            ("activateEffect", Part<ParticleSystem>("activate")), ("areaEffect", Part<ParticleSystem>("area")), ("landingEffect", Part<ParticleSystem>("landing")));
+    }
+
+    static readonly int[] PeerSkills = { (int)CharacterConst.SkillID.AilesMaudites, (int)CharacterConst.SkillID.BotanEquipGhost, (int)CharacterConst.SkillID.ChiamoHeavenWings };
+
+    // The entry-0 object of each of the three pools, null where none is out for entry 0.
+    static int[] ActiveFor0() => new[]
+    {
+        Object.FindObjectsOfType<AilesMauditesHitCollider>().Count(a => a.ActivatePlayerEntryNumber == 0),
+        Object.FindObjectsOfType<BotanEquipGhostEffect>().Count(a => a.ActivatePlayerEntryNumber == 0),
+        Object.FindObjectsOfType<ChiamoHeavenWingsEffectArea>().Count(a => a.ActivatePlayerEntryNumber == 0),
+    };
+
+    [Fact]
+    public void AreaSkillsUsedOnTheHostShowOnTheClientFollowingTheCaster()
+    {
+        // The host: entry 0 uses each skill in turn; the snapshot the host writes right after each use is kept.
+        BuildFollowAreasForPeers();
+        var host = StartBattle(NetworkingModulesDataAccess.Mode.Host, new[] { 0, 1 });
+        host.Stores.BattlePlayerUnitRoot.BattlePlayerUnits[0].Rigidbody.position = new Vector3(0, 0, 50);
+        Engine.Run(1);
+        WorldSnapshotData Sent()
+        {
+            host.GameMasterUseCase.ServerCollectWorldSnapshot();
+            host.GameMasterUseCase.SerializeWorldSnapshot(host.NetUseCase);
+            host.NetUseCase.GetWorldSnapshotNextData(out var data);
+            var copy = new WorldSnapshotData();
+            data.CopyTo(copy);
+            return copy;
+        }
+        var sent = PeerSkills.Select(id =>
+        {
+            host.Stores.SkillDataStore.SetSkill(0, id, 1, 2, 1);
+            FireSkillA(host);
+            return (use: Sent(), after: Sent());
+        }).ToArray();
+        Assert.Equal(new[] { 1, 1, 1 }, ActiveFor0());
+        host.NetUseCase.Shutdown();
+
+        // The client: its own battle on the same stage, joined to a host over the loopback transport, that delivers
+        // those snapshots.
+        Engine.Reset();
+        var server = new NetworkingModulesUseCase(new NetworkingModulesPresenterEvent(), new GameObject("server").AddComponent<NetworkingModulesDataAccess>());
+        server.Start(NetworkingModulesDataAccess.Mode.Host, NetworkingsCommandLineArgs.ServerAddress);
+        BuildFollowAreasForPeers();
+        var client = StartMatch(NetworkingModulesDataAccess.Mode.Client);
+        Assert.True(client.NetDA.IsClient);
+        BuildStage();
+        Engine.Run(2);
+        client.Stage.LoadStage("Shibuya01");
+        RunUntil(() => client.Stage.IsLoaded, 600, paced: false);
+        Lobby(client, new[] { 0, 1 }, GameConstants.Role.Oni);
+        client.GameMasterUseCase.ClientPlayerEntryNumber(1);
+        Assert.False(client.Stores.IsServer);
+        Assert.Null(client.Stores.RuleJudgements.SkillJudgement);
+        var caster = client.Stores.BattlePlayerUnitRoot.BattlePlayerUnits[0];
+        void Deliver(WorldSnapshotData data)
+        {
+            client.GameMasterUseCase.DeserializeWorldSnapshot(data);
+            Engine.Run(1);
+        }
+        Assert.Equal(new[] { 0, 0, 0 }, ActiveFor0());
+        for (int i = 0; i < PeerSkills.Length; i++)
+        {
+            client.Stores.SkillDataStore.SetSkill(0, PeerSkills[i], 1, 2, 1);
+            Deliver(sent[i].use);
+            Deliver(sent[i].after);
+            Assert.Equal(Enumerable.Range(0, 3).Select(k => k <= i ? 1 : 0), ActiveFor0());
+        }
+        var area = Object.FindObjectsOfType<AilesMauditesHitCollider>().Single(a => a.ActivatePlayerEntryNumber == 0);
+        var ghost = Object.FindObjectsOfType<BotanEquipGhostEffect>().Single(a => a.ActivatePlayerEntryNumber == 0);
+        caster.Rigidbody.position = new Vector3(3, 0, 40);
+        Engine.Run(1);
+        Assert.Equal(caster.Rigidbody.position, area.transform.position);
+        Assert.Equal(caster.Rigidbody.position, ghost.transform.position);
+
+        // The client takes its areas in again on the same follow time as the host.
+        RunUntil(() => ActiveFor0().Sum() == 0, 60 * 6);
+        Assert.Equal(new[] { 0, 0, 0 }, ActiveFor0());
+        server.Shutdown();
+    }
+}
