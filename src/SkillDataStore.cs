@@ -15,9 +15,6 @@ public class SkillDataStore : ISkillDataStore
     private readonly bool[] notAllowed = new bool[N];
     private readonly GameConstants.Skill[] current = new GameConstants.Skill[N];
     private readonly bool[] playing = new bool[N];
-    // A use on the server, held until the next snapshot carries it to the clients.
-    private readonly bool[] used = new bool[N];
-    private bool isServer;
     private float debugSpeed = 1f;
 
 
@@ -84,7 +81,7 @@ public class SkillDataStore : ISkillDataStore
         int id = unique ? uniqueIds[entryNumber] : commonIds[entryNumber];
         if (id == 0 || gauge[entryNumber] < GaugeMax) return;
         gauge[entryNumber] = 0f;
-        used[entryNumber] = true;
+        playing[entryNumber] = true;
         OnPlaySkill?.Invoke(entryNumber, id);
         notify(entryNumber, false);
     }
@@ -110,9 +107,9 @@ public class SkillDataStore : ISkillDataStore
 
     public void ServerActiveSkills(int entryNumber, SkillSyncActives actives)
     {
-        isServer = true;
-        actives.Actives[0] = used[entryNumber];
-        used[entryNumber] = false;
+        // A use stays marked until the next snapshot carries it to the clients.
+        actives.Actives[0] = playing[entryNumber];
+        playing[entryNumber] = false;
         actives.Actives[1] = current[entryNumber] != GameConstants.Skill.Normal;
     }
 
@@ -121,8 +118,7 @@ public class SkillDataStore : ISkillDataStore
     public void ClientApplyActiveSkills(int entryNumber, SkillSyncActives actives)
     {
         select(entryNumber, actives.Actives[1] ? GameConstants.Skill.SKILL2 : GameConstants.Skill.Normal);
-        // The server's own snapshot comes back to it on a host and in single play: its uses were played when made.
-        if (actives.Actives[0] && !playing[entryNumber] && !isServer)
+        if (actives.Actives[0] && !playing[entryNumber])
         {
             int id = current[entryNumber] == GameConstants.Skill.Normal ? uniqueIds[entryNumber] : commonIds[entryNumber];
             OnPlaySkill?.Invoke(entryNumber, id);

@@ -29,19 +29,18 @@ public partial class BattleTests
     [Fact]
     public void AreaSkillsUsedOnTheHostShowOnTheClientFollowingTheCaster()
     {
-        // The host: entry 0 uses each skill in turn; the snapshot the host writes right after each use is kept.
+        // The host: entry 0 uses each skill in turn; the snapshots the host sends after each use (to its own local
+        // client too) are kept; the host shows one object for each use.
         BuildFollowAreasForPeers();
-        var host = StartBattle(NetworkingModulesDataAccess.Mode.Host, new[] { 0, 1 });
+        var host = StartBattle(NetworkingModulesDataAccess.Mode.Host, new[] { 0 });
         host.Stores.BattlePlayerUnitRoot.BattlePlayerUnits[0].Rigidbody.position = new Vector3(0, 0, 50);
-        Engine.Run(1);
+        WorldSnapshotData lastSent = null;
+        host.Hub.NetworkingModulesPresenterEventHub.WorldSnapshotPacketView += s => s.Packet.LastData.CopyTo(lastSent = new WorldSnapshotData());
         WorldSnapshotData Sent()
         {
-            host.GameMasterUseCase.ServerCollectWorldSnapshot();
-            host.GameMasterUseCase.SerializeWorldSnapshot(host.NetUseCase);
-            host.NetUseCase.GetWorldSnapshotNextData(out var data);
-            var copy = new WorldSnapshotData();
-            data.CopyTo(copy);
-            return copy;
+            lastSent = null;
+            RunUntil(() => lastSent != null, 120);
+            return lastSent;
         }
         var sent = PeerSkills.Select(id =>
         {
@@ -49,6 +48,7 @@ public partial class BattleTests
             FireSkillA(host);
             return (use: Sent(), after: Sent());
         }).ToArray();
+        Engine.Run(4);
         Assert.Equal(new[] { 1, 1, 1 }, ActiveFor0());
         host.NetUseCase.Shutdown();
 
@@ -71,9 +71,14 @@ public partial class BattleTests
         var caster = client.Stores.BattlePlayerUnitRoot.BattlePlayerUnits[0];
         void Deliver(WorldSnapshotData data)
         {
-            client.GameMasterUseCase.DeserializeWorldSnapshot(data);
-            Engine.Run(1);
+            server.GetWorldSnapshotNextData(out var next);
+            data.CopyTo(next);
+            server.ServerFrameUpdate();
+            Engine.Run(4);
         }
+        // The host's snapshots flow from the join on (the first one sent opens the stream).
+        Deliver(sent[0].after);
+        Deliver(sent[0].after);
         Assert.Equal(new[] { 0, 0, 0 }, ActiveFor0());
         for (int i = 0; i < PeerSkills.Length; i++)
         {
