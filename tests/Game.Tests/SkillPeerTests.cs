@@ -76,7 +76,7 @@ public partial class BattleTests
             server.ServerFrameUpdate();
             Engine.Run(4);
         }
-        // The host's snapshots flow from the join on (the first one sent opens the stream).
+        // The host's snapshots flow from the join on (the client passes over the first one, numbered like its start).
         Deliver(sent[0].after);
         Deliver(sent[0].after);
         Assert.Equal(new[] { 0, 0, 0 }, ActiveFor0());
@@ -93,6 +93,14 @@ public partial class BattleTests
         Engine.Run(1);
         Assert.Equal(caster.Rigidbody.position, area.transform.position);
         Assert.Equal(caster.Rigidbody.position, ghost.transform.position);
+
+        // What the area reaches is judged on the server: the client's area reaches the runner and downs nobody there.
+        bool reached = false;
+        area.OnTriggerEnterPlayer += (_, col) => reached |= col.GetComponentInParent<BattlePlayerUnit>()?.EntryNumber == 1;
+        client.Stores.BattlePlayerUnitRoot.BattlePlayerUnits[1].Rigidbody.position = caster.Rigidbody.position + Vector3.forward;
+        Engine.Run(3);
+        Assert.True(reached);
+        Assert.False(client.Stores.BattleTeamStore.Member(1).IsDown);
 
         // The client takes its areas in again on the same follow time as the host.
         RunUntil(() => ActiveFor0().Sum() == 0, 60 * 6);
