@@ -90,7 +90,6 @@ public class SkillDataStore : ISkillDataStore
     {
         for (int i = 0; i < N; i++)
         {
-            playing[i] = false;
             if (notAllowed[i]) continue;
             bool wasFull = uniqueGauge[i] >= GaugeMax && commonGauge[i] >= GaugeMax;
             float add = ChargePerSecond * recoveryRates[i] * debugSpeed * Time.fixedDeltaTime;
@@ -108,7 +107,9 @@ public class SkillDataStore : ISkillDataStore
 
     public void ServerActiveSkills(int entryNumber, SkillSyncActives actives)
     {
+        // A use stays marked until the next snapshot carries it to the clients.
         actives.Actives[0] = playing[entryNumber];
+        playing[entryNumber] = false;
         actives.Actives[1] = current[entryNumber] != GameConstants.Skill.Normal;
     }
 
