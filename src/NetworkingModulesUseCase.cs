@@ -19,7 +19,7 @@ public class NetworkingModulesUseCase : IInputNetworkingModules
 
     private readonly WorldSnapshotData nextSnapshot = new WorldSnapshotData();
     private readonly EntityRecvedSnapshot recvedSnapshot = new EntityRecvedSnapshot();
-    private int snapshotSequence = -1;
+    private int snapshotSequence = 0; // the first snapshot is 1: a client starts having seen 0
     private bool snapshotWritten;
     private bool snapshotRecved;
 
