@@ -9,6 +9,9 @@ public interface IChargePoint
     int Id { get; }
     float Speed { get; }
     Transform Transform { get; }
+    Action<int, Collider> OnEnter { get; set; }
     Action<int, Collider> OnStay { get; set; }
+    Action<int, Collider> OnLeave { get; set; }
     bool IsCharging { get; }
+    void Charging(bool isCharging);
 }

@@ -1,4 +1,4 @@
-// A downed runner's charging is cancelled, unless a sakasama rule forbids cancelling.
+// A downed or stunned runner's charging is cancelled, unless a sakasama rule forbids cancelling.
 public class ServerPlayerKeyPowerRuleJudgement : IPlayerKeyPowerRuleJudgement
 {
     private readonly IGameMainDataStores stores;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// A stun stops a player for a time and takes key power from a runner (sakasama rules can change how much).
+// A stun stops a player for a time, takes key power from a runner (sakasama rules can change how much) and cancels its charging.
 public class ServerStunJudgement : IStunJudgement
 {
     public const int StunKeyReduce = 100;
@@ -17,6 +17,7 @@ public class ServerStunJudgement : IStunJudgement
         stunTime[targetEntryNumber] = Time.time + time;
         var key = stores.PlayerKeyPowerStore as PlayerKeyPowerStore;
         key?.ServerAddKeyPower(targetEntryNumber, -StunKeyReduce * reduceRates[targetEntryNumber] / 100);
+        stores.RuleJudgements.PlayerKeyPowerRuleJudgement?.TryCancel(targetEntryNumber);
     }
 
     public void SakasamaStunKeyReduceRate(int entryNumber, int rate) => reduceRates[entryNumber] = rate;

@@ -335,6 +335,34 @@ public partial class BattleTests
                 Engine.Run(3);
             }
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(1));
+
+            // Fourth floor, the client's team running, at a fast charge point: 41 keeps a human friend from charging below
+            // 0.05 x 1000 key, 46 doubles the friends' charge time, 42 keeps a stun from cancelling its charging.
+            Engine.Reset();
+            ChargePoint point = null;
+            stageSkills = () => point = ChargeTests.BuildChargePoint();
+            m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 },
+                x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(new[] { (41, 0.05f), (46, 2f), (42, 1f) }, 1, 1, null),
+                GameConstants.Role.Hito);
+            s = m.Stores;
+            keys = s.MasterKeyStore;
+            key = (PlayerKeyPowerStore)s.PlayerKeyPowerStore;
+            var body = s.BattlePlayerUnitRoot.BattlePlayerUnit(0).Rigidbody;
+            body.position = point.transform.position;
+            Engine.Run(30);
+            Assert.False(key.IsCharging(0));
+            Assert.Equal(0, own());
+            key.ServerAddKeyPower(0, 50);
+            body.position = point.transform.position + new Vector3(0, 0, 10);
+            Engine.Run(2);
+            body.position = point.transform.position;
+            Engine.Run(2);
+            s.RuleJudgements.Stun.Stun(1, 0, 0.1f);
+            int charged = own();
+            float t0 = Time.time;
+            RunUntil(() => Time.time - t0 >= 1f, 120, paced: false);
+            Assert.True(key.IsCharging(0));
+            Assert.InRange(own() - charged, 8, 11);
         }
     }
 }
