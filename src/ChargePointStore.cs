@@ -20,6 +20,6 @@ public class ChargePointStore : IChargePointStore
 
     public void ClientApplyWorldSnapshot(bool[] chargingsIn)
     {
-        for (int i = 0; i < chargings.Length && i < chargingsIn.Length; i++) chargings[i] = chargingsIn[i];
+        for (int i = 0; i < chargings.Length && i < chargingsIn.Length; i++) ChargePoints[i].Charging(chargings[i] = chargingsIn[i]);
     }
 }

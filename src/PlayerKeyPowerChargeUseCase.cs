@@ -1,5 +1,6 @@
 // A runner at a charge point charges one key power each Speed seconds (times its charge time rate), into its own key
-// power and its team's master key. A cancel (a stun, a down) holds until the runner steps in again.
+// power and its team's master key (its result's charged key power). A cancel (a stun, a down) holds until the runner
+// steps in again; a chaser never charges.
 public class PlayerKeyPowerChargeUseCase : IPlayerKeyPowerChargeUseCase
 {
     public int EntryNumber { get; }
@@ -34,10 +35,13 @@ public class PlayerKeyPowerChargeUseCase : IPlayerKeyPowerChargeUseCase
         int count = (int)(elapsed / time);
         if (count <= 0) return;
         elapsed -= count * time;
-        int before = keys.ServerGetKeyPower(EntryNumber);
+        var team = GameMainDataStores.BattleTeamStore.Member(EntryNumber).Team;
+        int before = keys.ServerGetKeyPower(EntryNumber), teamBefore = GameMainDataStores.MasterKeyStore.MasterKeyPower(team);
         keys.ServerAddKeyPower(EntryNumber, count);
-        (GameMainDataStores.RuleJudgements.ChargePoint as ServerChargePointJudgement)?.Charge(
-            GameMainDataStores.BattleTeamStore.Member(EntryNumber).Team, keys.ServerGetKeyPower(EntryNumber) - before);
+        (GameMainDataStores.RuleJudgements.ChargePoint as ServerChargePointJudgement)?.Charge(team, keys.ServerGetKeyPower(EntryNumber) - before);
+        // What went into the team's key is the runner's charged key power in the battle's result.
+        var result = (GameMainDataStores.ResultInfoStore as ResultInfoStore)?.ResultInfo.Players[EntryNumber];
+        if (result != null) result.ChargedKeyPower += GameMainDataStores.MasterKeyStore.MasterKeyPower(team) - teamBefore;
     }
 
     public void ServerLeave(IChargePoint point) => keys?.ServerSetCharging(EntryNumber, false, false);

@@ -44,6 +44,7 @@ public partial class BattleTests
             Assert.True(m.Stores.PlayerKeyPowerStore.IsCharging(0));
             Assert.True(point.IsCharging);
             Assert.Equal(key() - start, m.Stores.PlayerKeyPowerStore.ServerGetKeyPower(0));
+            Assert.Equal(key() - start, ((ResultInfoStore)m.Stores.ResultInfoStore).ResultInfo.Players[0].ChargedKeyPower);
 
             runner.position = point.transform.position + new Vector3(0, 0, 10);
             Engine.Run(2);
