@@ -10,12 +10,12 @@ public partial class BattleTests
     {
         public ChargeTests() => Engine.Reset();
 
-        // The stage's charge point: a fast (0.05 s a point) 2 m trigger away from the start points.
+        // The stage's charge point: a fast (0.05 s a point) 2 m trigger far from the start points and the chasers.
         internal static ChargePoint BuildChargePoint()
         {
             var go = new GameObject("ChargePoint");
             go.SetActive(false);
-            go.transform.position = new Vector3(0, 0, -40);
+            go.transform.position = new Vector3(0, 0, -300);
             var box = go.AddComponent<BoxCollider>();
             box.isTrigger = true;
             box.size = Vector3.one * 2f;
