@@ -562,10 +562,7 @@ public partial class BattleTests
         int downedBy = -1;
         m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
         m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-        var press = new NetworkingPlayerInput();
-        press.IsButtonPress[3] = true;
-        var input = new NetworkingSyncPlayerInput();
-        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+        var input = SpecialPress();
 
         m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
         Engine.Run(1);
@@ -621,10 +618,7 @@ public partial class BattleTests
         int downedBy = -1;
         m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
         m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-        var press = new NetworkingPlayerInput();
-        press.IsButtonPress[3] = true;
-        var input = new NetworkingSyncPlayerInput();
-        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+        var input = SpecialPress();
 
         m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
         Engine.Run(1);
@@ -647,10 +641,7 @@ public partial class BattleTests
     {
         var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1, 3, 5 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.Mei_Skill_2, 1, 2, 1));
         var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
-        var press = new NetworkingPlayerInput();
-        press.IsButtonPress[3] = true;
-        var input = new NetworkingSyncPlayerInput();
-        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+        var input = SpecialPress();
         int target(Vector3 p1, Vector3 p3, Vector3 p5)
         {
             units[0].Rigidbody.position = new Vector3(0, 0, 50);
@@ -683,10 +674,7 @@ public partial class BattleTests
         int downedBy = -1;
         m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
         m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-        var press = new NetworkingPlayerInput();
-        press.IsButtonPress[3] = true;
-        var input = new NetworkingSyncPlayerInput();
-        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+        var input = SpecialPress();
 
         m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
         Engine.Run(2);
@@ -704,6 +692,16 @@ public partial class BattleTests
         RunUntil(() => downedBy >= 0, 30);
         Assert.Equal(0, downedBy);
         Assert.False(mine.gameObject.activeSelf);
+    }
+
+    // The special (skill) button held, as the player's input carries it in the playing phase.
+    static NetworkingSyncPlayerInput SpecialPress()
+    {
+        var press = new NetworkingPlayerInput();
+        press.IsButtonPress[3] = true;
+        var input = new NetworkingSyncPlayerInput();
+        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+        return input;
     }
 
     static IEnumerable<string> LoadedScenes()

@@ -22,10 +22,7 @@ public partial class BattleTests
     static void FireSkillA(Match m)
     {
         m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-        var press = new NetworkingPlayerInput();
-        press.IsButtonPress[3] = true;
-        var input = new NetworkingSyncPlayerInput();
-        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+        var input = SpecialPress();
         m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
     }
 

@@ -118,10 +118,7 @@ public partial class BattleTests
 
         static void Use(Match m)
         {
-            var press = new NetworkingPlayerInput();
-            press.IsButtonPress[3] = true;
-            var input = new NetworkingSyncPlayerInput();
-            input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+            var input = SpecialPress();
             m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
         }
 
@@ -264,10 +261,7 @@ public partial class BattleTests
             int played = 0;
             s.SkillDataStore.OnPlaySkill += (e, id) => played++;
             m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-            var press = new NetworkingPlayerInput();
-            press.IsButtonPress[3] = true;
-            var input = new NetworkingSyncPlayerInput();
-            input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
+            var input = SpecialPress();
             s.RuleJudgements.SkillJudgement.Use(0, input);
             s.RuleJudgements.SkillJudgement.Use(1, input);
             Assert.Equal(1, played);
