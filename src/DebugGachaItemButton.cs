@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class DebugGachaItemButton : MonoBehaviour
 {
@@ -13,6 +14,7 @@ public class DebugGachaItemButton : MonoBehaviour
         BaseId = baseId;
         Label = label;
         m_OnPush = onPush;
+        GetComponent<Button>().onClick.AddListener(OnPush);
     }
 
     public void OnPush() => m_OnPush?.Invoke(BaseId);

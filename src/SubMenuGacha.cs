@@ -26,6 +26,15 @@ public class SubMenuGacha : MonoBehaviour
 
     void OnEnable()
     {
+        foreach (var button in debugSettingItemButtons)
+        {
+            button.GetComponent<Button>().onClick.AddListener(() => OnSelectTarget(button.Order));
+        }
+        foreach (var button in debugGachaCategoryButtons)
+        {
+            button.GetComponent<Button>().onClick.AddListener(() => OnPushCategoryButton(button.Type));
+        }
+        OnSelectTarget(selectOrder);
     }
 
     private void OnSelectTarget(int order)
@@ -53,7 +62,10 @@ public class SubMenuGacha : MonoBehaviour
         });
     }
 
+    // The chosen item is what the draw at that position of the next gacha gives; null takes the setting off.
     private void ApplyData(int order, string baseId)
     {
+        if (baseId == null) DebugIO.GachaItems.Remove(order);
+        else DebugIO.GachaItems[order] = baseId;
     }
 }

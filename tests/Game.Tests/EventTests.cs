@@ -17,8 +17,7 @@ public class EventTests
     {
         Engine.Reset();
         played.Clear();
-        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = t =>
-            typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
+        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = ResultTests.MasterTable;
     }
 
     const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;

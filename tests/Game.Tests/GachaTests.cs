@@ -19,6 +19,7 @@ public class GachaTests
         XrpcServer.Reset();
         GameOverReserve.Clear();
         KAMUNITY.AvsEa3Coin.SetBalance(0);
+        DebugIO.GachaItems.Clear();
     }
 
     static readonly string[] DressItems = { "HEAD00000002", "BODY00000002", "SHOE00000002", "HEAD00000003" };
@@ -218,5 +219,36 @@ public class GachaTests
             Assert.Equal(1ul, CreditManager.Instance.GetSlot(CreditManager.SlotIndex.Slot0).coin);
         }
         finally { GameOverReserve.Clear(); }
+    }
+
+    static void Click<T>(System.Func<T, bool> which) where T : Component
+    {
+        Object.FindObjectsOfType<T>().Single(which).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Engine.Step();
+    }
+
+    // The debug gacha menu: an item picked from a category's list is set for the slot selected when it is
+    // picked, a paid draw at that position gives it, and CLEAR takes the selected slot's item off.
+    [Fact]
+    public void DebugMenuSetsTheItemOfADraw()
+    {
+        ContinueTests.EnterWithCard("E004010000000307");
+        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = ResultTests.MasterTable;
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("DebugMenuGacha", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        Engine.Run(3);
+        Click<DebugGachaCategoryButton>(b => b.Type == SubMenuGacha.DispalyType.BODY);
+        Click<DebugSettingItemButton>(b => b.Order == 1);
+        Click<DebugGachaItemButton>(b => b.BaseId == "BODY00000005");
+        Click<DebugSettingItemButton>(b => b.Order == 0);
+        Click<DebugGachaItemButton>(b => b.BaseId == "BODY00000004");
+        Assert.Equal(new[] { (0, "BODY00000004"), (1, "BODY00000005") }, DebugIO.GachaItems.OrderBy(e => e.Key).Select(e => (e.Key, e.Value)));
+
+        CreditManager.Instance.InsertCoin(1);
+        Assert.True(DrawOnce().exited);
+        var p = XrpcDataManager.Instance.PossessionData;
+        Assert.Equal((true, false), (p.GetAccessaryPossession("BODY00000004"), p.GetAccessaryPossession("BODY00000005")));
+
+        Click<DebugGachaCategoryButton>(b => b.Type == SubMenuGacha.DispalyType.CLEAR);
+        Assert.Equal(new[] { 1 }, DebugIO.GachaItems.Keys);
     }
 }

@@ -16,9 +16,12 @@ public class ResultTests : System.IDisposable
     {
         Engine.Reset();
         serverData = OpenOnly();
-        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = t =>
-            typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
+        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = MasterTable;
     }
+
+    // A scene's reference to a master model resolves to the loaded master table, as the player points it.
+    internal static object MasterTable(System.Type t) =>
+        typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
 
     public void Dispose() => Restore(serverData);
 

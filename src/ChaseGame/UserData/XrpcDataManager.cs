@@ -152,6 +152,11 @@ namespace ChaseGame.UserData
             yield return null;
             var json = XrpcServer.DrawGacha(RefId, gachaId, kaisu == GachaType.KAISU.NDRAWS ? 5 : 1);
             m_gachaData = json == null ? new List<UserReceiptData>() : JsonConvert.DeserializeObject<List<UserReceiptData>>(json);
+            int draw = 0;
+            foreach (var receipt in m_gachaData.Where(r => !r.gachatype.StartsWith("OMAKE")))
+            {
+                if (DebugIO.GachaItems.TryGetValue(draw++, out var baseId)) receipt.baseid = baseId;
+            }
             m_receipts.AddRange(m_gachaData);
             GachaErrorType = json == null ? XrpcMethodErrorType.Http404 : XrpcMethodErrorType.None;
             OnChangeConnectionState?.Invoke(ConnectionType.GACHA, false);
