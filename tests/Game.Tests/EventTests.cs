@@ -81,21 +81,8 @@ public class EventTests
         manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
         int f = 0;
         for (; f < maxFrames && !done; f++) { input?.Invoke(f); if (f % 6 == 0) Clips(); Engine.Step(); }
-        Console.WriteLine($"{id}: {f} frames");
-        if (!done) Dump();
         Assert.True(done);
         return f;
-    }
-
-    static void Dump()
-    {
-        var eng = typeof(Engine).Assembly.GetType("UnityEngine.StandIn.Engine");
-        var list = (System.Collections.IList)eng.GetField("coroutines", Fields | System.Reflection.BindingFlags.Static).GetValue(null);
-        foreach (var c in list)
-        {
-            var stack = (System.Collections.IEnumerable)c.GetType().GetField("stack", Fields).GetValue(c);
-            Console.WriteLine("CO " + string.Join(" <- ", stack.Cast<object>().Select(e => e.GetType().Name)) + " wait " + c.GetType().GetField("wait", Fields).GetValue(c));
-        }
     }
 
     static IEnumerator Run(IEnumerator co, Action end) { yield return co; end(); }
@@ -248,7 +235,6 @@ public class EventTests
             Engine.Step();
             IOBehaviour.Main.SetInput(BooleanInputType.Decision, false);
         }
-        if (!done) Dump();
         Assert.True(done);
         Assert.Equal(0, saved.first_count);
         Assert.Equal(new[] { 0, 3 }, saved.first_remains);
@@ -272,7 +258,6 @@ public class EventTests
         bool done = false;
         ekiden.StartCoroutine(Run(ekiden.MainEvent(), () => done = true));
         for (int f = 0; f < 60 * 120 && !done; f++) Engine.Step();
-        if (!done) Dump();
         Assert.True(done);
         Assert.Equal(1200, saved.runDistance);
         Assert.True(saved.dirty && saved.isStartEvent);
@@ -296,7 +281,6 @@ public class EventTests
         bool done = false;
         bingo.StartCoroutine(Run(bingo.MainEvent(), () => done = true));
         for (int f = 0; f < 60 * 120 && !done; f++) Engine.Step();
-        if (!done) Dump();
         Assert.True(done);
         Assert.Equal(1, saved.bingoCard);
         Assert.Empty(saved.numbers);

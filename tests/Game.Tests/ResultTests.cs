@@ -103,7 +103,6 @@ public class ResultTests : System.IDisposable
         root.StartCoroutine(root.co_scene_stack("Result", info, ud => ret = ud.sceneReturn as Dictionary<string, object>, () => { }));
         int f = 0;
         for (; f < maxFrames && ret == null; f++) { onFrame?.Invoke(f); if (f % 6 == 0) EventTests.Clips(); Engine.Step(); }
-        System.Console.WriteLine("frames " + f);
         return ret;
     }
 

@@ -39,7 +39,7 @@ namespace ChaseGame.Customize
         /// </summary>
         private bool m_isEnable;
         /// <summary>
-        /// Always reports enabled and ignores writes, so m_isEnable is stored but never read.
+        /// Whether the tab can be chosen; a change is passed on through UpdateItemEnable.
         /// </summary>
         public bool IsEnable
         {
