@@ -104,13 +104,16 @@ public class SystemDataManager
     public List<SystemInformationData> Informations => Get<List<SystemInformationData>>("informations") ?? new List<SystemInformationData>();
     public List<LoginBonusSheet> LoginBonusSheets => Get<List<LoginBonusSheet>>("loginBonusSheets") ?? new List<LoginBonusSheet>();
 
-    // The event's entry under "events", or null when that event is not running.
+    // The event's entry under "events", or null when that event is not running at the server's clock.
     public T GetEventData<T>(string eventId) where T : class
     {
+        var entry = m_data["events"]?[eventId];
+        var now = TargetTimeJst.DateTime;
+        if (entry == null || now < TimeConterter.ToLocalizedDateTime((string)entry["starttime"]) || now >= TimeConterter.ToLocalizedDateTime((string)entry["stoptime"])) return null;
         var key = "events." + eventId;
         if (!m_cache.TryGetValue(key, out var value))
         {
-            value = m_cache[key] = m_data["events"]?[eventId]?.ToObject<T>();
+            value = m_cache[key] = entry.ToObject<T>();
         }
         return value as T;
     }

@@ -1,6 +1,7 @@
 // Stand-in for the game's XRPC server, in-process: cards, check-in/out, user data, system data, rankings, gacha draws and circle matching.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -46,7 +47,7 @@ namespace GameServer
             cards.Clear(); userData.Clear(); Logs.Clear(); receipts.Clear(); loginBonus.Clear(); checkedIn.Clear(); circles.Clear(); closedCircles.Clear(); systemData = null;
         }
 
-        // The server's clock; only a test's own call moves it (Skew), to reach the next day of a daily cycle.
+        // The server's clock; only a test's own call moves it (Skew), to reach the next day of a daily cycle or an event's period.
         public static TimeSpan Skew;
         public static DateTimeOffset Now => DateTimeOffset.UtcNow + Skew;
 
@@ -152,8 +153,19 @@ namespace GameServer
             return systemData;
         }
 
-        // The system data (schedules, shop lineup, events, information, configs) as one JSON object.
-        public static string SystemData() => Sys().ToString();
+        // The system data (schedules, shop lineup, events, information, configs) as one JSON object; of the events, only
+        // those running at the server's clock (from starttime up to stoptime, UTC).
+        public static string SystemData()
+        {
+            var data = (JObject)Sys().DeepClone();
+            foreach (var e in (data["events"] as JObject)?.Properties().ToList() ?? new List<JProperty>())
+            {
+                if (!(Time(e.Value["starttime"]) <= Now && Now < Time(e.Value["stoptime"]))) e.Remove();
+            }
+            return data.ToString();
+        }
+
+        static DateTimeOffset Time(JToken t) => DateTimeOffset.Parse((string)t, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
 
         public static string Ranking(string rankingId)
         {
@@ -162,6 +174,8 @@ namespace GameServer
         }
 
         // Draws count items from the schedule's weighted table; each draw also brings one bonus from the schedule's bonus list.
+        // An item the player holds (in the saved dresses or a receipt not yet saved, this draw's included) comes EXCHANGED,
+        // followed by an EXCHANGE receipt for the schedule's exchangeBaseID.
         public static string DrawGacha(string refid, string gachaId, int count)
         {
             var schedule = (Sys()["gachaSchedules"] as JArray)?.OfType<JObject>().FirstOrDefault(s => (string)s["gachaID"] == gachaId);
@@ -169,12 +183,17 @@ namespace GameServer
             var table = (schedule["table"] as JArray)?.OfType<JObject>().ToList() ?? new List<JObject>();
             var omake = (schedule["omakeBaseIDs"] as JArray)?.Select(x => (string)x).ToList() ?? new List<string>();
             var drawn = new JArray();
+            var saved = Load(refid) is string json ? JObject.Parse(json) : null;
             int total = table.Sum(t => (int?)t["weight"] ?? 1);
             for (int i = 0; i < count && total > 0; i++)
             {
                 int pick = Rng.Next(total);
                 var row = table.First(t => (pick -= (int?)t["weight"] ?? 1) < 0);
-                drawn.Add(Receipt((string)schedule["gachaType"], (string)row["baseid"], gachaId));
+                string baseid = (string)row["baseid"];
+                bool held = saved?.SelectToken("PossessionData.Accessaries")?[baseid] != null
+                    || PendingReceipts(refid).Concat(drawn.OfType<JObject>()).Any(r => (string)r["baseid"] == baseid);
+                drawn.Add(Receipt(held ? "EXCHANGED" : (string)schedule["gachaType"], baseid, gachaId));
+                if (held) drawn.Add(Receipt("EXCHANGE", (string)schedule["exchangeBaseID"], gachaId));
                 if (omake.Count > 0)
                 {
                     drawn.Add(Receipt(count > 1 ? "OMAKE5" : "OMAKE", omake[Rng.Next(omake.Count)], gachaId));

@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-public class EventTests
+public class EventTests : IDisposable
 {
     public EventTests()
     {
@@ -19,6 +19,18 @@ public class EventTests
         played.Clear();
         UnityEngine.SceneManagement.SceneManager.ReferencedAsset = ResultTests.MasterTable;
     }
+
+    public void Dispose() => GameServer.XrpcServer.Skew = TimeSpan.Zero;
+
+    // The server's clock moved to that day (a test's own call), and the system data fetched again, as an entry does.
+    internal static void At(int year, int month, int day)
+    {
+        GameServer.XrpcServer.Skew = new DateTimeOffset(year, month, day, 3, 0, 0, TimeSpan.Zero) - DateTimeOffset.UtcNow;
+        SystemDataManager.Instance.GetSystemData(null);
+    }
+
+    // Mid-month of the month the event's id names (yymm), inside its period.
+    internal static void InPeriod(string id) => At(2000 + int.Parse(id[..2]), int.Parse(id[2..4]), 15);
 
     const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
 
@@ -74,6 +86,7 @@ public class EventTests
     // Runs one result event through the manager, with the given input each frame, until it ends.
     static int RunEvent<T>(string id, IResultInfo info, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
     {
+        InPeriod(id);
         var data = SystemDataManager.Instance.GetEventData<T>(id);
         Assert.NotNull(data);
         var manager = MakeManager();
@@ -103,25 +116,25 @@ public class EventTests
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the second leg's reward, SKIL00000002
     }
 
-    // The result's dispatch: after the personal result, ResultScene hands the server's open event (here the run) to its
-    // event manager with the battle's result; the run's record is saved before the scene returns.
+    // The result's dispatch: after the personal result, ResultScene hands the event running at the server's clock (here
+    // yocchando's trade shop, its battle reward of 18 kept at time-up) to its event manager; only its record is saved before
+    // the scene returns. Before every event's period, the result plays none; past its end the event is no longer answered.
     [Fact]
-    public void ResultSceneDispatchesTheOpenEvent()
+    public void ResultScenePlaysOnlyTheRunningEvent()
     {
-        var path = ResultTests.OpenOnly("2304Tsubaki");
-        System.Collections.Generic.Dictionary<string, object> ret;
-        try
-        {
-            ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
-            var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
-            XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
-            ret = ResultTests.RunResult(info);
-        }
-        finally { ResultTests.Restore(path); }
-        Assert.NotNull(ret);
-        Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
-        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));
-        Assert.Equal(265, ret["Exp"]);
+        ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
+        var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
+        var events = XrpcDataManager.Instance.EventData;
+        EventSaveData[] Played() => events.GetType().GetFields().Select(f => (EventSaveData)f.GetValue(events)).Where(e => e.dirty).ToArray();
+        At(2022, 1, 9);
+        Assert.NotNull(ResultTests.RunResult(info));
+        Assert.Empty(Played());
+        InPeriod("2311Yocchando");
+        Assert.NotNull(ResultTests.RunResult(info));
+        Assert.Equal(new EventSaveData[] { events.Event2311YocchandoData }, Played());
+        Assert.Equal((18, true), (events.Event2311YocchandoData.currencyCount, events.Event2311YocchandoData.isStartEvent));
+        GameServer.XrpcServer.Skew += TimeSpan.FromDays(30);   // past its end, with the system data as fetched: not running
+        Assert.Null(SystemDataManager.Instance.GetEventData<SystemEventData2311Yocchando>("2311Yocchando"));
     }
 
     // Treasure dig: the time-out digs an undug spot; a treasure there grants the round's next reward; the board and the count are saved.
@@ -217,6 +230,7 @@ public class EventTests
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         var saved = XrpcDataManager.Instance.EventData.Event2303;
+        InPeriod("2303sakuramochi");
         var manager = UnityEngine.Object.Instantiate(Resources.Load<ResultEventManager>("Result/ResultEventManager").gameObject).GetComponent<ResultEventManager>();
         var mochi = manager.GetComponentInChildren<Sakuramochi2303>();
         int step = 0;
@@ -251,6 +265,7 @@ public class EventTests
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         info.Players[0].RunDistance = 1200;
         var saved = XrpcDataManager.Instance.EventData.Event2301;
+        InPeriod("2301ekiden");
         var prefab = Resources.Load<ResultEventEkiden>("Result/Ekiden");
         var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));
         var ekiden = UnityEngine.Object.Instantiate(prefab.gameObject, root.transform.Find("Events")).GetComponent<ResultEventEkiden>();
@@ -273,6 +288,7 @@ public class EventTests
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         var saved = XrpcDataManager.Instance.EventData.Event2302;
+        InPeriod("2302bingo");
         saved.numbers = Enumerable.Range(1, 14).ToList();
         var prefab = Resources.Load<ResultEventBingo2302>("Result/Bingo2302");
         var root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Result/EventRoot"));

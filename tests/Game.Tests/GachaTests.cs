@@ -134,28 +134,23 @@ public class GachaTests
         Assert.Equal((11, 0), (chara.GetCharaFragment(2), shown));
     }
 
-    // A bonus skill already owned rises one level and shows the level-up dialog (closed by a touch);
-    // a duplicate comes as an exchanged row whose exchange receipt is granted instead.
+    // A bonus skill already owned rises one level and shows the level-up dialog (closed by a touch).
     [Fact]
-    public void OwnedSkillLevelsUpAndDuplicatesAreExchanged()
+    public void OwnedBonusSkillLevelsUp()
     {
         ContinueTests.EnterWithCard("E004010000000303");
         var owned = XrpcDataManager.Instance.PossessionData;
         XrpcDataManager.Instance.Add("SKIL00000003", 1);
-        XrpcDataManager.Instance.Add("HEAD00000002", 1);
         (int, int) levels = default;
         System.Action touchDialog = () =>
         {
             var d = Object.FindObjectOfType<SkillAbilityLevelupDialog>();
             if (d && d.IsAppeared) { levels = (d.beforeValue, d.afterValue); d.OnPointerDown(); }
         };
-        int tokens = owned.GetGear(GameConstants.Gear.ExchangeToken);
 
-        var draw = new GivenDraw(("EXCHANGED", "HEAD00000002"), ("EXCHANGE", "GEAR00000001"), ("OMAKE", "SKIL00000003"));
-        Assert.True(PaidDraw(draw, touchDialog).exited);
+        Assert.True(PaidDraw(new GivenDraw(("1", "HEAD00000002"), ("OMAKE", "SKIL00000003")), touchDialog).exited);
         Assert.Equal((1, 2), levels);
         Assert.Equal(2, owned.GetSkillLevel(3));
-        Assert.Equal(tokens + 1, owned.GetGear(GameConstants.Gear.ExchangeToken));
     }
 
     // The fragment list of the gacha's detail view: one row per enabled, released, non-default
@@ -176,24 +171,45 @@ public class GachaTests
         Assert.Equal(new[] { "ソウマのかけら/４/１０", "ミズキのかけら/０/１０" }, rows);
     }
 
-    // Five draws from the second slot paid with PASELI (a balance the test sets): the slot's rows and
-    // bonuses granted, the price taken from the balance, and the five-draw consume type returned.
+    // Five draws from the second slot (one dress) paid with PASELI (a balance the test sets): the first
+    // grants the dress; the four after it draw it owned and come exchanged, each shown so and granting the
+    // schedule's exchange token instead; the bonuses are granted, the price taken from the balance, and
+    // the five-draw consume type returned. Once saved, a draw of the dress still comes exchanged.
     [Fact]
-    public void FiveDrawsPaidWithPaseli()
+    public void FiveDrawsPaidWithPaseliExchangeTheOwnedDress()
     {
         ContinueTests.EnterWithCard("E004010000000305");
         int price = UJKPlaySession.Instance.GetPaseliPrice(UJKConsumeType.GACHA10);
         KAMUNITY.AvsEa3Coin.SetBalance(price);
+        var p = XrpcDataManager.Instance.PossessionData;
+        int tokens = p.GetGear(GameConstants.Gear.ExchangeToken), exchangedShown = 0;
+        bool wasShown = false;
+        System.Action watch = () =>
+        {
+            TouchLevelUpDialog();
+            var result = Object.FindObjectOfType<GachaResult>();
+            var kaburi = result ? (Animator)typeof(GachaResult).GetField("m_gachaKaburiAnimator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(result) : null;
+            bool shown = kaburi && kaburi.GetCurrentAnimatorStateInfo(0).IsName("out");   // a shown exchange panel goes out
+            if (shown && !wasShown) exchangedShown++;
+            wasShown = shown;
+        };
         try
         {
-            var ret = DrawOnce(null, TouchLevelUpDialog, BooleanInputType.DownButtonLeft, BooleanInputType.DownButtonLeft);
+            var ret = DrawOnce(null, watch, BooleanInputType.DownButtonLeft, BooleanInputType.DownButtonLeft);
             Assert.True(ret.exited);
             var value = (Dictionary<object, object>)ret.value;
             Assert.Equal(("GACHA0002", UJKConsumeType.GACHA10), (value["gachaID"], value["consumeType"]));
             Assert.Equal(0, KAMUNITY.AvsEa3Coin.Balance);
-            Assert.Equal(10, XrpcDataManager.Instance.GachaDataList.Count());
-            var p = XrpcDataManager.Instance.PossessionData;
+            var types = XrpcDataManager.Instance.GachaDataList.Select(r => r.gachatype).ToList();
+            Assert.Equal((1, 4, 4), (types.Count(t => t == "2"), types.Count(t => t == "EXCHANGED"), types.Count(t => t == "EXCHANGE")));
             Assert.Equal((true, 5), (p.GetAccessaryPossession("OTHR00000002"), p.GetAbilityLevel(2)));
+            Assert.Equal((4, tokens + 4), (exchangedShown, p.GetGear(GameConstants.Gear.ExchangeToken)));
+
+            // saved (the receipts taken off the server), the dress is still held: a single draw of it comes exchanged
+            ContinueTests.RunToEnd(XrpcDataManager.Instance.CoSaveAll(false));
+            CreditManager.Instance.InsertCoin(1);
+            Assert.True(DrawOnce(null, watch, BooleanInputType.DownButtonLeft).exited);
+            Assert.Equal((5, tokens + 5), (exchangedShown, p.GetGear(GameConstants.Gear.ExchangeToken)));
         }
         finally { KAMUNITY.AvsEa3Coin.SetBalance(0); }
     }

@@ -234,8 +234,9 @@ public class ModeSelectTests
         return IOBehaviour.Main.GetBoolean(BooleanOutputType.MissionFinished);
     }
 
-    // J20: each first visit stamps both cards once; a stamp that reaches a border grants that border's reward, and the
-    // stamp count, visit count and progress are saved in the event data. A full QMA card is not shown again.
+    // J20: a visit in a stamp card's period stamps it once (the other card, not running, is not shown); a stamp that
+    // reaches a border grants that border's reward, and the stamp count, visit count and progress are saved in the event
+    // data. A full QMA card is not shown again.
     [Fact]
     public void J20_StampCardsStampOncePerVisitAndRewardAtBorders()
     {
@@ -246,18 +247,28 @@ public class ModeSelectTests
         qma.stampCount = 4;       // left by four earlier visits
         talbetor.stampCount = 4;
         int gear = data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken);
-        Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
-        Assert.Equal((5, 1, 1f, true), (qma.stampCount, qma.count, qma.progress, qma.dirty));
-        Assert.True(data.PossessionData.GetShogoPossession(2));
-        Assert.Equal((5, 1, 0.5f, true), (talbetor.stampCount, talbetor.count, talbetor.progress, talbetor.dirty));
-        Assert.Equal(gear + 10 + 50 + 1, data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken));
+        void Visit(string eventId)
+        {
+            EventTests.InPeriod(eventId);
+            Engine.Reset();
+            UJKGameRoot.AddPracticeSettings();
+            Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
+        }
+        try
+        {
+            Visit("2307QMA");
+            Assert.Equal((5, 1, 1f, true), (qma.stampCount, qma.count, qma.progress, qma.dirty));
+            Assert.True(data.PossessionData.GetShogoPossession(2));
+            Assert.Equal((4, 0), (talbetor.stampCount, talbetor.count));
 
-        Engine.Reset();
-        UJKGameRoot.AddPracticeSettings();
-        Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
-        Assert.Equal((5, 1), (qma.stampCount, qma.count));
-        Assert.Equal((6, 2), (talbetor.stampCount, talbetor.count));
-        Assert.False(data.PossessionData.GetShogoPossession(3));
+            Visit("2309TALBETOR2023");
+            Assert.Equal((5, 1, 0.5f, true), (talbetor.stampCount, talbetor.count, talbetor.progress, talbetor.dirty));
+            Assert.Equal(gear + 10 + 50 + 1, data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken));
+
+            Visit("2307QMA");
+            Assert.Equal((5, 1), (qma.stampCount, qma.count));
+        }
+        finally { XrpcServer.Skew = TimeSpan.Zero; }
     }
 
     // League reset at the first visit of a new season: rank 4 and below kept with their exp; 5 to 4, 6-7 to 5,

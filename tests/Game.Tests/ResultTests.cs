@@ -8,42 +8,17 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-public class ResultTests : System.IDisposable
+public class ResultTests
 {
-    readonly string serverData;
-
     public ResultTests()
     {
         Engine.Reset();
-        serverData = OpenOnly();
         UnityEngine.SceneManagement.SceneManager.ReferencedAsset = MasterTable;
     }
 
     // A scene's reference to a master model resolves to the loaded master table, as the player points it.
     internal static object MasterTable(System.Type t) =>
         typeof(MasterDataManager).GetFields().FirstOrDefault(f => !f.IsStatic && f.FieldType == t)?.GetValue(MasterDataManager.GetInstance());
-
-    public void Dispose() => Restore(serverData);
-
-    // The server's schedule opens only the given seasonal events (a result plays every open one to its end);
-    // returns the data file to restore.
-    internal static string OpenOnly(params string[] events)
-    {
-        var path = XrpcServer.SystemDataPath;
-        var sys = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(path));
-        foreach (var e in ((Newtonsoft.Json.Linq.JObject)sys["events"]).Properties().ToList()) if (!events.Contains(e.Name)) e.Remove();
-        XrpcServer.SystemDataPath = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllText(XrpcServer.SystemDataPath, sys.ToString());
-        XrpcServer.Reset();
-        return path;
-    }
-
-    internal static void Restore(string path)
-    {
-        System.IO.File.Delete(XrpcServer.SystemDataPath);
-        XrpcServer.SystemDataPath = path;
-        XrpcServer.Reset();
-    }
 
     // Runs a coroutine on a helper object until it ends (or the frame limit).
     internal static void RunCo(IEnumerator co, int maxFrames = 60 * 10)

@@ -153,7 +153,7 @@ namespace ChaseGame.UserData
             var json = XrpcServer.DrawGacha(RefId, gachaId, kaisu == GachaType.KAISU.NDRAWS ? 5 : 1);
             m_gachaData = json == null ? new List<UserReceiptData>() : JsonConvert.DeserializeObject<List<UserReceiptData>>(json);
             int draw = 0;
-            foreach (var receipt in m_gachaData.Where(r => !r.gachatype.StartsWith("OMAKE")))
+            foreach (var receipt in m_gachaData.Where(r => !r.gachatype.StartsWith("OMAKE") && r.gachatype != "EXCHANGE"))
             {
                 if (DebugIO.GachaItems.TryGetValue(draw++, out var baseId)) receipt.baseid = baseId;
             }
