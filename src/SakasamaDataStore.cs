@@ -9,7 +9,6 @@ public class SakasamaDataStore : ISakasamaDataStore
     private readonly int[] ruleIds = new int[SlotCount];
     private readonly float[] ruleRates = new float[SlotCount];
     private readonly ISakasamaDataStore.RULE_STATUS[] statuses = new ISakasamaDataStore.RULE_STATUS[SlotCount];
-    private readonly Dictionary<int, List<int>> enemySets = new Dictionary<int, List<int>>();
     private int friendsCpuLv = 1, enemyCpuLv = 1;
 
     public bool IsSakasamaMode { get; private set; }
@@ -17,20 +16,21 @@ public class SakasamaDataStore : ISakasamaDataStore
     public Action<int, float, ISakasamaDataStore.RULE_STATUS> OnChangeRuleStatus { get; set; }
 
 
-    // Sets the floor's rules; slots without a rule keep id 0.
-    public void SetFloor(IReadOnlyList<(int id, float rate)> rules, int friendsLevel, int enemyLevel, IReadOnlyDictionary<int, List<int>> enemies)
+    // A tower match (the match config UJKGameRoot hands on) plays the floor SakasamaMatchSelect saved: each rule slot of
+    // its row with the row's value as the rule's rate, and its CPU levels. Other matches have no rules.
+    public SakasamaDataStore()
     {
+        if (MatchingConfig.GetMatchingMode() != MatchingConfig.MatchingMode.Sakasama) return;
+        var floor = MasterDataManager.GetInstance().SakasamaTowerData.GetSakasamaTowerData(ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SelectFloorID);
         IsSakasamaMode = true;
         for (int i = 0; i < SlotCount; i++)
         {
-            ruleIds[i] = i < rules.Count ? rules[i].id : 0;
-            ruleRates[i] = i < rules.Count ? rules[i].rate : 0f;
+            ruleIds[i] = i < floor.ruleType.Length ? floor.ruleType[i] : 0;
+            ruleRates[i] = i < floor.ruleValue.Length ? floor.ruleValue[i] : 0f;
             statuses[i] = ruleIds[i] == 0 ? ISakasamaDataStore.RULE_STATUS.INVALID : ISakasamaDataStore.RULE_STATUS.ACTIVATE;
         }
-        friendsCpuLv = friendsLevel;
-        enemyCpuLv = enemyLevel;
-        enemySets.Clear();
-        if (enemies != null) foreach (var kv in enemies) enemySets[kv.Key] = kv.Value;
+        friendsCpuLv = floor.friendCPULevel;
+        enemyCpuLv = floor.enemyCPULevel;
     }
 
     public int GetRuleID(int index) => ruleIds[index];
@@ -46,7 +46,8 @@ public class SakasamaDataStore : ISakasamaDataStore
 
     public int GetFriendsCpuLv() => friendsCpuLv;
     public int GetEnemyCpuLv() => enemyCpuLv;
-    public List<int> GetEnemySet(int entryNumber) => enemySets.TryGetValue(entryNumber, out var set) ? set : null;
+    // The floor rows name no enemy sets: the CPUs come by the floor's levels.
+    public List<int> GetEnemySet(int entryNumber) => null;
     public byte ServerCollectWorldSnapShot(int index) => (byte)statuses[index];
     public void ClientApplyWorldSnapShot(int index, byte status) => SetRuleStatus(index, (ISakasamaDataStore.RULE_STATUS)status);
 }

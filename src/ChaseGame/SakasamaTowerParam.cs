@@ -43,7 +43,7 @@ namespace ChaseGame
         public int enemyCPULevel;
         public SPECIAL_TYPE specialMode;
         public int[] ruleType = new int[0];
-        public int[] ruleValue = new int[0];
+        public float[] ruleValue = new float[0];
         public bool[] isOpenRule = new bool[0];
         public string[] ruleInfo = new string[0];
         public string rewardID;

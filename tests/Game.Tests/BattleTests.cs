@@ -337,13 +337,14 @@ public partial class BattleTests
         Assert.DoesNotContain("BattleMlapi", LoadedScenes());
     }
 
-    // J16: a tower floor's rules attach at the battle start: rule 4 adds rate x 1000 to the opponents' key on each
-    // second of the clock, and rule 2 reports (RESULTED) once the opponents' key passes its rate x 1000.
+    // J16: a tower floor's rules attach at the battle start: on floor 202, rule 4 adds rate x 1000 to the opponents' key
+    // on each second of the clock, and rule 2 reports (RESULTED) once the opponents' key passes its rate x 1000.
     [Fact]
     public void TowerRulesChangeKeyPerTickAndReportStatus()
     {
-        var m = StartBattle(x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(
-            new[] { (4, 0.05f), (2, 0.4f) }, 1, 1, null));
+        MasterDataManager.LoadMasterData();
+        MatchSelectTests.EnterTower(202);
+        var m = StartBattle();
         var keys = m.Stores.MasterKeyStore;
         var sakasama = m.Stores.SakasamaDataStore;
         Assert.Equal(GameMainPhaseDefine.Phase.Normal, m.Stores.PhaseStore.Phase);

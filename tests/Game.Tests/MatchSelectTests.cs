@@ -4,10 +4,8 @@ using ChaseGame;
 using ChaseGame.UserData;
 using GameServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class MatchSelectTests
 {
@@ -29,6 +27,17 @@ public class MatchSelectTests
         root.StartCoroutine(root.co_scene_stack(scene, arg, ud => ret.Add(ud.sceneReturn)));
         Engine.Run(10);
         return ret;
+    }
+
+    // The way into a tower match: the match config UJKGameRoot hands on, and the floor chosen for solo play, as
+    // SakasamaMatchSelect saves it.
+    internal static void EnterTower(int floor)
+    {
+        new GameObject("UJKGameRoot").AddComponent<MatchingConfig>().Mode = MatchingConfig.MatchingMode.Sakasama;
+        Load("SakasamaMatchSelect", floor);
+        Press(BooleanInputType.MENU_RIGHT);
+        Press(BooleanInputType.Decision);
+        Engine.Run(60 * 3);
     }
 
     // J10 local: decide on yes takes the player's team, no the other team, 20 s without a choice the player's team.
@@ -165,47 +174,31 @@ public class MatchSelectTests
         Assert.Equal(new object[] { 201 }, other);
     }
 
-    // The tower result screen's floor panel, as the result scene holds it. The screen's own steps are the result
-    // job's, so its root is kept from starting and the panel is driven here as its tower step drives it.
-    static FloorResult FloorResultPanel()
-    {
-        SceneManager.sceneLoaded += (scene, mode) => scene.GetRootGameObjects()[0].GetComponent<ResultScene>().enabled = false;
-        SceneManager.LoadSceneAsync("Result", LoadSceneMode.Additive);
-        Engine.Step();
-        return Object.FindObjectOfType<FloorResult>();
-    }
-
-    static void PlayFloorResult(FloorResult panel, IResultSakasamaTower result, bool isWin)
-    {
-        result.JudgeResult(isWin);
-        panel.StartCoroutine(panel.StartFloorResult(result));
-        Engine.Run(90);
-        panel.ApplyResult(result);
-    }
-
-    // J10 floor result: a won floor with its rules kept is cleared, saved with the solo mark and as the last
-    // challenge, and its reward granted once; a co-op clear adds the co-op mark; a failed rule fails the floor.
+    // J10 floor result, the Result scene's tower step: a won solo floor is saved cleared with the solo mark and as the
+    // last challenge, and its reward granted; a lost one is left uncleared. A co-op clear adds the co-op mark to the
+    // solo one; a failed rule fails the floor.
     [Fact]
-    public void FloorResultSavesClearMarksAndGrantsTheReward()
+    public void TowerResultSavesTheFloor()
     {
-        NewPlayer(GameConstants.MatchingRank.RANK_0003);
+        ResultTests.EnterCard(GameConstants.Mode.SAKASAMA_TOWER);
         var play = XrpcDataManager.Instance.UserPlay;
-        var panel = FloorResultPanel();
-        panel.StartCoroutine(panel.Init());
-        Engine.Run(5);
-        // The seven rule slots as the battle's store leaves them.
-        var kept = new[] { ISakasamaDataStore.RULE_STATUS.WORKING, ISakasamaDataStore.RULE_STATUS.RESULTED }.Concat(Enumerable.Repeat(ISakasamaDataStore.RULE_STATUS.INVALID, 5)).ToArray();
-        PlayFloorResult(panel, new ResultSakasamaTower(103, kept, false), true);
+        EnterTower(103);
+        Assert.NotNull(ResultTests.RunResult(ResultTests.MakeBattle(300, 200)));
         Assert.Equal((GameConstants.SakasamaFloorStatus.Single, 103), (play.GetSakasamaFloorStatus(103), play.GetSakasamaLastChallenge()));
         Assert.True(XrpcDataManager.Instance.Check("SHOG00000002"));
         Assert.Equal(3, play.GetSakasamaReachFloorNumber(1));
 
-        PlayFloorResult(panel, new ResultSakasamaTower(103, kept, true), true);
-        Assert.Equal(GameConstants.SakasamaFloorStatus.SingleMulti, play.GetSakasamaFloorStatus(103));
-
-        var failed = new ResultSakasamaTower(102, kept.Skip(1).Prepend(ISakasamaDataStore.RULE_STATUS.FAILED), false);
-        PlayFloorResult(panel, failed, true);
-        Assert.Equal(IResultSakasamaTower.RESULT.FAIL, failed.Result);
+        Engine.Reset();
+        EnterTower(102);
+        Assert.NotNull(ResultTests.RunResult(ResultTests.MakeBattle(200, 300)));
         Assert.Equal((GameConstants.SakasamaFloorStatus.CANCHALLENGE, 102), (play.GetSakasamaFloorStatus(102), play.GetSakasamaLastChallenge()));
+
+        var kept = new[] { ISakasamaDataStore.RULE_STATUS.WORKING, ISakasamaDataStore.RULE_STATUS.RESULTED };
+        var coop = new ResultSakasamaTower(103, kept, true);
+        coop.JudgeResult(true);
+        Assert.Equal(GameConstants.SakasamaFloorStatus.SingleMulti, coop.FloorStatus);
+        var failed = new ResultSakasamaTower(103, kept.Append(ISakasamaDataStore.RULE_STATUS.FAILED), false);
+        failed.JudgeResult(true);
+        Assert.Equal(IResultSakasamaTower.RESULT.FAIL, failed.Result);
     }
 }

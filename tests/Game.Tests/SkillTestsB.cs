@@ -233,23 +233,27 @@ public partial class BattleTests
     {
         public TowerRuleTestsB() => Engine.Reset();
 
-        static Match Floor(params (int, float)[] rules) =>
-            StartBattle(x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(rules, 1, 1, null));
+        static Match Floor(int floor)
+        {
+            MasterDataManager.LoadMasterData();
+            MatchSelectTests.EnterTower(floor);
+            return StartBattle();
+        }
 
-        // First floor: 23 caps the client's team key at half, which 54 (race mode) then fills; 54 also keeps two
+        // Floor 203: 23 caps the client's team key at half, which 54 (race mode) then fills; 54 also keeps two
         // players in play, counting in entry order, and puts the client's later friends out with their CPUs stopped;
         // 50 gives the runners (the other team) one down; 10 forbids the friends' skills; 51 speeds the friends up;
         // 52 sets the tower clock; 9 reports once the time left is below its rate.
-        // Second floor: 53 sets the client's key to half, 8 puts both keys' floor at 0.2, and 3 takes 0.02 off each second
+        // Floor 204: 53 sets the client's key to half, 8 puts both keys' floor at 0.2, and 3 takes 0.02 off each second
         // down to that floor; 49 halves a human friend's key loss on a stun and 40 refills its dash gauge by half when it
         // gets up; 29 doubles the friends' key pickups, not their losses; 47 turns the stage's effect areas off for the
         // friends only.
-        // Third floor: 1 sets the other team's key; 5 reports when the roles are next ready after the client's team
+        // Floor 205: 1 sets the other team's key; 5 reports when the roles are next ready after the client's team
         // filled its key.
         [Fact]
         public void TowerRulesApplyTheirEffects()
         {
-            var m = Floor((23, 0.5f), (54, 2f), (50, 1f), (10, 1f), (51, 1.5f), (52, 60f), (9, 55f));
+            var m = Floor(203);
             var s = m.Stores;
             var units = s.BattlePlayerUnitRoot.BattlePlayerUnits;
             Assert.Equal(500, s.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA));
@@ -273,7 +277,7 @@ public partial class BattleTests
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(6));
 
             Engine.Reset();
-            m = Floor((53, 0.5f), (8, 0.2f), (3, 0.02f), (49, 50f), (40, 0.5f), (47, 1f), (29, 2f));
+            m = Floor(204);
             s = m.Stores;
             var keys = s.MasterKeyStore;
             int own() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
@@ -315,7 +319,7 @@ public partial class BattleTests
             Assert.Equal(3, areas.EnteredArea(1));
 
             Engine.Reset();
-            m = Floor((1, 0.4f), (5, 1f));
+            m = Floor(205);
             s = m.Stores;
             Assert.Equal(400, s.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB));
             units = s.BattlePlayerUnitRoot.BattlePlayerUnits;
@@ -330,14 +334,13 @@ public partial class BattleTests
             }
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(1));
 
-            // Fourth floor, the client's team running, at a fast charge point: 41 keeps a human friend from charging below
+            // Floor 206, the client's team running, at a fast charge point: 41 keeps a human friend from charging below
             // 0.05 x 1000 key, 46 doubles the friends' charge time, 42 keeps a stun from cancelling its charging.
             Engine.Reset();
             ChargePoint point = null;
             stageSkills = () => point = ChargeTests.BuildChargePoint();
-            m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 },
-                x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(new[] { (41, 0.05f), (46, 2f), (42, 1f) }, 1, 1, null),
-                GameConstants.Role.Hito);
+            MatchSelectTests.EnterTower(206);
+            m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, null, GameConstants.Role.Hito);
             s = m.Stores;
             keys = s.MasterKeyStore;
             key = (PlayerKeyPowerStore)s.PlayerKeyPowerStore;
