@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
-/// The transport between a host and the clients on this machine: a host listens at an address (a setting names it), a
-/// client joins the host listening there, and each side hands the other its commands, snapshots and streams.
+/// The transport between a host and the clients on this machine: a host listens at an address (a setting names it, where
+/// none is given), a client joins the host listening there, and each side hands the other its commands, snapshots and streams.
 /// </summary>
 public static class NetworkingLoopback
 {
@@ -13,7 +13,7 @@ public static class NetworkingLoopback
 
     public static void Listen(string address, NetworkingModulesUseCase host) => hosts[address ?? NetworkingsCommandLineArgs.ServerAddress] = host;
 
-    public static NetworkingModulesUseCase Find(string address) => address != null && hosts.TryGetValue(address, out var host) ? host : null;
+    public static NetworkingModulesUseCase Find(string address) => hosts.TryGetValue(address ?? NetworkingsCommandLineArgs.ServerAddress, out var host) ? host : null;
 
     public static void Close(NetworkingModulesUseCase host)
     {

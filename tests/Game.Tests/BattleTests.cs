@@ -308,9 +308,9 @@ public partial class BattleTests
         bool ended = false;
         hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
         hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
-        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        MatchingTests.Touch("SinglePlayButton");
         RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600);
-        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        MatchingTests.Touch("FNormalReady");
         RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
 
         Assert.Contains("BattleMlapi", LoadedScenes());

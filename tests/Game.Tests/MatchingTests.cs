@@ -4,6 +4,7 @@ using ChaseGame;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 public class MatchingTests
@@ -11,6 +12,7 @@ public class MatchingTests
     public MatchingTests()
     {
         Engine.Reset();
+        UJKAudio.UnloadAll(null);
         MasterDataManager.LoadMasterData();
         SystemDataManager.Instance.GetSystemData(null);
         // As the mode select leaves them for a nationwide play on a cabinet not hosting local matches.
@@ -19,7 +21,8 @@ public class MatchingTests
         ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Zenkoku);
     }
 
-    // Single play up to the match fix; the stage fixed and the stores.
+    // Single play up to the match fix, by touches on the mode screen's single button and the ready screen's button; the stage
+    // fixed and the stores.
     static (string stage, IGameMainDataStores stores) FixSingleMatch()
     {
         SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
@@ -27,11 +30,23 @@ public class MatchingTests
         var stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().GameMasterDataAccessEventHub.GameMainDataStores;
         string fixedStage = null;
         stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => fixedStage = stage;
-        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Touch("SinglePlayButton");
         Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
-        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        Touch("FNormalReady");
         Assert.True(RunUntil(() => fixedStage != null, 8000));
         return (fixedStage, stores);
+    }
+
+    // Of the stages, only the one played has its battle music loaded.
+    static void AssertOwnMusic(string stage) => Assert.All(MasterDataManager.GetInstance().StageData.param,
+        s => Assert.Equal(s.stageName == stage, UJKAudio.IsLoaded(s.hitoBgmLabel) && UJKAudio.IsLoaded(s.oniBgmLabel)));
+
+    // A touch on a button the scene shows, found by its object's name.
+    internal static void Touch(string button)
+    {
+        var b = UnityEngine.Object.FindObjectsOfType<Button>().Single(x => x.name == button);
+        Assert.True(b.interactable);
+        b.onClick.Invoke();
     }
 
     static bool RunUntil(Func<bool> done, int frames)
@@ -44,26 +59,31 @@ public class MatchingTests
         return done();
     }
 
-    // J11: in single play the lobby root fills the empty seats with CPUs, makes the teams, chooses the stage and fixes the match.
+    // J11: the player touches "single" on the mode screen, changes role in the lobby and touches ready; the lobby root fills
+    // the empty seats with CPUs, makes the teams, chooses one of the play stages, loads that stage's own music, fixes the
+    // match and shows both teams on the VS panels.
     [Fact]
     public void SinglePlayLobbyFillsWithCpusAndFixesTheMatch()
     {
         SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
         Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60));
-        var stores = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().GameMasterDataAccessEventHub.GameMainDataStores;
+        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
         string fixedStage = null; int humans = -1;
         stores.MatchingStore.OnMatchMakeFix += (id, stage, human, a, b) => { fixedStage = stage; humans = human; };
-        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Touch("SinglePlayButton");
         Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
+        Assert.True(hub.NetworkingModulesDataAccess.IsSingle);
 
         // In the lobby the player changes role, through the server.
         var role = stores.BattleTeamStore.Member(0).Role;
-        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendChangeClientRole();
+        Touch("FChangeRoleButton");
         Assert.True(RunUntil(() => stores.BattleTeamStore.Member(0).Role != role, 10));
 
-        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
+        Touch("FNormalReady");
         Assert.True(RunUntil(() => fixedStage != null, 8000));
-        Assert.Equal("Shibuya01", fixedStage);
+        Assert.Contains(fixedStage, SystemDataManager.Instance.PlayStage.stage_data.Select(s => s.stage_id));
+        AssertOwnMusic(fixedStage);
         Assert.Equal(1, humans);
         var players = stores.MatchingStore.Players.Select(p => p.PlayerData).ToArray();
         Assert.True(players[0].IsHuman);
@@ -74,6 +94,11 @@ public class MatchingTests
         var teams = Enumerable.Range(0, 6).Select(i => stores.BattleTeamStore.Member(i).Team).ToArray();
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.B));
+
+        // The VS panels of both teams show their members.
+        var panels = UnityEngine.Object.FindObjectsOfType<MatchingMLAPIViewVsMember>();
+        Assert.Equal(6, panels.Length);
+        Assert.True(RunUntil(() => panels.All(v => v.GetComponent<Animator>().GetBool("in")), 600));
     }
 
     // J2: started with the server flag, the root loads the master data and runs local match rounds with no client: the lobby
@@ -117,6 +142,21 @@ public class MatchingTests
         }
     }
 
+    // The mode screen's global button joins, as a client, the host listening at the address the setting names.
+    [Fact]
+    public void GlobalMatchJoinsTheHostAtTheAddressSetting()
+    {
+        var host = new NetworkingModulesUseCase(new NetworkingModulesPresenterEvent(), new GameObject("host").AddComponent<NetworkingModulesDataAccess>());
+        host.Start(NetworkingModulesDataAccess.Mode.Host, NetworkingsCommandLineArgs.ServerAddress);
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60));
+        var net = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>().NetworkingModulesDataAccess;
+        Touch("GlobalMatchButton");
+        Assert.True(RunUntil(() => net.IsClient, 60));
+        Assert.Equal(1, net.MyEntryNumber);
+        host.Shutdown();
+    }
+
     static BattleTeamDefs.EntryTeam[] MakeUp(params (string group, int power)[] entries)
     {
         var g = new MatchingMlapiMatchingGroup();
@@ -151,19 +191,26 @@ public class MatchingTests
         Assert.Equal(3, teams.Count(t => t == BattleTeamDefs.EntryTeam.A));
     }
 
-    // Practice: the CPUs think at the level chosen for it, and a stage the practice list lacks falls back to Shibuya01.
+    // Practice: the stage chosen for it is played, with its own music (one the practice list lacks falls back to Shibuya01),
+    // and the CPUs think at the level chosen for it.
     [Fact]
-    public void PracticeUsesTheChosenCpuLevelAndFallsBackToAKnownStage()
+    public void PracticePlaysTheChosenStageAndCpuLevelOrFallsBackToAKnownStage()
     {
-        ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Practice);
-        UJKGameRoot.AddPracticeSettings();
-        Engine.Step();
-        var settings = UnityEngine.Object.FindObjectOfType<PracticeSettings>();
-        settings.CPULv = 3;
-        settings.StageID = "Nowhere01";
-        var (stage, stores) = FixSingleMatch();
-        Assert.Equal("Shibuya01", stage);
-        var comParams = MasterDataManager.GetInstance().ComParameter.param;
-        Assert.All(stores.MatchingStore.Players.Skip(1), p => Assert.Equal(3, comParams.First(c => c.id == p.PlayerData.ComId).thinkLevel));
+        foreach (var (chosen, played) in new[] { ("Harbor01", "Harbor01"), ("Nowhere01", "Shibuya01") })
+        {
+            Engine.Reset();
+            UJKAudio.UnloadAll(null);
+            ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Practice);
+            UJKGameRoot.AddPracticeSettings();
+            Engine.Step();
+            var settings = UnityEngine.Object.FindObjectOfType<PracticeSettings>();
+            settings.CPULv = 3;
+            settings.StageID = chosen;
+            var (stage, stores) = FixSingleMatch();
+            Assert.Equal(played, stage);
+            AssertOwnMusic(stage);
+            var comParams = MasterDataManager.GetInstance().ComParameter.param;
+            Assert.All(stores.MatchingStore.Players.Skip(1), p => Assert.Equal(3, comParams.First(c => c.id == p.PlayerData.ComId).thinkLevel));
+        }
     }
 }

@@ -37,7 +37,7 @@ public class NetworkingTests
         var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
         Assert.Equal(GameMainPhaseDefine.Phase.PREREAD, stores.PhaseStore.Phase);
 
-        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        MatchingTests.Touch("SinglePlayButton");
         Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600));
         Assert.True(hub.NetworkingModulesDataAccess.IsSingle);
 
@@ -196,7 +196,7 @@ public class NetworkingTests
         hub.GameMasterController.DebugScore(5, 7);
         Assert.Equal(0, keys.ServerGetMasterKeyPower(BattleTeamDefs.EntryTeam.B));
 
-        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        MatchingTests.Touch("SinglePlayButton");
         Assert.True(RunUntil(() => hub.NetworkingModulesDataAccess.IsSingle, 60));
         hub.GameMasterController.DebugScore(5, 7);
         Assert.Equal(7, keys.ServerGetMasterKeyPower(BattleTeamDefs.EntryTeam.B));
