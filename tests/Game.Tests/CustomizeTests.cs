@@ -26,13 +26,13 @@ public class CustomizeTests
         Engine.Run(60 * 3);
     }
 
-    // The change animation's clip raises its signals when it plays; the blank clip's are raised here.
-    static void Clip(Component under, string path)
+    // One step of the stick to the right: pushed for a frame, let go, and the list left to settle.
+    static void StickRight()
     {
-        var events = Child<AnimationEventManager>(under, path);
-        events.OnAnimationSignal(AnimationEventManager.AnimationSignal.Signal0);
-        events.OnAnimationSignal(AnimationEventManager.AnimationSignal.Signal1);
-        Engine.Run(30);
+        IOBehaviour.Main.SetInput(Vector2InputType.ARENA_STICK, new Vector2(1f, 0f));
+        Engine.Step();
+        IOBehaviour.Main.SetInput(Vector2InputType.ARENA_STICK, Vector2.zero);
+        Engine.Run(60 * 2);
     }
 
     static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
@@ -50,14 +50,12 @@ public class CustomizeTests
     static Component Slot(Component ui, string list, int i, Type type) => ui.transform.Find(list + i).gameObject.GetComponent(type);
     static void Mode(CustomizeConstants.SettingMode mode) { Find<CustomizeEventHub>().UiUpdateEvent.ChangeSettingMode(mode); Engine.Run(30); }
 
-    // From character select (scroll one right, then the dress-up button) into customize main.
+    // From character select (the stick one step right, then the dress-up button) into customize main.
     CharacterSelect ToCustomize(Action<XrpcDataManager> before = null, bool oni = false)
     {
         Open(before);
         var select = Find<CharacterSelect>();
-        select.OnPressRight();
-        Engine.Run(60 * 2);
-        Clip(select, "m_charaInfoAnimeEvent");
+        StickRight();
         if (oni) { select.OnPressChangeButton(); Engine.Run(60); }
         select.OnPressCustomizeButton();
         Engine.Run(60 * 3);
@@ -161,8 +159,8 @@ public class CustomizeTests
         Assert.Equal((0, 1), (Data.PossessionData.GetSkillLevel(unique), Data.CharaCustomize.GetLevelBonus(2)));
     }
 
-    // A character that is neither unlocked nor released by the server is not in the list: scrolling passes from the last selectable
-    // character back to the first. Once unlocked it can be chosen.
+    // A character that is neither unlocked nor released by the server is not in the list: stick steps pass from the last selectable
+    // character back to the first. Once unlocked it can be chosen. After the steps the dress-up button still opens dress up.
     [Fact]
     public void LockedCharacterNotSelectable()
     {
@@ -182,12 +180,15 @@ public class CustomizeTests
                 var seen = new List<int>();
                 for (int i = 0; i < 3; i++)
                 {
-                    select.OnPressRight();
-                    Engine.Run(60 * 2);
-                    Clip(select, "m_charaInfoAnimeEvent");
+                    StickRight();
                     seen.Add(Data.UserCustomize.SelectCharacterID);
                 }
                 Assert.Equal(unlocked ? new[] { 2, 3, 1 } : new[] { 2, 1, 2 }, seen);
+                Assert.Null(Find<CustomizeSubUIDressUp>());
+                // the change clip has given the controls back: the dress-up button opens dress up
+                select.OnPressCustomizeButton();
+                Engine.Run(60 * 3);
+                Assert.NotNull(Find<CustomizeSubUIDressUp>());
             }
         }
         finally { XrpcServer.SystemDataPath = path; XrpcServer.Reset(); System.IO.File.Delete(file); }

@@ -16,51 +16,10 @@ public class EventTests
     public EventTests()
     {
         Engine.Reset();
-        played.Clear();
         UnityEngine.SceneManagement.SceneManager.ReferencedAsset = ResultTests.MasterTable;
     }
 
     const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-
-    // The clips' animation events at the end of a played state: (part, its animator field, state, event).
-    static readonly (Type part, string anim, string state, string call)[] ClipEvents =
-    {
-        (typeof(CountDownUI), "anim", "in", "CountUp"),
-        (typeof(JudgeUI), "anim", "in", "ViewFinish"),
-        (typeof(StampUI), "BaseAnim", "in", "InEffectFinish"),
-        (typeof(StampUI), "BaseAnim", "out", "OutEffectFinish"),
-        (typeof(MakeUI), "MakeAnim", "out", "OutEffectFinish"),
-        (typeof(ChaseGame.EventTrade.Idol.MakeUI), "MakeAnim", "out", "OutEffectFinish"),
-        (typeof(FlowerGet), "GetFlowerAnim", "in", "Finish"),
-        (typeof(ChaseGame.EventTrade.Idol.IntroUI), "IntroAnim", "out", "IntroFinish"),
-        (typeof(ChaseGame.EventTrade.Halloween.IntroUI), "IntroAnim", "out", "IntroFinish"),
-    };
-
-    static readonly System.Collections.Generic.Dictionary<(Component, string), float> played = new System.Collections.Generic.Dictionary<(Component, string), float>();
-
-    // The prefabs' clips, played by the stand-in animator without their animation events: a state that has played calls
-    // its event (above); a shutter's close or open state calls the shutter's.
-    internal static void Clips()
-    {
-        foreach (var (part, field, name, call) in ClipEvents)
-            foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(part.IsInstanceOfType))
-                if (part.GetField(field, Fields).GetValue(c) is Animator a && a.parameters.Any(p => p.name == name) && a.GetCurrentAnimatorStateInfo(0) is var st && st.IsName(name) && st.normalizedTime >= 1f)
-                {
-                    // once per played state
-                    var start = Mathf.Round((Time.time - st.normalizedTime * Animator.StateLength) * 100f);
-                    if (played.TryGetValue((c, call), out var at) && at == start) continue;
-                    played[(c, call)] = start;
-                    part.GetMethod(call, Fields).Invoke(c, null);
-                }
-        foreach (var s in UnityEngine.Object.FindObjectsOfType<EventShutter>())
-        {
-            var anim = (Animator)typeof(EventShutter).GetField("anim", Fields).GetValue(s);
-            var state = anim.GetCurrentAnimatorStateInfo(0);
-            if (state.normalizedTime < 1f) continue;
-            if (state.IsName("close") && !s.IsClosed) s.AnimationCallClosed();
-            if (state.IsName("open") && !s.IsOpened) { s.AnimationCallOpend(); s.GetType().GetMethod("AnimationCallOpenComplete")?.Invoke(s, null); }
-        }
-    }
 
     static T Part<T>(Component owner, string field)
     {
@@ -80,7 +39,7 @@ public class EventTests
         bool done = false;
         manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
         int f = 0;
-        for (; f < maxFrames && !done; f++) { input?.Invoke(f); if (f % 6 == 0) Clips(); Engine.Step(); }
+        for (; f < maxFrames && !done; f++) { input?.Invoke(f); Engine.Step(); }
         Assert.True(done);
         return f;
     }
@@ -103,24 +62,28 @@ public class EventTests
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the second leg's reward, SKIL00000002
     }
 
-    // The result's dispatch: after the personal result, ResultScene hands the server's open event (here the run) to its
-    // event manager with the battle's result; the run's record is saved before the scene returns.
+    // The result's dispatch: after the personal result, ResultScene hands the server's open events (here the run, the
+    // wedding shop and kakigori) to its event manager with the battle's result; each plays and saves its record before the
+    // scene returns.
     [Fact]
     public void ResultSceneDispatchesTheOpenEvent()
     {
-        var path = ResultTests.OpenOnly("2304Tsubaki");
+        var path = ResultTests.OpenOnly("2304Tsubaki", "2306Wedding", "2307Kakigori");
         System.Collections.Generic.Dictionary<string, object> ret;
         try
         {
             ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
             var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
             XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;
-            ret = ResultTests.RunResult(info);
+            ret = ResultTests.RunResult(info, 60 * 400);
         }
         finally { ResultTests.Restore(path); }
         Assert.NotNull(ret);
         Assert.Equal(3, XrpcDataManager.Instance.EventData.Event2304.runDistance);
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));
+        // the wedding's 18 flowers kept with nothing traded; kakigori's gauge left to its time-out: 3 ice
+        var saved = XrpcDataManager.Instance.EventData;
+        Assert.Equal((18, 3, 1), (saved.Event2306.firstWeddingCount, saved.Event2307.firstIceCount, saved.Event2307.count));
         Assert.Equal(265, ret["Exp"]);
     }
 
@@ -140,8 +103,8 @@ public class EventTests
         Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(3));   // the round's second reward, SKIL00000003
     }
 
-    // Kakigori: the gauge stopped at its time-out stamps 3 ice; 2 reach the first threshold and grant its reward, 1 carries over;
-    // the phase's ice count, the play count and the progress are saved.
+    // Kakigori: the gauge's needle stopped by decide in its GREAT zone stamps 5 ice; 2 reach the first threshold and grant its
+    // reward, 3 carry over; the phase's ice count, the play count and the progress are saved.
     [Fact]
     public void KakigoriGaugeStampsIceAndGrantsThreshold()
     {
@@ -150,8 +113,13 @@ public class EventTests
         var saved = XrpcDataManager.Instance.EventData.Event2307;
         saved.firstIceCount = 3;
         var gear = XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1);
-        RunEvent<SystemEventData2307Kakigori>("2307Kakigori", info);
-        Assert.Equal((6, 1), (saved.firstIceCount, saved.count));
+        RunEvent<SystemEventData2307Kakigori>("2307Kakigori", info, f =>
+        {
+            var gauge = UnityEngine.Object.FindObjectOfType<GaugeUI>();
+            var needle = gauge != null && gauge.IsActive ? Part<Animator>(gauge, "RouletteAnim").GetCurrentAnimatorStateInfo(0).normalizedTime : 0f;
+            IOBehaviour.Main.SetInput(BooleanInputType.Decision, needle >= 0.72f && needle < 0.78f);
+        });
+        Assert.Equal((8, 1), (saved.firstIceCount, saved.count));
         Assert.Equal(0.5f, saved.firstItemProgress);
         Assert.Equal(0.25f, saved.progress);
         Assert.Equal(gear + 1, XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1));

@@ -41,15 +41,6 @@ public class ModeSelectTests
     // The seven day slots of the login bonus sheet (the scene's content), kept for the assertions after the scene is gone.
     static List<LoginBonusRewardView> loginBonusDays;
 
-    // The mission window's open and close clips end in the Open / Close signals.
-    static void WindowClipEvents(ChaseGame.Mission.MissionWindowBase w)
-    {
-        var state = ((Animator)Field(w, "m_windowAnim")).GetCurrentAnimatorStateInfo(0);
-        var signals = (AnimationEventManager)Field(w, "m_AEManager");
-        if (w.IsMoving() && state.IsName("loop")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Open);
-        if (w.IsMoving() && state.IsName("idle")) signals.OnAnimationSignal(AnimationEventManager.AnimationSignal.Close);
-    }
-
     static void Press(BooleanInputType type)
     {
         IOBehaviour.Main.SetInput(type, true);
@@ -69,10 +60,6 @@ public class ModeSelectTests
         {
             if (!scene && (scene = UnityEngine.Object.FindObjectOfType<ModeSelectScene>())) loginBonusDays = ((LoginBonusSheetView)Field(scene, "m_loginBonusSheet")).RewardViews.ToList();
             if (scene && script != null) script(scene);
-            // The open and close clips of the stamp card scenes end in their CallOpen / CallClose events.
-            foreach (var e in UnityEngine.Object.FindObjectsOfType<ChaseGame.EventQMAVerUp.EventScene>()) { e.CallOpen(); e.CallClose(); }
-            foreach (var e in UnityEngine.Object.FindObjectsOfType<TALBETOR2023EventScene>()) { e.CallOpen(); e.CallClose(); }
-            foreach (var w in UnityEngine.Object.FindObjectsOfType<ChaseGame.Mission.MissionWindowBase>()) WindowClipEvents(w);
             if (decide && i % 30 == 29) Press(BooleanInputType.Decision); else Engine.Step();
         }
         return done ? (ModeSelectOption?)ret : null;
@@ -159,18 +146,22 @@ public class ModeSelectTests
         Assert.Equal(ModeSelectOption.Practice, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false)));
     }
 
-    // What the mode select's mission window shows: the page toggles (by title id) and each row's "count／target".
+    // What the mode select's mission window shows, opened by a tap on the mission button on a later visit: the page
+    // toggles (by title id) and each row's "count／target". Decide closes the window, then picks the mode.
     static (int[] pages, string[] rows) MissionWindowShows()
     {
         (int[], string[]) shown = (null, null);
-        RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false), s =>
+        bool tapped = false;
+        Assert.NotNull(RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false), s =>
         {
-            if (shown.Item1 != null || !Operatable) return;
-            var page = Field(Field(s, "m_missionWindow"), "m_missionPage");
+            var window = (MissionWindow)Field(s, "m_missionWindow");
+            if (!tapped && Operatable) { tapped = true; ((UnityEngine.UI.Button)Field(window, "m_missionButton")).onClick.Invoke(); }
+            if (shown.Item1 != null || !window.IsOpen()) return;
+            var page = Field(window, "m_missionPage");
             var toggles = (Dictionary<int, UnityEngine.UI.Toggle>)Field(Field(page, "m_selectToggles"), "m_pageTogglesDic");
             var rows = (List<ChaseGame.Mission.MissionList>)Field(page, "m_missionLists");
             shown = (toggles.Keys.ToArray(), rows.Select(r => ((TMPro.TMP_Text)Field(r, "m_missionNum")).text).ToArray());
-        });
+        }));
         return shown;
     }
 
@@ -225,17 +216,14 @@ public class ModeSelectTests
             done = true;
         }
         host.StartCoroutine(Steps());
-        for (int i = 0; i < 60 * 30 && !done; i++)
-        {
-            WindowClipEvents(window);
-            Engine.Step();
-        }
+        for (int i = 0; i < 60 * 30 && !done; i++) Engine.Step();
         Assert.True(done);
         return IOBehaviour.Main.GetBoolean(BooleanOutputType.MissionFinished);
     }
 
-    // J20: each first visit stamps both cards once; a stamp that reaches a border grants that border's reward, and the
-    // stamp count, visit count and progress are saved in the event data. A full QMA card is not shown again.
+    // J20: each first visit stamps both cards once and shows the mission window; a stamp that reaches a border grants that
+    // border's reward, and the stamp count, visit count and progress are saved in the event data. A full QMA card is not
+    // shown again.
     [Fact]
     public void J20_StampCardsStampOncePerVisitAndRewardAtBorders()
     {
@@ -246,7 +234,9 @@ public class ModeSelectTests
         qma.stampCount = 4;       // left by four earlier visits
         talbetor.stampCount = 4;
         int gear = data.PossessionData.GetGear(GameConstants.Gear.ExchangeToken);
-        Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false)));
+        bool windowShown = false;
+        Assert.NotNull(RunModeSelect(new ModeSelectParameter(null, 0, false), s => windowShown |= ((MissionWindow)Field(s, "m_missionWindow")).IsOpen()));
+        Assert.True(windowShown);
         Assert.Equal((5, 1, 1f, true), (qma.stampCount, qma.count, qma.progress, qma.dirty));
         Assert.True(data.PossessionData.GetShogoPossession(2));
         Assert.Equal((5, 1, 0.5f, true), (talbetor.stampCount, talbetor.count, talbetor.progress, talbetor.dirty));

@@ -102,7 +102,7 @@ public class ResultTests : System.IDisposable
         var root = new GameObject("UJKGameRoot").AddComponent<SceneStackBase>();
         root.StartCoroutine(root.co_scene_stack("Result", info, ud => ret = ud.sceneReturn as Dictionary<string, object>, () => { }));
         int f = 0;
-        for (; f < maxFrames && ret == null; f++) { onFrame?.Invoke(f); if (f % 6 == 0) EventTests.Clips(); Engine.Step(); }
+        for (; f < maxFrames && ret == null; f++) { onFrame?.Invoke(f); Engine.Step(); }
         return ret;
     }
 

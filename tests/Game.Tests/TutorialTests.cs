@@ -16,7 +16,6 @@ public class TutorialTests
     // The phases that ended on their time-out rather than on their goal.
     readonly List<TutorialPhase> timedOut = new List<TutorialPhase>();
     bool ended;
-    int comicPages;
 
     static void Press(BooleanInputType b)
     {
@@ -30,15 +29,10 @@ public class TutorialTests
     // What the tutorial clock on the game screen showed during the oni's attack step.
     readonly HashSet<string> clock = new HashSet<string>();
 
-    // One frame of the player's hands, and of the comic's animation clip: each page reaches its waiting loop, the last ends the comic.
+    // One frame of the player's hands: decide turns the comic's pages.
     void Step()
     {
-        var comic = Object.FindObjectOfType<TutorialComic>();
-        if (comic != null && Time.frameCount % 30 == 0)
-        {
-            if (++comicPages > 3) comic.OnEndComic();
-            else { comic.OnLoopWait(); Press(BooleanInputType.Decision); return; }
-        }
+        if (Object.FindObjectOfType<TutorialComic>() != null && Time.frameCount % 30 == 0) { Press(BooleanInputType.Decision); return; }
         if (Current == TutorialPhase.ExplainRule_Attack)
             clock.Add(((TMPro.TMP_Text)typeof(TutorialGameUITime).GetField("m_time", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .GetValue(Object.FindObjectOfType<TutorialGameUITime>())).text);

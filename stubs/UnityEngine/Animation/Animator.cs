@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine animation): Animator with kept parameters and named states that finish after a fixed time;
-// with a controller (its graph shipped as data, Data/Animators/<name>.txt) it follows the graph's transitions and calls the states' behaviours.
+// with a controller (its graph shipped as data, Data/Animators/<name>.txt) it follows the graph's transitions, calls the states' behaviours
+// and raises their clips' animation events.
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 
@@ -44,9 +45,17 @@ namespace UnityEngine
         // The default state starts when first looked at, so a copy made by Instantiate starts afresh.
         float startTime = float.NaN;
         float Elapsed => Time.time - (float.IsNaN(startTime) ? startTime = Time.time : startTime);
+        // The playing clip's normalized time: the controller state's time parameter where it has one.
+        float ClipTime => current?.time != null ? Get(current.time) : Elapsed / StateLength;
         RuntimeAnimatorController controller;
+        // The controller's state now playing (null where the graph has none of that name), whether a state was entered, and the
+        // clip time up to which its events are raised.
         AnimatorGraph.State current;
+        bool entered;
+        float raised;
+        // Every animator (a clone keeps its original's controller); those with a controller graph are stepped.
         internal static readonly List<Animator> driven = new List<Animator>();
+        public Animator() => driven.Add(this);
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -55,28 +64,49 @@ namespace UnityEngine
             {
                 controller = value;
                 current = null;
-                if (value?.Graph.Count > 0) { state = value.Graph[0].name; if (!driven.Contains(this)) driven.Add(this); }
-                else driven.Remove(this);
+                entered = false;
+                if (value?.Graph.Count > 0) state = value.Graph[0].name;
             }
         }
 
-        // Once a frame after the scripts' Update: the default state is entered first, then one transition whose bool is set
-        // (consumed as a trigger) or, for a transition without one, whose state has run its length.
+        // Once a frame after the scripts' Update: the default state is entered first (unless a state was played), then one
+        // transition whose bool or trigger is set (and consumed) or, for a transition without one, whose state has run its length;
+        // then the events of the playing state's clip whose time has come.
         internal static void StepAll()
         {
             foreach (var a in driven.ToArray())
             {
                 if (a.destroyed) { driven.Remove(a); continue; }
-                if (!a.isActiveAndEnabled) continue;
-                if (a.current == null) { a.Go(a.state, 0f); continue; }
-                foreach (var (param, next) in a.current.transitions)
-                    if (param.Length == 0 ? a.Elapsed >= StateLength : a.GetBool(param))
-                    {
-                        if (param.Length > 0) a.SetBool(param, false);
-                        a.Go(next, 0f);
-                        break;
-                    }
+                if (!(a.controller?.Graph.Count > 0) || !a.isActiveAndEnabled) continue;
+                if (!a.entered) a.Go(a.state, 0f);
+                else if (a.current != null)
+                    foreach (var (param, next) in a.current.transitions)
+                        if (param.Length == 0 ? a.Elapsed >= StateLength : a.GetBool(param))
+                        {
+                            if (param.Length > 0) a.SetBool(param, false);
+                            a.Go(next, 0f);
+                            break;
+                        }
+                a.Raise();
             }
+        }
+
+        // As the engine does with a clip's animation events: each event whose time the clip has passed since the last frame
+        // (a state with a time parameter plays the clip at that parameter's value) calls its method by name, with its argument,
+        // on every script of the Animator's object that has one.
+        void Raise()
+        {
+            Advance();
+            if (current == null || current.events.Count == 0) return;
+            float t = ClipTime, from = raised;
+            if (t <= from) return;
+            raised = t;
+            foreach (var (at, method, arg) in current.events)
+                if (at > from && at <= t)
+                    foreach (var mb in GetComponents<MonoBehaviour>())
+                        if (Lifecycle.Find(mb.GetType(), method, arg == null ? 0 : 1) is var m && m != null)
+                            try { m.Invoke(mb, arg == null ? null : new[] { SceneManagement.SceneManager.FromText(arg, m.GetParameters()[0].ParameterType) }); }
+                            catch (System.Reflection.TargetInvocationException ex) { Engine.Report(ex.InnerException); }
         }
 
         void Go(string name, float normalizedTime)
@@ -84,7 +114,6 @@ namespace UnityEngine
             var prev = current;
             var from = GetCurrentAnimatorStateInfo(0);
             Enter(name, normalizedTime);
-            current = controller.Graph.Find(s => s.name == state);
             if (prev != null) foreach (var b in prev.behaviours) try { b.OnStateExit(this, from, 0); } catch (System.Exception ex) { Engine.Report(ex); }
             var info = GetCurrentAnimatorStateInfo(0);
             if (current != null) foreach (var b in current.behaviours) try { b.OnStateEnter(this, info, 0); } catch (System.Exception ex) { Engine.Report(ex); }
@@ -133,9 +162,11 @@ namespace UnityEngine
         public void ResetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 0f);
         public void ResetTrigger(int id) => ResetTrigger(NameOf(id));
         public void SetTrigger(int id) => SetTrigger(NameOf(id));
-        // With no controller graph, a trigger moves to the state "<prefix of the current state>_<trigger>" and is consumed.
+        // A trigger that a transition of the controller's playing state takes is set for it; any other moves to the state
+        // "<prefix of the current state>_<trigger>" and is consumed.
         public void SetTrigger(string name)
         {
+            if (current != null && current.transitions.Exists(t => t.param == name)) { Set(name, AnimatorControllerParameterType.Trigger, 1f); return; }
             Set(name, AnimatorControllerParameterType.Trigger, 0f);
             Advance();
             int i = state.LastIndexOf('_');
@@ -154,8 +185,15 @@ namespace UnityEngine
         void Enter(string name, float normalizedTime)
         {
             if (name.StartsWith("Base Layer.")) name = name.Substring("Base Layer.".Length);
-            state = name;
+            At(name);
+            entered = true;
             startTime = Time.time - normalizedTime * StateLength;
+        }
+        void At(string name)
+        {
+            state = name;
+            current = controller?.Graph.Find(s => s.name == name);
+            raised = -1f;
         }
         // The game's state naming: "<prefix>_in" goes on to "<prefix>_loop", "<prefix>_out" to "<prefix>_idle",
         // one state length after it finished (normalizedTime 2), so waits for both its end and the next state are met.
@@ -166,7 +204,7 @@ namespace UnityEngine
             if (next != null && Elapsed >= 2 * StateLength)
             {
                 startTime += 2 * StateLength;
-                state = state.Substring(0, i + 1) + next;
+                At(state.Substring(0, i + 1) + next);
             }
         }
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -187,7 +225,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Advance();
-            return new AnimatorStateInfo { name = state, normalizedTime = Elapsed / StateLength };
+            return new AnimatorStateInfo { name = state, normalizedTime = ClipTime };
         }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = new AnimationClip { name = state } } };
     }
@@ -208,7 +246,9 @@ namespace UnityEngine
 namespace UnityEngine
 {
     // An animator controller asset: its state graph is read by name from Data/Animators/<name>.txt, one state a line, the first
-    // the default: "<state> [<Behaviour> [field=value ...]]... [<bool>><next>]... [><next>]" (">next" leaves when the state has run).
+    // the default: "<state> [<Behaviour> [field=value ...]]... [<bool or trigger>><next>]... [><next>] [~<float>] [<method>[(<arg>)]@<time>]..."
+    // (">next" leaves when the state has run; "~float" plays the clip at that parameter's value; "method@time" is an animation event
+    // of the state's clip at that normalized time, 1 its end).
     public class RuntimeAnimatorController : Object
     {
         List<AnimatorGraph.State> graph;
@@ -222,6 +262,8 @@ namespace UnityEngine
             internal string name;
             internal readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
             internal readonly List<(string param, string next)> transitions = new List<(string, string)>();
+            internal readonly List<(float at, string method, string arg)> events = new List<(float, string, string)>();
+            internal string time;
         }
 
         internal static List<State> Read(string name)
@@ -236,8 +278,11 @@ namespace UnityEngine
                 var s = new State { name = w[0] };
                 for (int i = 1; i < w.Length; i++)
                 {
-                    int t = w[i].IndexOf('>'), e = w[i].IndexOf('=');
-                    if (t >= 0) s.transitions.Add((w[i].Substring(0, t), w[i].Substring(t + 1)));
+                    int t = w[i].IndexOf('>'), e = w[i].IndexOf('='), at = w[i].IndexOf('@'), arg = w[i].IndexOf('(');
+                    if (at > 0) s.events.Add((float.Parse(w[i].Substring(at + 1), System.Globalization.CultureInfo.InvariantCulture),
+                        w[i].Substring(0, arg > 0 ? arg : at), arg > 0 ? w[i].Substring(arg + 1, at - arg - 2) : null));
+                    else if (w[i][0] == '~') s.time = w[i].Substring(1);
+                    else if (t >= 0) s.transitions.Add((w[i].Substring(0, t), w[i].Substring(t + 1)));
                     else if (e > 0) SceneManagement.SceneManager.SetMember(s.behaviours[s.behaviours.Count - 1], w[i].Substring(0, e), w[i].Substring(e + 1));
                     else s.behaviours.Add(ScriptableObject.CreateInstance(SceneManagement.SceneManager.ResolveType(w[i])) as StateMachineBehaviour);
                 }
