@@ -288,6 +288,24 @@ public partial class BattleTests
         return m;
     }
 
+    // The networking sub-scene as UJKGameRoot adds it, a single play touched on the lobby's mode screen and the lobby
+    // left ready: steps to the battle's Go.
+    static NetworkingEventHub PlaySingleToGo()
+    {
+        current = null;
+        ModeSelectScene.isLocalMatch = false;
+        MatchingMLAPI.MenuIsHost = false;
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60);
+        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        var phase = hub.GameMasterDataAccessEventHub.GameMainDataStores.PhaseStore;
+        MatchingTests.Touch("SinglePlayButton");
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.Lobby, 600);
+        MatchingTests.Touch("FNormalReady");
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
+        return hub;
+    }
+
     // J13: a single play (a card player, five CPUs) in the networking sub-scene as UJKGameRoot adds it: the lobby fixes the
     // match, the game master loads BattleMlapi, the sub-phase animator runs its start sequence to Go and, the client's team
     // ahead when time runs out, to a fixed result with a winner handed on as UJKGameRoot waits for it, the win ending played
@@ -295,23 +313,14 @@ public partial class BattleTests
     [Fact]
     public void SingleBattleRunsToResultWithWinner()
     {
-        current = null;
         MasterDataManager.LoadMasterData();
         ResultTests.EnterCard(GameConstants.Mode.Zenkoku);
-        ModeSelectScene.isLocalMatch = false;
-        MatchingMLAPI.MenuIsHost = false;
-        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
-        RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60);
-        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        var hub = PlaySingleToGo();
         var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
         IResultInfo result = null;
         bool ended = false;
         hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
         hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
-        MatchingTests.Touch("SinglePlayButton");
-        RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600);
-        MatchingTests.Touch("FNormalReady");
-        RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
 
         Assert.Contains("BattleMlapi", LoadedScenes());
         Assert.Equal(GameMainPhaseDefine.Phase.Normal, stores.PhaseStore.Phase);
@@ -335,6 +344,35 @@ public partial class BattleTests
         Engine.Run(5);
         Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, stores.PhaseStore.Phase);
         Assert.DoesNotContain("BattleMlapi", LoadedScenes());
+    }
+
+    // J16: floor 102 chosen in SakasamaMatchSelect, the single play through the lobby as UJKGameRoot starts it: the
+    // battle's store holds the floor's rules, which apply at Go (rule 1 gives the opponents 0.2 x 1000 key), the CPUs
+    // play at the floor's levels, and the result carries the floor's result; the Result scene saves the floor lost
+    // (left uncleared) when time runs out with the opponents ahead.
+    [Fact]
+    public void TowerFloorPlaysThroughToItsSavedResult()
+    {
+        MasterDataManager.LoadMasterData();
+        ResultTests.EnterCard(GameConstants.Mode.SAKASAMA_TOWER);
+        MatchSelectTests.EnterTower(102);
+        var hub = PlaySingleToGo();
+        var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
+        IResultInfo result = null;
+        hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+
+        var sakasama = stores.SakasamaDataStore;
+        Assert.Equal((1, 0.2f, 2, 0.5f), (sakasama.GetRuleID(0), sakasama.GetRuleRate(0), sakasama.GetRuleID(1), sakasama.GetRuleRate(1)));
+        Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, sakasama.GetRuleStatus(0));
+        var team = stores.BattleTeamStore.Member(0).Team;
+        Assert.Equal(200, stores.MasterKeyStore.MasterKeyPower(team == BattleTeamDefs.EntryTeam.TeamA ? BattleTeamDefs.EntryTeam.TeamB : BattleTeamDefs.EntryTeam.TeamA));
+        var coms = MasterDataManager.GetInstance().ComParameter.param;
+        Assert.All(stores.MatchingStore.Players.Skip(1), p => Assert.Equal(2, coms.Single(c => c.id == p.PlayerData.ComId).thinkLevel));
+
+        RunUntil(() => result != null, 60 * 60 * 5, paced: false);
+        Assert.Equal(102, result.SakasamaResult.FloorID);
+        Assert.NotNull(ResultTests.RunResult(result));
+        Assert.Equal(GameConstants.SakasamaFloorStatus.CANCHALLENGE, ChaseGame.UserData.XrpcDataManager.Instance.UserPlay.GetSakasamaFloorStatus(102));
     }
 
     // J16: a tower floor's rules attach at the battle start: on floor 202, rule 4 adds rate x 1000 to the opponents' key

@@ -175,10 +175,10 @@ public class MatchSelectTests
     }
 
     // J10 floor result, the Result scene's tower step: a won solo floor is saved cleared with the solo mark and as the
-    // last challenge, and its reward granted; a lost one is left uncleared. A co-op clear adds the co-op mark to the
-    // solo one; a failed rule fails the floor.
+    // last challenge, and its reward granted. A co-op clear adds the co-op mark to the solo one; a failed rule fails the
+    // floor.
     [Fact]
-    public void TowerResultSavesTheFloor()
+    public void TowerResultSavesTheClearedFloorAndItsReward()
     {
         ResultTests.EnterCard(GameConstants.Mode.SAKASAMA_TOWER);
         var play = XrpcDataManager.Instance.UserPlay;
@@ -187,11 +187,6 @@ public class MatchSelectTests
         Assert.Equal((GameConstants.SakasamaFloorStatus.Single, 103), (play.GetSakasamaFloorStatus(103), play.GetSakasamaLastChallenge()));
         Assert.True(XrpcDataManager.Instance.Check("SHOG00000002"));
         Assert.Equal(3, play.GetSakasamaReachFloorNumber(1));
-
-        Engine.Reset();
-        EnterTower(102);
-        Assert.NotNull(ResultTests.RunResult(ResultTests.MakeBattle(200, 300)));
-        Assert.Equal((GameConstants.SakasamaFloorStatus.CANCHALLENGE, 102), (play.GetSakasamaFloorStatus(102), play.GetSakasamaLastChallenge()));
 
         var kept = new[] { ISakasamaDataStore.RULE_STATUS.WORKING, ISakasamaDataStore.RULE_STATUS.RESULTED };
         var coop = new ResultSakasamaTower(103, kept, true);
