@@ -174,7 +174,7 @@ namespace GameServer
         }
 
         // Draws count items from the schedule's weighted table; each draw also brings one bonus from the schedule's bonus list.
-        // An item the player holds (in the saved dresses or a receipt not yet saved, this draw's included) comes EXCHANGED,
+        // An item the player holds (in the saved dresses, or drawn earlier in this draw) comes EXCHANGED,
         // followed by an EXCHANGE receipt for the schedule's exchangeBaseID.
         public static string DrawGacha(string refid, string gachaId, int count)
         {
@@ -191,7 +191,7 @@ namespace GameServer
                 var row = table.First(t => (pick -= (int?)t["weight"] ?? 1) < 0);
                 string baseid = (string)row["baseid"];
                 bool held = saved?.SelectToken("PossessionData.Accessaries")?[baseid] != null
-                    || PendingReceipts(refid).Concat(drawn.OfType<JObject>()).Any(r => (string)r["baseid"] == baseid);
+                    || drawn.OfType<JObject>().Any(r => (string)r["baseid"] == baseid);
                 drawn.Add(Receipt(held ? "EXCHANGED" : (string)schedule["gachaType"], baseid, gachaId));
                 if (held) drawn.Add(Receipt("EXCHANGE", (string)schedule["exchangeBaseID"], gachaId));
                 if (omake.Count > 0)
