@@ -38,6 +38,16 @@ public class BattlePlayerUnit : MonoBehaviour, IBattlePlayerUnit
     public IPlayerKeyPowerChargeUseCase KeyPowerCharge { get; set; }
     public BattlePlayerUnitDefines.ModelType ModelType { get; private set; } = BattlePlayerUnitDefines.ModelType.None;
 
+    // The way run in total; RunDistance shows it in whole units.
+    private float totalRunLength;
+
+    public void AddRunLength(Vector3 position, bool warped)
+    {
+        if (RunDistance == null) return;
+        totalRunLength += RunDistance.Add(position, warped);
+        RunDistance.Distance = Mathf.FloorToInt(totalRunLength);
+    }
+
     public void Init(int entryNumber)
     {
         EntryNumber = entryNumber;

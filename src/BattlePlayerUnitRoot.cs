@@ -72,7 +72,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
             unit.Player?.UpdateArrow(Time.fixedDeltaTime);
             if (isServer) move(unit);
             if (isServer) unit.PlayerSkill006?.OnServerFixedUpdate();
-            if (isServer && unit.RunDistance != null && unit.Rigidbody != null) unit.RunDistance.Add(unit.Rigidbody.position, false);
+            if (isServer && unit.Rigidbody != null) unit.AddRunLength(unit.Rigidbody.position, false);
         }
         if (isServer) catchRunners();
     }
@@ -162,7 +162,7 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
         unit.Rigidbody.rotation = target.rotation;
         unit.Rigidbody.transform.position = target.position;
         unit.Rigidbody.transform.rotation = target.rotation;
-        unit.RunDistance?.Add(target.position, true);
+        unit.AddRunLength(target.position, true);
     }
 
     public void SetClientTarget() => ClientTarget = ClientBattlePlayerUnit()?.GameObject.transform;

@@ -27,6 +27,7 @@ public class CharacterModels : IDisposable
         var model = new GameObject(name);
         model.transform.SetParent(m_root.transform, false);
         model.AddComponent<Animator>();
+        model.AddComponent<PlayerCharaEmote>();
         return model;
     }
 

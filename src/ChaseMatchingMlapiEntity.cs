@@ -347,7 +347,7 @@ public class MatchingMlapiEntity : IDisposable
         }
         if (0 == nCount)
         {
-            return MatchingRank.E_WOOD1;
+            return MatchingRank.RANK_0001;
         }
         return (MatchingRank)(nSum / nCount);
     }
@@ -356,7 +356,7 @@ public class MatchingMlapiEntity : IDisposable
     /// </summary>
     public MatchingRank GetMinMatchingRank()
     {
-        MatchingRank mrMin = MatchingRank.E_MASTER;
+        MatchingRank mrMin = MatchingRank.RANK_0014;
         for (uint i = 0; i < Define.BATTLE_MAX_ENTRY_NUMBER; i++)
         {
             if (_pData[i].CharaId > 0)

@@ -28,5 +28,6 @@ public interface IBattlePlayerUnit
     IPlayerItemUseCase PlayerItem { get; set; }
     IPlayerKeyPowerChargeUseCase KeyPowerCharge { get; set; }
     BattlePlayerUnitDefines.ModelType ModelType { get; }
+    void AddRunLength(Vector3 position, bool warped);
     void ChangeModelType(BattlePlayerUnitDefines.ModelType type, bool force = false, bool immediate = false);
 }

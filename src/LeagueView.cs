@@ -132,7 +132,7 @@ public class LeagueView : MonoBehaviour
     private ContentsAssetLoadOperator<Sprite> LoadRankSprite(GameConstants.MatchingRank rank )
     {
         // The Normal rank uses its own "none" image instead of a numbered one.
-        if (rank == GameConstants.MatchingRank.Normal)
+        if (rank == GameConstants.MatchingRank.NONE)
         {
             return ContentsAssetLoader.LoadUIAsset<Sprite>("ModeSelect", "Textures/rank/ui_league_rank_none.png");
         }

@@ -48,10 +48,10 @@ public class MatchingConfig : MonoBehaviour
 
     public static MatchingType GetMatchingType(GameConstants.MatchingRank rank)
     {
-        if (rank <= GameConstants.MatchingRank.Rank_C)
+        if (rank <= GameConstants.MatchingRank.RANK_0003)
         {
             return MatchingType.Free;
         }
-        return rank <= GameConstants.MatchingRank.Rank_A ? MatchingType.LowerPower : MatchingType.HigherPower;
+        return rank <= GameConstants.MatchingRank.RANK_0009 ? MatchingType.LowerPower : MatchingType.HigherPower;
     }
 }

@@ -977,7 +977,7 @@ public class MatchingMLAPIDataAccess : MonoBehaviour, IDataAccessMatchingMLAPI, 
 		var lowRank = (GameConstants.MatchingRank)SystemDataManager.Instance.GameConfig.lowRankMatchingThreshold;
 		if ((int)aveRank <= 1)
 		{
-			up = GameConstants.MatchingRank.Rank1;
+			up = GameConstants.MatchingRank.RANK_0001;
 		}
 		if ((int)aveRank <= (int)lowRank && lowRank < up)
 		{
@@ -987,8 +987,8 @@ public class MatchingMLAPIDataAccess : MonoBehaviour, IDataAccessMatchingMLAPI, 
 		{
 			down = lowRank + 1;
 		}
-		if (down < GameConstants.MatchingRank.Rank1) { down = GameConstants.MatchingRank.Rank1; }
-		if (GameConstants.MatchingRank.Rank14 < up) { up = GameConstants.MatchingRank.Rank14; }
+		if (down < GameConstants.MatchingRank.RANK_0001) { down = GameConstants.MatchingRank.RANK_0001; }
+		if (GameConstants.MatchingRank.RANK_0014 < up) { up = GameConstants.MatchingRank.RANK_0014; }
 
 		ComParameterModel model = MasterDataManager.LoadMasterData().ComParameter;
 		List<ComParameterParam> _comParams = new List<ComParameterParam>();

@@ -107,16 +107,16 @@ public class MatchmakingResultCircleObject : MonoBehaviour {
 
 		// Rank thresholds assume the enum ascends from C/D up to Oni; None or hidden shows no
 		// badge. A rank above Oni also shows none.
-		if( _showEnable && _matchRank != GameConstants.MatchingRank.None ) {
-			if( _matchRank <= GameConstants.MatchingRank.Rank_C ) {
+		if( _showEnable && _matchRank != GameConstants.MatchingRank.NONE ) {
+			if( _matchRank <= GameConstants.MatchingRank.RANK_0003 ) {
 				m_ObjCD.SetActive( true );
-			} else if( _matchRank <= GameConstants.MatchingRank.Rank_B ) {
+			} else if( _matchRank <= GameConstants.MatchingRank.RANK_0006 ) {
 				m_ObjB.SetActive( true );
-			} else if( _matchRank <= GameConstants.MatchingRank.Rank_A ) {
+			} else if( _matchRank <= GameConstants.MatchingRank.RANK_0009 ) {
 				m_ObjA.SetActive( true );
-			} else if( _matchRank <= GameConstants.MatchingRank.Rank_S ) {
+			} else if( _matchRank <= GameConstants.MatchingRank.RANK_0012 ) {
 				m_ObjS.SetActive( true );
-			} else if( _matchRank <= GameConstants.MatchingRank.Rank_Oni ) {
+			} else if( _matchRank <= GameConstants.MatchingRank.RANK_0014 ) {
 				m_ObjOni.SetActive( true );
 			}
 		}

@@ -642,7 +642,7 @@ public class UJKGameRoot : SceneStackBase
             var customizeResult = CustomizeSelect();
             yield return customizeResult;
             var isPrivateMatch = TestModeSkeleton.CabinetManager.Game.unSaveData.PrivateMatch == TestModeSkeleton.CabinetDef.GameOptionsDef.PrivateMatch.On;
-            var isMatchRankPro = XrpcDataManager.Instance.UserPlay.MatchingRank == ChaseGame.GameConstants.MatchingRank.Professional;//ランクプロフェッショナルならGlobalマッチング不可
+            var isMatchRankPro = XrpcDataManager.Instance.UserPlay.MatchingRank == ChaseGame.GameConstants.MatchingRank.RANK_0014;//ランクプロフェッショナルならGlobalマッチング不可
 
             matchingConfig = gameObject.AddComponent<MatchingConfig>();
             matchingConfig.Mode = matchmode;

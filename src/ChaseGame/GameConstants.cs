@@ -42,22 +42,9 @@ namespace ChaseGame
         public enum MatchingRank
         {
             NONE = 0,
-            None = NONE,
-            Normal = NONE,
             RANK_0001 = 1, RANK_0002, RANK_0003, RANK_0004, RANK_0005, RANK_0006, RANK_0007,
             RANK_0008, RANK_0009, RANK_0010, RANK_0011, RANK_0012, RANK_0013, RANK_0014,
-            Rank1 = RANK_0001, Rank2, Rank3, Rank4, Rank5, Rank6, Rank7, Rank8, Rank9, Rank10, Rank11, Rank12, Rank13, Rank14,
-            RANK_1 = RANK_0001, RANK_2, RANK_3, RANK_4, RANK_5, RANK_6, RANK_7, RANK_8, RANK_9, RANK_10, RANK_11, RANK_12, RANK_13, RANK_14,
-            E_WOOD1 = RANK_0001,
-            Rank_C = RANK_0003,
-            Rank_B = RANK_0006,
-            Rank_A = RANK_0009,
-            Rank_S = RANK_0012,
-            Rank_Oni = RANK_0014,
-            E_MASTER = RANK_0014,
-            Professional = RANK_0014,
             RANKING = 15,
-            Ranked = RANKING,
         }
 
         public enum MatchingGroup

@@ -64,7 +64,7 @@ namespace ChaseGame
             // ランクマッチが解禁されていたら全国対戦画像ではなくランクマッチを表示
             var user = XrpcDataManager.Instance.UserPlay;
             // The info animator is only triggered for the Ranked matching rank.
-            if(user.MatchingRank == GameConstants.MatchingRank.Ranked)
+            if(user.MatchingRank == GameConstants.MatchingRank.RANKING)
             {
                 m_zenkokuInfo.SetTrigger("in");
             }

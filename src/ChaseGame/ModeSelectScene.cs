@@ -896,29 +896,29 @@ namespace ChaseGame
 			// Resets the matching rank at a league change. Rank 4 and below keep their rank and
 			// exp. Higher ranks drop one step down the table (5 to 4, 6 or 7 to 5, 8 to 7, above 8
 			// to 8) and restart at 50 exp.
-			if (maxMatchingRank <= GameConstants.MatchingRank.RANK_4)
+			if (maxMatchingRank <= GameConstants.MatchingRank.RANK_0004)
 			{
 				rank = maxMatchingRank;
 				exp = XrpcDataManager.Instance.UserPlay.MatchExp;
 			}
-			else if (maxMatchingRank <= GameConstants.MatchingRank.RANK_5)
+			else if (maxMatchingRank <= GameConstants.MatchingRank.RANK_0005)
 			{
-				rank = GameConstants.MatchingRank.RANK_4;
+				rank = GameConstants.MatchingRank.RANK_0004;
 				exp = 50;
 			}
-			else if (maxMatchingRank <= GameConstants.MatchingRank.RANK_7)
+			else if (maxMatchingRank <= GameConstants.MatchingRank.RANK_0007)
 			{
-				rank = GameConstants.MatchingRank.RANK_5;
+				rank = GameConstants.MatchingRank.RANK_0005;
 				exp = 50;
 			}
-			else if (maxMatchingRank <= GameConstants.MatchingRank.RANK_8)
+			else if (maxMatchingRank <= GameConstants.MatchingRank.RANK_0008)
 			{
-				rank = GameConstants.MatchingRank.RANK_7;
+				rank = GameConstants.MatchingRank.RANK_0007;
 				exp = 50;
 			}
 			else
 			{
-				rank = GameConstants.MatchingRank.RANK_8;
+				rank = GameConstants.MatchingRank.RANK_0008;
 				exp = 50;
 			}
 			XrpcDataManager.Instance.UserPlay.SetMatchingRank(rank, exp);
@@ -1008,7 +1008,7 @@ namespace ChaseGame
 			GameConstants.Mode selectMode = XrpcDataManager.Instance.UserCustomize.SelectMode;
 			// A card player with no battles this session who is still at rank 1 gets practice
 			// preselected, and the practice hint animation plays.
-			if (m_playBattleCount <= 0 && UJKPlaySession.Instance.isCardEntry && XrpcDataManager.Instance.UserPlay.MatchingRank == GameConstants.MatchingRank.RANK_1)
+			if (m_playBattleCount <= 0 && UJKPlaySession.Instance.isCardEntry && XrpcDataManager.Instance.UserPlay.MatchingRank == GameConstants.MatchingRank.RANK_0001)
 			{
 				selectMode = GameConstants.Mode.PRACTICE;
 				m_PracticeAppeal.SetTrigger("in");

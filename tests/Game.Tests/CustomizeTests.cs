@@ -64,16 +64,23 @@ public class CustomizeTests
         return select;
     }
 
-    // J9: a character chosen in character select, then a dress part, a skill and a skill level-up (paid with bonus points) in customize main,
-    // each written to the user data; the exit returns to character select, whose decide ends the scene with NON.
+    // J9: a character chosen in character select, then a head part (marked as worn), a body part from the body tab, a skill and two skill
+    // level-ups (paid with bonus points, the second's cost redrawn) in customize main, each written to the user data; the exit returns to
+    // character select, whose decide ends the scene with NON.
     [Fact]
     public void SelectedCharacterDressSkillAndLevelUpLandInUserData()
     {
-        ToCustomize(d => { d.Add("HEAD00000005", 1); d.Add("SKIL00000002", 1); d.CharaCustomize.AddLevelBonus(2, 3); });
+        ToCustomize(d => { d.Add("HEAD00000005", 1); d.Add("BODY00000005", 1); d.Add("SKIL00000002", 1); d.CharaCustomize.AddLevelBonus(2, 3); });
         Assert.Equal(2, Data.UserCustomize.SelectCharacterID);
 
-        Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
+        var dress = Find<CustomizeSubUIDressUp>();
+        var head = (DressUpItemData)Slot(dress, "itemDataList", 0, typeof(DressUpItemData));
+        Tap(head, typeof(DressUpItemButton));
         Assert.Equal("HEAD00000005", Data.CharaCustomize.GetCharaData(2).HitoHeadAccessaryId);
+        Assert.True(head.Selected);
+        Tap(Slot(dress, "categoryList", 1, typeof(DressUpTabData)), typeof(DressUpTabButton));
+        Tap(Slot(dress, "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
+        Assert.Equal("BODY00000005", Data.CharaCustomize.GetCharaData(2).HitoBodyAccessaryId);
 
         Mode(CustomizeConstants.SettingMode.SKILL);
         Tap(Slot(Find<CustomizeSubUISkill>(), "itemDataList", 0, typeof(SkillSettingItemData)), typeof(SkillSettingItemButton));
@@ -84,11 +91,14 @@ public class CustomizeTests
         Tap(Slot(lvup, "skillDataList", 1, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
         Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
         Engine.Run(30);
+        Tap(Slot(lvup, "skillDataList", 2, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
+        Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
+        Engine.Run(30);
         int unique = MasterDataManager.GetInstance().CharaData.GetCharaData(2).skillIDs[0];
-        Assert.Equal(2, Data.PossessionData.GetSkillLevel(unique));
-        Assert.Equal(1, Data.CharaCustomize.GetLevelBonus(2));
+        Assert.Equal(3, Data.PossessionData.GetSkillLevel(unique));
+        Assert.Equal(0, Data.CharaCustomize.GetLevelBonus(2));
 
-        Assert.Equal((1, 1, 1), (Data.MissionData.GetMissionCount(1, 3), Data.MissionData.GetMissionCount(1, 2), Data.MissionData.GetMissionCount(2, 2)));
+        Assert.Equal((1, 1, 2), (Data.MissionData.GetMissionCount(1, 3), Data.MissionData.GetMissionCount(1, 2), Data.MissionData.GetMissionCount(2, 2)));
 
         Find<CustomizeEventHub>().UiUpdateEvent.MatchingCustomizeExit();
         Engine.Run(60 * 3);

@@ -27,8 +27,8 @@ public class DebugQcTests
         Engine.Step();
     }
 
-    // J25: the data menu steps the matching rank by one within RANK_0001..RANK_0014 and the rank exp by ten,
-    // not below 1 and, under RANK_0013, not above 99.
+    // J25: the data menu steps the matching rank by one within RANK_0001..RANK_0014 (its label spelled so) and the rank exp by
+    // ten, not below 1 and, under RANK_0013, not above 99; a character's level-down from 1 stays within the EXP table.
     [Fact]
     public void DebugMenuDataEditsRankAndExpWithinTheirLimits()
     {
@@ -48,9 +48,26 @@ public class DebugQcTests
         Assert.Equal(1, play.MatchExp);
         for (int i = 0; i < 13; i++) Click(menu, "m_BtnMatchingRankDown");
         Assert.Equal(GameConstants.MatchingRank.RANK_0001, play.MatchingRank);
+        Assert.Equal("RANK_0001", Shown(menu, "m_TextMatchingRank"));
         for (int i = 0; i < 15; i++) Click(menu, "m_BtnMatchingRankUp");
         Assert.Equal(GameConstants.MatchingRank.RANK_0014, play.MatchingRank);
-        Assert.Equal("RANK_0014", menu.transform.Find("m_TextMatchingRank").GetComponent<Text>().text);
+        Assert.Equal("RANK_0014", Shown(menu, "m_TextMatchingRank"));
+
+        // the first character's level: down from 1 wraps to the last level of the EXP table
+        Click(menu, "m_BtnCharaLevelLevelDown");
+        Assert.Equal((10, "レベル:10"), (XrpcDataManager.Instance.CharaCustomize.GetLevel(1), Shown(menu, "m_TextCharaLevelCharaLevel")));
+    }
+
+    // J25: the debug menu's buttons open each sub-menu scene.
+    [Fact]
+    public void DebugMenuSelectOpensEachSubMenu()
+    {
+        XrpcServer.Reset();
+        SystemDataManager.Instance.GetSystemData(null);
+        var menu = Load("DebugMenuSelect");
+        var scenes = new[] { "DebugMenuData", "DebugMenuFrameRate", "DebugMenuQuality", "DebugMenuPlayerParams", "DebugMenuServerTime", "DebugMenuAi", "DebugMenuGacha" };
+        foreach (var scene in scenes) { Click(menu, scene); Engine.Run(3); }
+        Assert.All(scenes, s => Assert.True(SceneManager.GetSceneByName(s).isLoaded));
     }
 
     static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
@@ -64,6 +81,12 @@ public class DebugQcTests
         var qc = Load("QC");
         var roots = SceneManager.GetSceneByName("QC").GetRootGameObjects().ToDictionary(r => r.name);
         var io = IOBehaviour.Main;
+        Assert.Equal((80, 10), (UJKAudio.Volume, io.GetInt(IntOutputType.HeadPhoneVolume)));
+        qc.transform.Find("m_SliderAudioVlume").GetComponent<Slider>().value = 50;   // the slider dragged
+        io.SetInput(IntInputType.Trackball_x, 30);
+        Engine.Step();
+        Assert.Equal((50, "SOUND VOLUME 50"), (UJKAudio.Volume, Shown(qc, "m_TextAudioVolume")));
+        Assert.Equal(30f, roots["QCTrackball"].transform.Find("pointText").localPosition.x);
         io.SetInput(BooleanInputType.SkillButton, true);
         io.TouchCard("E004010000000777");
         Engine.Step();

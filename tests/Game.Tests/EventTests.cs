@@ -89,18 +89,19 @@ public class EventTests
 
     static void Decide() => IOBehaviour.Main.SetInput(BooleanInputType.Decision, true);
 
-    // Tsubaki run: each play runs one unit; the leg that ends grants its checkpoint reward, and the distance is saved.
+    // Tsubaki run: each play runs one unit; the first leg ends at the first play and unlocks the leg's character (its trophy is
+    // shown only), and the distance is saved.
     [Fact]
     public void TsubakiRunGrantsLegRewardAndSavesDistance()
     {
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
-        XrpcDataManager.Instance.EventData.Event2304.runDistance = 2;   // saved by two plays before
+        Assert.False(XrpcDataManager.Instance.CharaCustomize.GetUnlock(4));
         RunEvent<SystemEventData2304Tsubaki>("2304Tsubaki", info);
         var data = XrpcDataManager.Instance.EventData.Event2304;
-        Assert.Equal(3, data.runDistance);
+        Assert.Equal(1, data.runDistance);
         Assert.True(data.isStartEvent && data.dirty);
-        Assert.Equal(1, XrpcDataManager.Instance.PossessionData.GetSkillLevel(2));   // the second leg's reward, SKIL00000002
+        Assert.True(XrpcDataManager.Instance.CharaCustomize.GetUnlock(4));
     }
 
     // The result's dispatch: after the personal result, ResultScene hands the server's open event (here the run) to its

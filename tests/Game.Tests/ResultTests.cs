@@ -112,7 +112,7 @@ public class ResultTests : System.IDisposable
     {
         EnterCard(GameConstants.Mode.SOLO_MODE);
         var play = XrpcDataManager.Instance.UserPlay;
-        play.SetMatchingRank(GameConstants.MatchingRank.RANK_1, 80);
+        play.SetMatchingRank(GameConstants.MatchingRank.RANK_0001, 80);
         var info = MakeBattle(300, 200, (3, 4, 100), (1, 0, 50));
         XrpcDataManager.Instance.UserCustomize.ResultShow = ResultShowMode.SIMPLE;
         // a coin during the team result switches the plates to the detail view
@@ -129,7 +129,7 @@ public class ResultTests : System.IDisposable
         Assert.Equal(3, XrpcDataManager.Instance.CharaCustomize.GetLevel(1));
         Assert.Equal(2, XrpcDataManager.Instance.CharaCustomize.GetLevelBonus(1));
         // deviation 40 gains 10, a win at rank 1 adds 20: 80 + 30 passes 100, so rank 2 with the gauge at 50
-        Assert.Equal((GameConstants.MatchingRank.RANK_2, 50), (play.MatchingRank, play.MatchExp));
+        Assert.Equal((GameConstants.MatchingRank.RANK_0002, 50), (play.MatchingRank, play.MatchExp));
         Assert.Equal(100, XrpcDataManager.Instance.RankingData.Point);
     }
 

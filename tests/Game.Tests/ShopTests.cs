@@ -113,6 +113,20 @@ public class ShopTests
         Assert.Equal(new[] { "exit", "unloaded" }, exits);
     }
 
+    // The emote header shows its caption; a picked emote is played by the shown model; back then leaves the shop.
+    [Fact]
+    public void PickedEmotePlaysAndBackLeaves()
+    {
+        Open(0);
+        Tap(shop, "shopHeader/EMOTE");
+        Assert.True(CustomizeTests.Child<Animator>(shop, "shopCircleText/textAnimator").GetCurrentAnimatorStateInfo(0).IsName("EMOTE"));
+        Pick<ShopEmoteMenu>(0);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<PlayerCharaEmote>(), e => e.playingEmoteId == 2);
+        Tap(shop, "button_back");
+        Engine.Run(60 * 2);
+        Assert.Equal(new[] { "exit", "unloaded" }, exits);
+    }
+
     // Try-on: the oni-only head shows no preview on the hito model; after the hito/oni switch it is worn by the oni model.
     [Fact]
     public void OniItemTriedOnTheOniModel()

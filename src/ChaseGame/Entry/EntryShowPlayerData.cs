@@ -109,7 +109,7 @@ namespace ChaseGame.Entry
                     }
                     else
                     {
-                        RankSpriteType = (int)GameConstants.MatchingRank.Rank_S;
+                        RankSpriteType = (int)GameConstants.MatchingRank.RANK_0012;
                     }
                 }
                 var opBeforeRankSprite = ContentsAssetLoader.LoadMatchingRankIcon(RankSpriteType);
