@@ -48,7 +48,8 @@ public class CustomizeTests
         Engine.Run(30);
     }
     static Component Slot(Component ui, string list, int i, Type type) => ui.transform.Find(list + i).gameObject.GetComponent(type);
-    static void Mode(CustomizeConstants.SettingMode mode) { Find<CustomizeEventHub>().UiUpdateEvent.ChangeSettingMode(mode); Engine.Run(30); }
+    // A tap on the header's tab button for a mode.
+    static void Mode(CustomizeConstants.SettingMode mode) { Child<Button>(Find<CustomizeSubUIHeader>(), "ItemButtons" + (int)mode).onClick.Invoke(); Engine.Run(30); }
 
     // From character select (scroll one right, then the dress-up button) into customize main.
     CharacterSelect ToCustomize(Action<XrpcDataManager> before = null, bool oni = false)

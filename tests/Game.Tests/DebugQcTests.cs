@@ -14,14 +14,14 @@ public class DebugQcTests
     public DebugQcTests() => Engine.Reset();
 
     // Loads a scene with the stand-in loader and answers its root object.
-    static GameObject Load(string scene)
+    internal static GameObject Load(string scene)
     {
         SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
         Engine.Run(3);
         return SceneManager.GetSceneByName(scene).GetRootGameObjects()[0];
     }
 
-    static void Click(GameObject root, string button)
+    internal static void Click(GameObject root, string button)
     {
         root.transform.Find(button).GetComponent<Button>().onClick.Invoke();
         Engine.Step();
@@ -72,9 +72,10 @@ public class DebugQcTests
 
     static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
 
-    // J24: the quick check shows a button held on the cabinet and the card on the reader, its counter button
-    // pulses the coin counter output, which the counter panel reads back, its camera LED button lights the LED,
-    // and the network panel follows the e-amusement status; the USB key check reads NG (no key here).
+    // J24: the quick check opens at the cabinet's volume 80 and headphone volume 10; its volume slider and the trackball marker
+    // move; it shows a button held on the cabinet and the card on the reader; its counter button pulses the coin counter output,
+    // which the counter panel reads back; its reader, blocker and LED buttons switch those outputs; the network panel follows the
+    // e-amusement status; the USB key check reads NG (no key here).
     [Fact]
     public void QuickCheckShowsDeviceInputsAndPulsesTheCoinCounter()
     {
@@ -98,12 +99,17 @@ public class DebugQcTests
         Assert.Equal("OFF", Shown(qc, "m_IvSkillButton/m_TextValue"));
 
         int counted = io.GetInt(IntOutputType.CoinCounter);
-        qc.GetComponent<QC>().OnCoinCounterAdd();
-        Engine.Step();
+        Click(qc, "BtnCoinCounter");
         Assert.Equal(counted + 1, io.GetInt(IntOutputType.CoinCounter));
         Assert.Equal((counted + 1).ToString("#,0"), Shown(roots["QCCoinCounter"], "counterText"));
-        qc.GetComponent<QC>().OnCameraLED();
-        Assert.True(io.GetBoolean(BooleanOutputType.CameraLed));
+        Click(qc, "BtnCardReader");
+        Click(qc, "BtnCoinBlocker");
+        Assert.True(io.GetBoolean(BooleanOutputType.CardReader2) && io.GetBoolean(BooleanOutputType.CoinBlocker1));
+        Click(qc, "BtnAllLedOn");
+        Assert.True(io.GetBoolean(BooleanOutputType.SpecialButtonLed) && io.GetBoolean(BooleanOutputType.CameraLed));
+        Assert.All(io.GetByteArray(ByteArrayOutputType.TitleLogo), b => Assert.Equal(0xff, b));
+        Click(qc, "BtnCameraLed");
+        Assert.False(io.GetBoolean(BooleanOutputType.CameraLed));
 
         Assert.Equal("CONNECTED", Shown(roots["QCNetwork"], "m_Status/m_TextValue"));
         try

@@ -172,9 +172,9 @@ public class EventTests
             // the player on the shown shop: the first item, the trade button, then the exit
             var first = UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == 0);
             if (first == null || first.OnPress == null || !Part<UnityEngine.UI.Button>(first, "button").interactable || f % 30 != 0) return;
-            if (step == 0) first.Press();
-            if (step == 1) UnityEngine.Object.FindObjectsOfType<TradeAction>().Select(a => Part<TradeExecuteButton>(a, "TradeExecuteButton")).First(b => b.OnPress != null).Press();
-            if (step == 3) UnityEngine.Object.FindObjectOfType<TradeExitButton>().Press();
+            if (step == 0) Part<UnityEngine.UI.Button>(first, "button").onClick.Invoke();
+            if (step == 1) Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectsOfType<TradeAction>().Select(a => Part<TradeExecuteButton>(a, "TradeExecuteButton")).First(b => b.OnPress != null), "button").onClick.Invoke();
+            if (step == 3) Decide();
             step++;
         });
         Assert.Equal(new[] { 1, 0, 0 }, saved.firstAcquiredItems);

@@ -158,7 +158,7 @@ public class GachaTests
         Assert.Equal(tokens + 1, owned.GetGear(GameConstants.Gear.ExchangeToken));
     }
 
-    // The fragment list of the gacha's detail view: one row per enabled, released, non-default
+    // The detail button opens the fragment list: one row per enabled, released, non-default
     // character, with the fragments held and needed.
     [Fact]
     public void DetailListsFragmentCharacters()
@@ -166,9 +166,8 @@ public class GachaTests
         ContinueTests.EnterWithCard("E004010000000304");
         XrpcDataManager.Instance.Add("FRAG00000003", 4);
         ContinueTests.Load("Gacha");
-        Engine.Run(10);
-        var detail = Object.FindObjectOfType<GachaDetail>();
-        detail.SetupKakeraList();
+        Engine.Run(60 * 2);
+        CustomizeTests.Child<UnityEngine.UI.Button>(Object.FindObjectOfType<GachaScene>(), "m_GachaDetailButton").onClick.Invoke();
         Engine.Step();
         var rows = Object.FindObjectsOfType<GachaKakeraPanel>().Where(p => p.gameObject.activeSelf)
             .Select(p => string.Join("/", new[] { "chara_name", "point_get", "point_base" }.Select(n => p.transform.Find(n).GetComponent<TMPro.TextMeshProUGUI>().text)))

@@ -212,4 +212,16 @@ public class TutorialTests
         // The sentence would have waited a second; the press cut it short (the dialog still takes half a second to close).
         Assert.InRange(Time.time - shown, 0.5f, 1f);
     }
+
+    // J25: the player-parameter debug menu over a run (the tutorial's): its button adds 100 to the player's run distance.
+    [Fact]
+    public void DebugMenuAddsHundredToTheRunDistance()
+    {
+        StartTutorial(TutorialPhase.BasicAction_Walk);
+        Engine.Run(60);
+        var distance = TutoData.EventHub.GameMainDataStores.BattlePlayerUnitRoot.ClientBattlePlayerUnit().RunDistance;
+        int before = distance.Distance;
+        DebugQcTests.Click(DebugQcTests.Load("DebugMenuPlayerParams"), "BtnRunDistance100");
+        Assert.Equal(before + 100, distance.Distance);
+    }
 }
