@@ -14,21 +14,21 @@ public class DebugQcTests
     public DebugQcTests() => Engine.Reset();
 
     // Loads a scene with the stand-in loader and answers its root object.
-    static GameObject Load(string scene)
+    internal static GameObject Load(string scene)
     {
         SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
         Engine.Run(3);
         return SceneManager.GetSceneByName(scene).GetRootGameObjects()[0];
     }
 
-    static void Click(GameObject root, string button)
+    internal static void Click(GameObject root, string button)
     {
         root.transform.Find(button).GetComponent<Button>().onClick.Invoke();
         Engine.Step();
     }
 
-    // J25: the data menu steps the matching rank by one within RANK_0001..RANK_0014 and the rank exp by ten,
-    // not below 1 and, under RANK_0013, not above 99.
+    // J25: the data menu steps the matching rank by one within RANK_0001..RANK_0014 (its label spelled so) and the rank exp by
+    // ten, not below 1 and, under RANK_0013, not above 99; a character's level-down from 1 stays within the EXP table.
     [Fact]
     public void DebugMenuDataEditsRankAndExpWithinTheirLimits()
     {
@@ -48,22 +48,46 @@ public class DebugQcTests
         Assert.Equal(1, play.MatchExp);
         for (int i = 0; i < 13; i++) Click(menu, "m_BtnMatchingRankDown");
         Assert.Equal(GameConstants.MatchingRank.RANK_0001, play.MatchingRank);
+        Assert.Equal("RANK_0001", Shown(menu, "m_TextMatchingRank"));
         for (int i = 0; i < 15; i++) Click(menu, "m_BtnMatchingRankUp");
         Assert.Equal(GameConstants.MatchingRank.RANK_0014, play.MatchingRank);
-        Assert.Equal("RANK_0014", menu.transform.Find("m_TextMatchingRank").GetComponent<Text>().text);
+        Assert.Equal("RANK_0014", Shown(menu, "m_TextMatchingRank"));
+
+        // the first character's level: down from 1 wraps to the last level of the EXP table
+        Click(menu, "m_BtnCharaLevelLevelDown");
+        Assert.Equal((10, "レベル:10"), (XrpcDataManager.Instance.CharaCustomize.GetLevel(1), Shown(menu, "m_TextCharaLevelCharaLevel")));
+    }
+
+    // J25: the debug menu's buttons open each sub-menu scene.
+    [Fact]
+    public void DebugMenuSelectOpensEachSubMenu()
+    {
+        XrpcServer.Reset();
+        SystemDataManager.Instance.GetSystemData(null);
+        var menu = Load("DebugMenuSelect");
+        var scenes = new[] { "DebugMenuData", "DebugMenuFrameRate", "DebugMenuQuality", "DebugMenuPlayerParams", "DebugMenuServerTime", "DebugMenuAi", "DebugMenuGacha" };
+        foreach (var scene in scenes) { Click(menu, scene); Engine.Run(3); }
+        Assert.All(scenes, s => Assert.True(SceneManager.GetSceneByName(s).isLoaded));
     }
 
     static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
 
-    // J24: the quick check shows a button held on the cabinet and the card on the reader, its counter button
-    // pulses the coin counter output, which the counter panel reads back, its camera LED button lights the LED,
-    // and the network panel follows the e-amusement status; the USB key check reads NG (no key here).
+    // J24: the quick check opens at the cabinet's volume 80 and headphone volume 10; its volume slider and the trackball marker
+    // move; it shows a button held on the cabinet and the card on the reader; its counter button pulses the coin counter output,
+    // which the counter panel reads back; its reader, blocker and LED buttons switch those outputs; the network panel follows the
+    // e-amusement status; the USB key check reads NG (no key here).
     [Fact]
     public void QuickCheckShowsDeviceInputsAndPulsesTheCoinCounter()
     {
         var qc = Load("QC");
         var roots = SceneManager.GetSceneByName("QC").GetRootGameObjects().ToDictionary(r => r.name);
         var io = IOBehaviour.Main;
+        Assert.Equal((80, 10), (UJKAudio.Volume, io.GetInt(IntOutputType.HeadPhoneVolume)));
+        qc.transform.Find("m_SliderAudioVlume").GetComponent<Slider>().value = 50;   // the slider dragged
+        io.SetInput(IntInputType.Trackball_x, 30);
+        Engine.Step();
+        Assert.Equal((50, "SOUND VOLUME 50"), (UJKAudio.Volume, Shown(qc, "m_TextAudioVolume")));
+        Assert.Equal(30f, roots["QCTrackball"].transform.Find("pointText").localPosition.x);
         io.SetInput(BooleanInputType.SkillButton, true);
         io.TouchCard("E004010000000777");
         Engine.Step();
@@ -75,12 +99,17 @@ public class DebugQcTests
         Assert.Equal("OFF", Shown(qc, "m_IvSkillButton/m_TextValue"));
 
         int counted = io.GetInt(IntOutputType.CoinCounter);
-        qc.GetComponent<QC>().OnCoinCounterAdd();
-        Engine.Step();
+        Click(qc, "BtnCoinCounter");
         Assert.Equal(counted + 1, io.GetInt(IntOutputType.CoinCounter));
         Assert.Equal((counted + 1).ToString("#,0"), Shown(roots["QCCoinCounter"], "counterText"));
-        qc.GetComponent<QC>().OnCameraLED();
-        Assert.True(io.GetBoolean(BooleanOutputType.CameraLed));
+        Click(qc, "BtnCardReader");
+        Click(qc, "BtnCoinBlocker");
+        Assert.True(io.GetBoolean(BooleanOutputType.CardReader2) && io.GetBoolean(BooleanOutputType.CoinBlocker1));
+        Click(qc, "BtnAllLedOn");
+        Assert.True(io.GetBoolean(BooleanOutputType.SpecialButtonLed) && io.GetBoolean(BooleanOutputType.CameraLed));
+        Assert.All(io.GetByteArray(ByteArrayOutputType.TitleLogo), b => Assert.Equal(0xff, b));
+        Click(qc, "BtnCameraLed");
+        Assert.False(io.GetBoolean(BooleanOutputType.CameraLed));
 
         Assert.Equal("CONNECTED", Shown(roots["QCNetwork"], "m_Status/m_TextValue"));
         try
