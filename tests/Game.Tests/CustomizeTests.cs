@@ -35,32 +35,33 @@ public class CustomizeTests
         Engine.Run(60 * 2);
     }
 
+    // Yes on the level-up dialog: the cabinet's decide button, the dialog's cursor starting on yes.
+    static void Yes() { ContinueTests.Press(BooleanInputType.Decision); Engine.Run(30); }
     static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
     static XrpcDataManager Data => XrpcDataManager.Instance;
 
     // A blank child of a blank object, carrying a blank T (the engine's scene content).
     internal static T Child<T>(Component under, string path) where T : Component => under.transform.Find(path).gameObject.GetComponent<T>();
 
+    // A touch on one of the screen's own buttons, then the screen left to settle.
+    static void Touch(Component button, int frames = 30) { button.GetComponent<Button>().onClick.Invoke(); Engine.Run(frames); }
     // A tap on the screen's own button that the scene pairs with a data slot.
-    static void Tap(Component data, Type buttonType)
-    {
-        Child<Button>(data.gameObject.GetComponent(buttonType), "m_button").onClick.Invoke();
-        Engine.Run(30);
-    }
+    static void Tap(Component data, Type buttonType) => Touch(Child<Button>(data.gameObject.GetComponent(buttonType), "m_button"));
     static Component Slot(Component ui, string list, int i, Type type) => ui.transform.Find(list + i).gameObject.GetComponent(type);
     // A tap on the header's tab button for a mode.
-    static void Mode(CustomizeConstants.SettingMode mode) { Child<Button>(Find<CustomizeSubUIHeader>(), "ItemButtons" + (int)mode).onClick.Invoke(); Engine.Run(30); }
+    static void Mode(CustomizeConstants.SettingMode mode) => Touch(Child<Button>(Find<CustomizeSubUIHeader>(), "ItemButtons" + (int)mode));
+    // A touch on a button of character select ("CustomizeButton" dress up, "ChangeButton" hito/oni, "EnterButton" decide).
+    static void Select(string button) => Touch(Child<Button>(Find<CharacterSelect>(), button), 60 * 3);
+    static void Exit() => Touch(Find<CustomizeSubUIExitButton>(), 60 * 3);
+    static string Shown(CustomizeSubUIDressUp dress) => string.Join(" ", Enumerable.Range(0, 3).Select(i => (DressUpItemData)Slot(dress, "itemDataList", i, typeof(DressUpItemData))).Where(d => d.IsEnable).Select(d => d.ItemID));
 
     // From character select (the stick one step right, then the dress-up button) into customize main.
-    CharacterSelect ToCustomize(Action<XrpcDataManager> before = null, bool oni = false)
+    void ToCustomize(Action<XrpcDataManager> before = null, bool oni = false)
     {
         Open(before);
-        var select = Find<CharacterSelect>();
         StickRight();
-        if (oni) { select.OnPressChangeButton(); Engine.Run(60); }
-        select.OnPressCustomizeButton();
-        Engine.Run(60 * 3);
-        return select;
+        if (oni) Select("ChangeButton");
+        Select("CustomizeButton");
     }
 
     // J9: a character chosen in character select, then a head part (marked as worn), a body part from the body tab, a skill and two skill
@@ -88,51 +89,45 @@ public class CustomizeTests
         Mode(CustomizeConstants.SettingMode.LEVELUP);
         var lvup = Find<CustomizeSubUILvup>();
         Tap(Slot(lvup, "skillDataList", 1, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
-        Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
-        Engine.Run(30);
+        Yes();
         Tap(Slot(lvup, "skillDataList", 2, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
-        Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
-        Engine.Run(30);
+        Yes();
         int unique = MasterDataManager.GetInstance().CharaData.GetCharaData(2).skillIDs[0];
         Assert.Equal(3, Data.PossessionData.GetSkillLevel(unique));
         Assert.Equal(0, Data.CharaCustomize.GetLevelBonus(2));
 
         Assert.Equal((1, 1, 2), (Data.MissionData.GetMissionCount(1, 3), Data.MissionData.GetMissionCount(1, 2), Data.MissionData.GetMissionCount(2, 2)));
 
-        Find<CustomizeEventHub>().UiUpdateEvent.MatchingCustomizeExit();
-        Engine.Run(60 * 3);
-        Find<CharacterSelect>().OnPressEnterButton();
-        Engine.Run(60 * 3);
+        Exit();
+        Select("EnterButton");
         Assert.Equal(new[] { "exit NON", "unloaded" }, exits);
         ContinueTests.RunToEnd(Data.CoSaveAll(false));
         var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<XrpcDataManager.SaveData>(XrpcServer.Load(UJKPlaySession.Instance.refId));
         Assert.Equal((2, "HEAD00000005", 2), (saved.UserCustomize.SelectCharacterID, saved.CharaCustomize.GetCharaData(2).HitoHeadAccessaryId, saved.CharaCustomize.GetCharaData(2).skillID));
     }
 
-    // Equip rules: a part goes on only in a role its master row allows and on a character the row lists. The oni look chosen in
-    // character select opens customize on the oni; the hito/oni switch there turns the list and the taps to the hito.
+    // Equip rules: the list offers a part only in a role its master row allows and on a character the row lists. The oni look chosen
+    // in character select opens customize on the oni; its reset slot puts the default back; the hito/oni switch there turns the list
+    // and the taps to the hito.
     [Fact]
     public void DressPartsFollowTheirRowsRoleAndCharacters()
     {
         ToCustomize(d => { d.Add("HEAD00000001", 1); d.Add("HEAD00000005", 1); d.Add("HEAD00000006", 1); }, oni: true);
         Assert.Equal(CustomizeConstants.DisplayRole.Oni, CustomizeSceneData.CharaRole);
         var chara = Data.CharaCustomize.GetCharaData(2);
-        Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
+        var dress = Find<CustomizeSubUIDressUp>();
+        Assert.Equal("HEAD00000006", Shown(dress));
+        Tap(Slot(dress, "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
         Assert.Equal(("HEAD00000006", "HEAD00000002"), (chara.OniHeadAccessaryId, chara.HitoHeadAccessaryId));
-        var weaponTab = (DressUpTabData)Slot(Find<CustomizeSubUIDressUp>(), "categoryList", 3, typeof(DressUpTabData));
+        var weaponTab = (DressUpTabData)Slot(dress, "categoryList", 3, typeof(DressUpTabData));
         Assert.True(weaponTab.IsEnable);
-
-        var update = Find<CustomizeEventHub>().UserDataUpdateEventHub.UpdateAccessary;
-        update(2, CustomizeConstants.DisplayRole.Hito, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000006");
-        update(2, CustomizeConstants.DisplayRole.Hito, CustomizeConstants.TargetDressParts.HEAD, "HEAD00000001");
-        Assert.Equal("HEAD00000002", chara.HitoHeadAccessaryId);
-        update(2, CustomizeConstants.DisplayRole.Oni, CustomizeConstants.TargetDressParts.HEAD, "");
+        Tap(Child<DressUpItemData>(dress, "resetButton"), typeof(DressUpItemButton));
         Assert.Equal("HEAD00000002", chara.OniHeadAccessaryId);
 
-        Find<CustomizeEventHub>().UiUpdateEvent.ChangeRole();
-        Engine.Run(30);
+        Touch(Find<CustomizeSubUIChangeRoleButton>());
         Assert.Equal(CustomizeConstants.DisplayRole.Hito, CustomizeSceneData.CharaRole);
-        Tap(Slot(Find<CustomizeSubUIDressUp>(), "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
+        Assert.Equal("HEAD00000005", Shown(dress));
+        Tap(Slot(dress, "itemDataList", 0, typeof(DressUpItemData)), typeof(DressUpItemButton));
         Assert.Equal(("HEAD00000002", "HEAD00000005"), (chara.OniHeadAccessaryId, chara.HitoHeadAccessaryId));
         Assert.False(weaponTab.IsEnable);
     }
@@ -144,12 +139,11 @@ public class CustomizeTests
     {
         ToCustomize(d => { d.PossessionData.SetAccessaryPossession("HEAD00000005", 100); d.PossessionData.SetAccessaryPossession("HEAD00000004", 200); d.Add("HEAD00000006", 1); });
         var dress = Find<CustomizeSubUIDressUp>();
-        string Shown() => string.Join(" ", Enumerable.Range(0, 3).Select(i => (DressUpItemData)Slot(dress, "itemDataList", i, typeof(DressUpItemData))).Where(d => d.IsEnable).Select(d => d.ItemID));
-        Assert.Equal("HEAD00000004 HEAD00000005", Shown());
+        Assert.Equal("HEAD00000004 HEAD00000005", Shown(dress));
         Child<Button>(dress, "sortUI/SortTypeButton").onClick.Invoke();
-        Assert.Equal("HEAD00000005 HEAD00000004", Shown());
+        Assert.Equal("HEAD00000005 HEAD00000004", Shown(dress));
         Child<Button>(dress, "sortUI/SortOrderButton").onClick.Invoke();
-        Assert.Equal("HEAD00000004 HEAD00000005", Shown());
+        Assert.Equal("HEAD00000004 HEAD00000005", Shown(dress));
         Assert.Equal(((int)DressUpSort.SortType.NAME, (int)DressUpSort.SortOrderType.UP), (Data.UserCustomize.SelectDressSortType, Data.UserCustomize.SelectDressSortOrderType));
     }
 
@@ -161,13 +155,10 @@ public class CustomizeTests
         Mode(CustomizeConstants.SettingMode.LEVELUP);
         var lvup = Find<CustomizeSubUILvup>();
         Tap(Slot(lvup, "skillDataList", 1, typeof(LvupSettingItemData)), typeof(LvupSettingItemButton));
-        Child<YesNoSelect>(lvup, "dialog/m_select").OnYes();
-        Engine.Run(30);
+        Yes();
         int unique = MasterDataManager.GetInstance().CharaData.GetCharaData(2).skillIDs[0];
         Assert.Equal(0, Data.PossessionData.GetSkillLevel(unique));
         Assert.Equal(1, Data.CharaCustomize.GetLevelBonus(2));
-        Find<CustomizeEventHub>().UserDataUpdateEventHub.UpdateSkillLvup(2, unique, 2, 2);
-        Assert.Equal((0, 1), (Data.PossessionData.GetSkillLevel(unique), Data.CharaCustomize.GetLevelBonus(2)));
     }
 
     // A character that is neither unlocked nor released by the server is not in the list: stick steps pass from the last selectable
@@ -187,7 +178,6 @@ public class CustomizeTests
             {
                 Engine.Reset();
                 Open(d => d.CharaCustomize.UnlockChara(3, unlocked));
-                var select = Find<CharacterSelect>();
                 var seen = new List<int>();
                 for (int i = 0; i < 3; i++)
                 {
@@ -197,8 +187,7 @@ public class CustomizeTests
                 Assert.Equal(unlocked ? new[] { 2, 3, 1 } : new[] { 2, 1, 2 }, seen);
                 Assert.Null(Find<CustomizeSubUIDressUp>());
                 // the change clip has given the controls back: the dress-up button opens dress up
-                select.OnPressCustomizeButton();
-                Engine.Run(60 * 3);
+                Select("CustomizeButton");
                 Assert.NotNull(Find<CustomizeSubUIDressUp>());
             }
         }
@@ -235,8 +224,7 @@ public class CustomizeTests
         Assert.Equal(102, Data.UserCustomize.SelectBGM);
 
         Assert.True(Data.PossessionData.IsAbilityNew(6));
-        Find<CustomizeEventHub>().UiUpdateEvent.MatchingCustomizeExit();
-        Engine.Run(60 * 3);
+        Exit();
         Assert.False(Data.PossessionData.IsAbilityNew(6));
         Assert.False(Data.PossessionData.IsShogoNew(2));
     }

@@ -89,9 +89,14 @@ public class EntryTests
     static void PadInput(string pin)
     {
         var pad = Object.FindObjectOfType<ChaseGame.Entry.NumberPad.NumberPad>();
-        foreach (var d in pin) pad.PressPlate(System.Array.IndexOf(pad.Pattern, d - '0'));
+        foreach (var d in pin) Touch(pad, "Plate" + System.Array.IndexOf(pad.Pattern, d - '0'));
         Engine.Run(10);
     }
+
+    static void Touch(Component under, string button) => under.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+
+    // The PIN check dialog's digit keys.
+    static void PinKeys(string pin) { foreach (var d in pin) Touch(AuthDialogCreator.AuthDialogComponent, "Key" + d); }
 
     // Keys of the hiragana layout, touched by their letters; "゛" is the voicing key.
     static void NameKeys(string keys)
@@ -197,7 +202,7 @@ public class EntryTests
         Assert.True(RunTo("EntryCardScan"));
         IOBehaviour.Main.TouchCard(Card);
         Assert.True(RunTo("EntryPINCheck"));
-        foreach (var d in "1234") AuthDialogCreator.AuthDialogComponent.InputDigit(d - '0');
+        PinKeys("1234");
         Assert.True(RunTo("EntryShowPlayerData"));
         Assert.Equal("はる", XrpcDataManager.Instance.UserCustomize.Name);
         Assert.Equal(1, XrpcDataManager.Instance.UserPlay.PlayCount);
@@ -267,7 +272,7 @@ public class EntryTests
         for (int i = 0; i < 3; i++)
         {
             Assert.Equal(AuthDialog.Status.Processing, dialog.DialogStatus);
-            foreach (var d in "4321") dialog.InputDigit(d - '0');
+            PinKeys("4321");
         }
         Assert.Equal(AuthDialog.Status.Break, dialog.DialogStatus);
         RunToEnd();
@@ -325,7 +330,7 @@ public class EntryTests
         Assert.True(RunTo("EntryCardScan"));
         IOBehaviour.Main.TouchCard(Card);
         Assert.True(RunTo("EntryPINCheck"));
-        foreach (var d in "1234") AuthDialogCreator.AuthDialogComponent.InputDigit(d - '0');
+        PinKeys("1234");
         bool Shown() => Object.FindObjectsOfType<TextMeshProUGUI>().Any(t => t.text.StartsWith("新しいバージョン"));
         for (int f = 0; f < 60 * 10 && !Shown(); f++) Engine.Step();
         Assert.True(Shown());
@@ -347,7 +352,7 @@ public class EntryTests
         Assert.True(RunTo("EntryCardScan"));
         IOBehaviour.Main.TouchCard(Card);
         Assert.True(RunTo("EntryPINCheck"));
-        foreach (var d in "1234") AuthDialogCreator.AuthDialogComponent.InputDigit(d - '0');
+        PinKeys("1234");
         Assert.True(RunTo("EntryTOS"));
         Assert.False(record.binded);
         Press(BooleanInputType.Decision);

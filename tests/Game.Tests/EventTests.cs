@@ -40,21 +40,13 @@ public class EventTests : IDisposable
         throw new ArgumentException(field);
     }
 
-    static EventManager MakeManager() => UnityEngine.Object.Instantiate(Resources.Load<EventManager>("Result/EventManager"));
-
-    // Runs one result event through the manager, with the given input each frame, until it ends.
-    static int RunEvent<T>(string id, IResultInfo info, Action<int> input = null, int maxFrames = 60 * 200) where T : SystemEventDataBase
+    // The result of a battle, with the server's clock in the event's period and the given input each frame, until it returns:
+    // the result scene's event manager plays the event.
+    static void RunEvent<T>(string id, IResultInfo info, Action<int> input = null) where T : SystemEventDataBase
     {
         InPeriod(id);
-        var data = SystemDataManager.Instance.GetEventData<T>(id);
-        Assert.NotNull(data);
-        var manager = MakeManager();
-        bool done = false;
-        manager.StartCoroutine(Run(manager.StartResultEvent(data, info), () => done = true));
-        int f = 0;
-        for (; f < maxFrames && !done; f++) { input?.Invoke(f); Engine.Step(); }
-        Assert.True(done);
-        return f;
+        Assert.NotNull(SystemDataManager.Instance.GetEventData<T>(id));
+        Assert.NotNull(ResultTests.RunResult(info, 60 * 300, input));
     }
 
     static IEnumerator Run(IEnumerator co, Action end) { yield return co; end(); }
@@ -135,26 +127,37 @@ public class EventTests : IDisposable
         Assert.Equal(gear + 1, XrpcDataManager.Instance.PossessionData.GetGear((GameConstants.Gear)1));
     }
 
-    // Trade shop (wedding): the battle pays 18 flowers; the player picks the first item (price 18, one in stock) and trades it:
-    // the price is taken, the item granted, the acquired count and the currency saved.
+    // Trade shop (wedding): the battle pays 18 flowers to the 18 saved. The player trades the first item (price 18, one in stock),
+    // which is then sold out and can't be picked; the second (36) can't be traded for the 18 left; the third (18, unlimited stock,
+    // 7 taken before) is traded for them. The prices are taken, the items granted, the acquired counts and the currency saved.
     [Fact]
     public void WeddingTradeShopTradesForCurrency()
     {
         ResultTests.EnterCard(GameConstants.Mode.SOLO_MODE);
         var info = ResultTests.MakeBattle(300, 200, (3, 4, 100));
         var saved = XrpcDataManager.Instance.EventData.Event2306;
+        (saved.isStartEvent, saved.firstWeddingCount, saved.firstAcquiredItems) = (true, 18, new System.Collections.Generic.List<int> { 0, 0, 7 });
         int step = 0;
+        var refused = new System.Collections.Generic.List<bool>();
+        UnityEngine.UI.Button Item(int i) => Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == i), "button");
+        TradeExecuteButton Execute() => UnityEngine.Object.FindObjectsOfType<TradeAction>().Select(a => Part<TradeExecuteButton>(a, "TradeExecuteButton")).First(b => b.OnPress != null);
         RunEvent<SystemEventData2306Wedding>("2306Wedding", info, f =>
         {
-            // the player on the shown shop: the first item, the trade button, then the exit
-            var first = UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == 0);
-            if (first == null || first.OnPress == null || !Part<UnityEngine.UI.Button>(first, "button").interactable || f % 30 != 0) return;
-            if (step == 0) Part<UnityEngine.UI.Button>(first, "button").onClick.Invoke();
-            if (step == 1) Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectsOfType<TradeAction>().Select(a => Part<TradeExecuteButton>(a, "TradeExecuteButton")).First(b => b.OnPress != null), "button").onClick.Invoke();
-            if (step == 3) Decide();
-            step++;
+            // the player on the shown shop, a touch every half second while it takes them
+            var third = UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == 2);
+            if (third == null || third.OnPress == null || !Item(2).interactable || f % 30 != 0) return;
+            switch (step++)
+            {
+                case 0: Item(0).onClick.Invoke(); break;
+                case 1: Part<UnityEngine.UI.Button>(Execute(), "button").onClick.Invoke(); break;
+                case 2: refused.Add(!Item(0).interactable); Item(1).onClick.Invoke(); break;
+                case 3: refused.Add(Part<GameObject>(Execute(), "disableButton").activeSelf); Item(2).onClick.Invoke(); break;
+                case 4: Part<UnityEngine.UI.Button>(Execute(), "button").onClick.Invoke(); break;
+                case 5: Decide(); break;
+            }
         });
-        Assert.Equal(new[] { 1, 0, 0 }, saved.firstAcquiredItems);
+        Assert.Equal(new[] { true, true }, refused);
+        Assert.Equal(new[] { 1, 0, 8 }, saved.firstAcquiredItems);
         Assert.Equal(0, saved.firstWeddingCount);
         Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));
     }
@@ -313,30 +316,6 @@ public class EventTests : IDisposable
         Assert.Empty(bingo.CheckBingo(3));
         Card(1234, 0, 1, 2, 3, 4, 5, 6, 7, 8);
         Assert.Equal(8, bingo.CheckBingo(3).Count);
-    }
-
-    // A trade needs the price in currency and the item still in stock (unlimited stock never runs out).
-    [Fact]
-    public void TradePriceAndStock()
-    {
-        var action = Resources.Load<TradeAction>("Event/TradeAction");
-        var disabled = action.transform.Find("TradeExecuteButton").GetComponent<TradeExecuteButton>();
-        bool Enabled(int currency, TradeItem item)
-        {
-            action.Setup(null, new TradeCurrency(currency), WeddingEvent.TradeType.FIRST);
-            action.SelectItem(null);
-            action.SelectItem(item);
-            var shown = (GameObject)typeof(TradeExecuteButton).GetField("disableButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(disabled);
-            return !shown.activeSelf;
-        }
-        Assert.True(Enabled(18, new TradeItem("HEAD00000002", 18, 0, 1)));
-        Assert.False(Enabled(17, new TradeItem("HEAD00000002", 18, 0, 1)));
-        Assert.False(Enabled(36, new TradeItem("HEAD00000002", 18, 1, 1)));
-        Assert.True(Enabled(36, new TradeItem("GEAR00000001", 18, 7, TradeItem.INFINITE)));
-        var item = new TradeItem("SKIL00000002", 18, 2, 3);
-        item.Consume(1);
-        Assert.True(item.IsSoldOut);
-        Assert.False(Enabled(100, item));
     }
 
     // Kakigori: the target is the first threshold above the total, counted from the previous one; past the last,

@@ -105,7 +105,7 @@ public class GachaTests
     static void TouchLevelUpDialog()
     {
         var d = Object.FindObjectOfType<SkillAbilityLevelupDialog>();
-        if (d && d.IsAppeared) d.OnPointerDown();
+        if (d && d.IsAppeared) d.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
     }
 
     static (bool exited, object value) PaidDraw(GivenDraw draw, System.Action whileShowing = null)
@@ -145,7 +145,8 @@ public class GachaTests
         System.Action touchDialog = () =>
         {
             var d = Object.FindObjectOfType<SkillAbilityLevelupDialog>();
-            if (d && d.IsAppeared) { levels = (d.beforeValue, d.afterValue); d.OnPointerDown(); }
+            if (d && d.IsAppeared) levels = (d.beforeValue, d.afterValue);
+            TouchLevelUpDialog();
         };
 
         Assert.True(PaidDraw(new GivenDraw(("1", "HEAD00000002"), ("OMAKE", "SKIL00000003")), touchDialog).exited);

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class MatchSelectTests
 {
@@ -165,22 +164,12 @@ public class MatchSelectTests
         Assert.Equal(new object[] { 201 }, other);
     }
 
-    // The tower result screen's floor panel, as the result scene holds it. The screen's own steps are the result
-    // job's, so its root is kept from starting and the panel is driven here as its tower step drives it.
-    static FloorResult FloorResultPanel()
+    // The result screen of a won tower battle whose floor result (its rule slots, co-op or not) the battle's store leaves.
+    static void PlayFloorResult(IResultSakasamaTower floor)
     {
-        SceneManager.sceneLoaded += (scene, mode) => scene.GetRootGameObjects()[0].GetComponent<ResultScene>().enabled = false;
-        SceneManager.LoadSceneAsync("Result", LoadSceneMode.Additive);
-        Engine.Step();
-        return Object.FindObjectOfType<FloorResult>();
-    }
-
-    static void PlayFloorResult(FloorResult panel, IResultSakasamaTower result, bool isWin)
-    {
-        result.JudgeResult(isWin);
-        panel.StartCoroutine(panel.StartFloorResult(result));
-        Engine.Run(90);
-        panel.ApplyResult(result);
+        var info = ResultTests.MakeBattle(300, 200);
+        info.SakasamaResult = floor;
+        Assert.NotNull(ResultTests.RunResult(info));
     }
 
     // J10 floor result: a won floor with its rules kept is cleared, saved with the solo mark and as the last
@@ -188,23 +177,21 @@ public class MatchSelectTests
     [Fact]
     public void FloorResultSavesClearMarksAndGrantsTheReward()
     {
-        NewPlayer(GameConstants.MatchingRank.RANK_0003);
+        ResultTests.EnterCard(GameConstants.Mode.SAKASAMA_TOWER);
+        SceneManager.ReferencedAsset = ResultTests.MasterTable;
         var play = XrpcDataManager.Instance.UserPlay;
-        var panel = FloorResultPanel();
-        panel.StartCoroutine(panel.Init());
-        Engine.Run(5);
         // The seven rule slots as the battle's store leaves them.
         var kept = new[] { ISakasamaDataStore.RULE_STATUS.WORKING, ISakasamaDataStore.RULE_STATUS.RESULTED }.Concat(Enumerable.Repeat(ISakasamaDataStore.RULE_STATUS.INVALID, 5)).ToArray();
-        PlayFloorResult(panel, new ResultSakasamaTower(103, kept, false), true);
+        PlayFloorResult(new ResultSakasamaTower(103, kept, false));
         Assert.Equal((GameConstants.SakasamaFloorStatus.Single, 103), (play.GetSakasamaFloorStatus(103), play.GetSakasamaLastChallenge()));
         Assert.True(XrpcDataManager.Instance.Check("SHOG00000002"));
         Assert.Equal(3, play.GetSakasamaReachFloorNumber(1));
 
-        PlayFloorResult(panel, new ResultSakasamaTower(103, kept, true), true);
+        PlayFloorResult(new ResultSakasamaTower(103, kept, true));
         Assert.Equal(GameConstants.SakasamaFloorStatus.SingleMulti, play.GetSakasamaFloorStatus(103));
 
         var failed = new ResultSakasamaTower(102, kept.Skip(1).Prepend(ISakasamaDataStore.RULE_STATUS.FAILED), false);
-        PlayFloorResult(panel, failed, true);
+        PlayFloorResult(failed);
         Assert.Equal(IResultSakasamaTower.RESULT.FAIL, failed.Result);
         Assert.Equal((GameConstants.SakasamaFloorStatus.CANCHALLENGE, 102), (play.GetSakasamaFloorStatus(102), play.GetSakasamaLastChallenge()));
     }

@@ -196,28 +196,13 @@ public class ModeSelectTests
         Assert.False(ResultGrantsMissionReward());
     }
 
-    // The result screen's mission step (ResultScene.MissionResult) on the result scene's content, its window showing the
-    // scene's page. The screen's other steps are the result job's, so its root is kept from starting and the step is run here.
+    // A won ranked battle's result screen: whether its mission step granted a page's reward.
     static bool ResultGrantsMissionReward()
     {
         Engine.Reset();
-        var host = new GameObject("host").AddComponent<SceneStackBase>();
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => scene.GetRootGameObjects()[0].GetComponent<ResultScene>().enabled = false;
-        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Result", UnityEngine.SceneManagement.LoadSceneMode.Additive);
-        Engine.Step();
-        var result = UnityEngine.Object.FindObjectOfType<ResultScene>();
-        var window = (ChaseGame.Mission.MissionWindowBase)Field(result, "m_missionWindow");
+        UnityEngine.SceneManagement.SceneManager.ReferencedAsset = ResultTests.MasterTable;
         IOBehaviour.Main.SetBoolean(BooleanOutputType.MissionFinished, false);
-        bool done = false;
-        IEnumerator Steps()
-        {
-            yield return window.SetupWindow();
-            yield return typeof(ResultScene).GetMethod("MissionResult", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(result, null);
-            done = true;
-        }
-        host.StartCoroutine(Steps());
-        for (int i = 0; i < 60 * 30 && !done; i++) Engine.Step();
-        Assert.True(done);
+        Assert.NotNull(ResultTests.RunResult(ResultTests.MakeBattle(300, 200, (3, 4, 100))));
         return IOBehaviour.Main.GetBoolean(BooleanOutputType.MissionFinished);
     }
 

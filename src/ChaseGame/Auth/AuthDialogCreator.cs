@@ -14,12 +14,8 @@ namespace ChaseGame.Auth
 
         public static void Create(DialogAuthType type, Transform mainParent, Transform subParent)
         {
-            var go = new GameObject($"AuthDialog_{type}");
-            if (mainParent != null)
-            {
-                go.transform.SetParent(mainParent, false);
-            }
-            AuthDialogComponent = go.AddComponent<AuthDialog>();
+            // The dialog's prefab, with its digit keys.
+            AuthDialogComponent = Object.Instantiate(Resources.Load<AuthDialog>($"AuthDialog_{type}"), mainParent, false);
         }
 
         public static IEnumerator CoWaitSettingAuthDialogComponet()
