@@ -4,6 +4,7 @@ using ChaseGame;
 using ChaseGame.UserData;
 using GameServer;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -174,26 +175,35 @@ public class MatchSelectTests
         Assert.Equal(new object[] { 201 }, other);
     }
 
-    // J10 floor result, the Result scene's tower step: a won solo floor is saved cleared with the solo mark and as the
-    // last challenge, and its reward granted. A co-op clear adds the co-op mark to the solo one; a failed rule fails the
-    // floor.
+    // The result screen of a won tower battle whose floor result (its rule slots, co-op or not) the battle's store leaves.
+    static void PlayFloorResult(IResultSakasamaTower floor)
+    {
+        var info = ResultTests.MakeBattle(300, 200);
+        info.SakasamaResult = floor;
+        Assert.NotNull(ResultTests.RunResult(info));
+    }
+
+    // J10 floor result: a won floor with its rules kept is cleared, saved with the solo mark and as the last
+    // challenge, and its reward granted once; a co-op clear adds the co-op mark; a failed rule fails the floor.
     [Fact]
-    public void TowerResultSavesTheClearedFloorAndItsReward()
+    public void FloorResultSavesClearMarksAndGrantsTheReward()
     {
         ResultTests.EnterCard(GameConstants.Mode.SAKASAMA_TOWER);
+        SceneManager.ReferencedAsset = ResultTests.MasterTable;
         var play = XrpcDataManager.Instance.UserPlay;
-        EnterTower(103);
-        Assert.NotNull(ResultTests.RunResult(ResultTests.MakeBattle(300, 200)));
+        // The seven rule slots as the battle's store leaves them.
+        var kept = new[] { ISakasamaDataStore.RULE_STATUS.WORKING, ISakasamaDataStore.RULE_STATUS.RESULTED }.Concat(Enumerable.Repeat(ISakasamaDataStore.RULE_STATUS.INVALID, 5)).ToArray();
+        PlayFloorResult(new ResultSakasamaTower(103, kept, false));
         Assert.Equal((GameConstants.SakasamaFloorStatus.Single, 103), (play.GetSakasamaFloorStatus(103), play.GetSakasamaLastChallenge()));
         Assert.True(XrpcDataManager.Instance.Check("SHOG00000002"));
         Assert.Equal(3, play.GetSakasamaReachFloorNumber(1));
 
-        var kept = new[] { ISakasamaDataStore.RULE_STATUS.WORKING, ISakasamaDataStore.RULE_STATUS.RESULTED };
-        var coop = new ResultSakasamaTower(103, kept, true);
-        coop.JudgeResult(true);
-        Assert.Equal(GameConstants.SakasamaFloorStatus.SingleMulti, coop.FloorStatus);
-        var failed = new ResultSakasamaTower(103, kept.Append(ISakasamaDataStore.RULE_STATUS.FAILED), false);
-        failed.JudgeResult(true);
+        PlayFloorResult(new ResultSakasamaTower(103, kept, true));
+        Assert.Equal(GameConstants.SakasamaFloorStatus.SingleMulti, play.GetSakasamaFloorStatus(103));
+
+        var failed = new ResultSakasamaTower(102, kept.Skip(1).Prepend(ISakasamaDataStore.RULE_STATUS.FAILED), false);
+        PlayFloorResult(failed);
         Assert.Equal(IResultSakasamaTower.RESULT.FAIL, failed.Result);
+        Assert.Equal((GameConstants.SakasamaFloorStatus.CANCHALLENGE, 102), (play.GetSakasamaFloorStatus(102), play.GetSakasamaLastChallenge()));
     }
 }
