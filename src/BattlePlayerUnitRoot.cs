@@ -85,8 +85,9 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
         var dir = new Vector3(input.GetHorizontal(), 0f, input.GetVertical());
         if (dir.sqrMagnitude > 1f) dir.Normalize();
         if (IsCutScene || unit.TeamMember == null || unit.TeamMember.IsDown) dir = Vector3.zero;
-        // A stunned body stands for its stun time.
+        // A stunned body stands for its stun time; then its character leaves the Stun state.
         if ((gameMainDataStores?.RuleJudgements?.Stun as ServerStunJudgement)?.StunTimeLeft(unit.EntryNumber) > 0f) dir = Vector3.zero;
+        else if (unit.Player.StateBehaviour.CurrentHash == PlayerCharaStateKey.STATE_HASH_STUN) unit.Player.StateBehaviour.ChangeState(PlayerCharaStateKey.STATE_HASH_IDLE);
         unit.Rigidbody.velocity = dir * RunSpeed * (unit.SpeedRate?.Value ?? 1f);
         if (dir != Vector3.zero) unit.Rigidbody.rotation = Quaternion.LookRotation(dir);
     }

@@ -22,6 +22,8 @@ public class BattleTimerStore : IBattleTimerStore
     public void SetSakasamaTimer(int time) => start(time);
     public void ServerDebugInfinit(bool enabled) => infinite = enabled;
     public void ServerDebugSetTimeLeft(int time) => start(time);
+    // The battle is over: the clock holds the time left.
+    public void Stop() => running = false;
 
     private void start(int seconds)
     {

@@ -67,6 +67,7 @@ public class ChasePlayer : IDisposable
     }
 
     public void RequestDown() => request("Down", PlayerCharaStateKey.STATE_HASH_DOWN);
+    public void RequestStun() => request("Stun", PlayerCharaStateKey.STATE_HASH_STUN);
     public void RequestStart() => request("Start", PlayerCharaStateKey.STATE_HASH_IDLE);
     public void RequestReady() => request("Ready", PlayerCharaStateKey.STATE_HASH_IDLE);
     public void RequestGo() => request("Go", PlayerCharaStateKey.STATE_HASH_IDLE);

@@ -25,7 +25,7 @@ public class GameMainDataStores : IGameMainDataStores
         BattleBuffEffectStore = new BattleBuffEffectStore();
         SyncStageObjectAnimatorDataStore = new SyncStageObjectAnimatorDataStore();
         InvincibleTimeStore = new InvincibleTimeStore();
-        PlayerSurviveTimeStore = new PlayerSurviveTimeStore(team);
+        PlayerSurviveTimeStore = new PlayerSurviveTimeStore(team, PhaseStore);
         MissionDataStore = new MissionDataStore();
         RuleJudgements = new RuleJudgements(this);
         setStageStores(null, null);

@@ -1,3 +1,5 @@
 public interface IPlayerItemUseCase
 {
+    void ServerEnterItemBox(IItemBox box);
+    void ServerInputUpdate(IChaseBattleInput input);
 }

@@ -48,11 +48,8 @@ public class ItemDataStore : IItemDataStore
         Array.Clear(effectActive, 0, N);
     }
 
-    public void ResetItemBox()
-    {
-        Array.Clear(openedBoxes, 0, openedBoxes.Length);
-        Array.Clear(boxItemIds, 0, boxItemIds.Length);
-    }
+    // Every box closes again with the item it was filled with.
+    public void ResetItemBox() => Array.Clear(openedBoxes, 0, openedBoxes.Length);
 
     // Fills every box with an item drawn by rate from the stage lineup, or from items 1..count without a lineup.
     public void SetGameStartItemList(int count)

@@ -332,6 +332,7 @@ public class NetworkingSyncPlayerCharacterDataAccess : MonoBehaviour, IDataAcces
 			{
 				gameMainDataStores.ShutterStore.OnServerInputUpdate(entryNumber, newInput);
 				gameMainDataStores.SkillDataStore.OnServerInputUpdate(entryNumber, newInput);
+				battlePlayerUnitRoot.BattlePlayerUnits[entryNumber].PlayerItem?.ServerInputUpdate(newInput);
 			}
 		}
 	}

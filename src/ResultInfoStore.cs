@@ -73,6 +73,9 @@ public class ResultInfoStore : IResultInfoStore
             var p = resultInfo.Players[i];
             p.Name = data.Name; p.CharacterId = data.CharaId; p.IsCom = !data.IsHuman; p.MatchingRank = data.MatchingRank;
             p.MatchingPower = data.Power; p.TitleId = data.TitleId; p.IsBurst = data.IsBurst;
+            // The runner's longest time up and the distance run, as the battle measures them.
+            p.MaxSurviveTime = (stores.PlayerSurviveTimeStore as PlayerSurviveTimeStore)?.MaxSurviveTime[i] ?? 0f;
+            p.RunDistance = stores.BattlePlayerUnitRoot?.BattlePlayerUnit(i).RunDistance?.Distance ?? 0;
         }
     }
 

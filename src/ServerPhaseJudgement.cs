@@ -35,6 +35,7 @@ public class ServerPhaseJudgement : IGameMainPhaseJudge
     public void BattleIsOvered()
     {
         IsOverBattle = true;
+        (stores.BattleTimerStore as BattleTimerStore)?.Stop();
         (stores.ResultInfoStore as ResultInfoStore)?.PreFixResult();
     }
 }

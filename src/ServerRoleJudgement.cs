@@ -1,7 +1,7 @@
 using System;
 
 // When the runners' downs are used up, the roles are ready to change (in overtime the last down ends the battle instead);
-// the change runs from ChangeStarted to ChangeCompleted.
+// the change runs from ChangeStarted to ChangeCompleted (the game master counts it when the RoleChange phase starts).
 public class ServerRoleJudgement : IRoleJudgement
 {
     private readonly IGameMainDataStores stores;
@@ -24,9 +24,5 @@ public class ServerRoleJudgement : IRoleJudgement
 
     public void ChangeStarted() => changing = true;
 
-    public void ChangeCompleted()
-    {
-        changing = false;
-        stores.ResultInfoStore.RoleChangeCount++;
-    }
+    public void ChangeCompleted() => changing = false;
 }

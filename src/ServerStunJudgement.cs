@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// A stun stops a player for a time, takes key power from a runner (sakasama rules can change how much) and cancels its charging.
+// A stun stops a player for a time in its character's Stun state, takes key power from a runner (sakasama rules can change how
+// much) and cancels its charging.
 public class ServerStunJudgement : IStunJudgement
 {
     public const int StunKeyReduce = 100;
@@ -15,6 +16,7 @@ public class ServerStunJudgement : IStunJudgement
     public void Stun(int actEntryNumber, int targetEntryNumber, float time)
     {
         stunTime[targetEntryNumber] = Time.time + time;
+        stores.BattlePlayerUnitRoot?.BattlePlayerUnit(targetEntryNumber).Player?.RequestStun();
         var key = stores.PlayerKeyPowerStore as PlayerKeyPowerStore;
         key?.ServerAddKeyPower(targetEntryNumber, -StunKeyReduce * reduceRates[targetEntryNumber] / 100);
         stores.RuleJudgements.PlayerKeyPowerRuleJudgement?.TryCancel(targetEntryNumber);

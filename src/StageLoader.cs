@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
-// Loads one battle stage at a time; the stage art itself is a blank root named after the stage.
+// Loads one battle stage at a time: the stage's scene, whose root is named after the stage (its art is blank); its
+// gameplay objects (charge points, check points, escape gate, item boxes, the skills' and items' pools) are the scene's
+// content (Data/Scenes/<stage>.json).
 public class StageLoader
 {
     private static StageLoader instance;
@@ -21,7 +25,12 @@ public class StageLoader
     {
         Unload();
         StageName = stageName;
-        stageRoot = new GameObject(stageName);
+        SceneManager.LoadSceneAsync(stageName, LoadSceneMode.Additive).completed += _ => loaded(stageName, onLoaded);
+    }
+
+    private void loaded(string stageName, Action onLoaded)
+    {
+        stageRoot = SceneManager.GetSceneByName(stageName).GetRootGameObjects().FirstOrDefault() ?? new GameObject(stageName);
         // The stage's group of respawn points, which the networking stage looks up by name: three for each role, the chasers'
         // across the stage from the runners'.
         var points = new GameObject("RespawnPoints");
@@ -49,6 +58,7 @@ public class StageLoader
     public void Unload()
     {
         if (stageRoot != null) UnityEngine.Object.Destroy(stageRoot);
+        if (StageName != null) SceneManager.UnloadSceneAsync(StageName);
         stageRoot = null;
         StageName = null;
     }

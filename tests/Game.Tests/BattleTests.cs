@@ -12,56 +12,18 @@ public partial class BattleTests
 {
     public BattleTests() => Engine.Reset();
 
-    // The networking scene as its scene file wires it: one event hub shared by the game master,
-    // the character sync and the battle. The test then plays the lobby's part through the game
-    // master's own calls, and the sub-phase animator's part through GameSubPhaseController.StateEntered.
+    // The networking sub-scene as UJKGameRoot adds it (wired by its scene line) and what the tests read of it.
     sealed class Match
     {
         public NetworkingEventHub Hub;
         public NetworkingModulesDataAccess NetDA;
         public NetworkingModulesUseCase NetUseCase;
-        public GameMasterDataAccess GmDA;
-        public GameSubPhaseController SubPhase;
-        public NetworkingGameMaster GameMaster;
-        public NetworkingGameMasterController GmController;
         public NetworkingStage Stage;
-        public GameMainDataStores Stores;
-        public IInputNetworkingGameMaster GameMasterUseCase => GmController.UseCase;
+        public IGameMainDataStores Stores;
+        public IInputNetworkingGameMaster GameMasterUseCase => Hub.GameMasterController.UseCase;
+        public IBattlePlayerUnit[] Units => Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
+        public IBattlePlayerUnit Me => Units[0];
     }
-
-    static void Set(object o, string name, object value) =>
-        o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-
-    // The sub-phase animator controller's transitions: a parameter set by the game enters the next phase's state.
-    static readonly (GameSubPhaseController.Parameters, GameMainPhaseDefine.Phase)[] Transitions =
-    {
-        (GameSubPhaseController.Parameters.leaveMatchMake, GameMainPhaseDefine.Phase.ExEntry),
-        (GameSubPhaseController.Parameters.enterEntryDemo, GameMainPhaseDefine.Phase.ExEntryEntry),
-        (GameSubPhaseController.Parameters.leaveEntryDemo, GameMainPhaseDefine.Phase.EntryDemoExit),
-        (GameSubPhaseController.Parameters.enterReady, GameMainPhaseDefine.Phase.Normal),
-        (GameSubPhaseController.Parameters.RoleChangeIsStartTrigger, GameMainPhaseDefine.Phase.BattleRoleChangeEnter),
-        (GameSubPhaseController.Parameters.leaveRoleChangeEnter, GameMainPhaseDefine.Phase.BattleRoleChanging),
-        (GameSubPhaseController.Parameters.leaveRoleChanging, GameMainPhaseDefine.Phase.BattleRoleChangeExit),
-        (GameSubPhaseController.Parameters.leaveRoleChange, GameMainPhaseDefine.Phase.Normal),
-        (GameSubPhaseController.Parameters.OverTime, GameMainPhaseDefine.Phase.BattleOverTime),
-        (GameSubPhaseController.Parameters.leaveOverTimeFinish, GameMainPhaseDefine.Phase.OverTimeFinished),
-        (GameSubPhaseController.Parameters.SuddenDeath, GameMainPhaseDefine.Phase.BattleSuddenDeath),
-        (GameSubPhaseController.Parameters.BattleIsOver, GameMainPhaseDefine.Phase.GameEnd),
-        (GameSubPhaseController.Parameters.BattleResult, GameMainPhaseDefine.Phase.ExBattleResult),
-    };
-
-    static void StepSubPhases(GameSubPhaseController sub)
-    {
-        var anim = sub.GetComponent<Animator>();
-        foreach (var (param, phase) in Transitions)
-            if (anim.GetBool(param.ToString()))
-            {
-                anim.SetBool(param.ToString(), false);
-                sub.StateEntered(phase, (int)phase + 1);
-            }
-    }
-
-    static Match current;
 
     // Steps the frame loop until done, at about eight times real time: the battle also waits on real-time delays.
     static void RunUntil(Func<bool> done, int maxFrames, bool paced = true)
@@ -69,272 +31,218 @@ public partial class BattleTests
         for (int i = 0; i < maxFrames && !done(); i++)
         {
             Engine.Step();
-            if (current != null) StepSubPhases(current.SubPhase);
             if (paced) System.Threading.Thread.Sleep(2);
         }
     }
 
-    static Match StartMatch(NetworkingModulesDataAccess.Mode mode)
+    static Match LoadNetworking()
     {
-        var m = current = new Match();
-        var go = new GameObject("NetworkingMLAPI");
-        go.SetActive(false);
-        m.Hub = go.AddComponent<NetworkingEventHub>();
-        m.NetDA = go.AddComponent<NetworkingModulesDataAccess>();
-        m.GmDA = go.AddComponent<GameMasterDataAccess>();
-        m.SubPhase = go.AddComponent<GameSubPhaseController>();
-        var anim = go.AddComponent<Animator>();
-        var syncDA = go.AddComponent<NetworkingSyncPlayerCharacterDataAccess>();
-        var syncRoot = go.AddComponent<SyncPlayerCharacterRoot>();
-        m.GmController = go.AddComponent<NetworkingGameMasterController>();
-        m.GameMaster = go.AddComponent<NetworkingGameMaster>();
-        m.Stage = go.AddComponent<NetworkingStage>();
-        Set(m.Hub, "FNetworkingModulesDataAccess", m.NetDA);
-        Set(m.Hub, "FGameMasterController", m.GmController);
-        Set(m.Hub, "FGameMasterDataAccess", m.GmDA);
-        Set(m.Hub, "FGameSubPhaseController", m.SubPhase);
-        Set(m.Hub, "FNetworkingSyncPlayerCharacterDataAccess", syncDA);
-        Set(m.SubPhase, "FGameSubPhase", anim);
-        Set(m.GmDA, "FGameSubPhaseController", m.SubPhase);
-        Set(m.GmDA, "BattleSceneName", "BattleMlapi");
-        Set(m.GmDA, "MatchMakeSceneName", "");
-        Set(m.GameMaster, "FEventHub", m.Hub);
-        Set(m.GameMaster, "FController", m.GmController);
-        Set(syncRoot, "FDataAccess", syncDA);
-        Set(syncRoot, "FController", go.AddComponent<NetworkingSyncPlayerCharacterController>());
-        Set(syncRoot, "FPresenter", go.AddComponent<NetworkingSyncPlayerCharacterPresenter>());
-        var cam = new GameObject("FollowCamera");
-        cam.SetActive(false);
-        var follow = cam.AddComponent<FollowCamera>();
-        Set(follow, "FEventHub", m.Hub);
-        Set(follow, "FMainCamera", cam.AddComponent<CameraHVBase>());
-        go.SetActive(true);
-        cam.SetActive(true);
-
-        m.Stores = new GameMainDataStores();
-        syncRoot.ActionStart(m.Hub, m.Stores);
-        m.NetUseCase = new NetworkingModulesUseCase(m.Hub.NetworkingModulesPresenterEventHub, m.NetDA);
-        go.AddComponent<NetworkingModulesControler>().SetUseCase(m.Hub.NetworkingModulesControlEventHub, m.NetUseCase);
-        m.GameMaster.ActionStart(m.NetUseCase, m.NetDA, m.Hub.NetworkingModulesPresenterEventHub, m.Stores);
-        m.NetUseCase.Start(mode, mode == NetworkingModulesDataAccess.Mode.Client ? NetworkingsCommandLineArgs.ServerAddress : null);
-        return m;
+        MasterDataManager.LoadMasterData();
+        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60);
+        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
+        return new Match { Hub = hub, NetDA = hub.NetworkingModulesDataAccess, Stage = UnityEngine.Object.FindObjectOfType<NetworkingStage>(),
+            Stores = hub.GameMasterDataAccessEventHub.GameMainDataStores };
     }
 
-    // Skill pools a test adds to the next stage's content.
-    static Action stageSkills;
-
-    // The stage scene's content the battle reads beyond what the stage loader and the battle scene give: the CPU manager,
-    // the item and skill pools, the escape button.
-    static void BuildStage()
+    // A single play as UJKGameRoot starts it: the card player (entry 0, team A) with the character it chose in customize
+    // and five CPUs; on the lobby's ready screen the player touches the ready (team A chases first) or the runner's ready
+    // (team A runs first); the battle then runs to its Go on the project's stage.
+    static Match StartBattle(int chara = 1, bool runFirst = false, Action<Match> atLobby = null)
     {
-        stageSkills?.Invoke();
-        stageSkills = null;
-        var agent = new GameObject("CpuAgent");
-        agent.AddComponent<UnityEngine.AI.NavMeshAgent>();
-        Set(new GameObject("CpuManager").AddComponent<CpuManager>(), "cpuAgentPrefabs", agent.AddComponent<CpuNavMeshAgent>());
-        BuildItemObjects();
-        BuildPineBombs();
-        BuildTsubakiInvide();
-        BuildLandMines();
-        var gate = new GameObject("EscapeButton");
-        gate.transform.position = new Vector3(40, 0, 40);
-        gate.AddComponent<BoxCollider>().isTrigger = true;
-        gate.AddComponent<EscapeButton>();
-    }
-
-    static MatchingMlapiEntityDefines.NetCommandPlayerCustomData PlayerData(int i, bool human) => new MatchingMlapiEntityDefines.NetCommandPlayerCustomData
-    {
-        GroupId = human ? "p" : "COM", CharaId = 1 + i, Name = $"P{i}", IsHuman = human,
-        USkillId = 1, CSkillId = 2, USkillLevel = 1, CSkillLevel = 1, Customize = new CharacterModelCustomize(),
-        ChaserChatIds = new int[8], GetterChatIds = new int[8],
-        MatchingRank = (GameConstants.MatchingRank)new[] { 0, 5, 0, 14, 0, 14 }[i], ComId = (ushort)(i == 5 ? 1 : 0),
-    };
-
-    // Sets a prefab's fields before it wakes, as its prefab file would have.
-    static T Prefab<T>(string name, params (string field, Component value)[] fields) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        var c = go.AddComponent<T>();
-        foreach (var (field, value) in fields)
-        {
-            value.transform.SetParent(go.transform, false);
-            Set(c, field, value);
-        }
-        go.SetActive(true);
-        return c;
-    }
-
-    static T Part<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
-
-    // The stage's item objects: one manager each for the smoke balls and the walls under the sync object.
-    static void BuildItemObjects()
-    {
-        var wall = Prefab<ItemWallObject>("ItemWall", ("hitCollider", Part<BoxCollider>("hit")), ("destrucibleCollider", Part<BoxCollider>("destructible")));
-        var smoke = Prefab<ItemSmokeObject>("ItemSmoke", ("bootParticle", Part<ParticleSystem>("boot")), ("smokeParticle1", Part<ParticleSystem>("smoke1")),
-            ("smokeParticle2", Part<ParticleSystem>("smoke2")), ("colliderForCpu", Part<BoxCollider>("cpu")));
-        var sync = new GameObject("SyncBattleItemObject").AddComponent<SyncBattleItemObject>();
-        var walls = new GameObject("Walls").AddComponent<ItemWallObjectManager>();
-        Set(walls, "itemWallPrefab", wall);
-        walls.transform.SetParent(sync.transform, false);
-        var smokes = new GameObject("Smokes").AddComponent<ItemSmokeObjectManager>();
-        Set(smokes, "itemSmokePrefab", smoke);
-        smokes.transform.SetParent(sync.transform, false);
-    }
-
-    // The pine bomb skill's pool: bombs tagged "Bomb" and blasts whose trigger reaches 3.5 m around them.
-    static void BuildPineBombs()
-    {
-        var bomb = Prefab<PineBomb>("PineBomb");
-        bomb.gameObject.tag = "Bomb";
-        bomb.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        var sphere = Part<BoxCollider>("sphereCol");
-        sphere.isTrigger = true;
-        sphere.size = Vector3.one * 7f;
-        var blast = Prefab<PineBombBlast>("PineBombBlast", ("effect", Part<ParticleSystem>("effect")));
-        sphere.transform.SetParent(blast.transform, false);
-        Set(blast, "sphereCol", sphere.gameObject);
-        blast.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-        bomb.gameObject.SetActive(false);
-        sphere.gameObject.SetActive(false);
-        var store = new GameObject("PineBombDataStore");
-        store.SetActive(false);
-        var ds = store.AddComponent<PineBombDataStore>();
-        Set(ds, "PineBomb", bomb);
-        Set(ds, "PineBombBlast", blast);
-        store.SetActive(true);
-    }
-
-    // Tsubaki's invide pool: an omen, then a 3 m hit area, on a kinematic body.
-    static void BuildTsubakiInvide()
-    {
-        var hit = Part<BoxCollider>("ColObj");
-        hit.isTrigger = true;
-        hit.size = Vector3.one * 3f;
-        var area = Prefab<TsubakiInvide>("TsubakiInvide", ("ColObj", hit), ("CpuControl", Part<BoxCollider>("CpuControl")), ("actParticle", Part<ParticleSystem>("act")));
-        var omen = new GameObject("Omen");
-        omen.transform.SetParent(area.transform, false);
-        Set(area, "OmenObj", omen);
-        area.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-        var store = new GameObject("TsubakiInvideDataStore").AddComponent<TsubakiInvideDataStore>();
-        Set(store, "tsubakiInvidePrefab", area);
-    }
-
-    // The watermelon land mines: a mine whose breakable part is armed once nobody stands on it, and a 3 m blast.
-    static void BuildLandMines()
-    {
-        var attackable = Part<WaterMelonAttackableCollider>("attackable");
-        attackable.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        var body = Part<BoxCollider>("objCol");
-        var mine = Prefab<WaterMelonLandMine>("LandMine", ("attackableCol", attackable), ("objCol", body));
-        mine.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        mine.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-        var hit = Part<BoxCollider>("ColObj");
-        hit.isTrigger = true;
-        hit.size = Vector3.one * 6f;
-        var blast = Prefab<WaterMelonLandMineBlast>("LandMineBlast", ("ColObj", hit), ("actParticle", Part<ParticleSystem>("act")));
-        blast.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-        hit.gameObject.SetActive(false);
-        mine.gameObject.SetActive(false);
-        var store = new GameObject("WaterMelonLandMineDataStore");
-        store.SetActive(false);
-        var ds = store.AddComponent<WaterMelonLandMineDataStore>();
-        Set(ds, "waterMelonLandMinePrefab", mine);
-        Set(ds, "waterMelonLandMineBlastPrefab", blast);
-        store.SetActive(true);
-    }
-
-    // What the lobby hands the game master: each player's data, teams, roles, the client's entry, the stage, then CPUs.
-    static void Lobby(Match m, int[] humans, GameConstants.Role clientTeamRole)
-    {
-        var gm = m.GameMasterUseCase;
-        for (int i = 0; i < GameConstants.MaxPlayerNum; i++)
-        {
-            gm.SetPlayerCustomize(i, PlayerData(i, humans.Contains(i)));
-            gm.ServerSetTeam(i, i % 2 == 0 ? BattleTeamDefs.EntryTeam.TeamA : BattleTeamDefs.EntryTeam.TeamB);
-        }
-        gm.ClientPlayerEntryNumber(0);
-        var otherRole = clientTeamRole == GameConstants.Role.Oni ? GameConstants.Role.Hito : GameConstants.Role.Oni;
-        gm.ServerSetTeamRole(clientTeamRole, otherRole);
-        gm.MatchMakeFix(1, "Shibuya01", 1, clientTeamRole, otherRole);
-        gm.SetStage(m.Stage, new List<UJKNET.UjkXrpcModuleTypes.SystemGameConfigBattleItemData.Data>());
-        RunUntil(() => m.Stores.BattlePlayerUnitRoot != null, 600, paced: false);
-        Engine.Run(10);
-        for (int i = 0; i < GameConstants.MaxPlayerNum; i++) gm.SetPlayerCustomize(i, PlayerData(i, humans.Contains(i)));
-        RunUntil(() => m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits.All(u => u.Player != null), 600, paced: false);
-        for (int i = 0; i < GameConstants.MaxPlayerNum; i++) if (!humans.Contains(i)) gm.ServerCreateComPlayer(i);
-    }
-
-    // Loads the stage, plays the lobby's part, leaves the match making and steps until the battle reaches its Go.
-    static Match StartBattle(Action<Match> beforeBattle = null) => StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, beforeBattle);
-
-    static Match StartBattle(NetworkingModulesDataAccess.Mode mode, int[] humans, Action<Match> beforeBattle = null,
-        GameConstants.Role clientTeamRole = GameConstants.Role.Oni)
-    {
-        var m = StartMatch(mode);
-        foreach (var h in humans.Where(h => h != 0))
-        {
-            m.NetDA.Connect(h);
-            m.Hub.NetworkingModulesPresenterEventHub.OnClientConnected?.Invoke((ulong)h, h);
-        }
-        BuildStage();
-        Engine.Run(2);
-        m.Stage.LoadStage("Shibuya01");
-        RunUntil(() => m.Stage.IsLoaded, 600, paced: false);
-        Lobby(m, humans, clientTeamRole);
-        beforeBattle?.Invoke(m);
-        m.SubPhase.SetParameter(GameSubPhaseController.Parameters.leaveMatchMake);
+        MasterDataManager.LoadMasterData();
+        ResultTests.EnterCard(GameConstants.Mode.Zenkoku);
+        ChaseGame.UserData.XrpcDataManager.Instance.UserCustomize.SetSelectCharacterID(chara);
+        ModeSelectScene.isLocalMatch = false;
+        MatchingMLAPI.MenuIsHost = false;
+        var m = LoadNetworking();
+        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
+        Func<MatchMakeReadyPresenter> ready = UnityEngine.Object.FindObjectOfType<MatchMakeReadyPresenter>;
+        RunUntil(() => ready() != null && ready().transform.Find("FCanvas").GetComponent<Canvas>().enabled, 600);
+        atLobby?.Invoke(m);
+        ready().transform.Find(runFirst ? "FOniReady" : "FNormalReady").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
         return m;
     }
 
-    // J13: a single play (a card player, five CPUs) in the networking sub-scene as UJKGameRoot adds it: the lobby fixes the
-    // match, the game master loads BattleMlapi, the sub-phase animator runs its start sequence to Go and, the client's team
-    // ahead when time runs out, to a fixed result with a winner handed on as UJKGameRoot waits for it, the win ending played
-    // and the battle scene unloaded.
+    static MatchingMlapiEntityDefines.NetCommandPlayerCustomData PlayerData(int i, bool human, int skill) => new MatchingMlapiEntityDefines.NetCommandPlayerCustomData
+    {
+        GroupId = human ? "p" : "COM", CharaId = 1 + i, Name = $"P{i}", IsHuman = human,
+        USkillId = i == 0 ? skill : 1, CSkillId = 2, USkillLevel = 1, CSkillLevel = 1, Customize = new CharacterModelCustomize(),
+        ChaserChatIds = new int[8], GetterChatIds = new int[8],
+        MatchingRank = (GameConstants.MatchingRank)new[] { 0, 5, 0, 14, 0, 14 }[i], ComId = (ushort)(i == 5 ? 1 : 0),
+    };
+
+    // A match whose lobby's part the test plays through the game master's own calls, as the lobby root plays it: the
+    // networking modules started in the given mode, the stage loaded, each seat's player data (the humans given, with no
+    // input but the client's cabinet; CPUs elsewhere; entry 0 with the given unique skill), teams A and B alternating with
+    // team A in the given role, the client at entry 0; the match is left and the battle runs to its Go.
+    static Match StartMatch(NetworkingModulesDataAccess.Mode mode, int[] humans, int skill = 1, GameConstants.Role teamARole = GameConstants.Role.Oni,
+        Action<Match> beforeBattle = null)
+    {
+        var m = LoadNetworking();
+        m.NetUseCase = UnityEngine.Object.FindObjectOfType<NetworkingModulesControler>().UseCase;
+        m.NetUseCase.Start(mode, mode == NetworkingModulesDataAccess.Mode.Single ? null : NetworkingsCommandLineArgs.ServerAddress);
+        if (mode == NetworkingModulesDataAccess.Mode.Client) return m;
+        foreach (var h in humans.Where(h => h != 0 && mode == NetworkingModulesDataAccess.Mode.Host))
+        {
+            m.NetDA.Connect(h);
+            m.Hub.NetworkingModulesPresenterEventHub.OnClientConnected?.Invoke((ulong)h, h);
+        }
+        m.Hub.GameSubPhaseController.SetParameter(GameSubPhaseController.Parameters.MatchMakeStartTrigger);
+        Lobby(m, humans, teamARole, skill);
+        beforeBattle?.Invoke(m);
+        m.Hub.GameSubPhaseController.SetParameter(GameSubPhaseController.Parameters.leaveMatchMake);
+        RunUntil(() => m.Stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
+        return m;
+    }
+
+    static void Lobby(Match m, int[] humans, GameConstants.Role teamARole, int skill = 1)
+    {
+        m.Stage.LoadStage("GameStageShibuya01");
+        RunUntil(() => m.Stage.IsLoaded, 600, paced: false);
+        var gm = m.GameMasterUseCase;
+        for (int i = 0; i < GameConstants.MaxPlayerNum; i++)
+        {
+            gm.SetPlayerCustomize(i, PlayerData(i, humans.Contains(i), skill));
+            gm.ServerSetTeam(i, i % 2 == 0 ? BattleTeamDefs.EntryTeam.TeamA : BattleTeamDefs.EntryTeam.TeamB);
+        }
+        gm.ClientPlayerEntryNumber(0);
+        var otherRole = teamARole == GameConstants.Role.Oni ? GameConstants.Role.Hito : GameConstants.Role.Oni;
+        gm.ServerSetTeamRole(teamARole, otherRole);
+        gm.MatchMakeFix(1, "Shibuya01", 1, teamARole, otherRole);
+        gm.SetStage(m.Stage, new List<UJKNET.UjkXrpcModuleTypes.SystemGameConfigBattleItemData.Data>());
+        RunUntil(() => m.Stores.BattlePlayerUnitRoot != null, 600, paced: false);
+        Engine.Run(10);
+        for (int i = 0; i < GameConstants.MaxPlayerNum; i++) gm.SetPlayerCustomize(i, PlayerData(i, humans.Contains(i), skill));
+        RunUntil(() => m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits.All(u => u.Player != null), 600, paced: false);
+        for (int i = 0; i < GameConstants.MaxPlayerNum; i++) if (!humans.Contains(i)) gm.ServerCreateComPlayer(i);
+    }
+
+    // A battle of six human seats where only the client's cabinet moves a unit: the client (entry 0, a chaser) holds the
+    // given skill; once its gauge is full it stands `ahead` units before the runner of entry 1 (at its start), facing it.
+    static Match StartSkillBattle(int skill, float ahead)
+    {
+        var m = StartMatch(NetworkingModulesDataAccess.Mode.Single, Enumerable.Range(0, 6).ToArray(), skill);
+        var at = m.Units[1].Rigidbody.position;
+        SteerTo(m, () => at - Vector3.forward * ahead, 0.02f, 60 * 20);
+        Face(Vector3.forward);
+        WaitForFullGauge(m);
+        return m;
+    }
+
+    // The clock runs for a full charge of a skill gauge.
+    static void WaitForFullGauge(Match m)
+    {
+        int start = m.Stores.BattleTimerStore.TimeLeft;
+        RunUntil(() => m.Stores.BattleTimerStore.TimeLeft < start - SkillDataStore.GaugeMax / SkillDataStore.ChargePerSecond, 60 * 30, paced: false);
+    }
+
+    // A touch of the stick turns the unit that way.
+    static void Face(Vector3 d)
+    {
+        Stick(d.normalized * 0.1f);
+        Engine.Run(3);
+        Stick(Vector3.zero);
+        Engine.Run(3);
+    }
+
+    // The cabinet's stick: toward a direction on the ground (full tilt for a longer one), or let go.
+    static void Stick(Vector3 d) => IOBehaviour.Main.SetInput(Vector2InputType.Move, d.sqrMagnitude <= 1f ? new Vector2(d.x, d.z) : new Vector2(d.x, d.z) / new Vector3(d.x, 0, d.z).magnitude);
+
+    static void Press(BooleanInputType button)
+    {
+        IOBehaviour.Main.SetInput(button, true);
+        Engine.Step();
+        IOBehaviour.Main.SetInput(button, false);
+    }
+
+    // Steers the client's unit toward a point, dashing as its gauge allows, until it is within reach (or the frame limit).
+    static void SteerTo(Match m, Func<Vector3> goal, float reach, int maxFrames)
+    {
+        int frame = 0;
+        RunUntil(() =>
+        {
+            var d = goal() - m.Me.Rigidbody.position;
+            d.y = 0f;
+            bool there = d.magnitude <= reach;
+            Stick(there ? Vector3.zero : d);
+            IOBehaviour.Main.SetInput(BooleanInputType.BoostButton, !there && frame++ % 30 == 0);
+            return there;
+        }, maxFrames, paced: false);
+        Stick(Vector3.zero);
+        IOBehaviour.Main.SetInput(BooleanInputType.BoostButton, false);
+    }
+
+    static IBattlePlayerUnit Nearest(Match m, bool enemy) => m.Units.Where(u => u != m.Me && !u.TeamMember.IsDown && (u.TeamMember.Team != m.Me.TeamMember.Team) == enemy)
+        .OrderBy(u => (u.Rigidbody.position - m.Me.Rigidbody.position).sqrMagnitude).First();
+
+    // The client's chaser runs down the nearest runners with the stick and dash until the runners' downs are used up; while
+    // it may not down one, it keeps four units behind.
+    static void Hunt(Match m, int maxFrames, Func<bool> mayDown = null)
+    {
+        int frame = 0;
+        RunUntil(() =>
+        {
+            if (m.Stores.BattleTeamStore.DownRemain == 0 || m.Stores.RuleJudgements.Phase.IsOverBattle) return true;
+            var d = Nearest(m, true).Rigidbody.position - m.Me.Rigidbody.position;
+            bool down = mayDown?.Invoke() ?? true;
+            Stick(down || d.magnitude > 4f ? d : -d);
+            IOBehaviour.Main.SetInput(BooleanInputType.BoostButton, down && frame++ % 30 == 0);
+            return false;
+        }, maxFrames, paced: false);
+        Stick(Vector3.zero);
+    }
+
+    static Transform Point(Match m, ChargePoint.ChargeSpeed speed) =>
+        m.Stage.ChargePoints.Select(p => p.Transform).First(t => t.GetComponent<ChargePoint>().Speed == new[] { 0.05f, 0.1f, 0.2f }[(int)speed]);
+
+    // J13: a single play in the networking sub-scene as UJKGameRoot adds it, on cabinet inputs alone: the client's runner
+    // steers onto the stage's fast charge point under a signboard (hidden from the CPU chasers) and raises its team's key;
+    // the full key opens the escape gate, the runner reaches it and escapes: the battle ends with its team the winner, the
+    // win ending played, the result handed on as UJKGameRoot waits for it and the battle scene unloaded; no exception.
     [Fact]
     public void SingleBattleRunsToResultWithWinner()
     {
-        current = null;
-        MasterDataManager.LoadMasterData();
-        ResultTests.EnterCard(GameConstants.Mode.Zenkoku);
-        ModeSelectScene.isLocalMatch = false;
-        MatchingMLAPI.MenuIsHost = false;
-        SceneLoader.LoadSceneAsync("NetworkingMLAPI", LoadSceneMode.Additive);
-        RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>() != null, 60);
-        var hub = UnityEngine.Object.FindObjectOfType<NetworkingEventHub>();
-        var stores = hub.GameMasterDataAccessEventHub.GameMainDataStores;
-        IResultInfo result = null;
-        bool ended = false;
-        hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
-        hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
-        UnityEngine.Object.FindObjectOfType<SelectMatchMakeModePresenter>().SelectSinglePlay();
-        RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Lobby, 600);
-        UnityEngine.Object.FindObjectOfType<MatchingMLAPIController>().SendFinishMatching();
-        RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 60 * 200, paced: false);
+        var errors = new System.IO.StringWriter();
+        var stderr = Console.Error;
+        Console.SetError(errors);
+        try
+        {
+            var m = StartBattle(runFirst: true);
+            IResultInfo result = null;
+            bool ended = false;
+            m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
+            m.Hub.GameMasterPresenterEventHub.OnGameMasterEnd += () => ended = true;
+            Assert.Contains("BattleMlapi", LoadedScenes());
+            Assert.Equal(5, m.Units.Count(u => u.IsCpu));
+            Assert.Equal(GameConstants.Role.Hito, m.Me.TeamMember.Role);
+            var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
+            var keys = m.Stores.MasterKeyStore;
+            var gate = m.Stage.EscapeButton;
+            var point = Point(m, ChargePoint.ChargeSpeed.Fast);
 
-        Assert.Contains("BattleMlapi", LoadedScenes());
-        Assert.Equal(GameMainPhaseDefine.Phase.Normal, stores.PhaseStore.Phase);
-        Assert.True(stores.BattleTimerStore.TimeLeft > 170);
-        Assert.Equal(0, stores.BattleTeamStore.ClientPlayerEntryNumber);
-        Assert.Equal(5, stores.BattlePlayerUnitRoot.BattlePlayerUnits.Count(u => u.IsCpu));
-        var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
-        Assert.Equal(stores.BattleTimerStore.TimeLeft, hud.TimeLeft);
+            SteerTo(m, () => point.position, 0.1f, 60 * 20);
+            RunUntil(() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA) > 0, 60);
+            Assert.True(m.Stores.PlayerKeyPowerStore.IsCharging(0));
+            Assert.False(((EscapeButton)gate).IsEnable);
+            RunUntil(() => keys.IsFull(BattleTeamDefs.EntryTeam.TeamA), 60 * 60, paced: false);
+            Assert.True(((EscapeButton)gate).IsEnable);
+            Assert.False(m.Me.TeamMember.IsDown);
+            SteerTo(m, () => gate.Transform.position, 0.5f, 60 * 20);
+            RunUntil(() => ended, 60 * 30);
 
-        var team = stores.BattleTeamStore.Member(0).Team;
-        hub.GameMasterController.UseCase.OnServerDebugScore(team == BattleTeamDefs.EntryTeam.TeamA ? 600 : 300, team == BattleTeamDefs.EntryTeam.TeamA ? 300 : 600);
-        hub.GameMasterController.UseCase.OnServerDebugBattleIsOver();
-        RunUntil(() => ended, 60 * 30);
-
-        Assert.True(ended);
-        Assert.NotNull(result);
-        Assert.False(result.IsDraw);
-        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(team == BattleTeamDefs.EntryTeam.TeamA ? GameConstants.Team.A : GameConstants.Team.B));
-        Assert.Equal(GameConstants.WINTYPE.WIN, hud.EndWinType);
-        Assert.Equal(GameConstants.SETTLETYPE.TIMEUP, hud.EndSettleType);
-        Engine.Run(5);
-        Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, stores.PhaseStore.Phase);
-        Assert.DoesNotContain("BattleMlapi", LoadedScenes());
+            Assert.Equal(0, ((EscapeButtonStore)m.Stores.EscapeButtonStore).ServerGetFirstEscapeEntryNumber());
+            Assert.True(ended);
+            Assert.False(result.IsDraw);
+            Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+            Assert.Equal(GameConstants.WINTYPE.WIN, hud.EndWinType);
+            Engine.Run(5);
+            Assert.Equal(GameMainPhaseDefine.Phase.ExBattleResult, m.Stores.PhaseStore.Phase);
+            Assert.DoesNotContain("BattleMlapi", LoadedScenes());
+        }
+        finally { Console.SetError(stderr); }
+        Assert.Equal("", errors.ToString());
     }
 
     // J16: a tower floor's rules attach at the battle start: rule 4 adds rate x 1000 to the opponents' key on each
@@ -342,11 +250,10 @@ public partial class BattleTests
     [Fact]
     public void TowerRulesChangeKeyPerTickAndReportStatus()
     {
-        var m = StartBattle(x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(
+        var m = StartBattle(atLobby: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(
             new[] { (4, 0.05f), (2, 0.4f) }, 1, 1, null));
         var keys = m.Stores.MasterKeyStore;
         var sakasama = m.Stores.SakasamaDataStore;
-        Assert.Equal(GameMainPhaseDefine.Phase.Normal, m.Stores.PhaseStore.Phase);
         int own = keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
         int time = m.Stores.BattleTimerStore.TimeLeft, enemy = keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB);
         Assert.Equal((180 - time) * 50, enemy);
@@ -361,95 +268,184 @@ public partial class BattleTests
         Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, sakasama.GetRuleStatus(0));
     }
 
-    // Role change: the runners' last down readies the change; the sub-phases run through the shutter, the roles swap,
-    // downs reset, every unit is back at a start point of its new role, and the battle goes on in Normal.
+    // Role change: the client's chaser runs down the three runners with the stick and dash; the runners' last down readies
+    // the change, the sub-phases run through the shutter, the roles swap, downs reset, every unit is back at a start point of
+    // its new role and the battle goes on in Normal. The result info counts the change once, the downs and kills, the
+    // assists of the chasers near a down, the chain of downs, each runner's survive time and each player's run distance.
     [Fact]
     public void RunnersDownedSwapRolesAndRespawn()
     {
         var m = StartBattle();
         var team = m.Stores.BattleTeamStore;
-        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
         Assert.Equal(GameConstants.Role.Oni, team.Member(0).Role);
         Assert.Equal(GameConstants.Role.Hito, team.Member(1).Role);
         var phases = new List<GameMainPhaseDefine.Phase>();
         m.Stores.PhaseStore.OnChange += (_, to) => phases.Add(to);
-        foreach (var runner in new[] { 1, 3, 5 })
-        {
-            ((ServerAttackJudgement)m.Stores.RuleJudgements.Attack).ServerAttack(units[0], (BattlePlayerUnit)units[runner]);
-            Engine.Run(3);
-        }
+        Hunt(m, 60 * 60);
         Assert.Equal(0, team.DownRemain);
         RunUntil(() => phases.Contains(GameMainPhaseDefine.Phase.Normal), 60 * 180);
 
-        Assert.Equal(new[] { GameMainPhaseDefine.Phase.BattleRoleChangeEnter, GameMainPhaseDefine.Phase.BattleRoleChanging,
+        Assert.Equal(new[] { GameMainPhaseDefine.Phase.RoleChange, GameMainPhaseDefine.Phase.BattleRoleChangeEnter, GameMainPhaseDefine.Phase.BattleRoleChanging,
             GameMainPhaseDefine.Phase.BattleRoleChangeExit, GameMainPhaseDefine.Phase.Normal }, phases);
-        for (int i = 0; i < units.Length; i++)
+        for (int i = 0; i < m.Units.Length; i++)
         {
             Assert.Equal(i % 2 == 0 ? GameConstants.Role.Hito : GameConstants.Role.Oni, team.Member(i).Role);
             Assert.False(team.Member(i).IsDown);
             var points = i % 2 == 0 ? m.Stage.GetterRespawnTransformList : m.Stage.ChaserRespawnTransformList;
-            Assert.Contains(points, p => (p.position - units[i].Rigidbody.position).sqrMagnitude < 1f);
+            Assert.Contains(points, p => (p.position - m.Units[i].Rigidbody.position).sqrMagnitude < 1f);
         }
         Assert.Equal(BattleTeamStore.DownCountMax, team.DownRemain);
-        Assert.Equal(1, m.Stores.ResultInfoStore.RoleChangeCount);
+        var result = (ResultInfoStore)m.Stores.ResultInfoStore;
+        Assert.Equal(1, result.RoleChangeCount);
+        var players = result.ResultInfo.Players;
+        Assert.Equal(3, players.Sum(p => p.KillGetterCount));
+        Assert.Equal(3, players.Where((p, i) => i % 2 == 1).Sum(p => p.DownCount));
+        Assert.True(players.Sum(p => p.AssistKillCount) > 0);
+        Assert.True(players.Max(p => p.ChainCount) > 1);
+        Assert.All(players.Where((p, i) => i % 2 == 1), p => Assert.True(p.MaxSurviveTime > 1f));
+        Assert.All(players.Where((p, i) => i % 2 == 0), p => Assert.Equal(0f, p.MaxSurviveTime));
+        Assert.All(players, p => Assert.True(p.RunDistance > 10));
     }
 
     // A tie when time runs out goes to overtime with its own clock; a tie after overtime goes to sudden death; a lead
-    // when sudden death runs out settles the battle, here a loss for the client's team, settled by sudden death.
+    // when sudden death runs out settles the battle: the client's runner waits hidden under the signboard beside the charge
+    // point and steps onto it in sudden death, which its team then wins.
     [Fact]
     public void TieGoesToOvertimeThenSuddenDeathThenSettles()
     {
-        var m = StartBattle();
+        var m = StartBattle(runFirst: true);
         IResultInfo result = null;
         m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
         var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
         var phase = m.Stores.PhaseStore;
-        var gm = m.GameMasterUseCase;
-        gm.OnServerDebugScore(200, 200);
-        gm.OnServerDebugBattleIsOver();
-        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60 * 30, paced: false);
-        Assert.Equal(GameMainPhaseDefine.Phase.BattleOverTime, phase.Phase);
+        var point = Point(m, ChargePoint.ChargeSpeed.Fast);
+        SteerTo(m, () => point.position + new Vector3(2.5f, 0, 0), 0.1f, 60 * 20);
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60 * 5, paced: false);
         Assert.Equal(BattleTimerStore.OverTime, m.Stores.BattleTimerStore.TimeLeft);
 
-        gm.OnServerDebugBattleIsOver();
         RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleSuddenDeath, 60 * 60, paced: false);
-        Assert.Equal(GameMainPhaseDefine.Phase.BattleSuddenDeath, phase.Phase);
         Assert.Equal(BattleTimerStore.SuddenDeathTime, m.Stores.BattleTimerStore.TimeLeft);
         Assert.Null(result);
+        Assert.Equal(0, m.Stores.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA));
 
-        gm.OnServerDebugScore(200, 300);
-        gm.OnServerDebugBattleIsOver();
-        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.ExBattleResult, 60 * 60 * 30, paced: false);
+        SteerTo(m, () => point.position, 0.1f, 60);
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.ExBattleResult, 60 * 60, paced: false);
         Assert.NotNull(result);
-        Assert.Equal(BattleSettlement.LOSE, result.GetBattleSettlement(GameConstants.Team.A));
-        Assert.Equal(GameConstants.WINTYPE.LOSE, hud.EndWinType);
+        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+        Assert.Equal(GameConstants.WINTYPE.WIN, hud.EndWinType);
     }
 
-    // In overtime the runners' last down finishes the overtime and the battle goes to its result; the roles do not change.
+    // In overtime the runners' last down finishes the overtime and the battle goes to its result; the roles do not change:
+    // the client's runner stands until the CPU chasers have downed it twice, dashes and runs away from them until the tied
+    // time is up, then stands again and is downed in overtime.
     [Fact]
     public void LastDownInOvertimeEndsTheBattleWithoutRoleChange()
     {
-        var m = StartBattle();
+        var m = StartBattle(runFirst: true);
         IResultInfo result = null;
         m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
         var phase = m.Stores.PhaseStore;
-        m.GameMasterUseCase.OnServerDebugScore(200, 200);
-        m.GameMasterUseCase.OnServerDebugBattleIsOver();
-        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60 * 30, paced: false);
+        var team = m.Stores.BattleTeamStore;
         var phases = new List<GameMainPhaseDefine.Phase>();
         phase.OnChange += (_, to) => phases.Add(to);
-        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
-        foreach (var runner in new[] { 1, 3, 5 })
-        {
-            ((ServerAttackJudgement)m.Stores.RuleJudgements.Attack).ServerAttack(units[0], (BattlePlayerUnit)units[runner]);
-            Engine.Run(3);
-        }
+        RunUntil(() => team.DownRemain == 1 && !team.Member(0).IsDown, 60 * 60, paced: false);
+        Stick(Vector3.right);
+        Press(BooleanInputType.BoostButton);
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime, 60 * 60 * 3, paced: false);
+        Stick(Vector3.zero);
         RunUntil(() => result != null, 60 * 30);
 
         Assert.NotNull(result);
-        Assert.Equal(GameMainPhaseDefine.Phase.OverTimeFinished, phases.First());
-        Assert.DoesNotContain(GameMainPhaseDefine.Phase.BattleRoleChangeEnter, phases);
-        Assert.Equal(GameConstants.Role.Oni, m.Stores.BattleTeamStore.Member(0).Role);
+        Assert.Equal(new[] { GameMainPhaseDefine.Phase.BattleOverTime, GameMainPhaseDefine.Phase.OverTimeFinished }, phases.Take(2));
+        Assert.Equal(0, team.DownRemain);
+        Assert.Equal(GameConstants.Role.Hito, team.Member(0).Role);
+    }
+
+    // J14: the CPU chasers path to the client's runner, who stands still, reach it and down it.
+    [Fact]
+    public void CpuChaserRunsDownRunner()
+    {
+        var m = StartBattle(runFirst: true);
+        var team = m.Stores.BattleTeamStore;
+        Assert.Equal(GameConstants.Role.Hito, team.Member(0).Role);
+        Assert.True(m.Units[1].IsCpu);
+        Assert.Equal(GameConstants.Role.Oni, team.Member(1).Role);
+        var me = m.Me.Rigidbody.position;
+        Assert.True((Nearest(m, true).Rigidbody.position - me).magnitude > 10f);
+        int downedBy = -1;
+        team.OnDown += (killer, target, _) => { if (target == 0) downedBy = killer; };
+
+        RunUntil(() => downedBy >= 0, 60 * 20);
+
+        Assert.True(team.Member(0).IsDown);
+        Assert.Equal(1, downedBy % 2);
+        Assert.True(m.Units[downedBy].IsCpu);
+        Assert.True((m.Units[downedBy].Rigidbody.position - me).magnitude <= BattlePlayerUnitRoot.CatchDistance + 0.5f);
+    }
+
+    // A CPU's think level comes from its master ComParameter row (the lobby fills the seats by ComId); it rises by one for
+    // every 30 s of the playing phase.
+    [Fact]
+    public void CpuThinkLevelFromMasterRisesWithPhaseTime()
+    {
+        var m = StartBattle();
+        var agents = m.Stores.SyncStageObjects.CpuManager.CpuAgents;
+        int start = m.Stores.BattleTimerStore.TimeLeft;
+        RunUntil(() => m.Stores.BattleTimerStore.TimeLeft == start - 1, 120);
+        int[] levels() => agents.Skip(1).Select(a => a.CpuAgentBrain.ThinkLevel).ToArray();
+        var master = Enumerable.Range(1, 5).Select(i => MasterDataManager.GetInstance().ComParameter.param
+            .First(p => p.id == m.Stores.MatchingStore.Players[i].PlayerData.ComId).thinkLevel).ToArray();
+        Assert.Equal(master, levels());
+
+        RunUntil(() => m.Stores.BattleTimerStore.TimeLeft == start - 31, 60 * 40, paced: false);
+        Assert.Equal(master.Select(l => Math.Min(l + 1, CpuPersonalityData.LevelMax)), levels());
+    }
+
+    // J15 items: the client's runner touches the stage's item boxes one by one; each closed box it touches with its hands
+    // free gives it the box's item, and the action button uses it: a wall stands half a unit behind the runner for its
+    // time, a smoke ball spawns a unit ahead of it and lasts 3 s.
+    [Fact]
+    public void ItemsFromBoxesUsedWithTheActionButton()
+    {
+        UnityEngine.Random.InitState(26);
+        var m = StartBattle(runFirst: true);
+        var items = (ItemDataStore)m.Stores.ItemDataStore;
+        var body = m.Me.Rigidbody;
+        var walls = UnityEngine.Object.FindObjectOfType<ItemWallObjectManager>().GetComponentsInChildren<ItemWallObject>();
+        var smokes = UnityEngine.Object.FindObjectOfType<ItemSmokeObjectManager>().GetComponentsInChildren<ItemSmokeObject>();
+        Assert.Equal(6, walls.Length);
+        ItemWallObject wall = null;
+        ItemSmokeObject smoke = null;
+        foreach (var box in m.Stage.ItemBoxes.Select(b => b.Transform).Where(t => t.position.x > 0))
+        {
+            if (wall != null && smoke != null) break;
+            SteerTo(m, () => box.position, 0.1f, 60 * 10);
+            Engine.Step();
+            var type = ServerItemJudgement.ItemTypeOf(items.PossessItem(0));
+            Assert.Contains(type, new[] { GameConstants.ItemType.ITEM_WALL, GameConstants.ItemType.SMOKE_BALL });
+            Press(BooleanInputType.AttackButton);
+            RunUntil(() => items.PossessItem(0) == 0, 5);
+            Assert.Equal(0, items.PossessItem(0));
+            if (type == GameConstants.ItemType.ITEM_WALL && wall == null)
+            {
+                wall = Assert.Single(walls, w => w.IsActive);
+                Assert.True((wall.transform.position - (body.position - body.transform.forward * 0.5f)).sqrMagnitude < 0.01f);
+            }
+            else if (type == GameConstants.ItemType.SMOKE_BALL && smoke == null)
+            {
+                smoke = Assert.Single(smokes, x => x.IsActive);
+                Assert.True((smoke.transform.position - (body.position + body.transform.forward)).sqrMagnitude < 0.01f);
+                Engine.Run(170);
+                Assert.True(smoke.IsActive);
+                Engine.Run(15);
+                Assert.False(smoke.IsActive);
+            }
+        }
+        Assert.NotNull(wall);
+        Assert.NotNull(smoke);
+        Assert.True(wall.IsActive);
+        RunUntil(() => !wall.IsActive, 60 * 16, paced: false);
+        Assert.False(wall.IsActive);
     }
 
     // A client leaving the host's battle hands its unit to its CPU agent: the unit becomes CPU, its input is the agent's
@@ -458,14 +454,14 @@ public partial class BattleTests
     public void DisconnectedClientBecomesCpu()
     {
         bool wasPlayer = false;
-        var m = StartBattle(NetworkingModulesDataAccess.Mode.Host, new[] { 0, 3 }, x => x.Stores.PhaseStore.OnChange += (_, to) =>
+        var m = StartMatch(NetworkingModulesDataAccess.Mode.Host, new[] { 0, 3 }, beforeBattle: x => x.Stores.PhaseStore.OnChange += (_, to) =>
         {
             if (to != GameMainPhaseDefine.Phase.EntryDemoExit) return;
-            wasPlayer = !x.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(3).IsCpu && x.Stores.BattleTeamStore.Member(3).IsPlayer;
+            wasPlayer = !x.Units[3].IsCpu && x.Stores.BattleTeamStore.Member(3).IsPlayer;
             x.NetDA.DisconnectClient(3);
             x.Hub.NetworkingModulesPresenterEventHub.OnClientDisconnected?.Invoke(3UL, 3);
         });
-        var unit = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(3);
+        var unit = m.Units[3];
         Assert.True(wasPlayer);
         Assert.Equal(GameMainPhaseDefine.Phase.Normal, m.Stores.PhaseStore.Phase);
         Assert.True(unit.IsCpu);
@@ -473,137 +469,45 @@ public partial class BattleTests
         var agent = m.Stores.SyncStageObjects.CpuManager.CpuAgents[3];
         Assert.True(agent.CpuAgentBrain.IsEnable);
         Assert.Same(agent.CpuInput, unit.SyncUseCase.ChaseBattleInput);
+        m.NetUseCase.Shutdown();
     }
 
-    // J14: the CPU chasers path to the client's runner, who stands still, reach it and down it.
-    [Fact]
-    public void CpuChaserRunsDownRunner()
+    // The client's runner runs (dashing first) from the CPU chasers until its skill gauge is full, then turns back to meet the
+    // nearest chaser and stands facing it once it is within reach.
+    static IBattlePlayerUnit MeetChaser(Match m, float reach)
     {
-        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, null, GameConstants.Role.Hito);
-        var team = m.Stores.BattleTeamStore;
-        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
-        Assert.Equal(GameConstants.Role.Hito, team.Member(0).Role);
-        Assert.True(units[1].IsCpu);
-        Assert.Equal(GameConstants.Role.Oni, team.Member(1).Role);
-        var me = units[0].Rigidbody.position;
-        float start = Enumerable.Range(0, 6).Where(i => i % 2 == 1).Min(i => (units[i].Rigidbody.position - me).magnitude);
-        Assert.True(start > 10f);
+        Stick(Vector3.right);
+        Press(BooleanInputType.BoostButton);
+        WaitForFullGauge(m);
+        SteerTo(m, () => Nearest(m, true).Rigidbody.position, reach, 60 * 30);
+        var chaser = Nearest(m, true);
+        Face(chaser.Rigidbody.position - m.Me.Rigidbody.position);
+        return chaser;
+    }
+
+    // J15 skills, delayed blasts: the pine bomb skill (character 3's own), pressed by the client's runner facing a CPU
+    // chaser coming for it, drops 4 or 5 bombs ahead of it on every peer; the runner dashes away, and 2 s later the bombs
+    // blow up: the blast reaching the chaser on the runner's heels downs it, credited to the user.
+    [Fact]
+    public void PineBombBlastDownsChaserAhead()
+    {
+        var m = StartBattle(chara: 3, runFirst: true);
         int downedBy = -1;
-        team.OnDown += (killer, target, _) => { if (target == 0) downedBy = killer; };
-
-        RunUntil(() => downedBy >= 0, 60 * 20);
-
-        Assert.True(team.Member(0).IsDown);
-        Assert.Equal(1, downedBy % 2);
-        Assert.True(units[downedBy].IsCpu);
-        Assert.True((units[downedBy].Rigidbody.position - me).magnitude <= BattlePlayerUnitRoot.CatchDistance + 0.5f);
-    }
-
-    // A CPU's think level comes from its master ComParameter row when its ComId has one, else from its matching rank
-    // (ceil(rank / 13 x 9), within 1..9); it rises by one for every 30 s of the playing phase.
-    [Fact]
-    public void CpuThinkLevelFromMasterOrRankRisesWithPhaseTime()
-    {
-        var m = StartBattle();
-        var agents = m.Stores.SyncStageObjects.CpuManager.CpuAgents;
-        int start = m.Stores.BattleTimerStore.TimeLeft;
-        RunUntil(() => m.Stores.BattleTimerStore.TimeLeft == start - 1, 120);
-        int[] levels() => agents.Select(a => a.CpuAgentBrain.ThinkLevel).ToArray();
-        var master = MasterDataManager.GetInstance().ComParameter.param.First(p => p.id == 1).thinkLevel;
-        Assert.Equal(new[] { 4, 1, 9, 1, master }, levels().Skip(1));
-
-        RunUntil(() => m.Stores.BattleTimerStore.TimeLeft == start - 31, 60 * 40, paced: false);
-        Assert.Equal(new[] { 5, 2, 9, 2, master + 1 }, levels().Skip(1));
-    }
-
-    // J15 items: a used wall is spawned by the server behind its user and broadcast, one point of damage breaks it and
-    // its removal is broadcast; a used smoke ball spawns ahead of its user and expires after 3 s.
-    [Fact]
-    public void ItemsSpawnOnUseAndExpire()
-    {
-        var m = StartBattle();
-        var items = (ItemDataStore)m.Stores.ItemDataStore;
-        var body = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Rigidbody;
-        var walls = UnityEngine.Object.FindObjectOfType<ItemWallObjectManager>().GetComponentsInChildren<ItemWallObject>();
-        var smokes = UnityEngine.Object.FindObjectOfType<ItemSmokeObjectManager>().GetComponentsInChildren<ItemSmokeObject>();
-        Assert.Equal(6, walls.Length);
-        Assert.DoesNotContain(walls, w => w.IsActive);
-
-        items.SetPlayerPossessItem(0, (int)GameConstants.ItemType.ITEM_WALL + 1);
-        m.Stores.RuleJudgements.ItemJudgement.UseItem(0);
-        var wall = Assert.Single(walls, w => w.IsActive);
-        Assert.Equal(0, items.PossessItem(0));
-        Assert.True((wall.transform.position - (body.position - body.transform.forward * 0.5f)).sqrMagnitude < 0.01f);
-        Engine.Run(60);
-        Assert.True(wall.IsActive);
-        wall.Damage(1);
+        var chaser = MeetChaser(m, 12f);
+        m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == chaser.EntryNumber) downedBy = killer; };
+        Press(BooleanInputType.SkillButton);
         Engine.Run(2);
-        Assert.False(wall.IsActive);
-
-        items.SetPlayerPossessItem(0, (int)GameConstants.ItemType.SMOKE_BALL + 1);
-        m.Stores.RuleJudgements.ItemJudgement.UseItem(0);
-        var smoke = Assert.Single(smokes, x => x.IsActive);
-        Assert.True((smoke.transform.position - (body.position + body.transform.forward)).sqrMagnitude < 0.01f);
-        Engine.Run(170);
-        Assert.True(smoke.IsActive);
-        Engine.Run(15);
-        Assert.False(smoke.IsActive);
-    }
-
-    // J15 skills, delayed blasts: a chaser's pine bomb skill fired with a full gauge drops 4 or 5 bombs ahead of it on
-    // every peer; after 2 s they blow up, and a blast reaching a runner of the other team downs it, credited to the user.
-    [Fact]
-    public void PineBombBlastDownsRunnerAhead()
-    {
-        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.PineBomb, 1, 2, 1));
-        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
-        units[0].Rigidbody.position = new Vector3(0, 0, 50);
-        units[1].Rigidbody.position = new Vector3(0, 0, 51.5f);
-        int downedBy = -1;
-        m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
-        m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-        var input = SpecialPress();
-
-        m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
-        Engine.Run(1);
-        var bombs = UnityEngine.Object.FindObjectsOfType<PineBomb>().Where(b => b.name.Contains("Clone")).ToArray();
+        var bombs = UnityEngine.Object.FindObjectsOfType<PineBomb>().Where(b => b.ActEntryNumber == 0).ToArray();
         Assert.InRange(bombs.Length, 4, 5);
-        Assert.All(bombs, b => Assert.True((b.transform.position - new Vector3(0, 0, 51.3f)).magnitude < 9f));
-        Assert.Equal(-1, downedBy);
+        Assert.All(bombs, b => Assert.True((b.transform.position - m.Me.Rigidbody.position).magnitude < 9f));
+        Stick(m.Me.Rigidbody.position - chaser.Rigidbody.position);
+        Press(BooleanInputType.BoostButton);
         Engine.Run(100);
         Assert.Equal(-1, downedBy);
 
         RunUntil(() => downedBy >= 0, 60);
         Assert.Equal(0, downedBy);
-        Assert.True(m.Stores.BattleTeamStore.Member(1).IsDown);
-        Assert.Empty(UnityEngine.Object.FindObjectsOfType<PineBomb>().Where(b => b.name.Contains("Clone")));
-    }
-
-    // Escape: the runners' full key opens the gate; a runner reaching it escapes first, the battle is over and the
-    // runners' team wins, with the escaper in the goal cutscene.
-    [Fact]
-    public void RunnerThroughOpenGateWinsTheBattle()
-    {
-        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, null, GameConstants.Role.Hito);
-        IResultInfo result = null;
-        m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
-        var escape = (EscapeButtonStore)m.Stores.EscapeButtonStore;
-        var gate = UnityEngine.Object.FindObjectOfType<EscapeButton>();
-        var runner = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Rigidbody;
-        runner.position = gate.transform.position + new Vector3(0, 0, 3);
-        Engine.Run(2);
-        Assert.False(escape.IsEscapePossible);
-        Assert.False(gate.IsEnable);
-
-        m.GameMasterUseCase.OnServerDebugScore(1000, 400);
-        Assert.True(escape.IsEscapePossible);
-        Assert.True(gate.IsEnable);
-        runner.position = gate.transform.position;
-        RunUntil(() => result != null, 60 * 20);
-
-        Assert.Equal(0, escape.ServerGetFirstEscapeEntryNumber());
-        Assert.NotNull(result);
-        Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<PineBomb>());
     }
 
     // J15 skills, area attacks: Tsubaki's invide picks the runner ahead, warns over it, and 0.8 s later its hit area downs
@@ -611,17 +515,12 @@ public partial class BattleTests
     [Fact]
     public void TsubakiInvideDownsTheRunnerAhead()
     {
-        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.Mei_Skill_2, 1, 2, 1));
-        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
-        units[0].Rigidbody.position = new Vector3(0, 0, 50);
-        units[1].Rigidbody.position = new Vector3(0, 0, 53f);
+        var m = StartSkillBattle((int)GameConstants.SkillType.Mei_Skill_2, 3f);
         int downedBy = -1;
         m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
-        m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-        var input = SpecialPress();
 
-        m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
-        Engine.Run(1);
+        Press(BooleanInputType.SkillButton);
+        Engine.Run(2);
         var area = Assert.Single(UnityEngine.Object.FindObjectsOfType<TsubakiInvide>(), a => a.ActivatePlayerEntryNumber == 0);
         Assert.Equal(1, area.TargetPlayerEntryNumber);
         Engine.Run(40);
@@ -630,78 +529,59 @@ public partial class BattleTests
         Assert.Equal(0, downedBy);
         Engine.Run(20);
         Assert.Equal(-1, area.ActivatePlayerEntryNumber);
-        Assert.True(area.transform.Find("Omen").gameObject.activeSelf);
+        Assert.True(area.transform.Find("OmenObj").gameObject.activeSelf);
         Engine.Run(70);
-        Assert.False(area.transform.Find("Omen").gameObject.activeSelf);
+        Assert.False(area.transform.Find("OmenObj").gameObject.activeSelf);
     }
 
-    // Tsubaki's target: the nearest runner that is within 8 m or within 30 degrees ahead; with none such, the nearest.
+    // Tsubaki's target: the nearest runner that is within 8 m or within 30 degrees ahead; with none such, the nearest. The
+    // runners stand at their starts (20, 0, 0), (20, 0, 3) and (20, 0, 6); the client steers round them and casts from where
+    // it stands, facing the way it turned, each time its gauge is full again.
     [Fact]
     public void TsubakiTargetsNearestRunnerCloseOrAhead()
     {
-        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1, 3, 5 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.Mei_Skill_2, 1, 2, 1));
-        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
-        var input = SpecialPress();
-        int target(Vector3 p1, Vector3 p3, Vector3 p5)
+        var m = StartMatch(NetworkingModulesDataAccess.Mode.Single, Enumerable.Range(0, 6).ToArray(), (int)GameConstants.SkillType.Mei_Skill_2);
+        int target(Vector3 at, Vector3 facing)
         {
-            units[0].Rigidbody.position = new Vector3(0, 0, 50);
-            units[1].Rigidbody.position = p1;
-            units[3].Rigidbody.position = p3;
-            units[5].Rigidbody.position = p5;
-            m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-            m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
-            Engine.Run(1);
-            var area = UnityEngine.Object.FindObjectsOfType<TsubakiInvide>().Single(a => a.ActivatePlayerEntryNumber == 0);
-            int t = area.TargetPlayerEntryNumber;
-            area.Deactivate();
-            return t;
+            SteerTo(m, () => at, 0.02f, 60 * 20);
+            Face(facing);
+            WaitForFullGauge(m);
+            Press(BooleanInputType.SkillButton);
+            TsubakiInvide area() => UnityEngine.Object.FindObjectsOfType<TsubakiInvide>().SingleOrDefault(a => a.ActivatePlayerEntryNumber == 0);
+            RunUntil(() => area() != null, 10);
+            return area().TargetPlayerEntryNumber;
         }
 
-        Assert.Equal(3, target(new Vector3(0, 0, 38), new Vector3(0, 0, 70), new Vector3(30, 0, 50)));
-        Assert.Equal(1, target(new Vector3(0, 0, 44), new Vector3(0, 0, 70), new Vector3(30, 0, 50)));
-        Assert.Equal(1, target(new Vector3(0, 0, 38), new Vector3(20, 0, 30), new Vector3(30, 0, 50)));
+        SteerTo(m, () => new Vector3(29, 0, -10), 0.5f, 60 * 20);
+        Assert.Equal(1, target(new Vector3(29, 0, 3), new Vector3(-9, 0, -6)));
+        Assert.Equal(3, target(new Vector3(29, 0, 3), Vector3.right));
+        Assert.Equal(5, target(new Vector3(20, 0, 12), Vector3.forward));
     }
 
-    // Watermelon land mine: laid under its user, it arms only once the user steps off; a runner of the other team
-    // touching the armed mine breaks it and the blast downs the runner, credited to the mine's owner.
+    // Watermelon land mine: laid under its user (a runner, its own skill here) facing a CPU chaser coming for it, it arms once
+    // the user has stepped back off it; the chaser touches the armed mine, breaks it and the blast downs the chaser,
+    // credited to the mine's owner.
     [Fact]
-    public void LandMineArmsWhenSteppedOffThenBlastsRunner()
+    public void LandMineArmsWhenSteppedOffThenBlastsChaser()
     {
-        var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, (int)GameConstants.SkillType.Lemon_Skill_3, 1, 2, 1));
-        var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
-        units[0].Rigidbody.position = new Vector3(0, 0, 50);
-        units[1].Rigidbody.position = new Vector3(0, 0, 60);
+        var m = StartMatch(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, (int)GameConstants.SkillType.Lemon_Skill_3, GameConstants.Role.Hito);
         int downedBy = -1;
-        m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
-        m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-        var input = SpecialPress();
-
-        m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
+        var chaser = MeetChaser(m, 10f);
+        m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == chaser.EntryNumber) downedBy = killer; };
+        var at = m.Me.Rigidbody.position;
+        Press(BooleanInputType.SkillButton);
         Engine.Run(2);
         var mine = Assert.Single(UnityEngine.Object.FindObjectsOfType<WaterMelonLandMine>(), x => x.ActEntryNumber == 0);
-        var armed = mine.transform.Find("attackable").gameObject;
-        Assert.Equal(new Vector3(0, 0, 50), mine.transform.position);
+        var armed = mine.transform.Find("attackableCol").gameObject;
+        Assert.True((mine.transform.position - at).magnitude < 0.5f);
         Assert.False(armed.activeSelf);
-
-        units[0].Rigidbody.position = new Vector3(0, 0, 40);
-        Engine.Run(2);
+        SteerTo(m, () => at + (at - chaser.Rigidbody.position).normalized * 2f, 0.1f, 60);
         Assert.True(armed.activeSelf);
         Assert.Equal(-1, downedBy);
 
-        units[1].Rigidbody.position = new Vector3(0.5f, 0, 50);
-        RunUntil(() => downedBy >= 0, 30);
+        RunUntil(() => downedBy >= 0, 60 * 5);
         Assert.Equal(0, downedBy);
         Assert.False(mine.gameObject.activeSelf);
-    }
-
-    // The special (skill) button held, as the player's input carries it in the playing phase.
-    static NetworkingSyncPlayerInput SpecialPress()
-    {
-        var press = new NetworkingPlayerInput();
-        press.IsButtonPress[3] = true;
-        var input = new NetworkingSyncPlayerInput();
-        input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
-        return input;
     }
 
     static IEnumerable<string> LoadedScenes()

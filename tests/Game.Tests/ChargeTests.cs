@@ -10,43 +10,28 @@ public partial class BattleTests
     {
         public ChargeTests() => Engine.Reset();
 
-        // The stage's charge point: a fast (0.05 s a point) 2 m trigger far from the start points and the chasers.
-        internal static ChargePoint BuildChargePoint()
-        {
-            var go = new GameObject("ChargePoint");
-            go.SetActive(false);
-            go.transform.position = new Vector3(0, 0, -300);
-            var box = go.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = Vector3.one * 2f;
-            go.AddComponent<Animator>();
-            var point = go.AddComponent<ChargePoint>();
-            Set(point, "FChargeSpeed", ChargePoint.ChargeSpeed.Fast);
-            go.SetActive(true);
-            return point;
-        }
-
+        // The client's runner steers onto the stage's fast charge point (0.05 s a point), hidden from the CPU chasers under
+        // its signboard, steps off it beside and back on.
         [Fact]
         public void RunnerAtChargePointChargesTeamKeyUntilItLeaves()
         {
-            ChargePoint point = null;
-            stageSkills = () => point = BuildChargePoint();
-            var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 }, null, GameConstants.Role.Hito);
+            var m = StartBattle(runFirst: true);
             var keys = m.Stores.MasterKeyStore;
             int key() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
-            var runner = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Rigidbody;
-            int start = key();
+            var point = Point(m, ChargePoint.ChargeSpeed.Fast).GetComponent<ChargePoint>();
+            Assert.Equal(0, key());
 
-            runner.position = point.transform.position;
+            SteerTo(m, () => point.transform.position, 0.1f, 60 * 20);
+            int start = key();
             float t0 = Time.time;
             RunUntil(() => Time.time - t0 >= 1f, 120, paced: false);
             Assert.InRange(key() - start, 15, 21);
             Assert.True(m.Stores.PlayerKeyPowerStore.IsCharging(0));
             Assert.True(point.IsCharging);
-            Assert.Equal(key() - start, m.Stores.PlayerKeyPowerStore.ServerGetKeyPower(0));
-            Assert.Equal(key() - start, ((ResultInfoStore)m.Stores.ResultInfoStore).ResultInfo.Players[0].ChargedKeyPower);
+            Assert.Equal(key(), m.Stores.PlayerKeyPowerStore.ServerGetKeyPower(0));
+            Assert.Equal(key(), ((ResultInfoStore)m.Stores.ResultInfoStore).ResultInfo.Players[0].ChargedKeyPower);
 
-            runner.position = point.transform.position + new Vector3(0, 0, 10);
+            SteerTo(m, () => point.transform.position + new Vector3(2.5f, 0, 0), 0.1f, 60 * 5);
             Engine.Run(2);
             int left = key();
             Engine.Run(60);
@@ -55,7 +40,7 @@ public partial class BattleTests
             Assert.False(point.IsCharging);
 
             // Back in, it charges again until a stun cancels the charging, though it stays.
-            runner.position = point.transform.position;
+            SteerTo(m, () => point.transform.position, 0.1f, 60 * 5);
             Engine.Run(10);
             Assert.True(m.Stores.PlayerKeyPowerStore.IsCharging(0));
             m.Stores.RuleJudgements.Stun.Stun(1, 0, 0.1f);

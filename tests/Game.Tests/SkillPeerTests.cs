@@ -8,14 +8,6 @@ using Xunit;
 // the world snapshot the host sends (the skill sync) and the client's stores show them following the caster.
 public partial class BattleTests
 {
-    static void BuildFollowAreasForPeers()
-    {
-        BuildFollowAreaA<AilesMauditesDataStore, AilesMauditesHitCollider>("ailesMauditasPrefabs");
-        BuildFollowAreaA<BotanEquipGhostDataStore, BotanEquipGhostEffect>("botanEquipGhostEffectPrefab", ("animator", Part<Animator>("animator")));
-        BuildFollowAreaA<ChiamoHeavenWingsDataStore, ChiamoHeavenWingsEffectArea>("chiamoHeavenWingsEffectPrefab",
-            ("activateEffect", Part<ParticleSystem>("activate")), ("areaEffect", Part<ParticleSystem>("area")), ("landingEffect", Part<ParticleSystem>("landing")));
-    }
-
     static readonly int[] PeerSkills = { (int)CharacterConst.SkillID.AilesMaudites, (int)CharacterConst.SkillID.BotanEquipGhost, (int)CharacterConst.SkillID.ChiamoHeavenWings };
 
     // The entry-0 object of each of the three pools, null where none is out for entry 0.
@@ -29,11 +21,11 @@ public partial class BattleTests
     [Fact]
     public void AreaSkillsUsedOnTheHostShowOnTheClientFollowingTheCaster()
     {
-        // The host: entry 0 uses each skill in turn; the snapshots the host sends after each use (to its own local
-        // client too) are kept; the host shows one object for each use.
-        BuildFollowAreasForPeers();
-        var host = StartBattle(NetworkingModulesDataAccess.Mode.Host, new[] { 0 });
-        host.Stores.BattlePlayerUnitRoot.BattlePlayerUnits[0].Rigidbody.position = new Vector3(0, 0, 50);
+        // The host: entry 0 presses each skill in turn on the cabinet once its gauge is full; the snapshots the host sends
+        // after each use (to its own local client too) are kept; the host shows one object for each use.
+        var host = StartMatch(NetworkingModulesDataAccess.Mode.Host, new[] { 0 });
+        int played = 0;
+        host.Stores.SkillDataStore.OnPlaySkill += (e, id) => played++;
         WorldSnapshotData lastSent = null;
         host.Hub.NetworkingModulesPresenterEventHub.WorldSnapshotPacketView += s => s.Packet.LastData.CopyTo(lastSent = new WorldSnapshotData());
         WorldSnapshotData Sent()
@@ -42,14 +34,18 @@ public partial class BattleTests
             RunUntil(() => lastSent != null, 120);
             return lastSent;
         }
-        var sent = PeerSkills.Select(id =>
+        var sent = PeerSkills.Select((id, i) =>
         {
             host.Stores.SkillDataStore.SetSkill(0, id, 1, 2, 1);
-            FireSkillA(host);
-            return (use: Sent(), after: Sent());
+            WaitForFullGauge(host);
+            int before = played;
+            Press(BooleanInputType.SkillButton);
+            RunUntil(() => played > before, 10);
+            var use = (use: Sent(), after: Sent());
+            Engine.Run(4);
+            Assert.Equal(1, ActiveFor0()[i]);
+            return use;
         }).ToArray();
-        Engine.Run(4);
-        Assert.Equal(new[] { 1, 1, 1 }, ActiveFor0());
         host.NetUseCase.Shutdown();
 
         // The client: its own battle on the same stage, joined to a host over the loopback transport, that delivers
@@ -57,13 +53,8 @@ public partial class BattleTests
         Engine.Reset();
         var server = new NetworkingModulesUseCase(new NetworkingModulesPresenterEvent(), new GameObject("server").AddComponent<NetworkingModulesDataAccess>());
         server.Start(NetworkingModulesDataAccess.Mode.Host, NetworkingsCommandLineArgs.ServerAddress);
-        BuildFollowAreasForPeers();
-        var client = StartMatch(NetworkingModulesDataAccess.Mode.Client);
+        var client = StartMatch(NetworkingModulesDataAccess.Mode.Client, new[] { 0, 1 });
         Assert.True(client.NetDA.IsClient);
-        BuildStage();
-        Engine.Run(2);
-        client.Stage.LoadStage("Shibuya01");
-        RunUntil(() => client.Stage.IsLoaded, 600, paced: false);
         Lobby(client, new[] { 0, 1 }, GameConstants.Role.Oni);
         client.GameMasterUseCase.ClientPlayerEntryNumber(1);
         Assert.False(client.Stores.IsServer);

@@ -7,120 +7,10 @@ using Xunit;
 public partial class BattleTests
 {
     // J15, the second half of the skills: Kureha's issen, Miroku's thunderbolt, Miyomi's chokurei and the sakura mochi,
-    // each played by a chaser in a single-mode battle (the battle's helpers above), its pool built as the stage holds it.
+    // each pressed on the cabinet by the client in a battle on the project's stage (the battle's helpers above).
     public class SkillTestsB
     {
         public SkillTestsB() => Engine.Reset();
-
-        // Prefabs stay out of the scene: under an inactive holder they neither wake nor touch anything, their clones do.
-        static T Held<T>(T prefab) where T : Component
-        {
-            var holder = GameObject.Find("Prefabs") ?? new GameObject("Prefabs");
-            holder.SetActive(false);
-            prefab.transform.SetParent(holder.transform, false);
-            return prefab;
-        }
-
-        static BoxCollider Trigger(string name, Vector3 size)
-        {
-            var c = Part<BoxCollider>(name);
-            c.isTrigger = true;
-            c.size = size;
-            return c;
-        }
-
-        // Kureha's pool: slashes whose blade and confusing edge are 3 m boxes, and the omens of 17 ground tiles.
-        static void BuildKureha()
-        {
-            var blade = Trigger("hit", new Vector3(3, 2, 2)).gameObject.AddComponent<KurehaIssenEffectHitBox>();
-            var edge = Trigger("confuse", new Vector3(3, 2, 2)).gameObject.AddComponent<KurehaIssenEffectHitBox>();
-            var effect = Prefab<KurehaIssenEffect>("effect", ("hitBoxCollider", blade), ("confuseHitBoxCollider", edge));
-            Set(effect, "effectObjs", new KurehaIssenParticleEffect[0]);
-            var slash = Prefab<KurehaIssenManager>("KurehaIssen", ("kurehaIssenEffect", effect));
-            slash.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-            var omen = Prefab<KurehaIssenOmen>("omen", ("KurehaIssenOmenGroundPrefab", Part<KurehaIssenOmenGround>("ground")));
-            Set(omen, "particleSystems", new ParticleSystem[0]);
-            var omens = Prefab<KurehaIseenOmenManager>("KurehaOmen", ("kurehaIssenOmenPrefab", omen));
-            var store = new GameObject("KurehaIssenDataStore");
-            store.SetActive(false);
-            var ds = store.AddComponent<KurehaIssenDataStore>();
-            Set(ds, "KurehaIssenPefab", Held(slash));
-            Set(ds, "KurehaIseenOmenPrefabs", Held(omens));
-            store.SetActive(true);
-        }
-
-        // Miroku's strikes (omen, a 3 m lightning, a 6 m slowing field) and the static ground they fall on, 1 m down.
-        static void BuildMiroku()
-        {
-            var ground = new GameObject("Ground");
-            ground.transform.position = new Vector3(0, -1.5f, 0);
-            ground.AddComponent<BoxCollider>().size = new Vector3(400, 1, 400);
-            ground.AddComponent<StageObjectAttribute>().type = StageObjectType.StaticCollider;
-            var lightning = Trigger("lightning", new Vector3(3, 4, 3)).gameObject.AddComponent<MirokuThunderboltLightning>();
-            Set(lightning, "lightningCollider", lightning.GetComponent<Collider>());
-            Set(lightning, "particles", new System.Collections.Generic.List<ParticleSystem>());
-            var field = Trigger("field", new Vector3(6, 4, 6)).gameObject.AddComponent<MirokuThunderboltField>();
-            Set(field, "fieldCollider", field.GetComponent<Collider>());
-            Set(field, "fieldAnimator", field.gameObject.AddComponent<Animator>());
-            Set(field, "particles", new System.Collections.Generic.List<ParticleSystem>());
-            var omen = Prefab<MirokuThunderboltOmen>("omen");
-            Set(omen, "omenParticle", new System.Collections.Generic.List<ParticleSystem>());
-            var bolt = Prefab<MirokuThunderbolt>("MirokuThunderbolt", ("thunderboltOmen", omen), ("thunderboltLightning", lightning), ("thunderboltField", field));
-            bolt.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-            var store = new GameObject("MirokuThunderboltDataStore");
-            store.SetActive(false);
-            Set(store.AddComponent<MirokuThunderboltDataStore>(), "MirokuThunderboltPrefab", Held(bolt));
-            store.SetActive(true);
-        }
-
-        // Miyomi's circles: a 3 m trigger on a moving body.
-        static void BuildMiyomi()
-        {
-            var circle = Held(new GameObject("MiyomiCircle").transform).gameObject.AddComponent<MiyomiChokureiChaseObject>();
-            var anim = Part<Animator>("anim");
-            anim.transform.SetParent(circle.transform, false);
-            Set(circle, "animator", anim);
-            circle.gameObject.AddComponent<Rigidbody>();
-            var col = circle.gameObject.AddComponent<BoxCollider>();
-            col.isTrigger = true;
-            col.size = new Vector3(3, 2, 3);
-            var store = new GameObject("MiyomiChokureiDataStore").AddComponent<MiyomiChokureiDataStore>();
-            Set(store, "circleObject", circle);
-        }
-
-        // The sakura mochi: a small thrown body whose hit trigger is 0.4 m, at its front.
-        static void BuildSakuraMochi()
-        {
-            var hit = Trigger("hit", Vector3.one * 0.4f);
-            hit.center = new Vector3(0, 0, 0.3f);
-            var mochi = Prefab<ThrowSakuraMochi>("SakuraMochi", ("hitParticle", Part<ParticleSystem>("hitParticle")),
-                ("hitCollider", hit), ("objCollider", Part<BoxCollider>("obj")));
-            var model = new GameObject("model");
-            model.transform.SetParent(mochi.transform, false);
-            Set(mochi, "sakuraMochi", model);
-            Set(mochi, "rigid", mochi.gameObject.AddComponent<Rigidbody>());
-            Set(new GameObject("ThrowSakuraMochiDataStore").AddComponent<ThrowSakuraMochiDataStore>(), "throwSakuraMochiPrefab", Held(mochi));
-        }
-
-        // A battle where the client (entry 0, a chaser facing +z at z 50) holds the given skill with a full gauge, and the
-        // runner of entry 1, a human standing still, is at z 50 + ahead.
-        static Match Battle(System.Action pool, int skill, float ahead)
-        {
-            stageSkills = pool;
-            var m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0, 1 }, x => x.Stores.SkillDataStore.SetSkill(0, skill, 1, 2, 1));
-            var units = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnits;
-            units[0].Rigidbody.position = new Vector3(0, 0, 50);
-            units[0].Rigidbody.rotation = Quaternion.identity;
-            units[1].Rigidbody.position = new Vector3(0, 0, 50 + ahead);
-            m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-            return m;
-        }
-
-        static void Use(Match m)
-        {
-            var input = SpecialPress();
-            m.Stores.RuleJudgements.SkillJudgement.Use(0, input);
-        }
 
         static float Stun(Match m, int entry) => ((ServerStunJudgement)m.Stores.RuleJudgements.Stun).StunTimeLeft(entry);
 
@@ -130,23 +20,26 @@ public partial class BattleTests
         [Fact]
         public void KurehaIssenSlashDownsRunnerAhead()
         {
-            var m = Battle(BuildKureha, (int)CharacterConst.SkillID.KurehaIssen, 10f);
+            var m = StartSkillBattle((int)CharacterConst.SkillID.KurehaIssen, 10f);
             int downedBy = -1;
             m.Stores.BattleTeamStore.OnDown += (killer, target, _) => { if (target == 1) downedBy = killer; };
-            var omen = UnityEngine.Object.FindObjectsOfType<KurehaIseenOmenManager>().Where(x => x.name.Contains("Clone")).ToArray();
+            var omen = UnityEngine.Object.FindObjectsOfType<KurehaIseenOmenManager>();
             Assert.DoesNotContain(omen, x => x.IsActive);
+            var state = m.Me.Player.StateBehaviour;
+            int fired = 0;
+            state.OnChangeState += (_, next) => { if (next == PlayerCharaStateKey.STATE_HASH_UNIQUESKILL006FIRE) fired++; };
 
-            Use(m);
+            Press(BooleanInputType.SkillButton);
+            RunUntil(() => omen.Any(x => x.IsActive), 5);
             var aiming = Assert.Single(omen, x => x.IsActive);
             Assert.Equal(0, aiming.ActPlayerEntryNumber);
-            Engine.Run(2);
-            var state = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Player.StateBehaviour;
-            Assert.Equal(PlayerCharaStateKey.STATE_HASH_UNIQUESKILL006FIRE, state.CurrentHash);
-            var slash = Assert.Single(UnityEngine.Object.FindObjectsOfType<KurehaIssenEffectHitBox>(), x => x.name.StartsWith("hit") && x.gameObject.activeInHierarchy);
+            RunUntil(() => fired > 0, 5);
+            Assert.Equal(1, fired);
+            var slash = Assert.Single(UnityEngine.Object.FindObjectsOfType<KurehaIssenEffectHitBox>(), x => x.name.StartsWith("hitBox") && x.gameObject.activeInHierarchy);
             RunUntil(() => downedBy >= 0, 30);
             Assert.Equal(0, downedBy);
             Assert.InRange(Stun(m, 1), 1.5f, 2.01f);
-            Assert.True(slash.transform.position.z > 59f);
+            Assert.True((slash.transform.position - m.Me.Rigidbody.position).z > 9f);
             Engine.Run(30);
             Assert.False(slash.gameObject.activeInHierarchy);
             Assert.False(aiming.IsActive);
@@ -157,15 +50,15 @@ public partial class BattleTests
         [Fact]
         public void MirokuThunderboltStunsAndSlowsRunnerAhead()
         {
-            var m = Battle(BuildMiroku, (int)GameConstants.SkillType.QIN_MIROKULIGHTNING, 10f);
-            var speed = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(1).SpeedRate;
-            var bolts = UnityEngine.Object.FindObjectsOfType<MirokuThunderbolt>().Where(x => x.name.Contains("Clone")).ToArray();
+            var m = StartSkillBattle((int)GameConstants.SkillType.QIN_MIROKULIGHTNING, 10f);
+            var speed = m.Units[1].SpeedRate;
+            var at = m.Me.Rigidbody.position;
 
-            Use(m);
+            Press(BooleanInputType.SkillButton);
             Engine.Run(50);
-            var used = bolts.Where(x => x.ActivatePlayerEntryNumber == 0).OrderBy(x => x.transform.position.z).ToArray();
-            Assert.Equal(new[] { 60f, 70f, 80f, 90f }, used.Select(x => Mathf.Round(x.transform.position.z)));
-            Assert.All(used, x => Assert.Equal(-1f, x.transform.position.y, 3));
+            var used = UnityEngine.Object.FindObjectsOfType<MirokuThunderbolt>().Where(x => x.ActivatePlayerEntryNumber == 0).OrderBy(x => x.transform.position.z).ToArray();
+            Assert.Equal(new[] { 10f, 20f, 30f, 40f }, used.Select(x => Mathf.Round(x.transform.position.z - at.z)));
+            Assert.All(used, x => Assert.Equal(0f, x.transform.position.y, 3));
             Assert.Equal(0f, Stun(m, 1));
 
             RunUntil(() => Stun(m, 1) > 0f, 60);
@@ -179,29 +72,31 @@ public partial class BattleTests
             Assert.Equal(-1, used[0].ActivatePlayerEntryNumber);
         }
 
-        // Miyomi: a circle appears on each runner still up and chases it; after 3 s the runner inside is held for the
-        // skill's effect time (5 s at level 1) and the circles are gone; the user's own team is left alone.
+        // Miyomi (character 2's own skill): the client's chaser presses the skill button once its gauge is full; a circle
+        // appears on each runner still up and chases it; after 3 s the runners inside are held for the skill's effect time
+        // (5 s at level 1), their characters in the Stun state, and the circles are gone; the user's own team is left alone.
         [Fact]
         public void MiyomiChokureiCirclesHoldRunnersAfterThreeSeconds()
         {
-            var m = Battle(BuildMiyomi, (int)GameConstants.SkillType.MiyomiChokurei, 5f);
-            var pool = UnityEngine.Object.FindObjectOfType<MiyomiChokureiDataStore>().transform;
-            var circles = Enumerable.Range(0, 20).Select(i => pool.GetChild(i).GetComponent<MiyomiChokureiChaseObject>()).ToArray();
+            var m = StartBattle(chara: 2);
+            WaitForFullGauge(m);
+            MiyomiChokureiChaseObject[] circles() => UnityEngine.Object.FindObjectsOfType<MiyomiChokureiChaseObject>();
+            Assert.Empty(circles());
 
-            Use(m);
-            Engine.Run(2);
-            Assert.Equal(3, circles.Count(x => x.gameObject.activeSelf));
-            var runner = m.Stores.BattlePlayerUnitRoot.BattlePlayerUnit(1).Rigidbody;
-            runner.position += new Vector3(1, 0, 0);
+            Press(BooleanInputType.SkillButton);
+            RunUntil(() => circles().Length > 0, 5);
+            Assert.Equal(3, circles().Length);
             Engine.Run(150);
-            Assert.Equal(0f, Stun(m, 1));
-            Assert.Contains(circles, x => x.gameObject.activeSelf && (x.transform.position - runner.position).magnitude < 1.5f);
+            Assert.Equal(0f, Stun(m, 1) + Stun(m, 3) + Stun(m, 5));
 
-            RunUntil(() => Stun(m, 1) > 0f, 60);
-            Assert.InRange(Stun(m, 1), 4.9f, 5.01f);
-            Assert.Equal(0f, Stun(m, 0));
+            RunUntil(() => Stun(m, 1) + Stun(m, 3) + Stun(m, 5) > 0f, 60);
+            var held = new[] { 1, 3, 5 }.Where(e => Stun(m, e) > 0f).ToArray();
+            Assert.NotEmpty(held);
+            Assert.All(held, e => Assert.InRange(Stun(m, e), 4.9f, 5.01f));
+            Assert.All(held, e => Assert.Equal(PlayerCharaStateKey.STATE_HASH_STUN, m.Units[e].Player.StateBehaviour.CurrentHash));
+            Assert.All(new[] { 0, 2, 4 }, e => Assert.Equal(0f, Stun(m, e)));
             Engine.Run(60);
-            Assert.DoesNotContain(circles, x => x.gameObject.activeSelf);
+            Assert.Empty(circles());
         }
 
         // Sakura mochi: thrown ahead at 15 m/s by the server's broadcast, it stops on the runner 5 m ahead and stuns it
@@ -209,22 +104,24 @@ public partial class BattleTests
         [Fact]
         public void SakuraMochiStopsOnRunnerAndStunsIt()
         {
-            var m = Battle(BuildSakuraMochi, (int)GameConstants.SkillType.TsubakiInvite, 5f);
+            var m = StartSkillBattle((int)GameConstants.SkillType.TsubakiInvite, 5f);
+            var at = m.Me.Rigidbody.position;
 
-            Use(m);
-            Engine.Run(1);
-            var mochi = Assert.Single(UnityEngine.Object.FindObjectsOfType<ThrowSakuraMochi>(), x => x.ActivatePlayerEntryNumber == 0);
+            Press(BooleanInputType.SkillButton);
+            ThrowSakuraMochi mochi() => UnityEngine.Object.FindObjectsOfType<ThrowSakuraMochi>().SingleOrDefault(x => x.ActivatePlayerEntryNumber == 0);
+            RunUntil(() => mochi() != null, 5);
+            var thrown = mochi();
             Assert.Equal(0f, Stun(m, 1));
             RunUntil(() => Stun(m, 1) > 0f, 40);
             Assert.InRange(Stun(m, 1), 0.9f, 1.01f);
             Engine.Run(2);
-            float z = mochi.transform.position.z;
-            Assert.InRange(z, 54f, 55.5f);
+            float z = thrown.transform.position.z - at.z;
+            Assert.InRange(z, 4f, 5.5f);
             Engine.Run(10);
-            Assert.Equal(z, mochi.transform.position.z);
+            Assert.Equal(z, thrown.transform.position.z - at.z);
             Engine.Run(60);
-            Assert.False(mochi.gameObject.activeSelf);
-            Assert.Equal(-1, mochi.ActivatePlayerEntryNumber);
+            Assert.False(thrown.gameObject.activeSelf);
+            Assert.Equal(-1, thrown.ActivatePlayerEntryNumber);
         }
     }
 
@@ -234,7 +131,7 @@ public partial class BattleTests
         public TowerRuleTestsB() => Engine.Reset();
 
         static Match Floor(params (int, float)[] rules) =>
-            StartBattle(x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(rules, 1, 1, null));
+            StartBattle(atLobby: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(rules, 1, 1, null));
 
         // First floor: 23 caps the client's team key at half, which 54 (race mode) then fills; 54 also keeps two
         // players in play, counting in entry order, and puts the client's later friends out with their CPUs stopped;
@@ -261,7 +158,10 @@ public partial class BattleTests
             int played = 0;
             s.SkillDataStore.OnPlaySkill += (e, id) => played++;
             m.GameMasterUseCase.OnServerDebugSkillGaugeFullCharge();
-            var input = SpecialPress();
+            var press = new NetworkingPlayerInput();
+            press.IsButtonPress[3] = true;
+            var input = new NetworkingSyncPlayerInput();
+            input.netInputUpdate(press, GameMainPhaseDefine.Phase.Normal);
             s.RuleJudgements.SkillJudgement.Use(0, input);
             s.RuleJudgements.SkillJudgement.Use(1, input);
             Assert.Equal(1, played);
@@ -306,13 +206,12 @@ public partial class BattleTests
             Assert.InRange(dash.GaugeRate(0), before + 50, before + 60);
             Assert.InRange(dash.GaugeRate(2), before, before + 10);
 
-            var area = new GameObject("Area").AddComponent<StageEffectArea>();
-            area.Id = 3;
+            var area = Assert.Single(UnityEngine.Object.FindObjectsOfType<StageEffectArea>());
             var areas = (StageEffectAreaDataStore)s.StageEffectAreaDataStore;
             areas.ServerEnter(0, area);
             areas.ServerEnter(1, area);
             Assert.Equal(-1, areas.EnteredArea(0));
-            Assert.Equal(3, areas.EnteredArea(1));
+            Assert.Equal(area.Id, areas.EnteredArea(1));
 
             Engine.Reset();
             m = Floor((1, 0.4f), (5, 1f));
@@ -330,26 +229,22 @@ public partial class BattleTests
             }
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(1));
 
-            // Fourth floor, the client's team running, at a fast charge point: 41 keeps a human friend from charging below
-            // 0.05 x 1000 key, 46 doubles the friends' charge time, 42 keeps a stun from cancelling its charging.
+            // Fourth floor, the client's team running, at the stage's fast charge point (hidden under its signboard): 41 keeps a
+            // human friend from charging below 0.05 x 1000 key, 46 doubles the friends' charge time, 42 keeps a stun from
+            // cancelling its charging.
             Engine.Reset();
-            ChargePoint point = null;
-            stageSkills = () => point = ChargeTests.BuildChargePoint();
-            m = StartBattle(NetworkingModulesDataAccess.Mode.Single, new[] { 0 },
-                x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(new[] { (41, 0.05f), (46, 2f), (42, 1f) }, 1, 1, null),
-                GameConstants.Role.Hito);
+            m = StartBattle(runFirst: true, atLobby: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(new[] { (41, 0.05f), (46, 2f), (42, 1f) }, 1, 1, null));
+            var point = Point(m, ChargePoint.ChargeSpeed.Fast);
             s = m.Stores;
             keys = s.MasterKeyStore;
             key = (PlayerKeyPowerStore)s.PlayerKeyPowerStore;
-            var body = s.BattlePlayerUnitRoot.BattlePlayerUnit(0).Rigidbody;
-            body.position = point.transform.position;
+            SteerTo(m, () => point.position, 0.1f, 60 * 20);
             Engine.Run(30);
             Assert.False(key.IsCharging(0));
             Assert.Equal(0, own());
             key.ServerAddKeyPower(0, 50);
-            body.position = point.transform.position + new Vector3(0, 0, 10);
-            Engine.Run(2);
-            body.position = point.transform.position;
+            SteerTo(m, () => point.position + new Vector3(0, 0, 3), 0.1f, 60 * 5);
+            SteerTo(m, () => point.position, 0.1f, 60 * 5);
             Engine.Run(2);
             s.RuleJudgements.Stun.Stun(1, 0, 0.1f);
             int charged = own();

@@ -106,7 +106,8 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => activeChain ? Lifecycle.Subtree(this, false).SelectMany(g => g.components.OfType<T>()).ToArray() : new T[0];
         public T GetComponentInParent<T>()
         {
-            for (var t = tr; t != null; t = t.parent) if (t.gameObject.activeChain && t.gameObject.GetComponent<T>() is T c) return c;
+            // Only components the objects carry: a lookup up the hierarchy adds none to a blank object.
+            for (var t = tr; t != null; t = t.parent) if (t.gameObject.activeChain && t.gameObject.components.OfType<T>().FirstOrDefault() is T c) return c;
             return default;
         }
 
