@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using ChaseGame;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -250,7 +249,7 @@ public partial class BattleTests
     [Fact]
     public void TowerRulesChangeKeyPerTickAndReportStatus()
     {
-        var m = StartBattle(atLobby: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(
+        var m = StartMatch(NetworkingModulesDataAccess.Mode.Single, Enumerable.Range(0, 6).ToArray(), beforeBattle: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(
             new[] { (4, 0.05f), (2, 0.4f) }, 1, 1, null));
         var keys = m.Stores.MasterKeyStore;
         var sakasama = m.Stores.SakasamaDataStore;
@@ -308,18 +307,16 @@ public partial class BattleTests
     }
 
     // A tie when time runs out goes to overtime with its own clock; a tie after overtime goes to sudden death; a lead
-    // when sudden death runs out settles the battle: the client's runner waits hidden under the signboard beside the charge
-    // point and steps onto it in sudden death, which its team then wins.
+    // when sudden death runs out settles the battle: with six players standing, only the client's runner steps onto the
+    // fast charge point in sudden death, which its team then wins.
     [Fact]
     public void TieGoesToOvertimeThenSuddenDeathThenSettles()
     {
-        var m = StartBattle(runFirst: true);
+        var m = StartMatch(NetworkingModulesDataAccess.Mode.Single, Enumerable.Range(0, 6).ToArray(), teamARole: GameConstants.Role.Hito);
         IResultInfo result = null;
         m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
         var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
         var phase = m.Stores.PhaseStore;
-        var point = Point(m, ChargePoint.ChargeSpeed.Fast);
-        SteerTo(m, () => point.position + new Vector3(2.5f, 0, 0), 0.1f, 60 * 20);
         RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime && m.Stores.BattleTimerStore.TimeLeft > 20, 60 * 60 * 5, paced: false);
         Assert.Equal(BattleTimerStore.OverTime, m.Stores.BattleTimerStore.TimeLeft);
 
@@ -328,7 +325,8 @@ public partial class BattleTests
         Assert.Null(result);
         Assert.Equal(0, m.Stores.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA));
 
-        SteerTo(m, () => point.position, 0.1f, 60);
+        var point = Point(m, ChargePoint.ChargeSpeed.Fast);
+        SteerTo(m, () => point.position, 0.1f, 60 * 20);
         RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.ExBattleResult, 60 * 60, paced: false);
         Assert.NotNull(result);
         Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
@@ -336,29 +334,30 @@ public partial class BattleTests
     }
 
     // In overtime the runners' last down finishes the overtime and the battle goes to its result; the roles do not change:
-    // the client's runner stands until the CPU chasers have downed it twice, dashes and runs away from them until the tied
-    // time is up, then stands again and is downed in overtime.
+    // with six players standing, the client's chaser downs two runners, steps away until the tied time is up, then downs
+    // the third in overtime.
     [Fact]
     public void LastDownInOvertimeEndsTheBattleWithoutRoleChange()
     {
-        var m = StartBattle(runFirst: true);
+        var m = StartMatch(NetworkingModulesDataAccess.Mode.Single, Enumerable.Range(0, 6).ToArray());
         IResultInfo result = null;
         m.Hub.GameMasterPresenterEventHub.OnSyncResult += ri => result = ri;
         var phase = m.Stores.PhaseStore;
         var team = m.Stores.BattleTeamStore;
         var phases = new List<GameMainPhaseDefine.Phase>();
         phase.OnChange += (_, to) => phases.Add(to);
-        RunUntil(() => team.DownRemain == 1 && !team.Member(0).IsDown, 60 * 60, paced: false);
-        Stick(Vector3.right);
-        Press(BooleanInputType.BoostButton);
-        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime, 60 * 60 * 3, paced: false);
-        Stick(Vector3.zero);
+        foreach (var runner in new[] { 1, 3 }) SteerTo(m, () => m.Units[runner].Rigidbody.position, 0.5f, 60 * 20);
+        SteerTo(m, () => new Vector3(10, 0, -10), 0.5f, 60 * 20);
+        Assert.Equal(1, team.DownRemain);
+        RunUntil(() => phase.Phase == GameMainPhaseDefine.Phase.BattleOverTime, 60 * 60 * 4, paced: false);
+        SteerTo(m, () => new Vector3(12, 0, 12), 0.5f, 60 * 20);
+        SteerTo(m, () => m.Units[5].Rigidbody.position, 0.5f, 60 * 20);
         RunUntil(() => result != null, 60 * 30);
 
         Assert.NotNull(result);
         Assert.Equal(new[] { GameMainPhaseDefine.Phase.BattleOverTime, GameMainPhaseDefine.Phase.OverTimeFinished }, phases.Take(2));
         Assert.Equal(0, team.DownRemain);
-        Assert.Equal(GameConstants.Role.Hito, team.Member(0).Role);
+        Assert.Equal(GameConstants.Role.Oni, team.Member(0).Role);
     }
 
     // J14: the CPU chasers path to the client's runner, who stands still, reach it and down it.

@@ -1,3 +1,4 @@
+using System.Linq;
 using ChaseGame;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -10,12 +11,12 @@ public partial class BattleTests
     {
         public ChargeTests() => Engine.Reset();
 
-        // The client's runner steers onto the stage's fast charge point (0.05 s a point), hidden from the CPU chasers under
-        // its signboard, steps off it beside and back on.
+        // With six players standing, the client's runner steers onto the stage's fast charge point (0.05 s a point), steps
+        // off it and back on.
         [Fact]
         public void RunnerAtChargePointChargesTeamKeyUntilItLeaves()
         {
-            var m = StartBattle(runFirst: true);
+            var m = StartMatch(NetworkingModulesDataAccess.Mode.Single, Enumerable.Range(0, 6).ToArray(), teamARole: GameConstants.Role.Hito);
             var keys = m.Stores.MasterKeyStore;
             int key() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
             var point = Point(m, ChargePoint.ChargeSpeed.Fast).GetComponent<ChargePoint>();

@@ -130,23 +130,24 @@ public partial class BattleTests
     {
         public TowerRuleTestsB() => Engine.Reset();
 
-        static Match Floor(params (int, float)[] rules) =>
-            StartBattle(atLobby: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(rules, 1, 1, null));
+        // A floor's battle: the client with five CPUs, or with the given human seats standing.
+        static Match Floor(int[] humans, params (int, float)[] rules) =>
+            StartMatch(NetworkingModulesDataAccess.Mode.Single, humans, beforeBattle: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(rules, 1, 1, null));
 
         // First floor: 23 caps the client's team key at half, which 54 (race mode) then fills; 54 also keeps two
         // players in play, counting in entry order, and puts the client's later friends out with their CPUs stopped;
         // 50 gives the runners (the other team) one down; 10 forbids the friends' skills; 51 speeds the friends up;
         // 52 sets the tower clock; 9 reports once the time left is below its rate.
-        // Second floor: 53 sets the client's key to half, 8 puts both keys' floor at 0.2, and 3 takes 0.02 off each second
-        // down to that floor; 49 halves a human friend's key loss on a stun and 40 refills its dash gauge by half when it
-        // gets up; 29 doubles the friends' key pickups, not their losses; 47 turns the stage's effect areas off for the
-        // friends only.
+        // Second floor (six players standing): 53 sets the client's key to half, 8 puts both keys' floor at 0.2, and 3 takes
+        // 0.02 off each second down to that floor; 49 halves a human friend's key loss on a stun and 40 refills its dash
+        // gauge by half when it gets up (not the other team's); 29 doubles the friends' key pickups, not their losses; 47
+        // turns the stage's effect areas off for the friends only.
         // Third floor: 1 sets the other team's key; 5 reports when the roles are next ready after the client's team
         // filled its key.
         [Fact]
         public void TowerRulesApplyTheirEffects()
         {
-            var m = Floor((23, 0.5f), (54, 2f), (50, 1f), (10, 1f), (51, 1.5f), (52, 60f), (9, 55f));
+            var m = Floor(new[] { 0 }, (23, 0.5f), (54, 2f), (50, 1f), (10, 1f), (51, 1.5f), (52, 60f), (9, 55f));
             var s = m.Stores;
             var units = s.BattlePlayerUnitRoot.BattlePlayerUnits;
             Assert.Equal(500, s.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA));
@@ -173,7 +174,7 @@ public partial class BattleTests
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(6));
 
             Engine.Reset();
-            m = Floor((53, 0.5f), (8, 0.2f), (3, 0.02f), (49, 50f), (40, 0.5f), (47, 1f), (29, 2f));
+            m = Floor(Enumerable.Range(0, 6).ToArray(), (53, 0.5f), (8, 0.2f), (3, 0.02f), (49, 50f), (40, 0.5f), (47, 1f), (29, 2f));
             s = m.Stores;
             var keys = s.MasterKeyStore;
             int own() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
@@ -192,19 +193,19 @@ public partial class BattleTests
             key.ServerAddKeyPower(1, 300);
             Assert.Equal(new[] { 600, 300, 600 }, new[] { 0, 1, 2 }.Select(key.ServerGetKeyPower));
             stun.Stun(1, 0, 0.1f);
-            stun.Stun(1, 2, 0.1f);
+            stun.Stun(0, 1, 0.1f);
             Assert.Equal(550, key.ServerGetKeyPower(0));
-            Assert.Equal(500, key.ServerGetKeyPower(2));
+            Assert.Equal(200, key.ServerGetKeyPower(1));
             var dash = s.RuleJudgements.DashGauge;
             Engine.Run(12);
             dash.ServerConsumeDashGauge(0, 60f);
-            dash.ServerConsumeDashGauge(2, 60f);
+            dash.ServerConsumeDashGauge(1, 60f);
             int before = dash.GaugeRate(0);
             stun.Stun(1, 0, 0.1f);
-            stun.Stun(1, 2, 0.1f);
+            stun.Stun(0, 1, 0.1f);
             Engine.Run(12);
             Assert.InRange(dash.GaugeRate(0), before + 50, before + 60);
-            Assert.InRange(dash.GaugeRate(2), before, before + 10);
+            Assert.InRange(dash.GaugeRate(1), before, before + 10);
 
             var area = Assert.Single(UnityEngine.Object.FindObjectsOfType<StageEffectArea>());
             var areas = (StageEffectAreaDataStore)s.StageEffectAreaDataStore;
@@ -214,7 +215,7 @@ public partial class BattleTests
             Assert.Equal(area.Id, areas.EnteredArea(1));
 
             Engine.Reset();
-            m = Floor((1, 0.4f), (5, 1f));
+            m = Floor(new[] { 0 }, (1, 0.4f), (5, 1f));
             s = m.Stores;
             Assert.Equal(400, s.MasterKeyStore.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB));
             units = s.BattlePlayerUnitRoot.BattlePlayerUnits;
@@ -229,11 +230,12 @@ public partial class BattleTests
             }
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(1));
 
-            // Fourth floor, the client's team running, at the stage's fast charge point (hidden under its signboard): 41 keeps a
-            // human friend from charging below 0.05 x 1000 key, 46 doubles the friends' charge time, 42 keeps a stun from
-            // cancelling its charging.
+            // Fourth floor, the client's team running (six players, only the client moving), at the stage's fast charge point:
+            // 41 keeps a human friend from charging below 0.05 x 1000 key, 46 doubles the friends' charge time, 42 keeps a stun
+            // from cancelling its charging.
             Engine.Reset();
-            m = StartBattle(runFirst: true, atLobby: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(new[] { (41, 0.05f), (46, 2f), (42, 1f) }, 1, 1, null));
+            m = StartMatch(NetworkingModulesDataAccess.Mode.Single, Enumerable.Range(0, 6).ToArray(), teamARole: GameConstants.Role.Hito,
+                beforeBattle: x => ((SakasamaDataStore)x.Stores.SakasamaDataStore).SetFloor(new[] { (41, 0.05f), (46, 2f), (42, 1f) }, 1, 1, null));
             var point = Point(m, ChargePoint.ChargeSpeed.Fast);
             s = m.Stores;
             keys = s.MasterKeyStore;
