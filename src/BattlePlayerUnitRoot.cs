@@ -92,12 +92,13 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
         if (dir != Vector3.zero) unit.Rigidbody.rotation = Quaternion.LookRotation(dir);
     }
 
-    // A chaser that reaches a runner of the other team attacks it.
+    // A chaser that reaches a runner of the other team attacks it, in the battle's playing phases (the tutorial plays in Game);
+    // two bodies left standing together (the tutorial's spare units wait so) do not meet.
     private void catchRunners()
     {
         if (!(gameMainDataStores?.RuleJudgements?.Attack is ServerAttackJudgement attack)) return;
         var phase = gameMainDataStores.PhaseStore.Phase;
-        if (IsCutScene || phase != GameMainPhaseDefine.Phase.Normal && phase != GameMainPhaseDefine.Phase.BattleOverTime && phase != GameMainPhaseDefine.Phase.BattleSuddenDeath) return;
+        if (IsCutScene || phase != GameMainPhaseDefine.Phase.Game && phase != GameMainPhaseDefine.Phase.Normal && phase != GameMainPhaseDefine.Phase.BattleOverTime && phase != GameMainPhaseDefine.Phase.BattleSuddenDeath) return;
         foreach (var oni in BattlePlayerUnits)
         {
             var om = oni.TeamMember;
@@ -106,7 +107,8 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
             {
                 var hm = hito.TeamMember;
                 if (hito.Rigidbody == null || hito.Player == null || hm == null || hm.IsDown || hm.Role != GameConstants.Role.Hito || hm.Team == om.Team) continue;
-                if ((hito.Rigidbody.position - oni.Rigidbody.position).sqrMagnitude <= CatchDistance * CatchDistance && hito is BattlePlayerUnit target)
+                if ((hito.Rigidbody.position - oni.Rigidbody.position).sqrMagnitude <= CatchDistance * CatchDistance && hito is BattlePlayerUnit target
+                    && (oni.Rigidbody.velocity != Vector3.zero || hito.Rigidbody.velocity != Vector3.zero))
                 {
                     attack.ServerAttack(oni, target);
                     return;

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// The escape gate: once enabled, a runner touching it escapes.
+// The escape gate: once enabled, a runner touching it (a player's body) escapes.
 public class EscapeButton : MonoBehaviour, IEscapeButton
 {
     public bool IsEnable { get; private set; }
@@ -12,6 +12,6 @@ public class EscapeButton : MonoBehaviour, IEscapeButton
 
     void OnTriggerEnter(Collider other)
     {
-        if (IsEnable) OnTriggerEnteredPlayer?.Invoke(this, other);
+        if (IsEnable && other.tag == "Player") OnTriggerEnteredPlayer?.Invoke(this, other);
     }
 }

@@ -1,8 +1,8 @@
 using System.Linq;
 using UnityEngine;
 
-// The server hears the stage's charge points: a player's body entering, staying at or leaving a point goes to that
-// player's key power charge, and the point shows whether it is charging.
+// The server hears the stage's charge points: a player's body entering, staying at or leaving a point goes to the key power
+// charge of that player's use case, and the point shows whether it is charging.
 public class ServerChargePointJudgement : IChargePointJudgement
 {
     private readonly IGameMainDataStores stores;
@@ -13,17 +13,17 @@ public class ServerChargePointJudgement : IChargePointJudgement
         foreach (var point in stores.ChargePointStore.ChargePoints)
         {
             var p = point;
-            p.OnEnter = (id, c) => unit(c)?.KeyPowerCharge?.ServerEnter(p);
+            p.OnEnter = (id, c) => unit(c)?.SyncUseCase?.KeyPowerCharge?.ServerEnter(p);
             p.OnStay = (id, c) =>
             {
                 var u = unit(c);
-                u?.KeyPowerCharge?.ServerStay(p, Time.deltaTime);
+                u?.SyncUseCase?.KeyPowerCharge?.ServerStay(p, Time.deltaTime);
                 if (u != null) p.Charging(stores.PlayerKeyPowerStore.IsCharging(u.EntryNumber));
             };
             p.OnLeave = (id, c) =>
             {
                 var u = unit(c);
-                u?.KeyPowerCharge?.ServerLeave(p);
+                u?.SyncUseCase?.KeyPowerCharge?.ServerLeave(p);
                 if (u != null) p.Charging(false);
             };
         }

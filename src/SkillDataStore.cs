@@ -70,12 +70,13 @@ public class SkillDataStore : ISkillDataStore
         OnChangeSkill?.Invoke(entryNumber, skill);
     }
 
-    // The switch button picks the skill; the special button fires it when its gauge is full and skills are allowed.
+    // The switch button picks the skill; the special button, pressed or held, fires it when its gauge is full and skills are
+    // allowed (the tutorial's skill-only input passes the held button alone).
     public void OnServerInputUpdate(int entryNumber, IChaseBattleInput input)
     {
         if (input == null) return;
         select(entryNumber, input.CurrentSkill());
-        if (!input.IsSpecialButtonPress() || notAllowed[entryNumber]) return;
+        if (!(input.IsSpecialButtonPress() || input.IsSpecialButtonOn()) || notAllowed[entryNumber]) return;
         bool unique = current[entryNumber] == GameConstants.Skill.Normal;
         float[] gauge = unique ? uniqueGauge : commonGauge;
         int id = unique ? uniqueIds[entryNumber] : commonIds[entryNumber];

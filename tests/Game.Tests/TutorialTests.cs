@@ -26,26 +26,35 @@ public class TutorialTests
 
     TutorialPhase Current => phases.Count == 0 ? TutorialPhase.Error : phases[phases.Count - 1];
 
-    // What the tutorial clock on the game screen showed during the oni's attack step.
+    // What the tutorial clock on the game screen showed during the skill step, and the steps in which a skill was played.
     readonly HashSet<string> clock = new HashSet<string>();
+    readonly List<TutorialPhase> skillPlayed = new List<TutorialPhase>();
 
-    // One frame of the player's hands: decide turns the comic's pages.
+    // One frame of the player's hands: decide turns the comic's pages; the stick follows the arrow over the player (the dash
+    // heads for the charge point); each step's button is pressed, the sub-monitor's second skill touched.
     void Step()
     {
         if (Object.FindObjectOfType<TutorialComic>() != null && Time.frameCount % 30 == 0) { Press(BooleanInputType.Decision); return; }
-        if (Current == TutorialPhase.ExplainRule_Attack)
+        if (Current == TutorialPhase.ExplainRule_Skill1)
             clock.Add(((TMPro.TMP_Text)typeof(TutorialGameUITime).GetField("m_time", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .GetValue(Object.FindObjectOfType<TutorialGameUITime>())).text);
         Input.SetAxis("CameraHorizontal", Current == TutorialPhase.BasicAction_Camera || Current == TutorialPhase.BasicAction_CameraForward ? 1f : 0f);
-        int point = Current - TutorialPhase.BasicAction_Walk;
-        if (point >= 0 && point < 3) Steer(TutoData.TutorialStageMng.CheckPointList[point].transform.position);
-        else if (Current == TutorialPhase.BasicAction_Dash) Steer(TutoData.TutorialStageMng.ChargePointInTutorial.position);
-        else if (Current == TutorialPhase.ExplainRule_HitoCheckPoint && TutoData.TutorialStageMng.CheckPointList.Skip(3).FirstOrDefault(c => !c.Checked) is CheckPointMlapi cp) Steer(cp.transform.position);
-        else if (Current == TutorialPhase.ExplainRule_HitoEscape) Steer(Object.FindObjectOfType<EscapeButton>().transform.position);
+        var arrow = Current > TutorialPhase.BasicAction_Fingering && Current < TutorialPhase.Tutorial_Finish ? TutoData.EventHub.GameMainDataStores.BattlePlayerUnitRoot.BattlePlayerUnit(0).Player.ArrowTarget : null;
+        if (Current == TutorialPhase.BasicAction_Dash) Steer(TutoData.TutorialStageMng.ChargePointInTutorial.position);
+        else if (arrow != null) Steer(arrow.position);
         else IOBehaviour.Main.SetInput(Vector2InputType.Move, Vector2.zero);
-        if (Current == TutorialPhase.BasicAction_Dash && Time.frameCount % 20 == 10) { Press(BooleanInputType.BoostButton); return; }
-        if (Current == TutorialPhase.BasicAction_Jump && Time.frameCount % 20 == 10) { Press(BooleanInputType.JumpButton); return; }
-        if (Current == TutorialPhase.BasicAction_Sliding && Time.frameCount % 20 == 10) { Press(BooleanInputType.SlidingButton); return; }
+        var button = new Dictionary<TutorialPhase, BooleanInputType>
+        {
+            [TutorialPhase.BasicAction_Dash] = BooleanInputType.BoostButton, [TutorialPhase.BasicAction_Jump] = BooleanInputType.JumpButton,
+            [TutorialPhase.BasicAction_Sliding] = BooleanInputType.SlidingButton, [TutorialPhase.ExplainRule_Skill1] = BooleanInputType.SkillButton,
+            [TutorialPhase.ExplainRule_Skill2] = BooleanInputType.SkillButton, [TutorialPhase.ExplainRule_HitoUseItem] = BooleanInputType.AttackButton,
+        };
+        if (button.TryGetValue(Current, out var b) && Time.frameCount % 20 == 10) { Press(b); return; }
+        if (Current == TutorialPhase.ExplainRule_Skill2 && TutoData.TutorialUI.InfoDialog.IsFinish && Time.frameCount % 20 == 5)
+        {
+            DebugQcTests.Click(GameObject.Find("TutoUIManager"), "uiSkill2Button");
+            return;
+        }
         if (Time.frameCount % 20 == 0)
         {
             if (!TutoData.TutorialUI.InfoDialog.IsFinish) { Press(BooleanInputType.R); return; }
@@ -73,7 +82,8 @@ public class TutorialTests
     {
         var root = new GameObject("UJKGameRoot").AddComponent<SceneStackBase>();
         root.StartCoroutine(root.co_scene_stack("TutorialRoot", startPhase, ud => { }, () => ended = true));
-        for (int f = 0; f < 600 && TutoData.EventHub?.TutorialCommonEventHub == null; f++) Engine.Step();
+        for (int f = 0; f < 600 && TutoData.EventHub?.GameMainDataStores == null; f++) Engine.Step();
+        TutoData.EventHub.GameMainDataStores.SkillDataStore.OnPlaySkill += (e, id) => { if (e == 0) skillPlayed.Add(Current); };
         TutoData.EventHub.TutorialCommonEventHub.OnChangePhase += p =>
         {
             if (phases.Count > 0 && TutoData.Timer.IsFinish && TutoData.DataSet.section.First(x => x.phase == Current).limitTime > 0) timedOut.Add(Current);
@@ -81,8 +91,8 @@ public class TutorialTests
         };
     }
 
-    // J17: the tutorial root, loaded under a scene-stack root, plays every phase of its data in order, the goals it is not
-    // shown ending on their time-outs, reaches Tutorial_Finish and exits, unloading its sub-scenes.
+    // J17: the tutorial root, loaded under a scene-stack root, plays every phase of its data in order, each timed step ending on
+    // its goal as the player meets it, reaches Tutorial_Finish and exits, unloading its sub-scenes.
     [Fact]
     public void TutorialRunsFromRootToFinishAndExits()
     {
@@ -92,18 +102,19 @@ public class TutorialTests
         Assert.Equal(TutorialPhase.Tutorial_Finish, phases.Last());
         Assert.Equal(Enumerable.Range(0, (int)TutorialPhase.Tutorial_Finish + 1).Select(i => (TutorialPhase)i), phases);
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("TutorialRun").IsValid());
-        // The basic actions end on their goals: camera turn and back, decide at the trackpad, walk, jump and slide to the check
-        // points, dash the gauge down to half; the chapters after them end on their time-outs.
-        Assert.Empty(timedOut.Where(p => p < TutorialPhase.BasicAction_End));
-        Assert.Contains(TutorialPhase.ExplainRule_Attack, timedOut);
+        // Camera turn and back, decide at the trackpad, walk, jump and slide to the check points, dash the gauge down to half;
+        // the chaser runs down the runner; the second skill touched and played; the runner picks item 4 from the box and the
+        // action button uses it, touches the last two check points, fills the key to 1000 on the charge point and reaches
+        // the escape button. The skill step's skill plays on the held skill button, but the tutorial character's own skill
+        // (character 2's, Miyomi's circles) holds the runner and downs nobody, so that step ends on its time-out.
+        Assert.Equal(new[] { TutorialPhase.ExplainRule_Skill1 }, timedOut);
+        Assert.Contains(TutorialPhase.ExplainRule_Skill1, skillPlayed);
         // The clock counts the step's time down in wide digits.
         Assert.Contains("００５", clock);
-        // The runner's chapter: touching the last two check points, and reaching the escape button once the dialog opens it.
-        Assert.DoesNotContain(TutorialPhase.ExplainRule_HitoCheckPoint, timedOut);
-        Assert.DoesNotContain(TutorialPhase.ExplainRule_HitoEscape, timedOut);
     }
 
-    // A goal step left alone ends on its time-out, counted only while no dialog holds the clock, and hands on to the data's next phase.
+    // A goal step left alone ends on its time-out, counted only while no dialog holds the clock, and hands on to the data's next
+    // phase; with no input at all every later timed step ends on its time-out too, and the tutorial exits.
     [Fact]
     public void StepAdvancesOnTimeOutCountedAfterItsDialog()
     {
@@ -120,9 +131,13 @@ public class TutorialTests
         }
         Assert.Equal(new[] { TutorialPhase.BasicAction_Walk, TutorialPhase.BasicAction_Jump }, phases);
         Assert.True(TutoData.Timer.IsFinish);
-        var limit = TutoData.DataSet.section.First(x => x.phase == TutorialPhase.BasicAction_Walk).limitTime;
+        var sections = TutoData.DataSet.section;
+        var limit = sections.First(x => x.phase == TutorialPhase.BasicAction_Walk).limitTime;
         // The clock resumes as the dialog closes, half a second before the dialog reports its end.
         Assert.InRange(Time.time - dialogEnd, limit - 0.6f, limit);
+        for (int f = 0; f < 60 * 300 && !ended; f++) Engine.Step();
+        Assert.True(ended);
+        Assert.Equal(sections.Where(x => x.limitTime > 0 && x.phase >= TutorialPhase.BasicAction_Walk).Select(x => x.phase), timedOut);
     }
 
     // The tutorial's check point rule: only a runner takes a point, and only one not yet taken.

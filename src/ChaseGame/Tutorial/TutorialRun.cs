@@ -149,6 +149,13 @@ public class TutorialRun : MonoBehaviour
 
             gameMainDataStores.ItemDataStore.OnServerFixedUpdate();
             gameMainDataStores.StageEffectAreaDataStore.FixedUpdateOnServer();
+
+            // Each unit's buttons reach its skills and items, as the battle's server hands them on.
+            foreach (var unit in playerUnitRoot.BattlePlayerUnits)
+            {
+                gameMainDataStores.SkillDataStore.OnServerInputUpdate(unit.EntryNumber, unit.SyncUseCase?.ChaseBattleInput);
+                unit.PlayerItem?.ServerInputUpdate(unit.SyncUseCase?.ChaseBattleInput);
+            }
         }
 
         playerUnitRoot?.OnFixedUpdate(true);
@@ -289,6 +296,8 @@ public class TutorialRun : MonoBehaviour
 
         //分割コルーチン開始
         gameMainDataStores = new GameMainDataStores();
+        // This process is the tutorial's server.
+        gameMainDataStores.ChangeServerMode();
         gameMainDataStores.SetStage(FStage, null);
         // The judgements are created before CoGameMainDataStoreSetup so that setup can reach them.
         RuleJudgementSetUp(gameMainDataStores);
