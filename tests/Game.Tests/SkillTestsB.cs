@@ -223,8 +223,8 @@ public partial class BattleTests
             Engine.Run(2);
             Assert.Equal(1, played);
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.WORKING, s.SakasamaDataStore.GetRuleStatus(1));
-            SteerTo(m, () => m.Units[1].Rigidbody.position, BattlePlayerUnitRoot.CatchDistance, 60 * 20);
-            RunUntil(() => s.BattleTeamStore.DownRemain == 0, 10);
+            SteerTo(m, () => m.Me.TeamMember.IsDown ? m.Me.Rigidbody.position : m.Units[1].Rigidbody.position, 0.5f, 60 * 20);
+            Assert.Equal(0, s.BattleTeamStore.DownRemain);
             Assert.Equal(ISakasamaDataStore.RULE_STATUS.RESULTED, s.SakasamaDataStore.GetRuleStatus(1));
 
             // Floor 206, the client's team running (six players, only the client moving), at the stage's fast charge point:
