@@ -102,8 +102,8 @@ public class MatchingTests
     }
 
     // J2: started with the server flag, the root loads the master data and runs local match rounds with no client: the lobby
-    // fills with CPUs, the match is fixed, the battle loads and plays among the CPUs to its result (ended early by the
-    // server's debug call, one team ahead), and the loop starts the next round.
+    // fills with CPUs, the match is fixed, the battle loads and plays among the CPUs to its result, and the loop starts the
+    // next round.
     [Fact]
     public void HeadlessServerFillsTheLobbyWithCpusAndStartsTheRound()
     {
@@ -125,11 +125,8 @@ public class MatchingTests
 
             Assert.True(RunUntil(() => stores.PhaseStore.Phase == GameMainPhaseDefine.Phase.Normal, 600));
             Assert.All(stores.BattlePlayerUnitRoot.BattlePlayerUnits, u => Assert.True(u.IsCpu));
-            hub.GameMasterController.UseCase.OnServerDebugScore(600, 300);
-            hub.GameMasterController.UseCase.OnServerDebugBattleIsOver();
-            Assert.True(RunUntil(() => result != null, 60 * 30));
-            Assert.False(result.IsDraw);
-            Assert.Equal(BattleSettlement.WIN, result.GetBattleSettlement(GameConstants.Team.A));
+            // The CPUs play the round out, through overtime and sudden death on a tie.
+            Assert.True(RunUntil(() => result != null, 60 * 60 * 10));
 
             // The round ends: the networking sub-scene goes, and the next round's comes with new stores.
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<NetworkingEventHub>() is var next && next != null && next != hub

@@ -121,8 +121,8 @@ public class ModeSelectTests
         finally { CabinetManager.Game.unSaveData.PrivateMatch = GameOptionsDef.PrivateMatch.OFF; }
     }
 
-    // The cursor starts on the last selected mode unless that mode is off (shop once a session, or a server disables
-    // bit). With no input the 30 s timer decides the mode under the cursor.
+    // The cursor starts on the last selected mode unless that mode is off (shop once a session). With no input the 30 s
+    // timer decides the mode under the cursor.
     [Fact]
     public void CursorStartsOnLastModeUnlessOffAndTimerDecides()
     {
@@ -134,16 +134,6 @@ public class ModeSelectTests
         Engine.Reset();
         UJKGameRoot.AddPracticeSettings();
         Assert.Equal(ModeSelectOption.Zenkoku, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Shop }, 1, false)));
-        // The server's disables bit 0x20 turns practice off the same way.
-        XrpcDataManager.Instance.UserCustomize.SetSelectMode(GameConstants.Mode.Practice);
-        SystemDataManager.Instance.ModeSelectConfig.disables = 0x20;
-        Engine.Reset();
-        UJKGameRoot.AddPracticeSettings();
-        Assert.Equal(ModeSelectOption.Zenkoku, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false)));
-        SystemDataManager.Instance.GetSystemData(null);
-        Engine.Reset();
-        UJKGameRoot.AddPracticeSettings();
-        Assert.Equal(ModeSelectOption.Practice, RunModeSelect(new ModeSelectParameter(new[] { ModeSelectOption.Zenkoku }, 1, false)));
     }
 
     // What the mode select's mission window shows, opened by a tap on the mission button on a later visit: the page

@@ -26,8 +26,14 @@ public partial class BattleTests
         var host = StartMatch(NetworkingModulesDataAccess.Mode.Host, new[] { 0 });
         int played = 0;
         host.Stores.SkillDataStore.OnPlaySkill += (e, id) => played++;
-        WorldSnapshotData lastSent = null;
-        host.Hub.NetworkingModulesPresenterEventHub.WorldSnapshotPacketView += s => s.Packet.LastData.CopyTo(lastSent = new WorldSnapshotData());
+        WorldSnapshotData lastSent = null, useSent = null;
+        int marked = int.MaxValue;
+        // The first snapshot sent after a use carries it.
+        host.Hub.NetworkingModulesPresenterEventHub.WorldSnapshotPacketView += s =>
+        {
+            s.Packet.LastData.CopyTo(lastSent = new WorldSnapshotData());
+            if (useSent == null && played >= marked) useSent = lastSent;
+        };
         WorldSnapshotData Sent()
         {
             lastSent = null;
@@ -38,10 +44,11 @@ public partial class BattleTests
         {
             host.Stores.SkillDataStore.SetSkill(0, id, 1, 2, 1);
             WaitForFullGauge(host);
-            int before = played;
+            marked = played + 1;
+            useSent = null;
             Press(BooleanInputType.SkillButton);
-            RunUntil(() => played > before, 10);
-            var use = (use: Sent(), after: Sent());
+            RunUntil(() => useSent != null, 120);
+            var use = (use: useSent, after: Sent());
             Engine.Run(4);
             Assert.Equal(1, ActiveFor0()[i]);
             return use;

@@ -72,14 +72,13 @@ public partial class BattleTests
             Assert.Equal(-1, used[0].ActivatePlayerEntryNumber);
         }
 
-        // Miyomi (character 2's own skill): the client's chaser presses the skill button once its gauge is full; a circle
-        // appears on each runner still up and chases it; after 3 s the runners inside are held for the skill's effect time
-        // (5 s at level 1), their characters in the Stun state, and the circles are gone; the user's own team is left alone.
+        // Miyomi: the client's chaser presses the skill button once its gauge is full; a circle appears on each runner still
+        // up and chases it; after 3 s the runners inside are held for the skill's effect time (5 s at level 1), their
+        // characters in the Stun state, and the circles are gone; the user's own team is left alone.
         [Fact]
         public void MiyomiChokureiCirclesHoldRunnersAfterThreeSeconds()
         {
-            var m = StartBattle(chara: 2);
-            WaitForFullGauge(m);
+            var m = StartSkillBattle((int)GameConstants.SkillType.MiyomiChokurei, 5f);
             MiyomiChokureiChaseObject[] circles() => UnityEngine.Object.FindObjectsOfType<MiyomiChokureiChaseObject>();
             Assert.Empty(circles());
 

@@ -46,9 +46,11 @@ public class TutorialTests
         var button = new Dictionary<TutorialPhase, BooleanInputType>
         {
             [TutorialPhase.BasicAction_Dash] = BooleanInputType.BoostButton, [TutorialPhase.BasicAction_Jump] = BooleanInputType.JumpButton,
-            [TutorialPhase.BasicAction_Sliding] = BooleanInputType.SlidingButton, [TutorialPhase.ExplainRule_Skill1] = BooleanInputType.SkillButton,
+            [TutorialPhase.BasicAction_Sliding] = BooleanInputType.SlidingButton,
             [TutorialPhase.ExplainRule_Skill2] = BooleanInputType.SkillButton, [TutorialPhase.ExplainRule_HitoUseItem] = BooleanInputType.AttackButton,
         };
+        // The skill step's slash charges while the button is held.
+        IOBehaviour.Main.SetInput(BooleanInputType.SkillButton, Current == TutorialPhase.ExplainRule_Skill1 && TutoData.TutorialUI.InfoDialog.IsFinish);
         if (button.TryGetValue(Current, out var b) && Time.frameCount % 20 == 10) { Press(b); return; }
         if (Current == TutorialPhase.ExplainRule_Skill2 && TutoData.TutorialUI.InfoDialog.IsFinish && Time.frameCount % 20 == 5)
         {
@@ -105,9 +107,9 @@ public class TutorialTests
         // Camera turn and back, decide at the trackpad, walk, jump and slide to the check points, dash the gauge down to half;
         // the chaser runs down the runner; the second skill touched and played; the runner picks item 4 from the box and the
         // action button uses it, touches the last two check points, fills the key to 1000 on the charge point and reaches
-        // the escape button. The skill step's skill plays on the held skill button, but the tutorial character's own skill
-        // (character 2's, Miyomi's circles) holds the runner and downs nobody, so that step ends on its time-out.
-        Assert.Equal(new[] { TutorialPhase.ExplainRule_Skill1 }, timedOut);
+        // the escape button; the tutorial character's own skill (character 2's, Jouka's slash), charged on the held skill
+        // button, downs the runner ahead.
+        Assert.Empty(timedOut);
         Assert.Contains(TutorialPhase.ExplainRule_Skill1, skillPlayed);
         // The clock counts the step's time down in wide digits.
         Assert.Contains("００５", clock);
