@@ -124,7 +124,23 @@ public class BattlePlayerUnitRoot : MonoBehaviour, IBattlePlayerUnitRoot
 
     public void CreateName(IBattlePlayerForUIDataStore battlePlayerForUIDataStore)
     {
-        battlePlayerForUIDataStore.SetUiId(this);
+        // The UI ids are given once the teams are made (the tutorial gives them itself, with its own names).
+        if (battlePlayerForUIDataStore.Friends[0] == null) battlePlayerForUIDataStore.SetUiId(this);
+        // Each taken entry shows the customize data the server handed on (the tutorial's entries stay empty: it names its own);
+        // a member who hides the name shows to the others as its entry, as on the lobby's plates.
+        var players = gameMainDataStores?.MatchingStore?.Players ?? new IMatchingPlayerDataStore[0];
+        var skills = MasterDataManager.GetInstance().SkillData;
+        for (int i = 0; i < players.Length; i++)
+        {
+            var data = players[i].PlayerData;
+            if (data == null || data.CharaId <= 0) continue;
+            var ui = battlePlayerForUIDataStore.BattlePlayerForUI(i);
+            bool hide = data.HideName && i != battlePlayerForUIDataStore.ClientEntryNumber;
+            ui.SetPlayerName(hide ? "プレーヤー" + TextMeshProUtility.ConvertFullWidthChar((i + 1).ToString()) : data.Name);
+            ui.SetPlayerTitle(hide ? 1 : data.TitleId);
+            ui.SetCharacterId(data.CharaId);
+            ui.SetSkill(skills.GetSkillData(data.USkillId)?.name ?? string.Empty, skills.GetSkillData(data.CSkillId)?.name ?? string.Empty);
+        }
     }
 
     // Chasers start at the chaser points and runners at the runner points, in entry order.

@@ -31,6 +31,7 @@ namespace ChaseGame
             gameUIEvent = uiEvent;
             gameUIEvent.OnTimerChange += onTimerChange;
             gameUIEvent.OnScoreChange += onScoreChange;
+            gameUIEvent.InitializeCharacters += onInitializeCharacters;
             gameUIEvent.InitializeMyPlayerDetail += onInitializeMyPlayerDetail;
             gameUIEvent.InitStageStatus += onInitStageStatus;
             gameUIEvent.InitChargePointMiniMap += onInitChargePointMiniMap;
@@ -67,6 +68,8 @@ namespace ChaseGame
             if (0 <= team && team < Scores.Length) Scores[team] = score;
         }
 
+        private void onInitializeCharacters(int uiId, int entryNumber, int charaId, string name, ShogoParam title, GameConstants.Role role, int downRemain) =>
+            Log.Add($"character {entryNumber} {charaId} {name} {title?.name}");
         private void onInitializeMyPlayerDetail(int uSkill, int cSkill, string uName, string cName, string uInfo, string cInfo, List<int> chatPublic, List<int> chatPrivate) =>
             Log.Add($"skills {uName}/{cName}");
         private void onInitStageStatus(float size, Vector3 center) => Log.Add($"stage {size} {center}");
@@ -105,6 +108,7 @@ namespace ChaseGame
             if (gameUIEvent == null) return;
             gameUIEvent.OnTimerChange -= onTimerChange;
             gameUIEvent.OnScoreChange -= onScoreChange;
+            gameUIEvent.InitializeCharacters -= onInitializeCharacters;
             gameUIEvent.InitializeMyPlayerDetail -= onInitializeMyPlayerDetail;
             gameUIEvent.InitStageStatus -= onInitStageStatus;
             gameUIEvent.InitChargePointMiniMap -= onInitChargePointMiniMap;

@@ -235,6 +235,9 @@ public partial class BattleTests
             Assert.Equal(5, m.Units.Count(u => u.IsCpu));
             Assert.Equal(GameConstants.Role.Hito, m.Me.TeamMember.Role);
             var hud = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>();
+            // The HUD's characters are the lobby's members: the player's own and the CPUs'.
+            Assert.All(m.Stores.MatchingStore.Players.Select((p, i) => $"character {i} {p.PlayerData.CharaId} {p.PlayerData.Name} {MasterDataManager.GetInstance().Shogo.GetShogoData(p.PlayerData.TitleId).name}"),
+                c => Assert.Contains(c, hud.Log));
             var keys = m.Stores.MasterKeyStore;
             var gate = m.Stage.EscapeButton;
             var point = Point(m, ChargePoint.ChargeSpeed.Fast);
@@ -523,6 +526,27 @@ public partial class BattleTests
         var agent = m.Stores.SyncStageObjects.CpuManager.CpuAgents[3];
         Assert.True(agent.CpuAgentBrain.IsEnable);
         Assert.Same(agent.CpuInput, unit.SyncUseCase.ChaseBattleInput);
+        m.NetUseCase.Shutdown();
+    }
+
+    // A member who hides the name shows on the HUD to the others as its entry, with the first title; the client sees its own.
+    [Fact]
+    public void HudHidesTheNamesMembersHideFromTheOthers()
+    {
+        var m = StartMatch(NetworkingModulesDataAccess.Mode.Host, new[] { 0, 1 }, beforeBattle: x =>
+        {
+            foreach (var i in new[] { 0, 1 })
+            {
+                var data = PlayerData(i, true, 1);
+                data.HideName = true;
+                data.TitleId = 2;
+                x.GameMasterUseCase.SetPlayerCustomize(i, data);
+            }
+        });
+        var log = UnityEngine.Object.FindObjectOfType<GameUIEventReceiver>().Log;
+        var titles = MasterDataManager.GetInstance().Shogo;
+        Assert.Contains($"character 0 1 P0 {titles.GetShogoData(2).name}", log);
+        Assert.Contains($"character 1 2 プレーヤー２ {titles.GetShogoData(1).name}", log);
         m.NetUseCase.Shutdown();
     }
 

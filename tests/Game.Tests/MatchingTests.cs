@@ -99,6 +99,12 @@ public class MatchingTests
         var panels = UnityEngine.Object.FindObjectsOfType<MatchingMLAPIViewVsMember>();
         Assert.Equal(6, panels.Length);
         Assert.True(RunUntil(() => panels.All(v => v.GetComponent<Animator>().GetBool("in")), 600));
+        // Each panel shows its member's name, title and skills, the CPUs' included.
+        string Shown(MatchingMLAPIViewVsMember v, string field) => ((TMPro.TMP_Text)typeof(MatchingMLAPIViewVsMember)
+            .GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(v)).text;
+        var master = MasterDataManager.GetInstance();
+        Assert.Equal(players.Select(p => $"{p.Name}/{master.Shogo.GetShogoData(p.TitleId).name}/{master.SkillData.GetSkillData(p.USkillId).name}/{master.SkillData.GetSkillData(p.CSkillId).name}").OrderBy(x => x),
+            panels.Select(v => $"{Shown(v, "m_NameText")}/{Shown(v, "m_TitleText")}/{Shown(v, "m_Skill1")}/{Shown(v, "m_Skill2")}").OrderBy(x => x));
     }
 
     // J2: started with the server flag, the root loads the master data and runs local match rounds with no client: the lobby

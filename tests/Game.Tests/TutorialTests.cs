@@ -99,8 +99,12 @@ public class TutorialTests
     public void TutorialRunsFromRootToFinishAndExits()
     {
         StartTutorial();
+        // The runners the chaser downs are named by the tutorial itself.
+        var downed = new List<string>();
+        TutoData.EventHub.TutorialUIEventHub.OnGekihaOwn += (e, name, _) => downed.Add(name);
         for (int f = 0; f < 60 * 400 && !ended; f++) Step();
         Assert.True(ended);
+        Assert.Contains("テキ1", downed);
         Assert.Equal(TutorialPhase.Tutorial_Finish, phases.Last());
         Assert.Equal(Enumerable.Range(0, (int)TutorialPhase.Tutorial_Finish + 1).Select(i => (TutorialPhase)i), phases);
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("TutorialRun").IsValid());
