@@ -125,8 +125,8 @@ public class BattleIsOverUseCase : IDisposable
             // 全員からデータが帰ってくるまで待つ
             while (this.serverIsResultReceived() == false)
             {
-                // Polls every 10 ms; past 15 s it only logs, on every pass, and keeps waiting, so
-                // a lost ack from a connected client stalls the result.
+                // Polls every 10 ms; past 15 s it logs and fixes the result without the missing
+                // acks.
                 await Task.Delay(10);
                 if (Time.time - timestamp > 15f)
                 {
@@ -137,6 +137,7 @@ public class BattleIsOverUseCase : IDisposable
                     }
 
                     UnityEngine.Debug.LogError($"{this.GetType()} onPreFixResultInfo server timeout [{sb.ToString()}]");
+                    break;
                 }
             }
         }
@@ -151,6 +152,7 @@ public class BattleIsOverUseCase : IDisposable
                 if (Time.time - timestamp > 15f)
                 {
                     UnityEngine.Debug.LogError($"{this.GetType()} onPreFixResultInfo client timeout");
+                    break;
                 }
             }
         }
