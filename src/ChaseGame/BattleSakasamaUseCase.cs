@@ -257,9 +257,9 @@ namespace ChaseGame
                 return;
             }
             // 新しいパワー
-            int power = nowMasterKeyPower - Mathf.FloorToInt(gameMainDataStores.SakasamaDataStore.GetRuleRate(indexList[(int)Sakasama.Rule.RuleID.INTERVAL_SCORE_FRIENDLY_ADD_KEY]) * 1000.0f);
+            int power = nowMasterKeyPower + Mathf.FloorToInt(gameMainDataStores.SakasamaDataStore.GetRuleRate(indexList[(int)Sakasama.Rule.RuleID.INTERVAL_SCORE_FRIENDLY_ADD_KEY]) * 1000.0f);
             // The result is clamped to the 0 to 1000 range before it is written. For example, a
-            // power of 100 with a rate of 0.25 gives -150, which becomes 0.
+            // power of 900 with a rate of 0.25 gives 1150, which becomes 1000.
             if (power < 0)
             {
                 power = 0;
@@ -300,8 +300,7 @@ namespace ChaseGame
         /// </summary>
         private void ActiveRule4(float rate)
         {
-            // Same tick-driven pattern as rule 3, but it targets the team opposing the client and
-            // adds power instead of subtracting it.
+            // Same tick-driven pattern as rule 3, but it targets the team opposing the client.
             gameMainDataStores.BattleTimerStore.OnServerChangeTimeLeft += CheckIntervalEnemyCharge;
         }
         /// <summary>

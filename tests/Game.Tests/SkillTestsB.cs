@@ -134,9 +134,9 @@ public partial class BattleTests
         // 50 gives the runners (the other team) one down; 51 speeds the friends up; 52 sets the tower clock; 9 reports once
         // the time left is below its rate; 10 forbids the friends' skills: the client's full gauge plays nothing (on floor
         // 205, without it, the same press plays the skill).
-        // Floor 204 (six players standing): 53 sets the client's key to half, 8 puts both keys' floor at 0.2, and 3 takes
-        // 0.02 off each second down to that floor; 49 halves a human friend's key loss on a stun and 40 refills its dash
-        // gauge by half when it gets up (not the other team's); 29 doubles the friends' key pickups, not their losses; 47
+        // Floor 204 (six players standing): 53 sets the client's key to half, and 3 adds 0.02 to it each second; 49
+        // halves a human friend's key loss on a stun and 40 refills its dash gauge by half when it gets up (not the
+        // other team's); 29 doubles the friends' key pickups, not their losses; 47
         // turns the stage's effect areas off for the friends only. No input of the client's cabinet stuns the client, gives a
         // standing seat key or reports an area entry, so these stay calls of the rules' own judgements.
         // Floor 205 (six players standing, the client's team running): 1 sets the other team's key; 6 leaves the client's
@@ -173,11 +173,11 @@ public partial class BattleTests
             var keys = s.MasterKeyStore;
             int own() => keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamA);
             int time = s.BattleTimerStore.TimeLeft;
-            Assert.Equal(500 - (180 - time) * 20, own());
+            Assert.Equal(500 + (180 - time) * 20, own());
             RunUntil(() => s.BattleTimerStore.TimeLeft == time - 1, 90);
-            Assert.Equal(500 - (181 - time) * 20, own());
+            Assert.Equal(500 + (181 - time) * 20, own());
             RunUntil(() => s.BattleTimerStore.TimeLeft == 180 - 16, 60 * 20, paced: false);
-            Assert.Equal(200, own());
+            Assert.Equal(820, own());
             Assert.Equal(0, keys.MasterKeyPower(BattleTeamDefs.EntryTeam.TeamB));
 
             var stun = (ServerStunJudgement)s.RuleJudgements.Stun;
