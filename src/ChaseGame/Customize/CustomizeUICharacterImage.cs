@@ -135,9 +135,15 @@ namespace ChaseGame.Customize
 
             }
 
-            yield return m_DataSetAop;
+            var aop = m_DataSetAop;
+            yield return aop;
 
-            m_currentDataSet = m_DataSetAop.resource;
+            if (aop != m_DataSetAop)
+            {
+                yield break;
+            }
+
+            m_currentDataSet = aop.resource;
 
             // Once an image is showing, the new dataset is applied later through UpdateDataSet,
             // presumably from the "change" animation. LoadComplete is set only on the first,
