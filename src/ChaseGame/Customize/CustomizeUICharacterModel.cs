@@ -193,11 +193,11 @@ namespace ChaseGame.Customize
             // マスターデータの準備完了まで待つ
             if (m_characterLoader == null)
             {
-                // The loader is created once and reused. Only the first load waits for the loader
+                // The loader is created once and reused. Every load waits for the loader
                 // to become ready.
                 m_characterLoader = CharacterLoader.CreateInstance(null);
-                yield return m_characterLoader.CoWaitForReady();
             }
+            yield return m_characterLoader.CoWaitForReady();
 
             // モデルそのものの設定
             var modelParameter = XrpcDataManager.Instance.CharaCustomize.GetModelParameter(characterID);
