@@ -57,6 +57,7 @@ namespace ChaseGame.Customize
         {
             SetEnable(data.IsEnable);
             SetActive(data.IsActive);
+            UpdateItemSelect(data.Selected);
         }
 
         // 有効表示
@@ -77,7 +78,7 @@ namespace ChaseGame.Customize
         // 選択表示
         private void UpdateItemSelect(bool select)
         {
-            // Driven only by changes to Selected; SetData does not raise this event.
+            // Driven by changes to Selected and by initialization; SetData does not raise this event.
             m_selectImage.enabled = select;
         }
     }
