@@ -220,11 +220,12 @@ namespace ChaseGame.Customize
         // 設定系
         public void SetData(LvupSettingItemData data)
         {
-            // Copies from another instance without m_userLevel, so UserLevel, RequireBonus and
-            // IsUserMax on this copy use its previous user level.
+            // Copies from another instance, including m_userLevel, so UserLevel, RequireBonus and
+            // IsUserMax on this copy match the source.
             m_ability = data.m_ability;
             m_skill = data.m_skill;
             m_level = data.m_level;
+            m_userLevel = data.m_userLevel;
             m_status = data.m_status;
             m_isActive = data.m_isActive;
             IsUserMaster = data.IsUserMaster;
