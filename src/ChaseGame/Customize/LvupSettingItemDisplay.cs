@@ -30,12 +30,14 @@ namespace ChaseGame.Customize
         // 有効化
         private void OnEnable()
         {
+            m_data.InitializeData -= SetupButton;
+            m_data.UpdateItemStatus -= UpdateItemStatus;
             m_data.InitializeData += SetupButton;
             m_data.UpdateItemStatus += UpdateItemStatus;
         }
 
-        // 無効化
-        private void OnDisable()
+        // 破棄
+        private void OnDestroy()
         {
             m_data.InitializeData -= SetupButton;
             m_data.UpdateItemStatus -= UpdateItemStatus;
