@@ -35,6 +35,7 @@ namespace ChaseGame.Customize
         };
 
         Action OutputAction;
+        Coroutine m_closeWaitCoroutine;
 
         internal bool IsOpenWindow { get; set; } = false;
 
@@ -54,9 +55,9 @@ namespace ChaseGame.Customize
             IsOpenWindow = true;
             OBLAZAAudio.PlaySfx("SFX_SYS_WINDOW1");
 
-            // Each call starts another wait coroutine, and an earlier one still running will also
-            // fire the close steps.
-            StartCoroutine(CoCloseWait());
+            // Any earlier wait coroutine is stopped first, so only this one fires the close steps.
+            if (m_closeWaitCoroutine != null) StopCoroutine(m_closeWaitCoroutine);
+            m_closeWaitCoroutine = StartCoroutine(CoCloseWait());
         }
 
         IEnumerator CoCloseWait()
@@ -83,11 +84,16 @@ namespace ChaseGame.Customize
         }
 
         /// <summary>
-        /// Closes straight away without the close sound and does not stop a running CoCloseWait, so
-        /// the callback can run twice.
+        /// Closes straight away without the close sound and stops a running CoCloseWait, so
+        /// the callback runs only once.
         /// </summary>
         internal void Close()
         {
+            if (m_closeWaitCoroutine != null)
+            {
+                StopCoroutine(m_closeWaitCoroutine);
+                m_closeWaitCoroutine = null;
+            }
             this.OutputAction.InvokeSafety();
             IsOpenWindow = false;
             m_animator.SetTrigger("out");
