@@ -343,7 +343,7 @@ public class EntryRoot : SceneStackBase
 
 			// ガチャデータを取得
 			yield return XrpcDataManager.Instance.CoLoadOnlyGachaData(avoidList);
-			if (XrpcDataManager.Instance.ErrorType == XrpcMethodErrorType.Http404)
+			if (XrpcDataManager.Instance.ErrorType != XrpcMethodErrorType.None && XrpcDataManager.Instance.ErrorType != XrpcMethodErrorType.Http404)
 			{
 				EntrySceneData.BreakEntry = EntrySceneData.BREAK_ENTEY.E_LOAD;
 				yield break;
