@@ -116,7 +116,7 @@ namespace ChaseGame
                 title_sub_text.text = setName;
                 // Started by name, so the method name string must match CoWakusAnim.
                 StartCoroutine("CoWakusAnim");
-                while (EntrySceneData.TimerSystem.IsFinish == false)
+                while (EntrySceneData.TimerSystem.IsFinish == false || isFinish)
                 {
                     if (isFinish)
                     {

@@ -309,6 +309,18 @@ public class EntryTests
         Assert.Equal("あいうえおかきけ", XrpcDataManager.Instance.UserCustomize.Name);
     }
 
+    // An empty name decided in the frame the entry timer runs out is refused too: the entry ends as a cancel.
+    [Fact]
+    public void EmptyNameDecidedAsTheTimerEndsIsRefused()
+    {
+        NewCardTo("EntryNameSet");
+        while (EntrySceneData.TimerSystem.Now > 1.5f / 60) Engine.Step();
+        NameDecide();
+        RunToEnd();
+        Assert.Equal("", XrpcDataManager.Instance.UserCustomize.Name);
+        Assert.Equal(EntrySceneData.BREAK_ENTEY.BCANSEL, EntrySceneData.BreakEntry);
+    }
+
     // Server refusals end the entry with false: a card checked in on another cabinet, and a save made by a newer version of
     // the game, which also shows the error dialog.
     [Fact]
