@@ -112,6 +112,8 @@ namespace ChaseGame
                 m_EventMain = main;
                 Destroy(m_EventObj);
                 m_EventObj = obj;
+            } else {
+                Destroy(obj);
             }
         }
 
