@@ -72,12 +72,11 @@ namespace ChaseGame.EventTrade
         }
 
         /// <summary>
-        /// The argument is ignored and IsLock is always set to false, so UILock never blocks
-        /// paging.
+        /// IsLock follows the argument, so UILock blocks paging while it is set.
         /// </summary>
         public void SetLock(bool isLock)
         {
-            IsLock = false;
+            IsLock = isLock;
         }
 
         /// <summary>
