@@ -139,12 +139,15 @@ public class EventTests : IDisposable
         (saved.isStartEvent, saved.firstWeddingCount, saved.firstAcquiredItems) = (true, 18, new System.Collections.Generic.List<int> { 0, 0, 7 });
         int step = 0;
         var refused = new System.Collections.Generic.List<bool>();
+        bool openInReward = false;
         UnityEngine.UI.Button Item(int i) => Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == i), "button");
         TradeExecuteButton Execute() => UnityEngine.Object.FindObjectsOfType<TradeAction>().Select(a => Part<TradeExecuteButton>(a, "TradeExecuteButton")).First(b => b.OnPress != null);
         RunEvent<SystemEventData2306Wedding>("2306Wedding", info, f =>
         {
             // the player on the shown shop, a touch every half second while it takes them
             var third = UnityEngine.Object.FindObjectsOfType<TradeItemButton>().FirstOrDefault(b => Part<int>(b, "index") == 2);
+            // the UI stays locked while a trade's reward plays
+            openInReward |= third != null && Item(2).interactable && UnityEngine.Object.FindObjectsOfType<TradeRewardAction>().Any(a => a.IsActive);
             if (third == null || third.OnPress == null || !Item(2).interactable || f % 30 != 0) return;
             switch (step++)
             {
@@ -157,6 +160,7 @@ public class EventTests : IDisposable
             }
         });
         Assert.Equal(new[] { true, true }, refused);
+        Assert.False(openInReward);
         Assert.Equal(new[] { 1, 0, 8 }, saved.firstAcquiredItems);
         Assert.Equal(0, saved.firstWeddingCount);
         Assert.True(XrpcDataManager.Instance.Check("HEAD00000002"));

@@ -27,6 +27,8 @@ namespace ChaseGame.EventTrade
         [Header("選択中にもう一度タッチすると選択状態が解除される")]
         [SerializeField] private bool UnselectedDoubleTouch = true;
 
+        private bool isUILocked;
+
         public global::System.Action<TradeItemButton> OnPress;
 
         public TradeItem CurrentItem { get; set; }
@@ -52,14 +54,20 @@ namespace ChaseGame.EventTrade
             button.interactable = !isLock && IsEnable;
         }
 
+        private void OnUILock(bool isLock)
+        {
+            isUILocked = isLock;
+            SetLock(isLock);
+        }
+
         private void OnEnable()
         {
-            TradeEvent.UILock += SetLock;
+            TradeEvent.UILock += OnUILock;
         }
 
         private void OnDisable()
         {
-            TradeEvent.UILock -= SetLock;
+            TradeEvent.UILock -= OnUILock;
         }
 
         /// <summary>
@@ -119,7 +127,7 @@ namespace ChaseGame.EventTrade
             soldOut2Img.enabled = item.IsSoldOut && !charaImg.enabled;
 
             SetEnable(!CurrentItem.IsSoldOut);
-            SetLock(CurrentItem.IsSoldOut);
+            SetLock(CurrentItem.IsSoldOut || isUILocked);
         }
 
         public void Press()
