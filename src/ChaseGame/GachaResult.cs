@@ -591,10 +591,9 @@ namespace ChaseGame
             // names.
             Image getItemImage = m_gachaGetAnimator.transform.Find("get_item").GetComponent<Image>();
             Image getItemImageEffect = m_gachaGetAnimator.transform.Find("get_item_effect").GetComponent<Image>();
-            // Throws KeyNotFoundException if the sprite for this ID is not in the dictionary when
-            // this runs.
-            getItemImage.sprite = m_gachaItemDic[baseID];
-            getItemImageEffect.sprite = m_gachaItemDic[baseID];
+            // Uses no sprite if the sprite for this ID is not in the dictionary when this runs.
+            getItemImage.sprite = GetLoadedSprite(baseID);
+            getItemImageEffect.sprite = GetLoadedSprite(baseID);
 
             if (gachaData.isExchanged)
             {
@@ -602,7 +601,7 @@ namespace ChaseGame
                 Image kaburiItemImageEffect = m_gachaKaburiAnimator.transform.Find("main/kaburi_item").GetComponent<Image>();
                 // The exchange panel shows the item the duplicate was turned into, so its sprite
                 // must also be loaded.
-                kaburiItemImageEffect.sprite = m_gachaItemDic[afterBaseID];
+                kaburiItemImageEffect.sprite = GetLoadedSprite(afterBaseID);
             }
 
             // The "new" badge is always hidden in this sequence.
@@ -625,7 +624,7 @@ namespace ChaseGame
             // set in the inspector, since LoadGachaItemSprites skips loading those.
             if (omakeIdCategory == ItemCategory.CHARACTOR_KAKERA|| omakeIdCategory == ItemCategory.SKILL)
             {
-                StandbyOmake(m_gachaItemDic[omakeBaseID], omakeIdCategory, omakeItemIDNo);
+                StandbyOmake(GetLoadedSprite(omakeBaseID), omakeIdCategory, omakeItemIDNo);
                 return;
             }
 
@@ -645,6 +644,16 @@ namespace ChaseGame
             }
 
             StandbyOmake(omakeSprite, omakeIdCategory, omakeItemIDNo);
+        }
+
+        /// <summary>
+        /// Returns the loaded sprite for the ID, or null if it has not been loaded yet.
+        /// </summary>
+        private Sprite GetLoadedSprite(string baseID)
+        {
+            Sprite sprite;
+            m_gachaItemDic.TryGetValue(baseID, out sprite);
+            return sprite;
         }
 
         // おまけアビリティ名の表示幅
