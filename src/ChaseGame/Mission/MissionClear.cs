@@ -282,7 +282,10 @@ namespace ChaseGame.Mission
             //読み込んでいるデータを全て破棄
             foreach (ContentsAssetLoadOperator<Sprite> perm in m_Assets)
             {
-                perm.Release();
+                if (perm != null)
+                {
+                    perm.Release();
+                }
             }
             m_Assets.Clear();
 
