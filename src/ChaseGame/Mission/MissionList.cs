@@ -78,6 +78,7 @@ namespace ChaseGame.Mission
         private void OnEnable()
         {
             //リスナー登録
+            m_textButton.onClick.RemoveListener(OnClickButton);
             m_textButton.onClick.AddListener(OnClickButton);
         }
         /// <summary>
