@@ -119,8 +119,8 @@ namespace ChaseGame
             StageSelectList = new List<string>();
             var imagePaths =new List<(string id, string path)>();
 
-            // Without a practice config the coroutine ends early, IsLoaded stays false, and Open
-            // then marks the screen decided at once.
+            // Without a practice config, or below without a stage that has an image, the coroutine
+            // ends early, IsLoaded stays false, and Open then marks the screen decided at once.
             if (null == SystemDataManager.Instance.GameConfigPractice)
                 yield break;
 
@@ -134,6 +134,9 @@ namespace ChaseGame
                     imagePaths.Add((stageId, "Textures/PracticeStageImage/" + stage.PracticeStageImagePath));
                 }
             }
+
+            if (StageSelectList.Count == 0)
+                yield break;
 
             // Images must be in the pool before SelectStage, because the stage change animation
             // rents the sprite by id.
@@ -233,8 +236,7 @@ namespace ChaseGame
         void SelectStage(int stage)
         {
             int min = 0;
-            // With an empty list max is -1, so the clamp below gives -1 and a later index into the
-            // list would fail.
+            // Load calls this only with at least one stage, so max is never below min.
             int max = StageSelectList.Count - 1;
 
             this.stageIndex = Math.Min(Math.Max(stage, min), max);
