@@ -1025,8 +1025,9 @@ namespace ChaseGame
 			yield return new WaitForSeconds(0.5f);
 			m_modeSel.SetActiveTouchGuard(isActive: false);
 			UJKIO.SetBoolean(BooleanOutputType.GAME_OPERATABLE, val: true);
-			// Coming back from the tutorial counts as a single play mission.
-			if (m_Parameter?.History?.Contains(ModeSelectOption.Tutorial) ?? false)
+			// Coming back straight from the tutorial counts as a single play mission. After a continue
+			// the history starts with Tutorial only to grey it out, so that does not count.
+			if (!m_isFirstAccessAfterContinue && m_Parameter?.History?.Any() == true && m_Parameter.History.Last() == ModeSelectOption.Tutorial)
 			{
 				XrpcDataManager.Instance.MissionData.AddMissionTypeCount(MissionParam.MISSION_TYPE.MODE_SINGLE_PLAY);
 			}
