@@ -96,9 +96,9 @@ namespace ChaseGame
                         // なぜか`get_medal_in`になるのでFrame指定する
                         yield return null;
 
-                        // Waits out the loop state before the sound so it plays once the medal has
+                        // Waits out the in state before the sound so it plays once the medal has
                         // landed.
-                        while (animator.GetCurrentAnimatorStateInfo(0).IsName("get_medal_loop"))
+                        while (animator.GetCurrentAnimatorStateInfo(0).IsName("get_medal_in"))
                         {
                             yield return null;
                         }
