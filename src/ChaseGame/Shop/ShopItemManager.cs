@@ -725,7 +725,7 @@ namespace ChaseGame.Shop
         {
             foreach (var asset in m_Assets)
             {
-                asset.Release();
+                asset?.Release();
             }
         }
     }
