@@ -231,12 +231,12 @@ namespace ChaseGame.Tutorial
             if (input != null)
             {
                 // Uses OR, so a press stays latched until InputClear; clear the arrays after each
-                // consumption or buttons stay on. Dash is latched only in the Press array, and the
-                // Dash entry in IsButtonOn is never set here.
+                // consumption or buttons stay on. Dash is latched in both the On and Press arrays.
                 IsButtonOn[(int)Button.Jump] |= input.IsJumpButtonOn();
                 IsButtonOn[(int)Button.Sliding] |= input.IsSlideButtonOn();
                 IsButtonOn[(int)Button.Attack] |= input.IsActionButtonOn();
                 IsButtonOn[(int)Button.Skill] |= input.IsSpecialButtonOn();
+                IsButtonOn[(int)Button.Dash] |= input.IsDashButtonOn();
                 // skillIndex is never changed in this class, so this entry is always false.
                 IsButtonOn[(int)Button.SkillIndex] = skillIndex != 0;
 
