@@ -71,9 +71,9 @@ public class DebugMenuPlayerParams : MonoBehaviour
         // The hub is looked up again on every enable, so a panel reopened after a scene change
         // picks up the current hub.
         eventHub = Object.FindObjectOfType<NetworkingEventHub>();
-        // Each link is checked because the panel can be opened before the battle stores exist; in
-        // that case the level texts keep their previous contents.
-        if (eventHub != null && eventHub.GameMasterDataAccessEventHub != null && eventHub.GameMasterDataAccessEventHub.GameMainDataStores != null && eventHub.GameMasterDataAccessEventHub.GameMainDataStores.BattleTeamStore != null)
+        // Each link is checked because the panel can be opened before the battle stores exist or
+        // before the client has an entry; in that case the level texts keep their previous contents.
+        if (eventHub != null && eventHub.GameMasterDataAccessEventHub != null && eventHub.GameMasterDataAccessEventHub.GameMainDataStores != null && eventHub.GameMasterDataAccessEventHub.GameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber >= 0)
         {
             IGameMainDataStores gameMainDataStores = eventHub.GameMasterDataAccessEventHub.GameMainDataStores;
             int playerCharaID = gameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber;
@@ -106,7 +106,7 @@ public class DebugMenuPlayerParams : MonoBehaviour
         if ((bool)eventHub)
         {
             IGameMainDataStores gameMainDataStores = eventHub.GameMasterDataAccessEventHub.GameMainDataStores;
-            if (gameMainDataStores != null && gameMainDataStores.RuleJudgements != null && gameMainDataStores.SkillDataStore != null)
+            if (gameMainDataStores != null && gameMainDataStores.RuleJudgements != null && gameMainDataStores.SkillDataStore != null && gameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber >= 0)
             {
                 int playerCharaID = gameMainDataStores.BattleTeamStore.ClientPlayerEntryNumber;
                 ISpeedrateMultiplayUpJudgement speedrateMultiplayUpJudgement = gameMainDataStores.RuleJudgements.SpeedrateMultiplayUpJudgement;
@@ -145,7 +145,7 @@ public class DebugMenuPlayerParams : MonoBehaviour
                         isClientPlayerSpawned = true;
                     }
                 }
-                _ = gameMainDataStores.SyncStageObjects.CpuManager;
+                _ = gameMainDataStores.SyncStageObjects?.CpuManager;
                 var stringBuilder = new System.Text.StringBuilder();
                 foreach (IMatchingPlayerDataStore matchingPlayer in gameMainDataStores.MatchingStore.Players)
                 {
