@@ -109,6 +109,7 @@ public class GachaDetail : MonoBehaviour
 		if (status != 0) { return; }
 		m_FinishCallback = finishCallback;
 		m_Animator.SetBool("show", true);
+		m_Cursor = 0;
 		SetupListData(m_ListData[0]);
 		UJKAudio.PlaySfx("SFX_SYS_INPUT1");
 		status = STATUS.OPEN;
