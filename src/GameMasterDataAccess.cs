@@ -99,11 +99,12 @@ public class GameMasterDataAccess : MonoBehaviour, IDataAccessNetworkingGameMast
         if (currentSceneInstance.Scene.IsValid())
         {
             Debug.Log($"{GetType()} UnloadPhaseScene");
-            SceneLoader.UnloadSceneAsync(currentSceneInstance.Scene).completed += _ =>
+            var unloadingScene = currentSceneInstance.Scene;
+            // Cleared as soon as the unload starts, so a newly loaded scene's record is kept.
+            currentSceneInstance = default;
+            SceneLoader.UnloadSceneAsync(unloadingScene).completed += _ =>
             {
                 Debug.Log($"{GetType()} UnloadPhaseScene end");
-                // Cleared only after the unload finishes.
-                currentSceneInstance = default;
             };
             return;
         }
