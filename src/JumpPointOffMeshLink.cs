@@ -18,7 +18,15 @@ public class JumpPointOffMeshLink : MonoBehaviour
         if (bigJumpPoint != null)
         {
             // The link follows the jump point's enable state from then on. The handler is removed
-            // on disable, and Start does not run again.
+            // on disable and added again on enable.
+            bigJumpPoint.OnChangeEnable += OnChangeEnable;
+        }
+    }
+
+    private void OnEnable()
+    {
+        if (offMeshLink != null && bigJumpPoint != null)
+        {
             bigJumpPoint.OnChangeEnable += OnChangeEnable;
         }
     }
