@@ -360,12 +360,13 @@ public class MatchingMLAPIPresenter : MonoBehaviour, IOutputMatchingMLAPI, IDisp
 		{
 			return DEFAULT_MATCHING_BGM;
 		}
-		return MasterDataManager.GetInstance().Bgm.GetBGMItemData(MatchingBGMID).fullBGM;
+		var selectedItem = MasterDataManager.GetInstance().Bgm.GetBGMItemData(MatchingBGMID);
+		return selectedItem != null ? selectedItem.fullBGM : DEFAULT_MATCHING_BGM;
 	}
 
 	/// <summary>
-	/// An unknown bgmID plays nothing but is still stored, so GetSelectedMatchingBGM may look it up
-	/// later.
+	/// An unknown bgmID plays nothing but is still stored; GetSelectedMatchingBGM then falls back to
+	/// DEFAULT_MATCHING_BGM.
 	/// </summary>
 	public void PlayBGM(int bgmID)
 	{
