@@ -35,6 +35,10 @@ public class MiyomiChokureiChaseObject : MonoBehaviour
             // needs no ending.
             if (gameObject.activeSelf && !active)
             {
+                if (coroutine != null)
+                {
+                    StopCoroutine(coroutine);
+                }
                 coroutine = StartCoroutine(coPlayEnd());
             }
         }
