@@ -415,6 +415,7 @@ public class MiyomiChokureiDataStore : MonoBehaviour, IMiyomiChokureiDataStore {
 							EnterSkill(item, d.senderEntryNumber, d.level);
 						}
 					}
+					list2.Clear();
 				}
 				removeList.Add(d);
 			}
