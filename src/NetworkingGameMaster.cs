@@ -51,6 +51,7 @@ public partial class NetworkingGameMaster : MonoBehaviour
         netDataAccess = null;
         netPresenter = null;
         gameMainDataStores = null;
+        isStarted = false;
     }
     public void ActionStart(
         IInputNetworkingModules uc,
