@@ -295,14 +295,15 @@ public class PineBombDataStore : MonoBehaviour, IPineBombDataStore
 
 
     /// <summary>
-    /// Time-up bombs are only queued for ignition here; the blast spreads once the id list is sent
-    /// and received.
+    /// Time-up bombs are queued for ignition once here and stop ticking; the blast spreads once the
+    /// id list is sent and received.
     /// </summary>
     private void igniteTimeupBomb()
     {
         foreach (var pineBomb in timeupPineBombList)
         {
             IgniteBomb(pineBomb.Id);
+            activePineBombList.Remove(pineBomb);
         }
         timeupPineBombList.Clear();
     }
