@@ -145,6 +145,7 @@ public class ResultEventBingo2302 : ResultEventBase
         if (m_DrewList == null)
         {
             m_DrewList = new List<int>();
+            m_SaveEventData.numbers = m_DrewList;
         }
 
         // 期間表示
