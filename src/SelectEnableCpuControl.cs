@@ -15,7 +15,7 @@ public class SelectEnableCpuControl : MonoBehaviour
     private Button changeEnableButton;
 
     /// <summary>
-    /// Callbacks are stored here, but toggling the button only updates the text.
+    /// Callbacks are stored here and invoked when the button toggles the flag.
     /// </summary>
     public Action<int, bool> OnChangeCpuControlEnable { get; set; }
     private int entryNumber;
@@ -41,6 +41,7 @@ public class SelectEnableCpuControl : MonoBehaviour
         {
             // Each click flips the flag and updates the text.
             EnableComInput = !EnableComInput;
+            OnChangeCpuControlEnable?.Invoke(entryNumber, EnableComInput);
         });
     }
 
