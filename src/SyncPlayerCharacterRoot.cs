@@ -26,12 +26,13 @@ public class SyncPlayerCharacterRoot : MonoBehaviour
     }
 
     /// <summary>
-    /// Disposes the use case while the stores may still hold its handlers;
-    /// onGameMainDataStoreDispose reads FController.UseCase, so if it fires after this, the
-    /// unsubscribes are taken from a null use case.
+    /// Unhooks the store handlers before disposing the use case;
+    /// onGameMainDataStoreDispose reads FController.UseCase, so it runs here while the use case
+    /// still exists and is no longer raised by the stores afterwards.
     /// </summary>
     private void OnDisable()
     {
+        if (gameMainDataStores != null && FController.UseCase != null) { onGameMainDataStoreDispose(); }
         FController.UseCase?.Dispose();
         if (dataGameMaster != null) { dataGameMaster = null; }
         if (outputGameMaster != null) { outputGameMaster = null; }
