@@ -65,15 +65,18 @@ public class WaterMelonLandMineBlast : MonoBehaviour, ISkillEffectArea
     {
         ColObj?.gameObject.SetActive(false);
         actParticle?.gameObject.SetActive(false);
+        if (coroutine != null)
+        {
+            StopCoroutine(coroutine);
+        }
         coroutine = null;
     }
 
     private IEnumerator CoAutoFinish(float lifeTime)
     {
-        // Id is reset as soon as the timer starts, so it no longer holds the id passed to
-        // Activate.
-        Id = -1;
+        // Id is reset when the timer ends, so it holds the id passed to Activate while active.
         yield return new WaitForSeconds(lifeTime);
+        Id = -1;
         Deactivate();
     }
 
