@@ -55,8 +55,7 @@ public class SakuramochiItemDataButtonList : TradeItemDataButtonList
                 TradeItemData tradeItemData = new TradeItemData(eventData.reward[i], eventData.price[i], saveEventData.remains[i]);
                 m_TradeItemDataList.Add(tradeItemData);
                 (m_TradeItemDataListButtons[i] as SakuramochiItemDataButton).Init(tradeItemData, type);
-                // Handlers are added again on every switch, so one press may run the action once
-                // for every Init so far.
+                m_TradeItemDataListButtons[i].m_PsuhButtonAction -= GetAction();
                 m_TradeItemDataListButtons[i].m_PsuhButtonAction += GetAction();
             }
             else
