@@ -190,7 +190,7 @@ namespace ChaseGame.Mission
             //読み込んでいるデータを全て破棄
             foreach (ContentsAssetLoadOperator<Sprite> perm in m_Assets)
             {
-                perm.Release();
+                perm?.Release();
             }
             m_Assets.Clear();
             m_iconDic = new Dictionary<string, Sprite>();
