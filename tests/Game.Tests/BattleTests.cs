@@ -217,7 +217,7 @@ public partial class BattleTests
     static Transform Point(Match m, ChargePoint.ChargeSpeed speed) =>
         m.Stage.ChargePoints.Select(p => p.Transform).First(t => t.GetComponent<ChargePoint>().Speed == new[] { 0.05f, 0.1f, 0.2f }[(int)speed]);
 
-    // J13: a single play in the networking sub-scene as UJKGameRoot adds it, on cabinet inputs alone: the client's runner
+    // A single play in the networking sub-scene as UJKGameRoot adds it, on cabinet inputs alone: the client's runner
     // steers onto the stage's fast charge point under a signboard (hidden from the CPU chasers) and raises its team's key;
     // the full key opens the escape gate, the runner reaches it and escapes: the battle ends with its team the winner, the
     // win ending played, the result handed on as UJKGameRoot waits for it and the battle scene unloaded; no exception.
@@ -263,7 +263,7 @@ public partial class BattleTests
         }));
     }
 
-    // J16: floor 102 chosen in SakasamaMatchSelect, the single play through the lobby as UJKGameRoot starts it: the
+    // Floor 102 chosen in SakasamaMatchSelect, the single play through the lobby as UJKGameRoot starts it: the
     // battle's store holds the floor's rules, which apply at Go (rule 1 gives the opponents 0.2 x 1000 key), the CPUs
     // play at the floor's levels, and the result carries the floor's result; the Result scene returns and saves the floor
     // cleared solo when the client's runner fills its key at the fast charge point and escapes through the gate, and
@@ -303,7 +303,7 @@ public partial class BattleTests
         }
     }
 
-    // J16: a tower floor's rules attach at the battle start: on floor 202, rule 4 adds rate x 1000 to the opponents' key
+    // A tower floor's rules attach at the battle start: on floor 202, rule 4 adds rate x 1000 to the opponents' key
     // on each second of the clock, and rule 2 reports (RESULTED) once the opponents' key passes its rate x 1000.
     [Fact]
     public void TowerRulesChangeKeyPerTickAndReportStatus()
@@ -418,7 +418,7 @@ public partial class BattleTests
         Assert.Equal(GameConstants.Role.Oni, team.Member(0).Role);
     }
 
-    // J14: the CPU chasers path to the client's runner, who stands still, reach it and down it.
+    // The CPU chasers path to the client's runner, who stands still, reach it and down it.
     [Fact]
     public void CpuChaserRunsDownRunner()
     {
@@ -458,7 +458,7 @@ public partial class BattleTests
         Assert.Equal(master.Select(l => Math.Min(l + 1, CpuPersonalityData.LevelMax)), levels());
     }
 
-    // J15 items: the client's runner touches the stage's item boxes one by one; each closed box it touches with its hands
+    // Items: the client's runner touches the stage's item boxes one by one; each closed box it touches with its hands
     // free gives it the box's item, and the action button uses it: a wall stands half a unit behind the runner for its
     // time, a smoke ball spawns a unit ahead of it and lasts 3 s.
     [Fact]
@@ -563,7 +563,7 @@ public partial class BattleTests
         return chaser;
     }
 
-    // J15 skills, delayed blasts: the pine bomb skill (character 3's own), pressed by the client's runner facing a CPU
+    // Skills, delayed blasts: the pine bomb skill (character 3's own), pressed by the client's runner facing a CPU
     // chaser coming for it, drops 4 or 5 bombs ahead of it on every peer; the runner dashes away, and 2 s later the bombs
     // blow up: the blast reaching the chaser on the runner's heels downs it, credited to the user.
     [Fact]
@@ -588,7 +588,7 @@ public partial class BattleTests
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<PineBomb>());
     }
 
-    // J15 skills, area attacks: Tsubaki's invide picks the runner ahead, warns over it, and 0.8 s later its hit area downs
+    // Skills, area attacks: Tsubaki's invide picks the runner ahead, warns over it, and 0.8 s later its hit area downs
     // the runner, credited to the user.
     [Fact]
     public void TsubakiInvideDownsTheRunnerAhead()

@@ -80,7 +80,7 @@ public class ContinueTests
         IOBehaviour.Main.SetInput(button, false);
     }
 
-    // J22: yes to continue with nothing paid returns false (the root goes to game over); yes with a coin
+    // Yes to continue with nothing paid returns false (the root goes to game over); yes with a coin
     // the test inserts returns true, counted as a continue and a play; game over exits on decide.
     [Fact]
     public void ContinuePaysOrEndsInGameOver()

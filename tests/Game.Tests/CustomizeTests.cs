@@ -64,7 +64,7 @@ public class CustomizeTests
         Select("CustomizeButton");
     }
 
-    // J9: a character chosen in character select, then a head part (marked as worn), a body part from the body tab, a skill and two skill
+    // A character chosen in character select, then a head part (marked as worn), a body part from the body tab, a skill and two skill
     // level-ups (paid with bonus points, the second's cost redrawn) in customize main, each written to the user data; the exit returns to
     // character select, whose decide ends the scene with NON.
     [Fact]

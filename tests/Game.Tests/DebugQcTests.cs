@@ -27,7 +27,7 @@ public class DebugQcTests
         Engine.Step();
     }
 
-    // J25: the data menu steps the matching rank by one within RANK_0001..RANK_0014 (its label spelled so) and the rank exp by
+    // The data menu steps the matching rank by one within RANK_0001..RANK_0014 (its label spelled so) and the rank exp by
     // ten, not below 1 and, under RANK_0013, not above 99; a character's level-down from 1 stays within the EXP table.
     [Fact]
     public void DebugMenuDataEditsRankAndExpWithinTheirLimits()
@@ -58,7 +58,7 @@ public class DebugQcTests
         Assert.Equal((10, "レベル:10"), (XrpcDataManager.Instance.CharaCustomize.GetLevel(1), Shown(menu, "m_TextCharaLevelCharaLevel")));
     }
 
-    // J25: the debug menu's buttons open each sub-menu scene.
+    // The debug menu's buttons open each sub-menu scene.
     [Fact]
     public void DebugMenuSelectOpensEachSubMenu()
     {
@@ -72,7 +72,7 @@ public class DebugQcTests
 
     static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
 
-    // J24: the quick check opens at the cabinet's volume 80 and headphone volume 10; its volume slider and the trackball marker
+    // The quick check opens at the cabinet's volume 80 and headphone volume 10; its volume slider and the trackball marker
     // move; it shows a button held on the cabinet and the card on the reader; its counter button pulses the coin counter output,
     // which the counter panel reads back; its reader, blocker and LED buttons switch those outputs; the network panel follows the
     // e-amusement status; the USB key check reads NG (no key here).

@@ -136,7 +136,7 @@ public class EntryTests
         return shown;
     }
 
-    // J3: a new card registers with its PIN, shows its card number, takes a name and reaches the payment step, which refuses
+    // A new card registers with its PIN, shows its card number, takes a name and reaches the payment step, which refuses
     // while nothing is paid: the entry ends with BCONSUME and returns false.
     [Fact]
     public void NewCardRegistersAndPaymentStepRefusesUnpaid()
@@ -153,7 +153,7 @@ public class EntryTests
         Assert.Equal(0, UJKPlaySession.Instance.playCount);
     }
 
-    // J5: the test's own coins pay the payment step: the entry returns true, the play count goes up by one, the credits are
+    // The test's own coins pay the payment step: the entry returns true, the play count goes up by one, the credits are
     // booked once as credits; then the caution notice returns true.
     [Fact]
     public void CoinsPayTheEntryThenCautionShows()
@@ -190,7 +190,7 @@ public class EntryTests
         UJKPlaySession.Unload();
     }
 
-    // J4: the same card again passes the PIN check, loads the name the first play saved, shows the profile (a hide-name toggle is
+    // The same card again passes the PIN check, loads the name the first play saved, shows the profile (a hide-name toggle is
     // written to the user data) and pays from the test's PASELI balance, booked once as PASELI.
     [Fact]
     public void ReturningCardLoadsSavedDataAndPaysWithPaseli()

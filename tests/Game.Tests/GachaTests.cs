@@ -47,7 +47,7 @@ public class GachaTests
         return gacha();
     }
 
-    // J21: unpaid, the draw is refused: nothing is granted and no consume type is returned. Paid by the
+    // Unpaid, the draw is refused: nothing is granted and no consume type is returned. Paid by the
     // test, the server's draw is granted into user data, its receipts are received (the save takes them
     // off the server), and the root reads the consume type and gacha id into the play log.
     [Fact]

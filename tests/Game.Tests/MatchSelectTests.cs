@@ -41,7 +41,7 @@ public class MatchSelectTests
         Engine.Run(60 * 3);
     }
 
-    // J10 local: decide on yes takes the player's team, no the other team, 20 s without a choice the player's team.
+    // Local: decide on yes takes the player's team, no the other team, 20 s without a choice the player's team.
     [Fact]
     public void LocalMatchSelectReturnsTheTeamTheRootTests()
     {
@@ -79,7 +79,7 @@ public class MatchSelectTests
         return match;
     }
 
-    // J10 nationwide: yes joins the circle; after 30 s the player's group is the circle, played at its highest
+    // Nationwide: yes joins the circle; after 30 s the player's group is the circle, played at its highest
     // power and rank under the circle's nonce, and the result is Burst.
     [Fact]
     public void GlobalMatchSelectBoostMatchesWithAnotherCabinet()
@@ -128,7 +128,7 @@ public class MatchSelectTests
         Assert.Equal(new object[] { GlobalMatchSelect.Result.Normal }, undecided);
     }
 
-    // J10 tower co-op: yes on floor B3 joins the tower's circle; a joiner on B1 drops the group to B1, which is
+    // Tower co-op: yes on floor B3 joins the tower's circle; a joiner on B1 drops the group to B1, which is
     // saved as the floor to play, and the result is SakasamaCoop.
     [Fact]
     public void SakasamaMatchSelectCoopDropsToTheGroupsLowestFloor()
@@ -145,7 +145,7 @@ public class MatchSelectTests
         Assert.Equal((1, other.MyData.match_code.ToString("N")), (config.MatchCount, config.MatchNonce));
     }
 
-    // J10 tower select: the last tower tried, then the floors of the chosen one; the floor id is returned and
+    // Tower select: the last tower tried, then the floors of the chosen one; the floor id is returned and
     // saved. With B1 cleared, B2 is open and moving down to B3 is refused; left of the last tower (by name)
     // is the other one. Without input the timers pick the highlighted tower and floor.
     [Fact]
@@ -183,7 +183,7 @@ public class MatchSelectTests
         Assert.NotNull(ResultTests.RunResult(info));
     }
 
-    // J10 floor result: a won floor with its rules kept is cleared, saved with the solo mark and as the last
+    // Floor result: a won floor with its rules kept is cleared, saved with the solo mark and as the last
     // challenge, and its reward granted once; a co-op clear adds the co-op mark; a failed rule fails the floor.
     [Fact]
     public void FloorResultSavesClearMarksAndGrantsTheReward()

@@ -59,7 +59,7 @@ public class MatchingTests
         return done();
     }
 
-    // J11: the player touches "single" on the mode screen, changes role in the lobby and touches ready; the lobby root fills
+    // The player touches "single" on the mode screen, changes role in the lobby and touches ready; the lobby root fills
     // the empty seats with CPUs, makes the teams, chooses one of the play stages, loads that stage's own music, fixes the
     // match and shows both teams on the VS panels.
     [Fact]
@@ -107,7 +107,7 @@ public class MatchingTests
             panels.Select(v => $"{Shown(v, "m_NameText")}/{Shown(v, "m_TitleText")}/{Shown(v, "m_Skill1")}/{Shown(v, "m_Skill2")}").OrderBy(x => x));
     }
 
-    // J2: started with the server flag, the root loads the master data and runs local match rounds with no client: the lobby
+    // Started with the server flag, the root loads the master data and runs local match rounds with no client: the lobby
     // fills with CPUs, the match is fixed, the battle loads and plays among the CPUs to its result, and the loop starts the
     // next round.
     [Fact]

@@ -75,7 +75,7 @@ public class ModeSelectTests
         else if (!((ModeSelBattleSelect)Field(s, "m_battleSel")).IsDecided) { Press(BooleanInputType.MENU_LEFT); Press(BooleanInputType.Decision); }
     }
 
-    // J6: on a first visit the news, login bonus and presents are given, then decide picks the mode under the cursor
+    // On a first visit the news, login bonus and presents are given, then decide picks the mode under the cursor
     // (practice for a new rank-1 player), its settings are saved, and the option is handed back.
     [Fact]
     public void J6_FirstVisitGrantsBonusesAndReturnsTheChosenMode()
@@ -99,7 +99,7 @@ public class ModeSelectTests
         Assert.Equal((practice.Item1, practice.Item2, practice.Item3), (settings.CPULv, settings.StageID, settings.StartRole));
     }
 
-    // J6: later visits start on the battle mode (also after a local match); decide then the left side of the battle
+    // Later visits start on the battle mode (also after a local match); decide then the left side of the battle
     // prompt gives a local match. Private match turns local off: the prompt is skipped and the same input gives the
     // nationwide match.
     [Fact]
@@ -155,7 +155,7 @@ public class ModeSelectTests
         return shown;
     }
 
-    // J7: progress is counted by mission type up to each target; a page shows once its prerequisite pages are all
+    // Progress is counted by mission type up to each target; a page shows once its prerequisite pages are all
     // clear; the save marks a cleared page rewarded, so it counts no more and leaves the window.
     [Fact]
     public void J7_MissionProgressPagesAndRewardedOnce()
@@ -196,7 +196,7 @@ public class ModeSelectTests
         return IOBehaviour.Main.GetBoolean(BooleanOutputType.MissionFinished);
     }
 
-    // J20: a visit in a stamp card's period stamps it once (the other card, not running, is not shown) and shows the mission
+    // A visit in a stamp card's period stamps it once (the other card, not running, is not shown) and shows the mission
     // window; a stamp that reaches a border grants that border's reward, and the stamp count, visit count and progress are
     // saved in the event data. A full QMA card is not shown again.
     [Fact]

@@ -24,7 +24,7 @@ public class NetworkingTests
         return done();
     }
 
-    // J12: the NetworkingMLAPI sub-scene runs the game master in single play through the sub-phases into the lobby, and the
+    // The NetworkingMLAPI sub-scene runs the game master in single play through the sub-phases into the lobby, and the
     // snapshot the server side sends reaches the client side carrying the phase.
     [Fact]
     public void SinglePlayRunsThePhasesIntoTheLobbyAndSendsSnapshots()

@@ -58,7 +58,7 @@ public class PlayRecordTests
         };
     }
 
-    // J23: after a play with a card the root saves the player's data to the server, sends the play and
+    // After a play with a card the root saves the player's data to the server, sends the play and
     // income logs, the IO counts and the memory status; the next entry with the same card loads the saved data back.
     [Fact]
     public void PlayIsSavedByCardAndLogged()

@@ -81,7 +81,7 @@ public class ResultTests
         return ret;
     }
 
-    // J18: the result on a won ranked battle returns CP, MVP and experience, and saves the level-up, the matching rank and the view mode.
+    // The result on a won ranked battle returns CP, MVP and experience, and saves the level-up, the matching rank and the view mode.
     [Fact]
     public void ResultReturnsCpMvpExpAndSavesLevelAndRank()
     {

@@ -41,7 +41,7 @@ public class ShopTests
     void Buy() => Tap(shop, "button_buy");
     int Tokens => Possession.GetGear(GameConstants.Gear.ExchangeToken);
 
-    // J8: with tokens in user data, buying the new head piece adds it, records the receipt, takes its price and marks it sold out; back leaves the shop.
+    // With tokens in user data, buying the new head piece adds it, records the receipt, takes its price and marks it sold out; back leaves the shop.
     [Fact]
     public void BuyingADressItemAddsItAndTakesThePrice()
     {

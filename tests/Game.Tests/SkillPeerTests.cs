@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J15 skills on a client peer: Ailes Maudites, Botan's ghost and Chiamo's wings, used on the host, reach a client through
+// Skills on a client peer: Ailes Maudites, Botan's ghost and Chiamo's wings, used on the host, reach a client through
 // the world snapshot the host sends (the skill sync) and the client's stores show them following the caster.
 public partial class BattleTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J15 skills, first half: Kagiko's fan, Jouka's slash, Ailes Maudites' areas, Botan's ghost and Chiamo's wings, each
+// Skills, first half: Kagiko's fan, Jouka's slash, Ailes Maudites' areas, Botan's ghost and Chiamo's wings, each
 // pressed on the cabinet by the client in a battle on the project's stage, as BattleTests sets the battle up.
 public partial class BattleTests
 {

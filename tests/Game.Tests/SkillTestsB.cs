@@ -6,7 +6,7 @@ using Xunit;
 
 public partial class BattleTests
 {
-    // J15, the second half of the skills: Kureha's issen, Miroku's thunderbolt, Miyomi's chokurei and the sakura mochi,
+    // The second half of the skills: Kureha's issen, Miroku's thunderbolt, Miyomi's chokurei and the sakura mochi,
     // each pressed on the cabinet by the client in a battle on the project's stage (the battle's helpers above).
     public class SkillTestsB
     {
@@ -124,7 +124,7 @@ public partial class BattleTests
         }
     }
 
-    // J16, the tower rules beside the key-per-tick and key-notification ones: each distinct path a rule id takes.
+    // The tower rules beside the key-per-tick and key-notification ones: each distinct path a rule id takes.
     public class TowerRuleTestsB
     {
         public TowerRuleTestsB() => Engine.Reset();

@@ -18,7 +18,7 @@ public class StartTests
         for (int i = 0; i < SceneManager.sceneCount; i++) yield return SceneManager.GetSceneAt(i).name;
     }
 
-    // J1: the root boots, the attract loop cycles Logo -> Title -> Movie -> Logo and stays there without a card or credits.
+    // The root boots, the attract loop cycles Logo -> Title -> Movie -> Logo and stays there without a card or credits.
     [Fact]
     public void AttractLoopCyclesWithoutCardOrCredits()
     {

@@ -93,7 +93,7 @@ public class TutorialTests
         };
     }
 
-    // J17: the tutorial root, loaded under a scene-stack root, plays every phase of its data in order, each timed step ending on
+    // The tutorial root, loaded under a scene-stack root, plays every phase of its data in order, each timed step ending on
     // its goal as the player meets it, reaches Tutorial_Finish and exits, unloading its sub-scenes.
     [Fact]
     public void TutorialRunsFromRootToFinishAndExits()
@@ -228,7 +228,7 @@ public class TutorialTests
         Assert.InRange(Time.time - shown, 0.5f, 1f);
     }
 
-    // J25: the player-parameter debug menu over a run (the tutorial's): its button adds 100 to the player's run distance.
+    // The player-parameter debug menu over a run (the tutorial's): its button adds 100 to the player's run distance.
     [Fact]
     public void DebugMenuAddsHundredToTheRunDistance()
     {
