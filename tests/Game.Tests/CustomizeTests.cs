@@ -228,4 +228,23 @@ public class CustomizeTests
         Assert.False(Data.PossessionData.IsAbilityNew(6));
         Assert.False(Data.PossessionData.IsShogoNew(2));
     }
+
+    // Character select's icons are eased by frame (and the helper also eases by time): a second ease on a Transform that is
+    // still moving takes it over at once, so the first stops where it is and the second runs to its own end.
+    [Fact]
+    public void SecondEaseOnAMovingIconTakesItOver()
+    {
+        var icon = new GameObject("icon").AddComponent<Image>();
+        icon.StartCoroutine(icon.transform.EasingPerFrame(new Vector3(10, 0, 0), 10, TransformEasing.ParamMode.Position));
+        Engine.Run(3);
+        icon.StartCoroutine(icon.transform.EasingPerFrame(new Vector3(-10, 0, 0), 10, TransformEasing.ParamMode.Position));
+        Engine.Run(30);
+        Assert.Equal(new Vector3(-10, 0, 0), icon.transform.localPosition);
+
+        icon.StartCoroutine(icon.transform.Easing(new Vector3(10, 0, 0), 0.2f));
+        Engine.Run(3);
+        icon.StartCoroutine(icon.transform.Easing(new Vector3(0, 5, 0), 0.2f));
+        Engine.Run(30);
+        Assert.Equal(new Vector3(0, 5, 0), icon.transform.localPosition);
+    }
 }

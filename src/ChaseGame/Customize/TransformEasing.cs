@@ -35,6 +35,11 @@ namespace ChaseGame.Customize
         private static Dictionary<Transform,STATE> m_runningState = new Dictionary<Transform, STATE>();
 
         /// <summary>
+        /// The newest ease on each Transform: an earlier one that finds another here stops where it is.
+        /// </summary>
+        private static Dictionary<Transform, object> m_newestEase = new Dictionary<Transform, object>();
+
+        /// <summary>
         /// Easingを実行する(Coroutine内で呼び出し)
         /// </summary>
         /// <param name="trans"></param>
@@ -44,8 +49,8 @@ namespace ChaseGame.Customize
         /// <returns></returns>
         public static IEnumerator Easing(this Transform trans, Vector3 endPos, float duration, EasingMode mode = EasingMode.LINER)
         {
-            // If the Transform is already running, its state is set to FINISH so the earlier
-            // coroutine stops at its next check.
+            // If the Transform is already running, its state is set to FINISH and the new ease takes
+            // it over, so the earlier coroutine stops at its next check.
             if (!m_runningState.ContainsKey(trans))
             {
                 m_runningState.Add(trans, STATE.INIT);
@@ -58,13 +63,10 @@ namespace ChaseGame.Customize
                 }
             }
 
-            // The new ease sets RUNNING right away, so an earlier coroutine that has not yet
-            // checked will keep going alongside it.
             yield return EasingAsync(trans, endPos, duration, mode);
 
-            // Removing the entry here can also drop the state of a newer ease on the same
-            // Transform, which then stops where it is.
-            m_runningState.Remove(trans);
+            // An ease stopped by a newer one leaves the entry, which the newer one still runs on.
+            if (m_runningState.GetValueOrDefault(trans) != STATE.RUNNING) { m_runningState.Remove(trans); m_newestEase.Remove(trans); }
         }
 
         /// <summary>
@@ -78,6 +80,7 @@ namespace ChaseGame.Customize
         private static IEnumerator EasingAsync(Transform trans, Vector3 endPos, float duration, EasingMode mode)
         {
             m_runningState[trans] = STATE.RUNNING;
+            var ease = m_newestEase[trans] = new object();
 
             var startPos = trans.localPosition;
             // Starts one frame in, so the first frame already moves; a duration at or below one
@@ -86,7 +89,7 @@ namespace ChaseGame.Customize
 
             while (currentTime < duration)
             {
-                if (m_runningState.TryGetValue(trans, out var state) && state == STATE.RUNNING)
+                if (m_runningState.TryGetValue(trans, out var state) && state == STATE.RUNNING && m_newestEase.GetValueOrDefault(trans) == ease)
                 {
                     switch (mode)
                     {
@@ -105,14 +108,17 @@ namespace ChaseGame.Customize
                 }
                 else
                 {
-                    // A stopped ease leaves the object where it was and does not snap to the end.
-                    m_runningState[trans] = STATE.INIT;
+                    // A stopped ease leaves the object where it was and does not snap to the end;
+                    // the state of a newer ease on the Transform is left to it.
+                    if (m_newestEase.GetValueOrDefault(trans) == ease) m_runningState[trans] = STATE.INIT;
                     yield break;
                 }
 
                 currentTime += Time.deltaTime;
             }
 
+            // A newer ease that took the Transform over in this last frame keeps it.
+            if (m_newestEase.GetValueOrDefault(trans) != ease) yield break;
             // Snaps to the exact end value to remove float drift.
             trans.localPosition = endPos;
             m_runningState[trans] = STATE.FINISH;
@@ -143,7 +149,7 @@ namespace ChaseGame.Customize
 
             yield return EasingPerFrameAsync(trans, endParam, duration, param, mode);
 
-            m_runningState.Remove(trans);
+            if (m_runningState.GetValueOrDefault(trans) != STATE.RUNNING) { m_runningState.Remove(trans); m_newestEase.Remove(trans); }
         }
 
         /// <summary>
@@ -158,6 +164,7 @@ namespace ChaseGame.Customize
         private static IEnumerator EasingPerFrameAsync(Transform trans, Vector3 endParam, int duration, ParamMode paramMode, EasingMode mode)
         {
             m_runningState[trans] = STATE.RUNNING;
+            var ease = m_newestEase[trans] = new object();
 
             // The start value is the position or the scale, following paramMode.
             var startPos = trans.localPosition;
@@ -181,7 +188,7 @@ namespace ChaseGame.Customize
 
             while (currentFrame < duration)
             {
-                if (m_runningState.TryGetValue(trans, out var state) && state == STATE.RUNNING)
+                if (m_runningState.TryGetValue(trans, out var state) && state == STATE.RUNNING && m_newestEase.GetValueOrDefault(trans) == ease)
                 {
                     Vector3 currentParam = Vector3.zero;
 
@@ -214,13 +221,14 @@ namespace ChaseGame.Customize
                 }
                 else
                 {
-                    m_runningState[trans] = STATE.INIT;
+                    if (m_newestEase.GetValueOrDefault(trans) == ease) m_runningState[trans] = STATE.INIT;
                     yield break;
                 }
 
                 currentFrame++;
             }
 
+            if (m_newestEase.GetValueOrDefault(trans) != ease) yield break;
             switch (paramMode)
             {
                 case ParamMode.Position:
