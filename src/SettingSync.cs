@@ -79,8 +79,8 @@ internal class SettingSync : MonoBehaviour
         }
         if(m_SkillChangeSetting != null)
         {
-            m_SkillChangeSetting.AutoChangeSkill = false;
             m_SkillChangeSetting.ChangeAutoChangeSkill -= EnableAutoChangeSkill;
+            m_SkillChangeSetting.AutoChangeSkill = false;
         }
 
         // m_SkillChangeSetting is not cleared here; OnEnable looks it up again anyway.

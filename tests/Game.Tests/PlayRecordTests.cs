@@ -100,7 +100,8 @@ public class PlayRecordTests
     }
 
     // SettingSync, live from entry to game end, copies the saved settings into the setting objects of the
-    // HeadPhonesSetting scene and writes each change back; unplugging the headphones keeps their volume.
+    // HeadPhonesSetting scene and writes each change back; unplugging the headphones keeps their volume, and its end
+    // writes none of the neutral values it leaves in the setting objects.
     [Fact]
     public void SettingsFollowSavedDataAndWriteChangesBack()
     {
@@ -120,6 +121,8 @@ public class PlayRecordTests
 
         camera.Speed = 2;
         skill.AutoChangeSkill = false;
+        Assert.False(saved.GetAutoChangeSkill());
+        skill.AutoChangeSkill = true;
         IOBehaviour.Main.SetInput(BooleanInputType.AnalogThreeTriger3, true);
         Engine.Step();
         headphones.volume = 9;
@@ -129,7 +132,7 @@ public class PlayRecordTests
         Engine.Step();
         Object.Destroy(sync);
         Engine.Step();
-        Assert.Equal((9, 2, false), (saved.GetHeadphoneVolume(), saved.GetCameraSensitivity(), saved.GetAutoChangeSkill()));
+        Assert.Equal((9, 2, true), (saved.GetHeadphoneVolume(), saved.GetCameraSensitivity(), saved.GetAutoChangeSkill()));
         Assert.Equal((1, false), (headphones.volume, headphones.EnableSetting));
     }
 }
