@@ -312,7 +312,8 @@ namespace ChaseGame
         {
             if (!LoadComplete) { return; }
             // The emote plays on the model for the active role.
-            var model = (ActiveRole == CharaEquipRole.HOSYU) ? CharacterModels.HitoModel : CharacterModels.OniModel;
+            // A first load that gave no model leaves none to play on.
+            var model = (ActiveRole == CharaEquipRole.HOSYU) ? CharacterModels?.HitoModel : CharacterModels?.OniModel;
             if (model == null) { return; }
 
             // The default emote clears pending triggers, stops running and returns to Idle. This
