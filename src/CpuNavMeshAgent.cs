@@ -432,9 +432,9 @@ public class CpuNavMeshAgent : MonoBehaviour, ICpuNavMeshAgent
                 costOpenPlace = 12.0f;
                 break;
         }
-        // Costs are written only while the current path status is invalid. Otherwise only the mask
+        // Costs are written while the current path status is valid. Otherwise only the mask
         // changes.
-        if (navMeshAgent.pathStatus == NavMeshPathStatus.PathInvalid)
+        if (navMeshAgent.pathStatus != NavMeshPathStatus.PathInvalid)
         {
             var costIndex = NavMesh.GetAreaFromName("NeedJump");
             navMeshAgent.SetAreaCost(costIndex, costNeedJump);
